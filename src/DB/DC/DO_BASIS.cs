@@ -1,0 +1,111 @@
+using System;
+using System.Data;
+using System.Data.SqlTypes;
+namespace Brivevik.TELIS.DB.DC {
+	#region DO_BASIS 
+
+	/// <summary>
+	/// Base for the typed table columns. It adds a column-type flag set and two extra properties to
+	/// DataColumn.
+	/// </summary>
+	public class DO_BASIS : DataColumn, ICloneable {
+		//Eigenschaft: ErlaubeSummeUeber
+		public bool bo_ErlaubeSummeUeber { get; set; }
+
+		//Eigenschaft: MutterTabellenName
+		public string str_MutterTabellenName { get; set; }
+
+		private enum_SpaltenTyp _enum_SpaltenTyp;
+
+		public DO_BASIS() {
+			// Derived constructors run after this one, so the currency and timestamp columns,
+			// which never set SpaltenTyp, keep NULL.
+			this.SpaltenTyp = enum_SpaltenTyp.NULL;
+		}
+
+		public enum_SpaltenTyp SpaltenTyp {
+			get { return (this._enum_SpaltenTyp); }
+			// This replaces the whole flag set. To add a flag, OR it with the current value.
+			set { this._enum_SpaltenTyp = value; }
+		}
+
+		/// <summary>
+		/// MemberwiseClone is a shallow copy, so reference-type fields stay shared with the
+		/// original column.
+		/// </summary>
+		public object Clone() {
+			//Klon der Spalte erstellen
+			object clone = this.MemberwiseClone();
+
+			//..und Reference des Clons zurückgeben
+			return clone;
+		}
+		
+	}
+	#endregion
+
+	#region DO_BO_BASIS
+	public class DO_BO_BASIS : DO_BASIS {
+		public DO_BO_BASIS() {
+			this.DataType = typeof(bool);
+			this.SpaltenTyp = enum_SpaltenTyp.SystemSpalte;
+		}
+	}
+	#endregion
+
+	#region DO_ID_PK_BASIS
+	public class DO_ID_PK_BASIS : DO_BASIS {
+		public DO_ID_PK_BASIS() {
+			this.AllowDBNull = false;
+			this.DataType = typeof(long);
+			this.Unique = true;
+			this.SpaltenTyp = enum_SpaltenTyp.SystemSpalte;
+		}
+	}
+	#endregion
+
+	#region DO_ID_FREMD_BASIS
+	public class DO_ID_FREMD_BASIS : DO_BASIS {
+		public DO_ID_FREMD_BASIS() {
+			this.AllowDBNull = true;
+			this.DataType = typeof(long);
+			this.Unique = false;
+			this.SpaltenTyp = enum_SpaltenTyp.SystemSpalte;
+		}
+
+	}
+	#endregion
+
+	#region   DO_CURRENCY_BASIS
+	public class DO_CURRENCY_BASIS : DO_BASIS {
+		public DO_CURRENCY_BASIS() {
+			this.AllowDBNull = true;
+			this.Unique = false;
+			this.DataType = typeof(Decimal);
+		}
+	}
+	#endregion
+
+	#region   DO_TS_NULL_BASIS
+	public class DO_TS_NULL_BASIS : DO_BASIS {
+		public DO_TS_NULL_BASIS() {
+			this.AllowDBNull = true; 
+			this.DataType = typeof(DateTime);
+			this.Unique = false;
+		}
+	}
+	#endregion
+
+	#region   DO_VC_BASIS
+	public class DO_VC_BASIS : DO_BASIS {
+		public DO_VC_BASIS(){
+			this.AllowDBNull = true;
+			this.DataType = typeof(String);
+			this.Unique = false;
+			this.SpaltenTyp = enum_SpaltenTyp.SystemSpalte;
+
+		}
+	}
+	#endregion
+
+}

@@ -1,0 +1,388 @@
+namespace Brivevik.TELIS.Dialogs
+{
+    partial class Konverter_DTF_Dialog
+    {
+        /// <summary> 
+        /// Erforderliche Designervariable.
+        /// </summary>
+        private System.ComponentModel.IContainer components = null;
+        /// <summary> 
+        /// Verwendete Ressourcen bereinigen.
+        /// </summary>
+        /// <param name="disposing">True, wenn verwaltete Ressourcen gelöscht werden sollen; andernfalls False.</param>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Vom Komponenten-Designer generierter Code
+
+        /// <summary> 
+        /// Erforderliche Methode für die Designerunterstützung. 
+        /// Der Inhalt der Methode darf nicht mit dem Code-Editor geändert werden.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            this.cbk_Dublikat = new System.Windows.Forms.CheckBox();
+            this.cmb_Sammelrechnungen = new System.Windows.Forms.ComboBox();
+            this.lbl_Sammelrechnungen = new System.Windows.Forms.Label();
+            this.cbk_Kst = new System.Windows.Forms.CheckBox();
+            this.cbk_Stam2 = new System.Windows.Forms.CheckBox();
+            this.cbk_Stam5 = new System.Windows.Forms.CheckBox();
+            this.grp_StammdatenAusDemEdifactEinlesen = new System.Windows.Forms.GroupBox();
+            this.cbk_Stam4 = new System.Windows.Forms.CheckBox();
+            this.cbk_Stam3 = new System.Windows.Forms.CheckBox();
+            this.cbk_Stam10 = new System.Windows.Forms.CheckBox();
+            this.cbk_Stam9 = new System.Windows.Forms.CheckBox();
+            this.cbk_Stam8 = new System.Windows.Forms.CheckBox();
+            this.cbk_Stam7 = new System.Windows.Forms.CheckBox();
+            this.cbk_bMSN = new System.Windows.Forms.CheckBox();
+            this.cbk_NachDatum = new System.Windows.Forms.CheckBox();
+            this.cbk_bTeilrabatt = new System.Windows.Forms.CheckBox();
+            this.grp_Rabatte_nach = new System.Windows.Forms.GroupBox();
+            this.rb_Rabatt_FIX = new System.Windows.Forms.RadioButton();
+            this.rb_Rabatt_VAR = new System.Windows.Forms.RadioButton();
+            this.rb_Rabatt_NET = new System.Windows.Forms.RadioButton();
+            this.cbk_NachDatumSYS = new System.Windows.Forms.CheckBox();
+            this.lbl_BKTO = new System.Windows.Forms.Label();
+            this.cmb_BKTO = new System.Windows.Forms.ComboBox();
+            this.cbk_Dublikat_ELSY = new System.Windows.Forms.CheckBox();
+            ((System.ComponentModel.ISupportInitialize)(this.nud_AnzahlNachkommastellen)).BeginInit();
+            this.grp_StammdatenAusDemEdifactEinlesen.SuspendLayout();
+            this.grp_Rabatte_nach.SuspendLayout();
+            this.SuspendLayout();
+            // 
+            // btn_Speichern
+            // 
+            this.btn_Speichern.Location = new System.Drawing.Point(366, 617);
+            // 
+            // cbk_Dublikat
+            // 
+            this.cbk_Dublikat.AutoSize = true;
+            this.cbk_Dublikat.Location = new System.Drawing.Point(12, 222);
+            this.cbk_Dublikat.Name = "cbk_Dublikat";
+            this.cbk_Dublikat.Size = new System.Drawing.Size(163, 17);
+            this.cbk_Dublikat.TabIndex = 3;
+            this.cbk_Dublikat.Text = "LT_Duplikat_einlesen_(AGB)";
+            this.cbk_Dublikat.UseVisualStyleBackColor = true;
+            // 
+            // cmb_Sammelrechnungen
+            // 
+            this.cmb_Sammelrechnungen.FormattingEnabled = true;
+            this.cmb_Sammelrechnungen.Location = new System.Drawing.Point(272, 244);
+            this.cmb_Sammelrechnungen.Name = "cmb_Sammelrechnungen";
+            this.cmb_Sammelrechnungen.Size = new System.Drawing.Size(174, 21);
+            this.cmb_Sammelrechnungen.TabIndex = 4;
+            this.cmb_Sammelrechnungen.SelectedIndexChanged += new System.EventHandler(this.cmb_Sammelrechnungen_SelectedIndexChanged);
+            // 
+            // lbl_Sammelrechnungen
+            // 
+            this.lbl_Sammelrechnungen.AutoSize = true;
+            this.lbl_Sammelrechnungen.Location = new System.Drawing.Point(12, 247);
+            this.lbl_Sammelrechnungen.Name = "lbl_Sammelrechnungen";
+            this.lbl_Sammelrechnungen.Size = new System.Drawing.Size(120, 13);
+            this.lbl_Sammelrechnungen.TabIndex = 5;
+            this.lbl_Sammelrechnungen.Text = "LT_Sammelrechnungen";
+            // 
+            // cbk_Kst
+            // 
+            this.cbk_Kst.AutoSize = true;
+            this.cbk_Kst.Location = new System.Drawing.Point(6, 19);
+            this.cbk_Kst.Name = "cbk_Kst";
+            this.cbk_Kst.Size = new System.Drawing.Size(66, 17);
+            this.cbk_Kst.TabIndex = 7;
+            this.cbk_Kst.Text = "LTF_Kst";
+            this.cbk_Kst.UseVisualStyleBackColor = true;
+            // 
+            // cbk_Stam2
+            // 
+            this.cbk_Stam2.AutoSize = true;
+            this.cbk_Stam2.Location = new System.Drawing.Point(6, 42);
+            this.cbk_Stam2.Name = "cbk_Stam2";
+            this.cbk_Stam2.Size = new System.Drawing.Size(81, 17);
+            this.cbk_Stam2.TabIndex = 8;
+            this.cbk_Stam2.Text = "LTF_Stam2";
+            this.cbk_Stam2.UseVisualStyleBackColor = true;
+            this.cbk_Stam2.CheckedChanged += new System.EventHandler(this.cbk_Stam2_CheckedChanged);
+            // 
+            // cbk_Stam5
+            // 
+            this.cbk_Stam5.AutoSize = true;
+            this.cbk_Stam5.Location = new System.Drawing.Point(6, 111);
+            this.cbk_Stam5.Name = "cbk_Stam5";
+            this.cbk_Stam5.Size = new System.Drawing.Size(81, 17);
+            this.cbk_Stam5.TabIndex = 9;
+            this.cbk_Stam5.Text = "LTF_Stam5";
+            this.cbk_Stam5.UseVisualStyleBackColor = true;
+            this.cbk_Stam5.CheckedChanged += new System.EventHandler(this.cbk_Stam5_CheckedChanged);
+            // 
+            // grp_StammdatenAusDemEdifactEinlesen
+            // 
+            this.grp_StammdatenAusDemEdifactEinlesen.Controls.Add(this.cbk_Stam4);
+            this.grp_StammdatenAusDemEdifactEinlesen.Controls.Add(this.cbk_Stam3);
+            this.grp_StammdatenAusDemEdifactEinlesen.Controls.Add(this.cbk_Stam10);
+            this.grp_StammdatenAusDemEdifactEinlesen.Controls.Add(this.cbk_Stam9);
+            this.grp_StammdatenAusDemEdifactEinlesen.Controls.Add(this.cbk_Stam8);
+            this.grp_StammdatenAusDemEdifactEinlesen.Controls.Add(this.cbk_Stam7);
+            this.grp_StammdatenAusDemEdifactEinlesen.Controls.Add(this.cbk_Stam5);
+            this.grp_StammdatenAusDemEdifactEinlesen.Controls.Add(this.cbk_Stam2);
+            this.grp_StammdatenAusDemEdifactEinlesen.Controls.Add(this.cbk_Kst);
+            this.grp_StammdatenAusDemEdifactEinlesen.Location = new System.Drawing.Point(15, 394);
+            this.grp_StammdatenAusDemEdifactEinlesen.Name = "grp_StammdatenAusDemEdifactEinlesen";
+            this.grp_StammdatenAusDemEdifactEinlesen.Size = new System.Drawing.Size(440, 225);
+            this.grp_StammdatenAusDemEdifactEinlesen.TabIndex = 10;
+            this.grp_StammdatenAusDemEdifactEinlesen.TabStop = false;
+            this.grp_StammdatenAusDemEdifactEinlesen.Text = "LT_Stammdaten_aus_dem_Edifact_einlesen";
+            // 
+            // cbk_Stam4
+            // 
+            this.cbk_Stam4.AutoSize = true;
+            this.cbk_Stam4.Location = new System.Drawing.Point(6, 88);
+            this.cbk_Stam4.Name = "cbk_Stam4";
+            this.cbk_Stam4.Size = new System.Drawing.Size(81, 17);
+            this.cbk_Stam4.TabIndex = 15;
+            this.cbk_Stam4.Text = "LTF_Stam4";
+            this.cbk_Stam4.UseVisualStyleBackColor = true;
+            // 
+            // cbk_Stam3
+            // 
+            this.cbk_Stam3.AutoSize = true;
+            this.cbk_Stam3.Location = new System.Drawing.Point(6, 65);
+            this.cbk_Stam3.Name = "cbk_Stam3";
+            this.cbk_Stam3.Size = new System.Drawing.Size(81, 17);
+            this.cbk_Stam3.TabIndex = 14;
+            this.cbk_Stam3.Text = "LTF_Stam3";
+            this.cbk_Stam3.UseVisualStyleBackColor = true;
+            // 
+            // cbk_Stam10
+            // 
+            this.cbk_Stam10.AutoSize = true;
+            this.cbk_Stam10.Location = new System.Drawing.Point(6, 203);
+            this.cbk_Stam10.Name = "cbk_Stam10";
+            this.cbk_Stam10.Size = new System.Drawing.Size(87, 17);
+            this.cbk_Stam10.TabIndex = 13;
+            this.cbk_Stam10.Text = "LTF_Stam10";
+            this.cbk_Stam10.UseVisualStyleBackColor = true;
+            // 
+            // cbk_Stam9
+            // 
+            this.cbk_Stam9.AutoSize = true;
+            this.cbk_Stam9.Location = new System.Drawing.Point(6, 180);
+            this.cbk_Stam9.Name = "cbk_Stam9";
+            this.cbk_Stam9.Size = new System.Drawing.Size(81, 17);
+            this.cbk_Stam9.TabIndex = 12;
+            this.cbk_Stam9.Text = "LTF_Stam9";
+            this.cbk_Stam9.UseVisualStyleBackColor = true;
+            // 
+            // cbk_Stam8
+            // 
+            this.cbk_Stam8.AutoSize = true;
+            this.cbk_Stam8.Location = new System.Drawing.Point(6, 157);
+            this.cbk_Stam8.Name = "cbk_Stam8";
+            this.cbk_Stam8.Size = new System.Drawing.Size(81, 17);
+            this.cbk_Stam8.TabIndex = 11;
+            this.cbk_Stam8.Text = "LTF_Stam8";
+            this.cbk_Stam8.UseVisualStyleBackColor = true;
+            // 
+            // cbk_Stam7
+            // 
+            this.cbk_Stam7.AutoSize = true;
+            this.cbk_Stam7.Location = new System.Drawing.Point(6, 134);
+            this.cbk_Stam7.Name = "cbk_Stam7";
+            this.cbk_Stam7.Size = new System.Drawing.Size(81, 17);
+            this.cbk_Stam7.TabIndex = 10;
+            this.cbk_Stam7.Text = "LTF_Stam7";
+            this.cbk_Stam7.UseVisualStyleBackColor = true;
+            // 
+            // cbk_bMSN
+            // 
+            this.cbk_bMSN.AutoSize = true;
+            this.cbk_bMSN.Location = new System.Drawing.Point(12, 273);
+            this.cbk_bMSN.Name = "cbk_bMSN";
+            this.cbk_bMSN.Size = new System.Drawing.Size(260, 17);
+            this.cbk_bMSN.TabIndex = 11;
+            this.cbk_bMSN.Text = "LT_ELFE_ohne_MSN_bzw._Leitungskennzahlen";
+            this.cbk_bMSN.UseVisualStyleBackColor = true;
+            // 
+            // cbk_NachDatum
+            // 
+            this.cbk_NachDatum.AutoSize = true;
+            this.cbk_NachDatum.Location = new System.Drawing.Point(12, 199);
+            this.cbk_NachDatum.Name = "cbk_NachDatum";
+            this.cbk_NachDatum.Size = new System.Drawing.Size(340, 17);
+            this.cbk_NachDatum.TabIndex = 12;
+            this.cbk_NachDatum.Text = "LT_Zuordnung_der_Rechnungen_nach_Rechnungsdatum_(AGB)";
+            this.cbk_NachDatum.UseVisualStyleBackColor = true;
+            // 
+            // cbk_bTeilrabatt
+            // 
+            this.cbk_bTeilrabatt.AutoSize = true;
+            this.cbk_bTeilrabatt.Location = new System.Drawing.Point(12, 296);
+            this.cbk_bTeilrabatt.Name = "cbk_bTeilrabatt";
+            this.cbk_bTeilrabatt.Size = new System.Drawing.Size(335, 17);
+            this.cbk_bTeilrabatt.TabIndex = 13;
+            this.cbk_bTeilrabatt.Text = "LT_Aufteilung_der_Rabatte_auf_Belegsätze_(Telekom_Festnetz)";
+            this.cbk_bTeilrabatt.UseVisualStyleBackColor = true;
+            this.cbk_bTeilrabatt.CheckedChanged += new System.EventHandler(this.cbk_bTeilrabatt_CheckedChanged);
+            // 
+            // grp_Rabatte_nach
+            // 
+            this.grp_Rabatte_nach.Controls.Add(this.rb_Rabatt_FIX);
+            this.grp_Rabatte_nach.Controls.Add(this.rb_Rabatt_VAR);
+            this.grp_Rabatte_nach.Controls.Add(this.rb_Rabatt_NET);
+            this.grp_Rabatte_nach.Location = new System.Drawing.Point(18, 320);
+            this.grp_Rabatte_nach.Name = "grp_Rabatte_nach";
+            this.grp_Rabatte_nach.Size = new System.Drawing.Size(434, 47);
+            this.grp_Rabatte_nach.TabIndex = 14;
+            this.grp_Rabatte_nach.TabStop = false;
+            this.grp_Rabatte_nach.Text = "LT_Anhand:";
+            // 
+            // rb_Rabatt_FIX
+            // 
+            this.rb_Rabatt_FIX.AutoSize = true;
+            this.rb_Rabatt_FIX.Enabled = false;
+            this.rb_Rabatt_FIX.Location = new System.Drawing.Point(326, 20);
+            this.rb_Rabatt_FIX.Name = "rb_Rabatt_FIX";
+            this.rb_Rabatt_FIX.Size = new System.Drawing.Size(102, 17);
+            this.rb_Rabatt_FIX.TabIndex = 2;
+            this.rb_Rabatt_FIX.TabStop = true;
+            this.rb_Rabatt_FIX.Text = "LT_Fixgebühren";
+            this.rb_Rabatt_FIX.UseVisualStyleBackColor = true;
+            // 
+            // rb_Rabatt_VAR
+            // 
+            this.rb_Rabatt_VAR.AutoSize = true;
+            this.rb_Rabatt_VAR.Enabled = false;
+            this.rb_Rabatt_VAR.Location = new System.Drawing.Point(154, 20);
+            this.rb_Rabatt_VAR.Name = "rb_Rabatt_VAR";
+            this.rb_Rabatt_VAR.Size = new System.Drawing.Size(135, 17);
+            this.rb_Rabatt_VAR.TabIndex = 1;
+            this.rb_Rabatt_VAR.TabStop = true;
+            this.rb_Rabatt_VAR.Text = "LT_Variable_Gebühren";
+            this.rb_Rabatt_VAR.UseVisualStyleBackColor = true;
+            // 
+            // rb_Rabatt_NET
+            // 
+            this.rb_Rabatt_NET.AutoSize = true;
+            this.rb_Rabatt_NET.Enabled = false;
+            this.rb_Rabatt_NET.Location = new System.Drawing.Point(7, 20);
+            this.rb_Rabatt_NET.Name = "rb_Rabatt_NET";
+            this.rb_Rabatt_NET.Size = new System.Drawing.Size(100, 17);
+            this.rb_Rabatt_NET.TabIndex = 0;
+            this.rb_Rabatt_NET.TabStop = true;
+            this.rb_Rabatt_NET.Text = "LT_Nettobetrag";
+            this.rb_Rabatt_NET.UseVisualStyleBackColor = true;
+            // 
+            // cbk_NachDatumSYS
+            // 
+            this.cbk_NachDatumSYS.AutoSize = true;
+            this.cbk_NachDatumSYS.Location = new System.Drawing.Point(12, 176);
+            this.cbk_NachDatumSYS.Name = "cbk_NachDatumSYS";
+            this.cbk_NachDatumSYS.Size = new System.Drawing.Size(345, 17);
+            this.cbk_NachDatumSYS.TabIndex = 15;
+            this.cbk_NachDatumSYS.Text = "LT_Zuordnung_der_Rechnungen_nach_Rechnungsdatum_(ELSY)";
+            this.cbk_NachDatumSYS.UseVisualStyleBackColor = true;
+            // 
+            // lbl_BKTO
+            // 
+            this.lbl_BKTO.AutoSize = true;
+            this.lbl_BKTO.Location = new System.Drawing.Point(12, 370);
+            this.lbl_BKTO.Name = "lbl_BKTO";
+            this.lbl_BKTO.Size = new System.Drawing.Size(140, 13);
+            this.lbl_BKTO.TabIndex = 16;
+            this.lbl_BKTO.Text = "LT_BKTO_Auswahl_(ELSY)";
+            // 
+            // cmb_BKTO
+            // 
+            this.cmb_BKTO.FormattingEnabled = true;
+            this.cmb_BKTO.Location = new System.Drawing.Point(272, 367);
+            this.cmb_BKTO.Name = "cmb_BKTO";
+            this.cmb_BKTO.Size = new System.Drawing.Size(174, 21);
+            this.cmb_BKTO.TabIndex = 17;
+            // 
+            // cbk_Dublikat_ELSY
+            // 
+            this.cbk_Dublikat_ELSY.AutoSize = true;
+            this.cbk_Dublikat_ELSY.Location = new System.Drawing.Point(272, 222);
+            this.cbk_Dublikat_ELSY.Name = "cbk_Dublikat_ELSY";
+            this.cbk_Dublikat_ELSY.Size = new System.Drawing.Size(168, 17);
+            this.cbk_Dublikat_ELSY.TabIndex = 18;
+            this.cbk_Dublikat_ELSY.Text = "LT_Duplikat_einlesen_(ELSY)";
+            this.cbk_Dublikat_ELSY.UseVisualStyleBackColor = true;
+            // 
+            // Konverter_DTF_Dialog
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.ClientSize = new System.Drawing.Size(464, 652);
+            this.Controls.Add(this.cbk_Dublikat_ELSY);
+            this.Controls.Add(this.cmb_BKTO);
+            this.Controls.Add(this.lbl_BKTO);
+            this.Controls.Add(this.cbk_NachDatumSYS);
+            this.Controls.Add(this.grp_Rabatte_nach);
+            this.Controls.Add(this.cbk_bTeilrabatt);
+            this.Controls.Add(this.cbk_NachDatum);
+            this.Controls.Add(this.cbk_bMSN);
+            this.Controls.Add(this.grp_StammdatenAusDemEdifactEinlesen);
+            this.Controls.Add(this.lbl_Sammelrechnungen);
+            this.Controls.Add(this.cmb_Sammelrechnungen);
+            this.Controls.Add(this.cbk_Dublikat);
+            this.Name = "Konverter_DTF_Dialog";
+            this.Text = "Konverter_DTF_Dialog";
+            this.Load += new System.EventHandler(this.Konverter_DTF_Dialog_Load);
+            this.Shown += new System.EventHandler(this.Konverter_DTF_Dialog_Shown);
+            this.Controls.SetChildIndex(this.btn_Speichern, 0);
+            this.Controls.SetChildIndex(this.cbk_Dublikat, 0);
+            this.Controls.SetChildIndex(this.cmb_Sammelrechnungen, 0);
+            this.Controls.SetChildIndex(this.lbl_Sammelrechnungen, 0);
+            this.Controls.SetChildIndex(this.grp_StammdatenAusDemEdifactEinlesen, 0);
+            this.Controls.SetChildIndex(this.cbk_bMSN, 0);
+            this.Controls.SetChildIndex(this.cbk_NachDatum, 0);
+            this.Controls.SetChildIndex(this.cbk_bTeilrabatt, 0);
+            this.Controls.SetChildIndex(this.grp_Rabatte_nach, 0);
+            this.Controls.SetChildIndex(this.cbk_NachDatumSYS, 0);
+            this.Controls.SetChildIndex(this.lbl_BKTO, 0);
+            this.Controls.SetChildIndex(this.cmb_BKTO, 0);
+            this.Controls.SetChildIndex(this.cbk_Dublikat_ELSY, 0);
+            ((System.ComponentModel.ISupportInitialize)(this.nud_AnzahlNachkommastellen)).EndInit();
+            this.grp_StammdatenAusDemEdifactEinlesen.ResumeLayout(false);
+            this.grp_StammdatenAusDemEdifactEinlesen.PerformLayout();
+            this.grp_Rabatte_nach.ResumeLayout(false);
+            this.grp_Rabatte_nach.PerformLayout();
+            this.ResumeLayout(false);
+            this.PerformLayout();
+
+        }
+
+        #endregion
+
+        private System.Windows.Forms.CheckBox cbk_Dublikat;
+        private System.Windows.Forms.ComboBox cmb_Sammelrechnungen;
+        private System.Windows.Forms.Label lbl_Sammelrechnungen;
+        private System.Windows.Forms.CheckBox cbk_Kst;
+        private System.Windows.Forms.CheckBox cbk_Stam2;
+        private System.Windows.Forms.CheckBox cbk_Stam5;
+        private System.Windows.Forms.GroupBox grp_StammdatenAusDemEdifactEinlesen;
+        private System.Windows.Forms.CheckBox cbk_bMSN;
+        private System.Windows.Forms.CheckBox cbk_NachDatum;
+        private System.Windows.Forms.CheckBox cbk_bTeilrabatt;
+        private System.Windows.Forms.GroupBox grp_Rabatte_nach;
+        private System.Windows.Forms.RadioButton rb_Rabatt_FIX;
+        private System.Windows.Forms.RadioButton rb_Rabatt_VAR;
+        private System.Windows.Forms.RadioButton rb_Rabatt_NET;
+        private System.Windows.Forms.CheckBox cbk_NachDatumSYS;
+        private System.Windows.Forms.CheckBox cbk_Stam10;
+        private System.Windows.Forms.CheckBox cbk_Stam9;
+        private System.Windows.Forms.CheckBox cbk_Stam8;
+        private System.Windows.Forms.CheckBox cbk_Stam7;
+        private System.Windows.Forms.Label lbl_BKTO;
+        private System.Windows.Forms.ComboBox cmb_BKTO;
+        private System.Windows.Forms.CheckBox cbk_Stam4;
+        private System.Windows.Forms.CheckBox cbk_Stam3;
+        private System.Windows.Forms.CheckBox cbk_Dublikat_ELSY;
+    }
+}

@@ -1,0 +1,3731 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Data.SqlClient;
+using System.IO;
+using System.Windows.Forms;
+using FirebirdSql.Data.FirebirdClient;
+using Brivevik.TELIS.DB;
+using Brivevik.TELIS.DB.DP.pFB;
+using Brivevik.TELIS.Dialogs;
+using Brivevik.TELIS.GL;
+using TEL_Konverter.DB;
+
+namespace Brivevik.TELIS.Konverter
+{
+    public class VST_Konverter : Konverter
+    {
+        private Vorbelegung Stammdaten;
+
+        public new DataSet ds_Ziel => Comand.ds;
+
+        public new DateTime dt_Startzeit { get; set; }
+
+        public DateTime dt_Endzeit { get; set; }
+
+        public bool bo_Nutze_MS_DB { get; set; }
+
+        public int iAPPGL_SystemiSRA { get; set; }
+
+        public string str_Konverterversion = "8.1.0.1";
+
+        public DateTime TS_Konverterstand = new DateTime(2023, 2, 10, 17, 15, 0);
+
+        public string str_EdifactVersion = "dBase 7.7 Code";
+
+        protected bool bABBV = false;
+
+        protected bool bELSY = false;
+
+        protected bool bTTDN = false;
+
+        protected string sVersion = string.Empty;
+
+        public string sZeileUNH;
+
+        public string sError;
+
+        public string SequenceOfTransfers;
+
+        public string FirstAndLastTransfer;
+
+        protected string sUNH = string.Empty;
+
+        public int iUNH;
+
+        public int iUNZ;
+
+        protected bool bIAR;
+
+        protected bool bsofortgut = false;
+
+        protected string sH_FTX = string.Empty;
+
+        protected string h_rfn;
+
+        protected string m_HrffFC = string.Empty;
+
+        protected string m_HrffVA = string.Empty;
+
+        protected string m_HrffAHO = string.Empty;
+
+        protected string m_HrffALV = string.Empty;
+
+        protected string m_HrffXA = string.Empty;
+
+        protected string m_HrffAHL = string.Empty;
+
+        protected string m_HrffAHM = string.Empty;
+
+        protected string rff_RENU = string.Empty;
+
+        protected int iStufe = 0;
+
+        protected bool brechnung = true;
+
+        protected int vorzeichen = 1;
+
+        protected string datt = string.Empty;
+
+        protected bool bKopf;
+
+        protected bool bDaten;
+
+        protected bool bFuss;
+
+        protected bool bSpeichern = false;
+
+        protected bool bEpSpeichern = false;
+
+        protected string sKennung;
+
+        protected List<string> ls_Adress_SE;
+
+        protected Adresse Ad_SE;
+
+        protected long lon_Adress_SE_ID;
+
+        protected List<string> ls_Adress_BY;
+
+        protected Adresse Ad_BY;
+
+        protected long lon_Adress_BY_ID;
+
+        protected List<string> ls_Adress_IV;
+
+        protected Adresse Ad_IV;
+
+        protected long lon_Adress_IV_ID;
+
+        protected List<string> ls_Adress_PK;
+
+        protected Adresse Ad_PK;
+
+        protected long lon_Adress_PK_ID;
+
+        protected List<string> ls_Bank_SE;
+
+        protected List<string> ls_Bank_SEBK;
+
+        protected List<string> ls_Bank_IV;
+
+        protected List<string> ls_Bank_IVBK;
+
+        protected string sTelefon;
+
+        protected string sFax;
+
+        protected string sMail;
+
+        protected string sInternet;
+
+        protected string sGruppe;
+
+        protected string sKartennummer;
+
+        protected decimal deUmsatzsteuersatzH;
+
+        protected decimal deUmsatzsteuersatzD;
+
+        protected decimal deUmsatzsteuerDritte;
+
+        protected string m_fkto = string.Empty;
+
+        protected string m_fktoSchreiben = string.Empty;
+
+        protected bool bErstefktoSchreiben = true;
+
+        protected string m_kundennr = string.Empty;
+
+        protected string m_bkto = string.Empty;
+
+        protected string m_KST = string.Empty;
+
+        protected string m_feld2 = string.Empty;
+
+        protected string m_feld5 = string.Empty;
+
+        protected bool bm_erstre = false;
+
+        protected bool bm_schlussre = false;
+
+        protected bool bm_aenderung = false;
+
+        protected string sm_RechJahr;
+
+        protected string sm_RechMonat;
+
+        protected string m_rechendate = string.Empty;
+
+        protected string m_rfn = string.Empty;
+
+        protected decimal M_Rech_MPAY = 0.00m;
+
+        protected decimal m_sonst = 0.00m;
+
+        protected decimal m_last = 0.00m;
+
+        protected decimal M_Rech_FIX = 0.00m;
+
+        protected decimal M_Rech_VAR = 0.00m;
+
+        protected decimal M_Rech_EIN = 0.00m;
+
+        protected decimal M_Rech_FREMD = 0.00m;
+
+        protected decimal M_Rech_RABATT = 0.00m;
+
+        protected decimal M_Rech_GUTSCHRIFT = 0.00m;
+
+        protected decimal M_Rech_NETTO = 0.00m;
+
+        protected decimal M_Rech_USTPFL = 0.00m;
+
+        protected decimal M_Rech_USTFIX = 0.00m;
+
+        protected decimal M_Rech_USTVAR = 0.00m;
+
+        protected decimal M_Rech_USTEIN = 0.00m;
+
+        protected decimal M_Rech_USTFREMD = 0.00m;
+
+        protected decimal M_Rech_USTRABATT = 0.00m;
+
+        protected decimal M_Rech_USTGUTSCHR = 0.00m;
+
+        protected decimal M_Rech_UST = 0.00m;
+
+        protected decimal M_Rech_BRUTTO = 0.00m;
+
+        protected decimal M_Rech_UEBERTRAG = 0.00m;
+
+        protected decimal M_Rech_GESAMT = 0.00m;
+
+        protected decimal M_B_MPAY = 0.00m;
+
+        protected decimal M_B_FIX = 0.00m;
+
+        protected decimal M_B_VAR = 0.00m;
+
+        protected decimal M_B_EIN = 0.00m;
+
+        protected decimal M_B_FREMD = 0.00m;
+
+        protected decimal M_B_RABATT = 0.00m;
+
+        protected decimal M_B_GUTSCHRIFT = 0.00m;
+
+        protected decimal M_B_NETTO = 0.00m;
+
+        protected decimal M_B_USTPFL = 0.00m;
+
+        protected decimal M_B_USTFIX = 0.00m;
+
+        protected decimal M_B_USTVAR = 0.00m;
+
+        protected decimal M_B_USTEIN = 0.00m;
+
+        protected decimal M_B_USTFREMD = 0.00m;
+
+        protected decimal M_B_USTRABATT = 0.00m;
+
+        protected decimal M_B_USTGUTSCHR = 0.00m;
+
+        protected decimal M_B_UST = 0.00m;
+
+        protected decimal M_B_BRUTTO = 0.00m;
+
+        protected decimal M_B_UEBERTRAG = 0.00m;
+
+        protected decimal M_B_GESAMT = 0.00m;
+
+        protected string M_WAEHRUNG = string.Empty;
+
+        protected decimal M_BS_MPAY = 0.00m;
+
+        protected decimal M_BS_FIX = 0.00m;
+
+        protected decimal M_BS_VAR = 0.00m;
+
+        protected decimal M_BS_EIN = 0.00m;
+
+        protected decimal M_BS_FREMD = 0.00m;
+
+        protected decimal M_BS_RABATT = 0.00m;
+
+        protected decimal M_BS_GUTSCHRIFT = 0.00m;
+
+        protected decimal M_BS_NETTO = 0.00m;
+
+        protected decimal M_BS_USTPFL = 0.00m;
+
+        protected decimal M_BS_USTFIX = 0.00m;
+
+        protected decimal M_BS_USTVAR = 0.00m;
+
+        protected decimal M_BS_USTEIN = 0.00m;
+
+        protected decimal M_BS_USTFREMD = 0.00m;
+
+        protected decimal M_BS_USTRABATT = 0.00m;
+
+        protected decimal M_BS_USTGUTSCHR = 0.00m;
+
+        protected decimal M_BS_UST = 0.00m;
+
+        protected decimal M_BS_BRUTTO = 0.00m;
+
+        protected decimal M_BS_UEBERTRAG = 0.00m;
+
+        protected decimal M_BS_GESAMT = 0.00m;
+
+        protected decimal M_BS_GESAMT_NETTO = 0.00m;
+
+        protected DateTime? m_datum = null;
+
+        protected DateTime? m_vondate = null;
+
+        protected DateTime? m_bisdate = null;
+
+        protected DateTime? m_zdatum = null;
+
+        protected string m_waehrung = string.Empty;
+
+        protected string m_renu = string.Empty;
+
+        protected string sM_renu = string.Empty;
+
+        protected string m_hauptrfn = string.Empty;
+
+        protected DateTime? m_faellig = null;
+
+        protected string m_zahlart = string.Empty;
+
+        protected string sM_zDatum;
+
+        protected string sM_Datum;
+
+        protected string sM_VonDate;
+
+        protected string sM_BisDate;
+
+        protected string sM_ZahlungsArt;
+
+        protected string sM_Faellig;
+
+        protected int? ie_ggruppe;
+
+        protected string se_ggruppe;
+
+        private long lon_ID_Rech;
+
+        private long lon_ID_LetzteRech;
+
+        private long lon_ID_Rech_GEB;
+
+        private long lon_ID_RFN;
+
+        private long? lon_ID_BKTO;
+
+        private bool bBeleg;
+
+        private cmd_BASIS Comand;
+
+        private string m_feld3;
+
+        private string m_feld4;
+
+        protected DateTime? e_vondate = null;
+
+        protected DateTime? e_bisdate = null;
+
+        protected bool be_erstre = false;
+
+        protected bool be_schlussre = false;
+
+        protected bool be_aenderung = false;
+
+        private string e_vorwahl;
+
+        private string e_nummer;
+
+        protected string e_fg_nr = string.Empty;
+
+        protected long e_verbindung = 0L;
+
+        protected long e_menge = 0L;
+
+        protected string e_text = string.Empty;
+
+        protected decimal e_epreis = 0.00m;
+
+        protected decimal e_gpreis = 0.00m;
+
+        protected string e_pf = string.Empty;
+
+        protected List<string> ls_ZusatzText = new List<string>();
+
+        protected string e_meinheit = string.Empty;
+
+        protected string e_rufnummer = string.Empty;
+
+        protected string e_referenz = string.Empty;
+
+        protected string r_einh = string.Empty;
+
+        protected string r_von = string.Empty;
+
+        protected string r_bis = string.Empty;
+
+        protected string r_proz = "0";
+
+        protected string sEDIDatei;
+
+        protected List<string> lsEDIBelege = new List<string>();
+
+        protected StreamWriter fEDIAllesDatei;
+
+        protected StreamWriter fEDIDeckblattDatei;
+
+        protected StreamWriter fEDIBelegDatei;
+
+        private List<long> lon_ID_EPOS = new List<long>();
+
+        private string m_HrffRB;
+
+        private string m_HrffCR;
+
+        private string m_HrffPT;
+
+        private List<string> ls_Bank_BI;
+
+        private List<string> ls_Bank_RH;
+
+        private string m_HrffACF;
+
+        private bool _bSichtbar = false;
+
+        public List<string> strTempSpalten_letzteRechKennung = new List<string>();
+
+        public List<object> objTempWerte_letzteRechKennung = new List<object>();
+
+        public List<object> objTempType_letzteRechKennung = new List<object>();
+
+        public List<string> strTempKeySpalten_letzteRechKennung = new List<string>();
+
+        /// <summary>
+        /// This constructor processes the file at once, before Initaliesiere is called.
+        /// </summary>
+        public VST_Konverter(string _sDatei, bool bo_Nutze_MS_DB, KonvertierungsWeg konvertierungsWeg)
+            : base(new GL_Connection(bo_Nutze_MS_DB).Connection, "VST", bo_Nutze_MS_DB, konvertierungsWeg)
+        {
+            this.bo_Nutze_MS_DB = bo_Nutze_MS_DB;
+            str_DateiEndungKonvertiert = "K";
+            doWork(_sDatei);
+            Initaliesiere(".", ".", ".", new GL_Connection(this.bo_Nutze_MS_DB).Connection);
+        }
+
+        public VST_Konverter(string strPfad_ELFE, string strPfad_EDIS, string strPfad_LOGS, DbConnection Con, bool bo_Nutze_MS_DB, KonvertierungsWeg konvertierungsWeg)
+            : base(Con, "VST", bo_Nutze_MS_DB, konvertierungsWeg)
+        {
+            this.bo_Nutze_MS_DB = bo_Nutze_MS_DB;
+            Initaliesiere(strPfad_ELFE, strPfad_EDIS, strPfad_LOGS, Con);
+        }
+
+        /// <summary>
+        /// Initialises with the given folders, then processes the file at once; _bSichtbar decides
+        /// between a message box and console output at the end.
+        /// </summary>
+        public VST_Konverter(string _sDatei, string strPfad_EDIS, string strPfad_LOGS, DbConnection Con, bool bSichtbar, bool bo_Nutze_MS_DB, KonvertierungsWeg konvertierungsWeg)
+            : base(Con, "VST", bo_Nutze_MS_DB, konvertierungsWeg)
+        {
+            this.bo_Nutze_MS_DB = bo_Nutze_MS_DB;
+            Initaliesiere(".", strPfad_EDIS, strPfad_LOGS, Con);
+            _bSichtbar = bSichtbar;
+            str_DateiEndungKonvertiert = "K";
+            doWork(_sDatei);
+            Stammdaten = new Vorbelegung(Comand, bo_Nutze_MS_DB);
+        }
+
+        /// <summary>
+        /// Adds a trailing backslash to every folder, so file names can be appended directly.
+        /// </summary>
+        protected void Initaliesiere(string strPfad_ELFE, string strPfad_EDIS, string strPfad_LOGS, DbConnection Con)
+        {
+            if (!strPfad_ELFE.EndsWith("\\"))
+            {
+                strPfad_ELFE += "\\";
+            }
+            if (!strPfad_EDIS.EndsWith("\\"))
+            {
+                strPfad_EDIS += "\\";
+            }
+            if (!strPfad_LOGS.EndsWith("\\"))
+            {
+                strPfad_LOGS += "\\";
+            }
+            this.strPfad_ELFE = strPfad_ELFE;
+            this.strPfad_EDIS = strPfad_EDIS;
+            this.strPfad_LOGS = strPfad_LOGS;
+            this.strPfad_ELFE = strPfad_ELFE;
+            this.strPfad_EDIS = strPfad_EDIS;
+            this.strPfad_LOGS = strPfad_LOGS;
+            str_DateiEndungVorKonvertieren = "*.VST";
+            try
+            {
+                Comand = new cmd_BASIS(Con, bo_Nutze_MS_DB);
+                // For SQL Server, rows are collected in the DataSet and written by bulk copy in
+                // DS_SPEICHERN, instead of row by row.
+                if (bo_Nutze_MS_DB)
+                {
+                    Comand.bo_SchreibeDS = true;
+                    Comand.bo_SchreibeZuDB = false;
+                }
+                Comand.Connection.Open();
+                if (Comand.Connection.State != ConnectionState.Open)
+                {
+                    throw new Exception("Kein Verbindung zur Datenbank.[VST_Konverter]");
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex);
+            }
+            oDB_LOG = new DB_LOG_BASIS(Comand, bo_Nutze_MS_DB);
+            Stammdaten = new Vorbelegung(Comand, bo_Nutze_MS_DB);
+        }
+
+        private void doWork(string _sDatei)
+        {
+            iUNH = 0;
+            iUNZ = 0;
+            bIAR = false;
+            bKopf = true;
+            bDaten = false;
+            bFuss = false;
+            oLogDatei.Log(string.Empty);
+            oLogDatei.Log("Start EDI Aufbereitung für 1&1 Versatel für die Datei: " + _sDatei);
+            Start(_sDatei);
+            // The name is taken from after the last backslash up to and including the dot. For
+            // example, "C:\in\A1.VST" gives "A1." after the EDI folder.
+            sEDIDatei = strPfad_EDIS + sDatei.Substring(sDatei.LastIndexOf("\\") + 1, sDatei.LastIndexOf(".") - sDatei.LastIndexOf("\\"));
+            oLogDatei.Log("Quell-Datei: " + sEDIDatei);
+            doEDIDatei();
+            oLogDatei.Log("Fertig mit Aufbereitung der " + _sDatei + " für 1&1 Versatel ");
+            KonvertierenErfolgreichFertig();
+            Comand.Connection.Close();
+            if (_bSichtbar)
+            {
+                MessageBox.Show("Fertig mit Aufbereitung der " + _sDatei + " für 1&1 Versatel am " + DateTime.Now + " Uhr ");
+            }
+            else
+            {
+                Console.WriteLine("Fertig mit Aufbereitung der " + _sDatei + " für 1&1 Versatel am " + DateTime.Now + " Uhr ");
+            }
+        }
+
+        /// <summary>
+        /// Resets the segment state before each file.
+        /// </summary>
+        protected override void initKonverter()
+        {
+            iUNH = 0;
+            iUNZ = 0;
+            bIAR = false;
+            bKopf = true;
+            bDaten = false;
+            bFuss = false;
+            str_DateiEndungKonvertiert = "K";
+            oLogDatei.Log(string.Empty);
+            oLogDatei.Log("Start EDI Aufbereitung für 1&1 Versatel am " + DateTime.Now + " Uhr für die Datei: ");
+            initKonverterBASE();
+        }
+
+        /// <summary>
+        /// Builds the output base name and clears addresses and invoice fields for the next file.
+        /// </summary>
+        protected override void vorVerarbeitung()
+        {
+            sEDIDatei = TELIS.strPfad_EDIS + sDatei.Substring(sDatei.LastIndexOf("\\") + 1, sDatei.LastIndexOf(".") - sDatei.LastIndexOf("\\"));
+            oLogDatei.Log(sEDIDatei);
+            lon_Adress_SE_ID = 0L;
+            lon_Adress_BY_ID = 0L;
+            lon_Adress_IV_ID = 0L;
+            lon_Adress_PK_ID = 0L;
+            sH_FTX = string.Empty;
+            leereSpeicher();
+            base.vorVerarbeitung();
+        }
+
+        public override DialogResult KonfiguriereKonverter(string _strTitel)
+        {
+            Konverter_VST_Dialog konverter_VST_Dialog = new Konverter_VST_Dialog(strPfad_ELFE, strPfad_EDIS, strPfad_LOGS, str_Modul, GL_Config);
+            konverter_VST_Dialog.setTitelText(_strTitel);
+            konverter_VST_Dialog.Refresh();
+            return konverter_VST_Dialog.ShowDialog();
+        }
+
+        public override void KonvertierenErfolgreichFertig()
+        {
+            if (bool_CountRecordsAfertECO)
+            {
+                oLogDatei.Log("Grenze für die Eco " + GLCode.KON_VST.getAnzahl() + " Version überschritten. (B:" + lon_TooManyRecordsInBeleg + "|R:" + lon_TooManyRecordsInRechnung + "|EP:" + lon_TooManyRecordsInEinzelposition + ")");
+            }
+            base.KonvertierenErfolgreichFertig();
+            oLogDatei.Log("Fertig mit Aufbereitung der " + sDatei_Orginal + " für 1&1 Versatel ");
+        }
+
+        /// <summary>
+        /// True while the limit of the edition is above the number of records already stored for
+        /// that billing month.
+        /// </summary>
+        protected override bool WennECODann(string _sRechJahr, string _sRechMonat)
+        {
+            bool result = false;
+            if (GLCode.KON_VST.getAnzahl() > intNumberDataInMonth(_sRechJahr, _sRechMonat, Comand))
+            {
+                result = true;
+            }
+            else
+            {
+                result = false;
+            }
+            return result;
+        }
+
+        protected override long? get_ID_EDI_DATEI(string str_Datei)
+        {
+            return get_ID_EDI_DATEI(str_Datei, Comand);
+        }
+
+        protected override void DeleteCurrentFileFromTheFileList()
+        {
+            DeleteCurrentFileFromTheFileList(Comand);
+        }
+
+        protected void UpdateCurrentFileFromTheFileList(long lonIN_FOLGE, string strCH_TYP)
+        {
+            UpdateCurrentFileFromTheFileList(Comand, lonIN_FOLGE, strCH_TYP);
+        }
+
+        /// <summary>
+        /// The setting decides whether a file already read may be read again.
+        /// </summary>
+        protected override bool isDuplikatEinlesen()
+        {
+            return (bool)GL_Config.getVCWert(enum_GLConfig.bDuplikat_VST_Einlesen, 0L);
+        }
+
+        /// <summary>
+        /// Processes one EDIFACT segment. Field 0 is the tag. The three flags bKopf, bDaten and
+        /// bFuss switch between header, line and footer handling. Each message passes through them
+        /// in that order, from UNH to UNT.
+        /// </summary>
+        public override void EDIZeile(List<string> sEdiZeile, long lonEdiZeile)
+        {
+            // An empty segment list ends the run through bStoppen.
+            if (sEdiZeile.Count > 0)
+            {
+                // UNH and UNZ are counted before any state check, so isVollstaendig also counts
+                // messages that are being skipped.
+                if (sEdiZeile[0] == "UNH")
+                {
+                    iUNH++;
+                    sZeileUNH = sEdiZeile[1];
+                }
+                if (sEdiZeile[0] == "ERROR")
+                {
+                    sError = sEdiZeile[1];
+                }
+                if (sEdiZeile[0] == "UNZ")
+                {
+                    iUNZ++;
+                }
+                // While bIAR is set, every segment up to and including the next UNT is ignored.
+                if (bIAR)
+                {
+                    if (sEdiZeile[0] == "UNT")
+                    {
+                        bIAR = false;
+                    }
+                    return;
+                }
+                // A LIN in the header block switches to line mode. The check below is not an else,
+                // so the same LIN is handled again at once as the first line item.
+                if (bKopf)
+                {
+                    switch (sEdiZeile[0])
+                    {
+                        case "UNB":
+                            H_UNB(sEdiZeile);
+                            break;
+                        case "UNH":
+                            H_UNH(sEdiZeile);
+                            break;
+                        case "BGM":
+                            H_BGM(sEdiZeile);
+                            break;
+                        case "DTM":
+                            H_DTM(sEdiZeile);
+                            break;
+                        case "PAI":
+                            H_PAI(sEdiZeile);
+                            break;
+                        case "RFF":
+                            H_RFF(sEdiZeile);
+                            break;
+                        case "NAD":
+                            H_NAD(sEdiZeile);
+                            break;
+                        case "FII":
+                            H_FII(sEdiZeile);
+                            break;
+                        case "COM":
+                            H_COM(sEdiZeile);
+                            break;
+                        case "TAX":
+                            H_TAX(sEdiZeile);
+                            break;
+                        case "CUX":
+                            H_CUX(sEdiZeile);
+                            break;
+                        case "PAT":
+                            H_PAT(sEdiZeile);
+                            break;
+                        case "LIN":
+                            bKopf = false;
+                            bDaten = true;
+                            H_LIN(sEdiZeile);
+                            break;
+                    }
+                }
+                if (bDaten)
+                {
+                    switch (sEdiZeile[0])
+                    {
+                        // A new LIN closes the previous item in this order: write its text, store
+                        // the account line, then store the single position. D_LIN for the new item
+                        // must come last, because it clears the account number and the extra
+                        // texts.
+                        case "LIN":
+                            B_SCHREIBEN();
+                            if (bSpeichern && brechnung)
+                            {
+                                B_SPEICHERN();
+                                bSpeichern = false;
+                            }
+                            if (bEpSpeichern && brechnung)
+                            {
+                                EPOS_SPEICHERN();
+                            }
+                            D_LIN(sEdiZeile);
+                            break;
+                        case "PIA":
+                            D_PIA(sEdiZeile);
+                            break;
+                        case "IMD":
+                            D_IMD(sEdiZeile);
+                            break;
+                        case "QTY":
+                            D_QTY(sEdiZeile);
+                            break;
+                        case "DTM":
+                            D_DTM(sEdiZeile);
+                            break;
+                        case "FTX":
+                            D_FTX(sEdiZeile);
+                            break;
+                        // The line tax rate is reset to the header rate before every amount. A
+                        // rate from a line TAX segment only applies to amounts read after it.
+                        case "MOA":
+                            deUmsatzsteuersatzD = deUmsatzsteuersatzH;
+                            D_MOA(sEdiZeile);
+                            break;
+                        case "PRI":
+                            D_PRI(sEdiZeile);
+                            break;
+                        case "RFF":
+                            D_RFF(sEdiZeile);
+                            break;
+                        case "TAX":
+                            D_TAX(sEdiZeile);
+                            break;
+                        // These segments first write out the pending item text, because the
+                        // handlers that follow change the cost centre, ranges and percent values
+                        // it would print.
+                        case "NAD":
+                            B_SCHREIBEN();
+                            D_NAD(sEdiZeile);
+                            break;
+                        case "COM":
+                            B_SCHREIBEN();
+                            D_COM(sEdiZeile);
+                            break;
+                        case "PCD":
+                            B_SCHREIBEN();
+                            D_PCD(sEdiZeile);
+                            break;
+                        case "RNG":
+                            B_SCHREIBEN();
+                            D_RNG(sEdiZeile);
+                            break;
+                        // UNS ends the line block. The last pending item is written and stored,
+                        // the open account file is finished, and the footer mode starts. UNS
+                        // itself is not handled by the footer switch.
+                        case "UNS":
+                            B_SCHREIBEN();
+                            if (bSpeichern && brechnung)
+                            {
+                                B_SPEICHERN();
+                                bSpeichern = false;
+                            }
+                            if (fEDIBelegDatei != null)
+                            {
+                                beEndeDasSchreibenAufDenBelegsatz();
+                            }
+                            if (bEpSpeichern && brechnung)
+                            {
+                                EPOS_SPEICHERN();
+                            }
+                            bDaten = false;
+                            bFuss = true;
+                            break;
+                    }
+                }
+                // Segments seen in header or line mode stop here; only the footer block goes on.
+                if (!bFuss)
+                {
+                    return;
+                }
+                switch (sEdiZeile[0])
+                {
+                    case "MOA":
+                        S_MOA(sEdiZeile);
+                        break;
+                    // A footer TAX writes the subtotal block to the listing and the cover sheet
+                    // before the tax rate is read.
+                    case "TAX":
+                        S_SCHREIBEN(bEnde: false);
+                        S_TAX(sEdiZeile);
+                        break;
+                    // UNT closes both text files, stores the invoice totals, and returns to header
+                    // mode for the next message in the same file.
+                    case "UNT":
+                        S_SCHREIBEN(bEnde: true);
+                        R_SPEICHERN();
+                        bKopf = true;
+                        bDaten = false;
+                        bFuss = false;
+                        S_UNT(sEdiZeile);
+                        break;
+                }
+            }
+            else
+            {
+                bStoppen = true;
+            }
+        }
+
+        public override void SpeichernDataSet()
+        {
+            DS_SPEICHERN();
+        }
+
+        private void DS_SPEICHERN()
+        {
+            if (!Comand.bo_SchreibeZuDB)
+            {
+                foreach (DataTable table in ds_Ziel.Tables)
+                {
+                    // Only runs when rows were collected in the DataSet instead of written
+                    // directly, which Initaliesiere arranges for the SQL Server mode. The query
+                    // returns 1 when the target table has an identity column.
+                    long updateDataTableGetNewId = Comand.UpdateDataTableGetNewId("select cast(ic.is_identity as bigint) from sys.tables t left join sys.identity_columns ic on t.object_id = ic.object_id where t.name = '" + table.TableName.Replace("'", "''") + "'");
+                    oLogDatei.Log("Beginne Import von " + table.TableName + " mit " + table.Rows.Count + " Zeilen " + ((!Comand.dic_IDs.ContainsKey(table.TableName)) ? "ohne " : "mit ") + "Primärschlüssel");
+                    // Identity insert is switched on only when the table has an identity column
+                    // and ids were handed out for it in dic_IDs. Otherwise the ids kept in the
+                    // DataSet could not be written.
+                    if (Comand.dic_IDs.ContainsKey(table.TableName) && updateDataTableGetNewId == 1)
+                    {
+                        Comand.UpdateDataTable("SET IDENTITY_INSERT " + table.TableName + " ON");
+                    }
+                    // KeepIdentity makes the server take the ids from the DataSet rows, so the
+                    // RECH_ID and EPOS_ID links made in memory stay valid.
+                    SqlBulkCopyOptions copyOptions = SqlBulkCopyOptions.KeepIdentity;
+                    SqlBulkCopy sqlBulkCopy = new SqlBulkCopy((SqlConnection)Comand.Connection, copyOptions, null);
+                    sqlBulkCopy.DestinationTableName = table.TableName;
+                    // The timeout is in seconds, so large files can be bulk copied without the
+                    // copy being cut off.
+                    sqlBulkCopy.BulkCopyTimeout = 50000;
+
+                    // Columns are mapped by name, so column order in the DataTable does not have
+                    // to match the server table.
+                    foreach (DataColumn column in table.Columns)
+                    {
+                        sqlBulkCopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(column.ColumnName, column.ColumnName));
+                    }
+                    try
+                    {
+                        // The connection is opened and closed for each table; the finally block
+                        // closes it even when the copy throws.
+                        Comand.Connection.Open();
+                        sqlBulkCopy.WriteToServer(table);
+                    }
+                    catch (Exception)
+                    {
+                        throw;
+                    }
+                    finally
+                    {
+                        Comand.Connection.Close();
+                    }
+                    // After the copy the identity seed is moved to the last id kept in dic_IDs, so
+                    // later server-side inserts do not collide with the copied ids.
+                    if (Comand.dic_IDs.ContainsKey(table.TableName) && updateDataTableGetNewId == 1)
+                    {
+                        Comand.UpdateDataTable("SET IDENTITY_INSERT " + table.TableName + " OFF");
+                        Comand.UpdateDataTable("DBCC CHECKIDENT (" + table.TableName + ", reseed, " + Comand.dic_IDs[table.TableName] + ")");
+                    }
+                    oLogDatei.Log("Import abgeschlossen!");
+                }
+            }
+        }
+
+        /// <summary>
+        /// PAT segments are accepted in the header and ignored.
+        /// </summary>
+        private void H_PAT(List<string> sEdiZeile)
+        {
+        }
+
+        /// <summary>
+        /// The writers were closed in S_SCHREIBEN; here only the references and the per-message
+        /// addresses are reset.
+        /// </summary>
+        private void S_UNT(List<string> sEdiZeile)
+        {
+            lon_Adress_SE_ID = 0L;
+            lon_Adress_BY_ID = 0L;
+            lon_Adress_IV_ID = 0L;
+            lon_Adress_PK_ID = 0L;
+            sH_FTX = string.Empty;
+            fEDIBelegDatei = null;
+            fEDIDeckblattDatei = null;
+            fEDIAllesDatei = null;
+        }
+
+        /// <summary>
+        /// Footer tax: qualifier 3 with VAT sets the header rate; VTP sets the third-party rate.
+        /// </summary>
+        private void S_TAX(List<string> sEdiZeile)
+        {
+            if (sEdiZeile[1].Equals("3"))
+            {
+                List<string> list = explode(cES, sEdiZeile[5], blCRLFExplode: true, cRI);
+                if (sEdiZeile[2].Equals("VAT"))
+                {
+                    deUmsatzsteuersatzH = decimal.Parse(list[3]);
+                }
+                if (sEdiZeile[2].Equals("VTP"))
+                {
+                    deUmsatzsteuerDritte = StringToDecimal(list[3]);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Finds or creates the identifier record of an invoice ("R") or account document ("B").
+        /// Every Comand call here takes four parallel lists: column names, values, a default value
+        /// per column that stands for the column type, and the key columns used for matching.
+        /// </summary>
+        private long get_ID_Rech(string str_RechnungBeleg)
+        {
+            List<string> list = new List<string>();
+            List<object> list2 = new List<object>();
+            List<object> list3 = new List<object>();
+            List<string> list4 = new List<string>();
+            list.Add("CH_RFN");
+            list2.Add(h_rfn);
+            list3.Add((h_rfn == null) ? ((object)"") : ((object)h_rfn));
+            list4.Add("CH_RFN");
+            list.Add("SERVICEPROVIDER_ID");
+            list2.Add(lon_Adress_SE_ID);
+            list3.Add(lon_Adress_SE_ID);
+            list4.Add("SERVICEPROVIDER_ID");
+            list.Add("AUSKUNFTSSTELLE_ID");
+            list2.Add(lon_Adress_PK_ID);
+            list3.Add(lon_Adress_PK_ID);
+            list4.Add("AUSKUNFTSSTELLE_ID");
+            // The phone number record is matched on the provider code together with the sender and
+            // information-office address ids.
+            lon_ID_RFN = Comand.UpdateDataGetId("RECH_JJJJ_EDI_RFN", list, list3, list2, "ID_RFN", list4.ToArray());
+            // An empty customer account gives a null BKTO_ID, so no empty name is stored in
+            // STAM_BKTO.
+            if (!m_bkto.Equals(string.Empty))
+            {
+                List<string> list5 = new List<string>();
+                List<object> list6 = new List<object>();
+                List<object> list7 = new List<object>();
+                List<string> list8 = new List<string>();
+                list5.Add("VC_NAME");
+                list6.Add(m_bkto);
+                list7.Add((m_bkto == null) ? ((object)"") : ((object)m_bkto));
+                list8.Add("VC_NAME");
+                lon_ID_BKTO = Comand.UpdateDataGetId("STAM_BKTO", list5, list7, list6, "ID_BKTO", list8.ToArray());
+            }
+            else
+            {
+                lon_ID_BKTO = null;
+            }
+            List<string> list9 = new List<string>();
+            List<object> list10 = new List<object>();
+            List<object> list11 = new List<object>();
+            List<string> list12 = new List<string>();
+            list9.Add("CH_TYP_RB");
+            list10.Add(str_RechnungBeleg);
+            list11.Add((str_RechnungBeleg == null) ? ((object)"") : ((object)str_RechnungBeleg));
+            list12.Add("CH_TYP_RB");
+            list9.Add("RFN_ID");
+            list10.Add(lon_ID_RFN);
+            list11.Add(lon_ID_RFN);
+            // FKTO is part of the key. An invoice uses the customer account; an account document
+            // uses the telecom account number, so each account gets its own identifier row under
+            // one invoice.
+            list9.Add("FKTO");
+            list11.Add("");
+            if (str_RechnungBeleg.Equals("R"))
+            {
+                list10.Add(m_bkto);
+            }
+            else
+            {
+                list10.Add(m_fkto);
+            }
+            list12.Add("FKTO");
+            list9.Add("BKTO_ID");
+            if (lon_ID_BKTO.HasValue)
+            {
+                list10.Add(lon_ID_BKTO.Value);
+            }
+            else
+            {
+                list10.Add(DBNull.Value);
+            }
+            list11.Add(0L);
+            list12.Add("BKTO_ID");
+            list9.Add("RENU");
+            list10.Add(m_renu);
+            list11.Add((m_renu == null) ? ((object)"") : ((object)m_renu));
+            list12.Add("RENU");
+            // An invoice without a date cannot be stored. The error is logged and thrown, which
+            // aborts the message.
+            if (m_datum.HasValue)
+            {
+                list9.Add("DA_RECHDATUM");
+                list10.Add(m_datum.Value.ToShortDateString());
+                list11.Add((m_datum.Value.ToShortDateString() == null) ? ((object)"") : ((object)m_datum.Value.ToShortDateString()));
+            }
+            else
+            {
+                doError("Kein RechnungsDatum gesetzt!");
+                Console.WriteLine("Kein RechnungsDatum gesetzt!");
+                throw new Exception("Kein RechnungsDatum gesetzt!");
+            }
+            list9.Add("CH_RECHJAHR");
+            list10.Add(sm_RechJahr);
+            list11.Add((sm_RechJahr == null) ? ((object)"") : ((object)sm_RechJahr));
+            list9.Add("CH_RECHMONAT");
+            list10.Add(sm_RechMonat);
+            list11.Add((sm_RechMonat == null) ? ((object)"") : ((object)sm_RechMonat));
+            // STAM_JJJJ_ID is written as null here. B_SPEICHERN fills it in later through the
+            // lists kept below.
+            list9.Add("STAM_JJJJ_ID");
+            list10.Add(DBNull.Value);
+            list11.Add(0L);
+            lon_ID_Rech = Comand.UpdateDataGetId("RECH_JJJJ_KENNUNG", list9, list11, list10, "ID_RECH", list12.ToArray());
+            // These four lists are kept so B_SPEICHERN can update this exact identifier row again
+            // once the master data id is known.
+            strTempSpalten_letzteRechKennung = list9;
+            objTempWerte_letzteRechKennung = list10;
+            objTempType_letzteRechKennung = list11;
+            strTempKeySpalten_letzteRechKennung = list12;
+            SetzeINFOTabellen(sm_RechJahr, sm_RechMonat, Comand);
+            // The link between invoice and EDI file is inserted only once, when no row with this
+            // pair exists yet.
+            if (lon_IDausEDI_DATEI.HasValue)
+            {
+                List<string> list13 = new List<string>();
+                List<object> list14 = new List<object>();
+                List<object> list15 = new List<object>();
+                List<string> list16 = new List<string>();
+                list13.Add("RECH_ID");
+                list14.Add(lon_ID_Rech);
+                list15.Add(lon_ID_Rech);
+                list16.Add("RECH_ID");
+                list13.Add("RECH_EDI_ID");
+                list14.Add(lon_IDausEDI_DATEI);
+                list15.Add(lon_IDausEDI_DATEI.HasValue ? lon_IDausEDI_DATEI : ((long?)0L));
+                list16.Add("RECH_EDI_ID");
+                if (Comand.getIDbyString("RECH_JJJJ_EDI_DATEIEN", list13.ToArray(), list14.ToArray(), "RECH_ID", list16.ToArray()) < 0)
+                {
+                    Comand.InsertData("RECH_JJJJ_EDI_DATEIEN", list13, list15, list14, list16);
+                }
+            }
+            return lon_ID_Rech;
+        }
+
+        /// <summary>
+        /// Stores the totals and header data of one whole message at UNT, then clears the
+        /// per-invoice fields. Once the record limit has been exceeded, only the count grows.
+        /// </summary>
+        private void R_SPEICHERN()
+        {
+            if (bool_CountRecordsAfertECO)
+            {
+                lon_TooManyRecordsInRechnung++;
+            }
+            else
+            {
+                if (bELSY && m_datum.HasValue)
+                {
+                    DateTime value = m_datum.Value;
+                    m_rechendate = value.ToShortDateString().Substring(2, 4);
+                }
+                // Summary invoices (reference code 383) are either skipped or stored with zero
+                // amounts, depending on the iSRA_VST setting. The line price is moved to the unit
+                // price so the amount stays visible without being counted.
+                if (m_rfn.Equals("383") && (enum_Konverter_Sammelrechnung)GL_Config.getVCWert(enum_GLConfig.iSRA_VST, 0L) == enum_Konverter_Sammelrechnung.Nicht_Einlesen)
+                {
+                    return;
+                }
+                if (m_rfn.Equals("383") && (enum_Konverter_Sammelrechnung)GL_Config.getVCWert(enum_GLConfig.iSRA_VST, 0L) == enum_Konverter_Sammelrechnung.Nur_Einlesen)
+                {
+                    e_epreis = e_gpreis;
+                    e_gpreis = 0.00m;
+                    M_Rech_MPAY = 0.00m;
+                    M_Rech_FIX = 0.00m;
+                    M_Rech_VAR = 0.00m;
+                    M_Rech_EIN = 0.00m;
+                    M_Rech_FREMD = 0.00m;
+                    M_Rech_RABATT = 0.00m;
+                    M_Rech_GUTSCHRIFT = 0.00m;
+                    M_Rech_NETTO = 0.00m;
+                    M_Rech_USTPFL = 0.00m;
+                    M_Rech_USTFIX = 0.00m;
+                    M_Rech_USTVAR = 0.00m;
+                    M_Rech_USTEIN = 0.00m;
+                    M_Rech_USTFREMD = 0.00m;
+                    M_Rech_USTRABATT = 0.00m;
+                    M_Rech_USTGUTSCHR = 0.00m;
+                    M_Rech_UST = 0.00m;
+                    M_Rech_BRUTTO = 0.00m;
+                    M_Rech_UEBERTRAG = 0.00m;
+                    M_Rech_GESAMT = 0.00m;
+                }
+                // For an account document the tax, gross and total are worked out here from the
+                // summed parts. For example, net 100.00 plus tax 19.00 gives gross 119.00; with
+                // 5.00 of third-party charges the total is 124.00.
+                if (bBeleg)
+                {
+                    lon_ID_Rech = get_ID_Rech("B");
+                    M_Rech_UST = M_Rech_USTFIX + M_Rech_USTVAR + M_Rech_USTEIN + M_Rech_USTFREMD + M_Rech_USTRABATT + M_Rech_USTGUTSCHR;
+                    M_Rech_BRUTTO = M_Rech_NETTO + M_Rech_UST;
+                    M_Rech_USTPFL = M_Rech_NETTO;
+                    M_Rech_GESAMT = M_Rech_BRUTTO + M_Rech_MPAY;
+                    M_B_UST = M_Rech_UST;
+                    M_B_BRUTTO = M_Rech_BRUTTO;
+                    M_B_USTPFL = M_Rech_USTPFL;
+                    M_B_GESAMT = M_Rech_GESAMT;
+                    M_B_NETTO = M_Rech_NETTO;
+                }
+                else
+                {
+                    lon_ID_Rech = get_ID_Rech("R");
+                }
+                if (!bStoppen)
+                {
+                    // The invoice type is a bit set: first, changed and final invoice flags from
+                    // the line dates, plus Sammel for code 383.
+                    enum_RECHSTATE enum_RECHSTATE = enum_RECHSTATE.NULL;
+                    string[] arr = new string[2];
+                    object[] array = new object[2];
+                    arr[0] = "RECH_ID";
+                    array[0] = lon_ID_Rech;
+                    arr[1] = "IN_RECHTYP";
+                    enum_RECHSTATE |= enum_RECHSTATE.Rechnung;
+                    if (be_erstre)
+                    {
+                        enum_RECHSTATE |= enum_RECHSTATE.Erstrechnung;
+                    }
+                    if (be_aenderung)
+                    {
+                        enum_RECHSTATE |= enum_RECHSTATE.Aenderung;
+                    }
+                    if (be_schlussre)
+                    {
+                        enum_RECHSTATE |= enum_RECHSTATE.Schlussrechnung;
+                    }
+                    if (m_rfn.Equals("383"))
+                    {
+                        enum_RECHSTATE |= enum_RECHSTATE.Sammel;
+                    }
+                    array[1] = (long)enum_RECHSTATE;
+                    Comand.UpdateData("RECH_JJJJ_TYP", arr, array, "RECH_ID", lon_ID_Rech);
+                    // An account document stores the values of the last stored account line from
+                    // M_B_*. If a fee row already exists it is updated; otherwise it is inserted.
+                    if (bBeleg)
+                    {
+                        decimal m_rECH_MPAY = 0.00m;
+                        decimal m_fIX = 0.00m;
+                        decimal m_vAR = 0.00m;
+                        decimal m_eIN = 0.00m;
+                        decimal m_rECH_FREMD = 0.00m;
+                        decimal m_rABATT = 0.00m;
+                        decimal m_gUTSCHRIFT = 0.00m;
+                        decimal m_nETTO = 0.00m;
+                        decimal m_uSTPFL = 0.00m;
+                        decimal m_uST_FIX = 0.00m;
+                        decimal m_uST_VAR = 0.00m;
+                        decimal m_uST_EIN = 0.00m;
+                        decimal m_uST_FREMD = 0.00m;
+                        decimal m_uST_RABATT = 0.00m;
+                        decimal m_uST_GUTSCHRIFT = 0.00m;
+                        decimal m_uST = 0.00m;
+                        decimal m_bRUTTO = 0.00m;
+                        decimal m_uEBERTRAG = 0.00m;
+                        decimal m_gESAMT = 0.00m;
+                        m_rECH_MPAY = M_B_MPAY;
+                        m_fIX = M_B_FIX;
+                        m_vAR = M_B_VAR;
+                        m_eIN = M_B_EIN;
+                        m_rECH_FREMD = M_B_FREMD;
+                        m_rABATT = M_B_RABATT;
+                        m_gUTSCHRIFT = M_B_GUTSCHRIFT;
+                        m_nETTO = M_B_NETTO;
+                        m_uSTPFL = M_B_USTPFL;
+                        m_uST_FIX = M_B_USTFIX;
+                        m_uST_VAR = M_B_USTVAR;
+                        m_uST_EIN = M_B_USTEIN;
+                        m_uST_FREMD = M_B_USTFREMD;
+                        m_uST_RABATT = M_B_USTRABATT;
+                        m_uST_GUTSCHRIFT = M_B_USTGUTSCHR;
+                        m_uST = M_B_UST;
+                        m_bRUTTO = M_B_BRUTTO;
+                        m_uEBERTRAG = M_B_UEBERTRAG;
+                        m_gESAMT = M_B_GESAMT;
+                        List<string> list = new List<string>();
+                        List<object> list2 = new List<object>();
+                        List<object> list3 = new List<object>();
+                        List<string> list4 = new List<string>();
+                        list.Add("RECH_ID");
+                        list2.Add(lon_ID_Rech);
+                        list3.Add(lon_ID_Rech);
+                        list4.Add("RECH_ID");
+                        list.Add("MKST");
+                        list2.Add("0");
+                        list3.Add("0");
+                        list.Add("MPAY");
+                        list2.Add(m_rECH_MPAY);
+                        list3.Add(m_rECH_MPAY);
+                        list.Add("FIX");
+                        list2.Add(m_fIX);
+                        list3.Add(m_fIX);
+                        list.Add("UST_FIX");
+                        list2.Add(m_uST_FIX);
+                        list3.Add(m_uST_FIX);
+                        list.Add("VAR");
+                        list2.Add(m_vAR);
+                        list3.Add(m_vAR);
+                        list.Add("UST_VAR");
+                        list2.Add(m_uST_VAR);
+                        list3.Add(m_uST_VAR);
+                        list.Add("FREMD");
+                        list2.Add(m_rECH_FREMD);
+                        list3.Add(m_rECH_FREMD);
+                        list.Add("UST_FREMD");
+                        list2.Add(m_uST_FREMD);
+                        list3.Add(m_uST_FREMD);
+                        list.Add("RABATT");
+                        list2.Add(m_rABATT);
+                        list3.Add(m_rABATT);
+                        list.Add("UST_RABATT");
+                        list2.Add(m_uST_RABATT);
+                        list3.Add(m_uST_RABATT);
+                        list.Add("GUTSCHRIFT");
+                        list2.Add(m_gUTSCHRIFT);
+                        list3.Add(m_gUTSCHRIFT);
+                        list.Add("UST_GUTSCHRIFT");
+                        list2.Add(m_uST_GUTSCHRIFT);
+                        list3.Add(m_uST_GUTSCHRIFT);
+                        list.Add("EIN");
+                        list2.Add(m_eIN);
+                        list3.Add(m_eIN);
+                        list.Add("UST_EIN");
+                        list2.Add(m_uST_EIN);
+                        list3.Add(m_uST_EIN);
+                        list.Add("NETTO");
+                        list2.Add(m_nETTO);
+                        list3.Add(m_nETTO);
+                        list.Add("USTPFL");
+                        list2.Add(m_uSTPFL);
+                        list3.Add(m_uSTPFL);
+                        list.Add("UST");
+                        list2.Add(m_uST);
+                        list3.Add(m_uST);
+                        list.Add("BRUTTO");
+                        list2.Add(m_bRUTTO);
+                        list3.Add(m_bRUTTO);
+                        list.Add("UEBERTRAG");
+                        list2.Add(M_Rech_UEBERTRAG);
+                        list3.Add(M_Rech_UEBERTRAG);
+                        list.Add("GESAMT");
+                        list2.Add(m_gESAMT);
+                        list3.Add(m_gESAMT);
+                        M_B_GESAMT = m_gESAMT;
+                        list.Add("WAEHRUNG");
+                        list2.Add(m_waehrung);
+                        list3.Add((m_waehrung == null) ? string.Empty : m_waehrung);
+                        if (Comand.getIDbyID("RECH_JJJJ_GEBUEHREN", list4.ToArray(), (long)list2.ToArray()[0], list2.ToArray(), "RECH_ID", list4.ToArray()) < 0)
+                        {
+                            lon_ID_Rech_GEB = Comand.InsertDataGetNewId("RECH_JJJJ_GEBUEHREN", list, list3, list2, "ID_RECH_JJJJ_GEB", list4.ToArray());
+                        }
+                        else
+                        {
+                            Comand.UpdateData("RECH_JJJJ_GEBUEHREN", list.ToArray(), list3.ToArray(), list2.ToArray(), "RECH_ID", lon_ID_Rech, "ID_RECH_JJJJ_GEB", list4.ToArray());
+                        }
+                    }
+                    else
+                    {
+                        // An invoice always inserts a new fee row. Only tax and gross are rounded
+                        // to the configured number of decimal places in the value list; the
+                        // default list keeps the unrounded figures.
+                        List<string> list5 = new List<string>();
+                        List<object> list6 = new List<object>();
+                        List<object> list7 = new List<object>();
+                        List<string> list8 = new List<string>();
+                        list5.Add("RECH_ID");
+                        list6.Add(lon_ID_Rech);
+                        list7.Add(lon_ID_Rech);
+                        list8.Add("RECH_ID");
+                        list5.Add("MKST");
+                        list6.Add("0");
+                        list7.Add("0");
+                        list5.Add("MPAY");
+                        list6.Add(M_Rech_MPAY);
+                        list7.Add(M_Rech_MPAY);
+                        list5.Add("FIX");
+                        list6.Add(M_Rech_FIX);
+                        list7.Add(M_Rech_FIX);
+                        list5.Add("UST_FIX");
+                        list6.Add(M_Rech_USTFIX);
+                        list7.Add(M_Rech_USTFIX);
+                        list5.Add("VAR");
+                        list6.Add(M_Rech_VAR);
+                        list7.Add(M_Rech_VAR);
+                        list5.Add("UST_VAR");
+                        list6.Add(M_Rech_USTVAR);
+                        list7.Add(M_Rech_USTVAR);
+                        list5.Add("FREMD");
+                        list6.Add(M_Rech_FREMD);
+                        list7.Add(M_Rech_FREMD);
+                        list5.Add("UST_FREMD");
+                        list6.Add(M_Rech_USTFREMD);
+                        list7.Add(M_Rech_USTFREMD);
+                        list5.Add("GUTSCHRIFT");
+                        list6.Add(M_Rech_GUTSCHRIFT);
+                        list7.Add(M_Rech_GUTSCHRIFT);
+                        list5.Add("UST_GUTSCHRIFT");
+                        list6.Add(M_Rech_USTGUTSCHR);
+                        list7.Add(M_Rech_USTGUTSCHR);
+                        list5.Add("RABATT");
+                        list6.Add(M_Rech_RABATT);
+                        list7.Add(M_Rech_RABATT);
+                        list5.Add("UST_RABATT");
+                        list6.Add(M_Rech_USTRABATT);
+                        list7.Add(M_Rech_USTRABATT);
+                        list5.Add("EIN");
+                        list6.Add(M_Rech_EIN);
+                        list7.Add(M_Rech_EIN);
+                        list5.Add("UST_EIN");
+                        list6.Add(M_Rech_USTEIN);
+                        list7.Add(M_Rech_USTEIN);
+                        list5.Add("NETTO");
+                        list6.Add(M_Rech_NETTO);
+                        list7.Add(M_Rech_NETTO);
+                        list5.Add("UST");
+                        list6.Add(Math.Round(M_Rech_UST, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L)));
+                        list7.Add(M_Rech_UST);
+                        list5.Add("BRUTTO");
+                        list6.Add(Math.Round(M_Rech_BRUTTO, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L)));
+                        list7.Add(M_Rech_BRUTTO);
+                        list5.Add("UEBERTRAG");
+                        list6.Add(M_Rech_UEBERTRAG);
+                        list7.Add(M_Rech_UEBERTRAG);
+                        list5.Add("USTPFL");
+                        list6.Add(M_Rech_USTPFL);
+                        list7.Add(M_Rech_USTPFL);
+                        list5.Add("GESAMT");
+                        list6.Add(M_Rech_GESAMT);
+                        list7.Add(M_Rech_GESAMT);
+                        list5.Add("WAEHRUNG");
+                        list6.Add(m_waehrung);
+                        list7.Add((m_waehrung == null) ? string.Empty : m_waehrung);
+                        lon_ID_Rech_GEB = Comand.InsertDataGetNewId("RECH_JJJJ_GEBUEHREN", list5, list7, list6, "ID_RECH_JJJJ_GEB", null);
+                    }
+                    List<string> list9 = new List<string>();
+                    List<object> list10 = new List<object>();
+                    List<object> list11 = new List<object>();
+                    List<string> list12 = new List<string>();
+                    list9.Add("RECH_ID");
+                    list10.Add(lon_ID_Rech);
+                    list11.Add(lon_ID_Rech);
+                    list12.Add("RECH_ID");
+                    // Optional header fields are added only when present, so an existing row keeps
+                    // its stored values for fields the file does not carry.
+                    if (!m_kundennr.Equals(string.Empty))
+                    {
+                        list9.Add("KUNDENNR");
+                        list10.Add(m_kundennr);
+                        list11.Add((m_kundennr == null) ? string.Empty : m_kundennr);
+                    }
+                    if (m_vondate.HasValue)
+                    {
+                        list9.Add("VONDATE");
+                        list10.Add(m_vondate.Value.ToShortDateString());
+                        list11.Add((m_vondate.Value.ToShortDateString() == null) ? string.Empty : m_vondate.Value.ToShortDateString());
+                    }
+                    if (m_bisdate.HasValue)
+                    {
+                        list9.Add("BISDAT");
+                        list10.Add(m_bisdate.Value.ToShortDateString());
+                        list11.Add((m_bisdate.Value.ToShortDateString() == null) ? string.Empty : m_bisdate.Value.ToShortDateString());
+                    }
+                    if (!m_hauptrfn.Equals(string.Empty))
+                    {
+                        list9.Add("HAUPTRFN");
+                        list10.Add(m_hauptrfn);
+                        list11.Add((m_hauptrfn == null) ? string.Empty : m_hauptrfn);
+                    }
+                    if (m_faellig.HasValue)
+                    {
+                        list9.Add("FAELLIG");
+                        list10.Add(m_faellig.Value.ToShortDateString());
+                        list11.Add((m_faellig.Value.ToShortDateString() == null) ? string.Empty : m_faellig.Value.ToShortDateString());
+                    }
+                    if (!m_zahlart.Equals(string.Empty))
+                    {
+                        list9.Add("ZAHLART");
+                        list10.Add(m_zahlart);
+                        list11.Add((m_zahlart == null) ? string.Empty : m_zahlart);
+                    }
+                    // The address ids are written only when below zero.
+                    if (lon_Adress_IV_ID < 0L)
+                    {
+                        list9.Add("ADRESSE_ID");
+                        list10.Add(lon_Adress_IV_ID);
+                        list11.Add(lon_Adress_IV_ID);
+                    }
+                    if (lon_Adress_BY_ID < 0L)
+                    {
+                        list9.Add("VERTRAGSPARTNER_ID");
+                        list10.Add(lon_Adress_BY_ID);
+                        list11.Add(lon_Adress_BY_ID);
+                    }
+                    // RECH_JJJJ_DATEN is keyed by RECH_ID. An update keeps the invoice id instead
+                    // of taking a new one.
+                    if (Comand.getIDbyID("RECH_JJJJ_DATEN", list12.ToArray(), (long)list10.ToArray()[0], list10.ToArray(), "RECH_ID", list12.ToArray()) < 0)
+                    {
+                        lon_ID_Rech = Comand.InsertDataGetNewId("RECH_JJJJ_DATEN", list9, list11, list10, "RECH_ID", list12.ToArray());
+                    }
+                    else
+                    {
+                        Comand.UpdateData("RECH_JJJJ_DATEN", list9.ToArray(), list11.ToArray(), list10.ToArray(), "RECH_ID", lon_ID_Rech, "RECH_ID", list12.ToArray());
+                        lon_ID_Rech = (long)list10.ToArray()[0];
+                    }
+                }
+            }
+            // The first, final and changed flags come from line dates and must not carry into the
+            // next invoice, even when storing was skipped.
+            be_erstre = false;
+            be_schlussre = false;
+            be_aenderung = false;
+            leereSpeicher();
+        }
+
+        /// <summary>
+        /// With bEnde false, the subtotal block is written to the listing and the cover sheet;
+        /// bSpeichern is set again for the second file, because schreibeDenSatz clears it. With
+        /// bEnde true, the tax line and footer text are written and both files are closed.
+        /// </summary>
+        private void S_SCHREIBEN(bool bEnde)
+        {
+            if (bEnde)
+            {
+                schreibedasENDE(fEDIAllesDatei, bEnde: true);
+                schreibedasENDE(fEDIDeckblattDatei, bEnde: true);
+                fEDIAllesDatei.Close();
+                fEDIDeckblattDatei.Close();
+                fEDIAllesDatei.Dispose();
+                fEDIDeckblattDatei.Dispose();
+                fEDIAllesDatei = null;
+                fEDIDeckblattDatei = null;
+                schreibedieEnden();
+            }
+            else
+            {
+                bSpeichern = true;
+                schreibeDenSatz(fEDIAllesDatei, !bEnde);
+                bSpeichern = true;
+                schreibeDenSatz(fEDIDeckblattDatei, !bEnde);
+            }
+        }
+
+        /// <summary>
+        /// Each account file of this message is opened again in append mode, so the closing footer
+        /// text, which is known only at the end, can be added.
+        /// </summary>
+        private void schreibedieEnden()
+        {
+            if (fEDIBelegDatei != null)
+            {
+                fEDIBelegDatei.Close();
+                fEDIBelegDatei.Dispose();
+                fEDIBelegDatei = null;
+            }
+            foreach (string lsEDIBeleg in lsEDIBelege)
+            {
+                fEDIBelegDatei = new StreamWriter(lsEDIBeleg, append: true);
+                schreibedasENDE(fEDIBelegDatei, bEnde: false);
+                fEDIBelegDatei.Close();
+                fEDIBelegDatei.Dispose();
+                fEDIBelegDatei = null;
+            }
+            lsEDIBelege.Clear();
+        }
+
+        /// <summary>
+        /// bEnde true with bSpeichern set gives the full total block. bEnde true without bSpeichern
+        /// gives the tax line only. bEnde false gives the account subtotal.
+        /// </summary>
+        private void schreibeDenSatz(StreamWriter sw_FileforRechnungsatz, bool bEnde)
+        {
+            if (bEnde)
+            {
+                if (bSpeichern)
+                {
+                    bSpeichern = false;
+                    sw_FileforRechnungsatz.WriteLine("--------------------------------------------------------------------------------------------------------------");
+                    sw_FileforRechnungsatz.WriteLine("                                                  Summe der Positionsbeträge:                   " + WaehrungsString(M_Rech_USTPFL.ToString("C"), 10, " ") + " " + m_waehrung);
+                    sw_FileforRechnungsatz.WriteLine("                                                  Umsatzsteuer:                                 " + WaehrungsString(M_Rech_UST.ToString("C"), 10, " ") + " " + m_waehrung);
+                    sw_FileforRechnungsatz.WriteLine("                                                  Brutto:                                       " + WaehrungsString(M_Rech_BRUTTO.ToString("C"), 10, " ") + " " + m_waehrung);
+                    if (m_sonst != 0.00m)
+                    {
+                        sw_FileforRechnungsatz.WriteLine("                                                  Andere T-Mobile Leistungen (brutto):          " + WaehrungsString(m_sonst.ToString("C"), 10, " ") + " " + m_waehrung);
+                    }
+                    if (M_Rech_MPAY != 0.00m)
+                    {
+                        sw_FileforRechnungsatz.WriteLine("                                                  3rd Party Anbieter (brutto):                  " + WaehrungsString(M_Rech_MPAY.ToString("C"), 10, " ") + " " + m_waehrung);
+                    }
+                    if (M_Rech_UEBERTRAG != 0.00m)
+                    {
+                        sw_FileforRechnungsatz.WriteLine("                                                  Übertrag Vormonat:                            " + WaehrungsString(M_Rech_UEBERTRAG.ToString("C"), 10, " ") + " " + m_waehrung);
+                    }
+                    sw_FileforRechnungsatz.WriteLine("                                                                                              ================");
+                    if (m_last != 0.00m)
+                    {
+                        sw_FileforRechnungsatz.WriteLine("                                                  Lastschriftbetrag:                            " + WaehrungsString(m_last.ToString("C"), 10, " ") + " " + m_waehrung);
+                    }
+                    sw_FileforRechnungsatz.WriteLine("                                                  zu zahlender Betrag:                          " + WaehrungsString(M_Rech_GESAMT.ToString("C"), 10, " ") + " " + m_waehrung);
+                    sw_FileforRechnungsatz.WriteLine("--------------------------------------------------------------------------------------------------------------");
+                }
+                else
+                {
+                    sw_FileforRechnungsatz.WriteLine("   Enthaltene Umsatzsteuer  " + deUmsatzsteuersatzH.ToString("C") + " %  aus     " + M_Rech_USTPFL.ToString("C") + " " + m_waehrung + ":     " + M_Rech_UST.ToString("C") + " " + m_waehrung);
+                }
+            }
+            else
+            {
+                sw_FileforRechnungsatz.WriteLine("--------------------------------------------------------------------------------------------------------------");
+                sw_FileforRechnungsatz.WriteLine("                                                  Summe der Positionsbeträge:                   " + WaehrungsString(M_BS_GESAMT_NETTO.ToString("C"), 10, " ") + " " + m_waehrung);
+            }
+        }
+
+        private void schreibedasENDE(StreamWriter sw_FileforRechnungsatz, bool bEnde)
+        {
+            if (bEnde)
+            {
+                sw_FileforRechnungsatz.WriteLine("   Enthaltene Umsatzsteuer  " + WaehrungsString(deUmsatzsteuersatzH.ToString("C"), 7, " ") + " %  aus     " + WaehrungsString(M_Rech_USTPFL.ToString("C"), 10, " ") + " " + m_waehrung + ":     " + WaehrungsString(M_Rech_UST.ToString("C"), 10, " ") + " " + m_waehrung);
+                sw_FileforRechnungsatz.WriteLine("--------------------------------------------------------------------------------------------------------------");
+                sw_FileforRechnungsatz.WriteLine(sH_FTX);
+                sw_FileforRechnungsatz.WriteLine("______________________________________________________________________________________________________________");
+            }
+            else
+            {
+                sw_FileforRechnungsatz.WriteLine("--------------------------------------------------------------------------------------------------------------");
+                sw_FileforRechnungsatz.WriteLine(sH_FTX);
+                sw_FileforRechnungsatz.WriteLine("______________________________________________________________________________________________________________");
+            }
+        }
+
+        /// <summary>
+        /// Clears the per-invoice amounts and dates. The running account totals (M_BS_*) and the
+        /// account numbers are not cleared here.
+        /// </summary>
+        private void leereSpeicher()
+        {
+            m_feld5 = string.Empty;
+            bm_erstre = false;
+            bm_schlussre = false;
+            bm_aenderung = false;
+            m_rechendate = string.Empty;
+            M_Rech_MPAY = 0.00m;
+            M_Rech_FIX = 0.00m;
+            M_Rech_VAR = 0.00m;
+            M_Rech_EIN = 0.00m;
+            M_Rech_FREMD = 0.00m;
+            M_Rech_RABATT = 0.00m;
+            M_Rech_GUTSCHRIFT = 0.00m;
+            M_Rech_NETTO = 0.00m;
+            M_Rech_USTPFL = 0.00m;
+            M_Rech_USTFIX = 0.00m;
+            M_Rech_USTVAR = 0.00m;
+            M_Rech_USTEIN = 0.00m;
+            M_Rech_USTFREMD = 0.00m;
+            M_Rech_USTRABATT = 0.00m;
+            M_Rech_USTGUTSCHR = 0.00m;
+            M_Rech_UST = 0.00m;
+            M_Rech_BRUTTO = 0.00m;
+            M_Rech_UEBERTRAG = 0.00m;
+            M_Rech_GESAMT = 0.00m;
+            m_datum = null;
+            m_vondate = null;
+            m_bisdate = null;
+            m_waehrung = string.Empty;
+            m_faellig = null;
+            m_zahlart = string.Empty;
+            M_B_MPAY = 0.00m;
+            M_B_FIX = 0.00m;
+            M_B_VAR = 0.00m;
+            M_B_EIN = 0.00m;
+            M_B_FREMD = 0.00m;
+            M_B_RABATT = 0.00m;
+            M_B_GUTSCHRIFT = 0.00m;
+            M_B_NETTO = 0.00m;
+            M_B_USTPFL = 0.00m;
+            M_B_USTFIX = 0.00m;
+            M_B_USTVAR = 0.00m;
+            M_B_USTEIN = 0.00m;
+            M_B_USTFREMD = 0.00m;
+            M_B_USTRABATT = 0.00m;
+            M_B_USTGUTSCHR = 0.00m;
+            M_B_UST = 0.00m;
+            M_B_BRUTTO = 0.00m;
+            M_B_UEBERTRAG = 0.00m;
+            M_B_GESAMT = 0.00m;
+            M_WAEHRUNG = string.Empty;
+            vorzeichen = 1;
+            lon_ID_EPOS.Clear();
+        }
+
+        /// <summary>
+        /// Stores one single position with its extra text rows, then clears the item fields. The
+        /// fields are cleared even when the record limit only lets it count.
+        /// </summary>
+        private void EPOS_SPEICHERN()
+        {
+            if (bool_CountRecordsAfertECO)
+            {
+                lon_TooManyRecordsInEinzelposition++;
+            }
+            else
+            {
+                List<string> list = new List<string>();
+                List<object> list2 = new List<object>();
+                List<object> list3 = new List<object>();
+                list.Add("RECH_ID");
+                // An item seen before any identifier exists creates the account document
+                // identifier first.
+                if (!lon_ID_Rech.Equals(0L))
+                {
+                    list2.Add(lon_ID_Rech);
+                    list3.Add(lon_ID_Rech);
+                }
+                else
+                {
+                    list2.Add(get_ID_Rech("B"));
+                    list3.Add(lon_ID_Rech);
+                }
+                list.Add("FKTO");
+                list2.Add(m_fkto);
+                list3.Add("");
+                list.Add("BKTO_ID");
+                if (lon_ID_BKTO.HasValue)
+                {
+                    list2.Add(lon_ID_BKTO.Value);
+                }
+                else
+                {
+                    list2.Add(DBNull.Value);
+                }
+                list3.Add(0L);
+                list.Add("KUNDENNR");
+                if (!m_bkto.Equals(string.Empty))
+                {
+                    list2.Add(m_bkto);
+                }
+                else
+                {
+                    list2.Add(DBNull.Value);
+                }
+                list3.Add("");
+                // Optional columns are added when they have a value, or always in DataSet mode, so
+                // every row there carries the same set of columns.
+                if (!e_fg_nr.Equals(string.Empty) || !Comand.bo_SchreibeZuDB)
+                {
+                    list.Add("ARTIKELNR");
+                    list2.Add(e_fg_nr);
+                    list3.Add((e_fg_nr == null) ? string.Empty : e_fg_nr);
+                }
+                list.Add("VERBINDUNG");
+                list2.Add(e_verbindung);
+                list3.Add(e_verbindung);
+                list.Add("MENGE");
+                list2.Add(e_menge);
+                list3.Add(e_menge);
+                if (!e_text.Equals(string.Empty) || !Comand.bo_SchreibeZuDB)
+                {
+                    list.Add("TEXT");
+                    list2.Add(e_text);
+                    list3.Add((e_text == null) ? string.Empty : e_text);
+                }
+                list.Add("EPREIS");
+                list2.Add(e_epreis);
+                list3.Add(e_epreis);
+                list.Add("GPREIS");
+                list2.Add(e_gpreis);
+                list3.Add(e_gpreis);
+                list.Add("UST");
+                list2.Add(deUmsatzsteuersatzD);
+                list3.Add(deUmsatzsteuersatzD);
+                if (e_vondate.HasValue || !Comand.bo_SchreibeZuDB)
+                {
+                    list.Add("VONDATUM");
+                    list2.Add(e_vondate.HasValue ? e_vondate.Value.ToShortDateString() : null);
+                    list3.Add(e_vondate.HasValue ? e_vondate.Value.ToShortDateString() : string.Empty);
+                }
+                if (e_bisdate.HasValue || !Comand.bo_SchreibeZuDB)
+                {
+                    list.Add("BISDATUM");
+                    list2.Add(e_bisdate.HasValue ? e_bisdate.Value.ToShortDateString() : null);
+                    list3.Add(e_bisdate.HasValue ? e_bisdate.Value.ToShortDateString() : string.Empty);
+                }
+                // The product family is looked up or created by family code plus provider code.
+                // Its id is linked only when the lookup gives a valid id, or always in DataSet
+                // mode.
+                if (!e_pf.Equals(string.Empty) || !Comand.bo_SchreibeZuDB)
+                {
+                    List<string> list4 = new List<string>();
+                    List<object> list5 = new List<object>();
+                    List<object> list6 = new List<object>();
+                    List<string> list7 = new List<string>();
+                    list4.Add("CH_PRODFAM_IDS");
+                    list5.Add(e_pf);
+                    list6.Add((e_pf == null) ? "" : e_pf);
+                    list7.Add("CH_PRODFAM_IDS");
+                    list4.Add("CH_RFN");
+                    list5.Add(m_rfn);
+                    list6.Add((m_rfn == null) ? "" : m_rfn);
+                    list7.Add("CH_RFN");
+                    long num = Comand.UpdateDataGetId("EPOS_CTPF", list4, list6, list5, "ID_EPOS_CTPF", list7.ToArray());
+                    if (num >= 0 || !Comand.bo_SchreibeZuDB)
+                    {
+                        list.Add("CH_PRODFAM_ID");
+                        list2.Add(num);
+                        list3.Add(num);
+                    }
+                }
+                // A numeric group id wins over a text group. A text longer than eight characters
+                // is cut to eight for the key and kept in full as the name. A text of exactly
+                // eight characters adds no group column, so only the provider code is matched.
+                if (ie_ggruppe.HasValue || se_ggruppe != null)
+                {
+                    List<string> list8 = new List<string>();
+                    List<object> list9 = new List<object>();
+                    List<object> list10 = new List<object>();
+                    List<string> list11 = new List<string>();
+                    if (ie_ggruppe.HasValue)
+                    {
+                        list8.Add("CH_GEBGRUPPE_IDS");
+                        // The format string writes the number as plain text, for example 6 becomes
+                        // "6".
+                        list9.Add(string.Format("{00}", ie_ggruppe));
+                        list10.Add((!ie_ggruppe.HasValue) ? 0 : ie_ggruppe);
+                        list11.Add("CH_GEBGRUPPE_IDS");
+                    }
+                    else if (se_ggruppe != null)
+                    {
+                        if (se_ggruppe.Length > 8)
+                        {
+                            list8.Add("CH_GEBGRUPPE_IDS");
+                            list9.Add(se_ggruppe.Substring(0, 8));
+                            list10.Add((se_ggruppe.Substring(0, 8) == null) ? string.Empty : se_ggruppe.Substring(0, 8));
+                            list8.Add("VC_NAME");
+                            list9.Add(se_ggruppe);
+                            list10.Add((!ie_ggruppe.HasValue) ? 0 : ie_ggruppe);
+                        }
+                        else if (se_ggruppe.Length < 8)
+                        {
+                            list8.Add("CH_GEBGRUPPE_IDS");
+                            list9.Add(se_ggruppe);
+                            list10.Add((se_ggruppe == null) ? string.Empty : se_ggruppe);
+                            list11.Add("CH_GEBGRUPPE_IDS");
+                        }
+                    }
+                    list8.Add("CH_RFN");
+                    list9.Add(m_rfn);
+                    list10.Add((m_rfn == null) ? string.Empty : m_rfn);
+                    list11.Add("CH_RFN");
+                    long num2 = Comand.UpdateDataGetId("EPOS_CTGGRUPPE", list8, list10, list9, "ID_EPOS_GEBGRUPPE", list11.ToArray());
+                    if (num2 >= 0)
+                    {
+                        list.Add("CH_GEBGRUPPE_ID");
+                        list2.Add(num2);
+                        list3.Add(num2);
+                    }
+                }
+                // In DataSet mode this expects m_datum to be set. get_ID_Rech has already required
+                // an invoice date by this point.
+                if (m_datum.HasValue || !Comand.bo_SchreibeZuDB)
+                {
+                    list.Add("EXDATE");
+                    list2.Add(m_datum.Value.ToShortDateString());
+                    list3.Add((m_datum.Value.ToShortDateString() == null) ? string.Empty : m_datum.Value.ToShortDateString());
+                }
+                if (!m_waehrung.Equals(string.Empty) || !Comand.bo_SchreibeZuDB)
+                {
+                    list.Add("WAEHRUNG");
+                    list2.Add(m_waehrung);
+                    list3.Add((m_waehrung == null) ? string.Empty : m_waehrung);
+                }
+                if (!e_meinheit.Equals(string.Empty) || !Comand.bo_SchreibeZuDB)
+                {
+                    list.Add("MEINHEIT");
+                    list2.Add(e_meinheit);
+                    list3.Add((e_meinheit == null) ? string.Empty : e_meinheit);
+                }
+                // The item number is used first; when it is empty, the main phone number of the
+                // invoice is used instead.
+                if (!(e_rufnummer.Equals(string.Empty) && m_hauptrfn.Equals(string.Empty)) || !Comand.bo_SchreibeZuDB)
+                {
+                    list.Add("RUFNUMMER");
+                    if (!e_rufnummer.Equals(string.Empty))
+                    {
+                        list2.Add(e_rufnummer);
+                        list3.Add((e_rufnummer == null) ? string.Empty : e_rufnummer);
+                    }
+                    else
+                    {
+                        list2.Add(m_hauptrfn);
+                        list3.Add((m_hauptrfn == null) ? string.Empty : m_hauptrfn);
+                    }
+                }
+                if (!e_referenz.Equals(string.Empty) || !Comand.bo_SchreibeZuDB)
+                {
+                    list.Add("REFERENZ");
+                    list2.Add(e_referenz);
+                    list3.Add((e_referenz == null) ? string.Empty : e_referenz);
+                }
+                lon_ID_EPOS.Add(Comand.InsertDataGetNewId("EPOS", list, list3, list2, "ID_EPOS", null));
+                List<string> list12 = new List<string>();
+                List<object> list13 = new List<object>();
+                List<object> list14 = new List<object>();
+                List<string> list15 = new List<string>();
+                long num3 = 0L;
+                // IN_POSITION counts only the non-empty texts, starting at 0, so stored positions
+                // have no gaps.
+                foreach (string item in ls_ZusatzText)
+                {
+                    if (!item.Equals(string.Empty))
+                    {
+                        list12.Add("EPOS_ID");
+                        list13.Add(lon_ID_EPOS[lon_ID_EPOS.Count - 1]);
+                        list14.Add(lon_ID_EPOS[lon_ID_EPOS.Count - 1]);
+                        list12.Add("VC_TEXT");
+                        list13.Add(item);
+                        list14.Add((item == null) ? string.Empty : item);
+                        list12.Add("IN_POSITION");
+                        list13.Add(num3);
+                        list14.Add(num3);
+                        Comand.InsertData("EPOS_TEXT", list12, list14, list13, list15);
+                        num3++;
+                        list12.Clear();
+                        list13.Clear();
+                        list14.Clear();
+                        list15.Clear();
+                    }
+                }
+                bEpSpeichern = false;
+            }
+            e_vondate = null;
+            e_bisdate = null;
+            e_fg_nr = string.Empty;
+            e_verbindung = 0L;
+            e_menge = 0L;
+            e_text = string.Empty;
+            e_epreis = 0.00m;
+            e_gpreis = 0.00m;
+            e_pf = string.Empty;
+            ls_ZusatzText.Clear();
+            e_meinheit = string.Empty;
+            e_referenz = string.Empty;
+        }
+
+        /// <summary>
+        /// Reads a footer amount. Field 1 holds qualifier:amount, and each amount is multiplied by
+        /// the sign, which is -1 for credit notes.
+        /// </summary>
+        private void S_MOA(List<string> sEdiZeile)
+        {
+            List<string> list = explode(cES, sEdiZeile[1], cRI);
+            decimal num = StringToDecimal(list[1]);
+            switch (list[0])
+            {
+                case "9":
+                    M_Rech_GESAMT = num * vorzeichen;
+                    break;
+                case "79":
+                    M_Rech_NETTO = num * vorzeichen;
+                    break;
+                // For tax and taxable amount the first value wins. A later MOA with the same
+                // qualifier is ignored while the stored value is non-zero.
+                case "124":
+                    if (M_Rech_UST == 0.00m)
+                    {
+                        M_Rech_UST = num * vorzeichen;
+                    }
+                    break;
+                case "125":
+                    if (M_Rech_USTPFL == 0.00m)
+                    {
+                        M_Rech_USTPFL = num * vorzeichen;
+                    }
+                    // The taxable amount also becomes the net amount, and it overwrites any
+                    // earlier 79 or 340 value.
+                    M_Rech_NETTO = M_Rech_USTPFL;
+                    break;
+                case "263":
+                    M_Rech_UEBERTRAG = num * vorzeichen;
+                    break;
+                case "77":
+                    M_Rech_BRUTTO = num * vorzeichen;
+                    break;
+                case "340":
+                    M_Rech_NETTO = num * vorzeichen;
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// A range: unit, from and to, in that order, in field 2.
+        /// </summary>
+        private void D_RNG(List<string> sEdiZeile)
+        {
+            List<string> list = explode(cES, sEdiZeile[2], cRI);
+            r_einh = list[0];
+            r_von = list[1];
+            r_bis = list[2];
+        }
+
+        /// <summary>
+        /// The percent is kept for the next discount amount (MOA 25).
+        /// </summary>
+        private void D_PCD(List<string> sEdiZeile)
+        {
+            List<string> list = explode(cES, sEdiZeile[1], cRI);
+            r_proz = list[1];
+        }
+
+        private void D_COM(List<string> sEdiZeile)
+        {
+        }
+
+        /// <summary>
+        /// A delivery party (DP) gives the cost centre and its user, who is also printed as extra
+        /// text. A supplier (SU) adds up to two extra text lines.
+        /// </summary>
+        private void D_NAD(List<string> sEdiZeile)
+        {
+            switch (sEdiZeile[1])
+            {
+                case "DP":
+                case "SU":
+                    if (sEdiZeile[1].Equals("DP"))
+                    {
+                        if (sEdiZeile.Count >= 3)
+                        {
+                            m_KST = sEdiZeile[2];
+                        }
+                        if (sEdiZeile.Count >= 4)
+                        {
+                            m_feld5 = sEdiZeile[3];
+                            ls_ZusatzText.Add(sEdiZeile[3]);
+                        }
+                    }
+                    else
+                    {
+                        if (sEdiZeile.Count >= 3)
+                        {
+                            ls_ZusatzText.Add(sEdiZeile[2]);
+                        }
+                        if (sEdiZeile.Count >= 4)
+                        {
+                            ls_ZusatzText.Add(sEdiZeile[3]);
+                        }
+                    }
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// The line rate is taken from the last part of the last field.
+        /// </summary>
+        private void D_TAX(List<string> sEdiZeile)
+        {
+            List<string> list = explode(cES, sEdiZeile[sEdiZeile.Count - 1], cRI);
+            deUmsatzsteuersatzD = StringToDecimal(list[list.Count - 1]);
+        }
+
+        /// <summary>
+        /// For ABBV and TTDN the reference builds the telecom account: it is set at level 0 and
+        /// appended at level 1. Otherwise references are collected, separated by spaces.
+        /// </summary>
+        private void D_RFF(List<string> sEdiZeile)
+        {
+            List<string> list = explode(cES, sEdiZeile[1], cRI);
+            if (bABBV || bTTDN)
+            {
+                if (iStufe == 0)
+                {
+                    m_fkto = list[1];
+                }
+                if (iStufe == 1)
+                {
+                    m_fkto += list[1];
+                }
+            }
+            else
+            {
+                e_referenz = e_referenz + list[1] + " ";
+            }
+        }
+
+        /// <summary>
+        /// A unit price marks the item for writing and storing.
+        /// </summary>
+        private void D_PRI(List<string> sEdiZeile)
+        {
+            List<string> list = explode(cES, sEdiZeile[1], cRI);
+            e_epreis = StringToDecimal(list[1]);
+            bSpeichern = true;
+            bEpSpeichern = true;
+        }
+
+        /// <summary>
+        /// Reads a line amount. Qualifiers 66 and 38 are the line price. 25 is a discount whose
+        /// percent comes from the last PCD; the percent is then reset to 0. 203 and 204 set text
+        /// groups TD and MP.
+        /// </summary>
+        private void D_MOA(List<string> sEdiZeile)
+        {
+            List<string> list = explode(cES, sEdiZeile[1], cRI);
+            decimal num = StringToDecimal(list[1]);
+            switch (list[0])
+            {
+                case "66":
+                case "38":
+                    e_gpreis = num * vorzeichen;
+                    bSpeichern = true;
+                    break;
+                case "25":
+                    ls_ZusatzText.Add(" Rabatt " + r_proz + " % aus " + num);
+                    r_proz = "0";
+                    // The discount amount is taken as it is, without the credit note sign.
+                    e_gpreis = num;
+                    break;
+                case "203":
+                    se_ggruppe = "TD";
+                    e_gpreis = num * vorzeichen;
+                    break;
+                case "204":
+                    se_ggruppe = "MP";
+                    e_gpreis = num * vorzeichen;
+                    bSpeichern = true;
+                    break;
+            }
+            bEpSpeichern = true;
+        }
+
+        /// <summary>
+        /// Each part of field 3 becomes its own extra text line.
+        /// </summary>
+        private void D_FTX(List<string> sEdiZeile)
+        {
+            List<string> list = explode(cES, sEdiZeile[3], blCRLFExplode: true, cRI);
+            foreach (string item in list)
+            {
+                ls_ZusatzText.Add(item);
+            }
+        }
+
+        /// <summary>
+        /// Reads a line date. Qualifier 48 is a duration: quantity and unit instead of a date.
+        /// Field 2 holds 807, which marks seconds.
+        /// </summary>
+        private void D_DTM(List<string> sEdiZeile)
+        {
+            List<string> list = explode(":", sEdiZeile[1]);
+            if (list[0].Equals("48"))
+            {
+                e_menge = long.Parse(list[1]);
+                if (list[2].Equals("807"))
+                {
+                    e_meinheit = "SEC";
+                }
+                return;
+            }
+            // The value is read as CCYYMMDD, so "20230115" gives 15 January 2023. An unreadable
+            // year falls back to 1990, and an unreadable month or day falls back to 1.
+            int year = 2000;
+            try
+            {
+                year = int.Parse(list[1].Substring(0, 4));
+            }
+            catch
+            {
+                year = 1990;
+            }
+            int month = 1;
+            try
+            {
+                month = int.Parse(list[1].Substring(4, 2));
+            }
+            catch
+            {
+                month = 1;
+            }
+            int day = 1;
+            try
+            {
+                day = int.Parse(list[1].Substring(6, 2));
+            }
+            catch
+            {
+                day = 1;
+            }
+            DateTime dateTime = new DateTime(year, month, day);
+            // 18 marks a service start and 36 a service end. They also set the first/final and
+            // changed flags that R_SPEICHERN and B_SPEICHERN turn into the invoice type.
+            switch (list[0])
+            {
+                case "7":
+                    e_vondate = dateTime;
+                    break;
+                case "18":
+                    e_vondate = dateTime;
+                    be_erstre = true;
+                    be_aenderung = true;
+                    break;
+                case "36":
+                    e_bisdate = dateTime;
+                    be_schlussre = true;
+                    be_aenderung = true;
+                    break;
+                case "126":
+                    e_bisdate = dateTime;
+                    break;
+                case "194":
+                    e_vondate = dateTime;
+                    break;
+                case "206":
+                case "91":
+                    e_bisdate = dateTime;
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Reads a line quantity. The unit code in the last part is mapped to the unit shown in the
+        /// listing; an unknown code gives an empty unit.
+        /// </summary>
+        private void D_QTY(List<string> sEdiZeile)
+        {
+            List<string> list = explode(cES, sEdiZeile[1], cRI);
+            switch (list[0])
+            {
+                case "141":
+                case "74":
+                    switch (list[list.Count - 1])
+                    {
+                        case "SEC":
+                            e_meinheit = "SEK";
+                            break;
+                        case "CO":
+                        case "PCE":
+                            e_meinheit = "STK";
+                            break;
+                        case "4L":
+                            e_meinheit = "MB";
+                            break;
+                        case "2P":
+                            e_meinheit = "KB";
+                            break;
+                        case "12":
+                            e_meinheit = "CEL";
+                            break;
+                        case "SG":
+                            e_meinheit = "SEG";
+                            break;
+                        case "NAR":
+                            e_meinheit = "STK";
+                            break;
+                        case "QA":
+                            e_meinheit = "Page";
+                            break;
+                        case "GB":
+                            e_meinheit = "GB";
+                            break;
+                        default:
+                            e_meinheit = string.Empty;
+                            break;
+                    }
+                    break;
+            }
+            // The number is read only when the field has at least three parts. Qualifier 74 is a
+            // number of calls; anything else is a quantity. Unreadable numbers become 0.
+            if (list.Count >= 3)
+            {
+                if (list[0].Equals("74"))
+                {
+                    try
+                    {
+                        e_verbindung = long.Parse(list[1]);
+                    }
+                    catch
+                    {
+                        e_verbindung = 0L;
+                    }
+                }
+                else
+                {
+                    try
+                    {
+                        e_menge = long.Parse(list[1]);
+                    }
+                    catch
+                    {
+                        e_menge = 0L;
+                    }
+                }
+            }
+            bEpSpeichern = true;
+        }
+
+        private void D_PIA(List<string> sEdiZeile)
+        {
+        }
+
+        /// <summary>
+        /// Reads an item description. Field 3 is split into parts. Parts 1 and 2 equal to 161 and
+        /// 91 mean part 0 is a numeric charge group; otherwise part 3 is the item text.
+        /// </summary>
+        private void D_IMD(List<string> sEdiZeile)
+        {
+            List<string> list = explode(cES, sEdiZeile[3], blCRLFExplode: true, cRI);
+            if (list[1].Equals("161") & list[2].Equals("91"))
+            {
+                try
+                {
+                    ie_ggruppe = int.Parse(list[0]);
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("Segment-Error D_IMD:" + list[0] + Environment.NewLine + ex.Message);
+                }
+            }
+            else if (list.Count > 3)
+            {
+                e_text = list[3];
+            }
+            switch (sEdiZeile[1])
+            {
+                // What the description means depends on its type in field 1 and on the level of
+                // the last LIN. At level 0 type F gives the telecom account number. A number equal
+                // to the customer account gets " B" added, so it stays apart from the customer
+                // account key.
+                case "F":
+                    if (iStufe.Equals(0))
+                    {
+                        if (m_fkto.Equals(string.Empty))
+                        {
+                            m_fkto = list[3];
+                            if (m_fkto == m_bkto)
+                            {
+                                m_fkto += " B";
+                            }
+                        }
+                        if (!m_fkto.Equals(string.Empty))
+                        {
+                            fEDIAllesDatei.WriteLine("-  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  - ");
+                            fEDIAllesDatei.WriteLine("Fernmeldekonto-Nr.:  " + m_fkto);
+                        }
+                    }
+                    if (iStufe.Equals(3))
+                    {
+                        ls_ZusatzText.Add(list[2]);
+                    }
+                    break;
+                case "B":
+                    ls_ZusatzText.Add(list[2]);
+                    break;
+                // At level 3, type C carries "PP?NNN…": the first two characters are the product
+                // family and everything after the third is the item number. Fewer than four parts
+                // abort the message.
+                case "C":
+                    if (iStufe.Equals(2) && list.Count > 0)
+                    {
+                        se_ggruppe = list[0];
+                        ie_ggruppe = int.Parse(list[0]);
+                    }
+                    if (iStufe.Equals(3))
+                    {
+                        if (list.Count >= 4)
+                        {
+                            e_pf = list[3].Substring(0, 2);
+                            e_fg_nr = list[3].Substring(3);
+                        }
+                        else
+                        {
+                            throw new Exception("Keine ArtikelNr gefunden.");
+                        }
+                    }
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// The last field of LIN is the level: 0 starts a new telecom account, 1 a phone number and
+        /// 2 a charge group. Level 3 is only used by the description handling.
+        /// </summary>
+        private void D_LIN(List<string> sEdiZeile)
+        {
+            iStufe = int.Parse(sEdiZeile[sEdiZeile.Count - 1]);
+            switch (iStufe)
+            {
+                case 0:
+                    m_fkto = string.Empty;
+                    e_rufnummer = string.Empty;
+                    bSpeichern = false;
+                    // In 95A the account number comes directly in LIN field 3.
+                    if (sVersion.Equals("95A"))
+                    {
+                        m_fkto = sEdiZeile[3];
+                        fEDIAllesDatei.WriteLine("-  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  - ");
+                        fEDIAllesDatei.WriteLine("Fernmeldekonto-Nr.:  " + m_fkto);
+                    }
+                    // A new account ends the account document file of the previous account with
+                    // its subtotal.
+                    if (fEDIBelegDatei != null)
+                    {
+                        beEndeDasSchreibenAufDenBelegsatz();
+                    }
+                    break;
+                case 2:
+                    ls_ZusatzText.Clear();
+                    bSpeichern = false;
+                    break;
+                case 1:
+                    e_rufnummer = string.Empty;
+                    bSpeichern = false;
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Stores one account line. It adds the item amount to the invoice totals and to the
+        /// running account totals, then writes the fee row and the header data for the account
+        /// document.
+        /// </summary>
+        private void B_SPEICHERN()
+        {
+            // Once the monthly record limit is reached, nothing more is stored for this run. The
+            // flag also turns R_SPEICHERN and EPOS_SPEICHERN into counters only.
+            if (!isRecordsInECOLimit(sm_RechJahr, sm_RechMonat))
+            {
+                bool_CountRecordsAfertECO = true;
+                lon_TooManyRecordsInBeleg++;
+                return;
+            }
+            if (bELSY && m_datum.HasValue)
+            {
+                DateTime value = m_datum.Value;
+                m_rechendate = value.ToShortDateString().Substring(2, 4);
+            }
+            if (m_rfn.Equals("383") && (enum_Konverter_Sammelrechnung)GL_Config.getVCWert(enum_GLConfig.iSRA_VST, 0L) == enum_Konverter_Sammelrechnung.Nicht_Einlesen)
+            {
+                return;
+            }
+            if (m_rfn.Equals("383") && (enum_Konverter_Sammelrechnung)GL_Config.getVCWert(enum_GLConfig.iSRA_VST, 0L) == enum_Konverter_Sammelrechnung.Nur_Einlesen)
+            {
+                e_epreis = e_gpreis;
+                e_gpreis = 0.00m;
+            }
+            lon_ID_Rech = get_ID_Rech("B");
+            enum_RECHSTATE enum_RECHSTATE = enum_RECHSTATE.NULL;
+            string[] array = new string[2];
+            object[] array2 = new object[2];
+            object[] array3 = new object[2];
+            array[0] = "RECH_ID";
+            array2[0] = lon_ID_Rech;
+            array3[0] = lon_ID_Rech;
+            array[1] = "IN_RECHTYP";
+            enum_RECHSTATE |= enum_RECHSTATE.Beleg;
+            if (be_erstre)
+            {
+                enum_RECHSTATE |= enum_RECHSTATE.Erstrechnung;
+            }
+            if (be_aenderung)
+            {
+                enum_RECHSTATE |= enum_RECHSTATE.Aenderung;
+            }
+            if (be_schlussre)
+            {
+                enum_RECHSTATE |= enum_RECHSTATE.Schlussrechnung;
+            }
+            if (m_rfn.Equals("383"))
+            {
+                enum_RECHSTATE |= enum_RECHSTATE.Sammel;
+            }
+            array2[1] = (long)enum_RECHSTATE;
+            array3[1] = (long)enum_RECHSTATE;
+            Comand.UpdateData("RECH_JJJJ_TYP", array, array3, array2, "RECH_ID", lon_ID_Rech);
+            // num..num19 hold the values of this item in the order of the fee columns: MPAY, FIX,
+            // VAR, EIN, FREMD, GUTSCHRIFT, RABATT, NETTO, USTPFL, then the tax parts, tax, gross,
+            // carry-over and total.
+            decimal num = 0.00m;
+            decimal num2 = 0.00m;
+            decimal num3 = 0.00m;
+            decimal num4 = 0.00m;
+            decimal num5 = 0.00m;
+            decimal num6 = 0.00m;
+            decimal num7 = 0.00m;
+            decimal num8 = 0.00m;
+            decimal num9 = 0.00m;
+            decimal num10 = 0.00m;
+            decimal num11 = 0.00m;
+            decimal num12 = 0.00m;
+            decimal num13 = 0.00m;
+            decimal num14 = 0.00m;
+            decimal num15 = 0.00m;
+            decimal num16 = 0.00m;
+            decimal num17 = 0.00m;
+            decimal num18 = 0.00m;
+            decimal num19 = 0.00m;
+            num = M_Rech_MPAY;
+            // The charge group decides which bucket the price goes to, and the mapping differs by
+            // message version. In 99B, groups 1, 6, 7 and 8 are variable, 2 is fixed, 4 is credit
+            // and 9 is discount. Otherwise 1 is fixed and 2 is variable. Every other group counts
+            // as one-off.
+            if (sVersion.Equals("99B"))
+            {
+                switch (ie_ggruppe)
+                {
+                    case 1:
+                    case 6:
+                    case 7:
+                    case 8:
+                        M_Rech_VAR += e_gpreis;
+                        M_B_VAR = e_gpreis;
+                        num3 = Math.Round(e_gpreis, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                        // Tax is added only when the header rate is non-zero, but it is computed
+                        // with the line rate. For example, 10.00 at 19 gives 1.90.
+                        if (deUmsatzsteuersatzH != 0.00m)
+                        {
+                            M_Rech_USTVAR += e_gpreis * deUmsatzsteuersatzD / 100.00m;
+                            M_B_USTVAR = e_gpreis * deUmsatzsteuersatzD / 100.00m;
+                            num11 = Math.Round(e_gpreis * deUmsatzsteuersatzD / 100.00m, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                        }
+                        break;
+                    case 2:
+                        M_Rech_FIX += e_gpreis;
+                        M_B_FIX = e_gpreis;
+                        num2 = Math.Round(e_gpreis, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                        if (deUmsatzsteuersatzH != 0.00m)
+                        {
+                            M_Rech_USTFIX += e_gpreis * deUmsatzsteuersatzD / 100.00m;
+                            M_B_USTFIX = e_gpreis * deUmsatzsteuersatzD / 100.00m;
+                            num10 = Math.Round(e_gpreis * deUmsatzsteuersatzD / 100.00m, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                        }
+                        break;
+                    case 4:
+                        M_Rech_GUTSCHRIFT += e_gpreis;
+                        M_B_GUTSCHRIFT = e_gpreis;
+                        num6 = Math.Round(e_gpreis, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                        if (deUmsatzsteuersatzH != 0.00m)
+                        {
+                            M_Rech_USTGUTSCHR += e_gpreis * deUmsatzsteuersatzD / 100.00m;
+                            M_B_USTGUTSCHR = e_gpreis * deUmsatzsteuersatzD / 100.00m;
+                            num15 = Math.Round(e_gpreis * deUmsatzsteuersatzD / 100.00m, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                        }
+                        break;
+                    case 9:
+                        // A discount counts only when the telecom account starts with the customer
+                        // account. Otherwise a group 9 price adds to no bucket here.
+                        if (m_fkto.StartsWith(m_bkto))
+                        {
+                            M_Rech_RABATT += e_gpreis;
+                            M_B_RABATT = e_gpreis;
+                            num7 = Math.Round(e_gpreis, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                            if (deUmsatzsteuersatzH != 0.00m)
+                            {
+                                M_Rech_USTRABATT += e_gpreis * deUmsatzsteuersatzD / 100.00m;
+                                M_B_USTRABATT = e_gpreis * deUmsatzsteuersatzD / 100.00m;
+                                num14 = Math.Round(e_gpreis * deUmsatzsteuersatzD / 100.00m, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                            }
+                        }
+                        break;
+                    default:
+                        M_Rech_EIN += e_gpreis;
+                        num4 = Math.Round(e_gpreis, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                        if (deUmsatzsteuersatzH != 0.00m)
+                        {
+                            M_Rech_USTEIN += e_gpreis * deUmsatzsteuersatzD / 100.00m;
+                            M_B_USTEIN = e_gpreis * deUmsatzsteuersatzD / 100.00m;
+                            num12 = Math.Round(e_gpreis * deUmsatzsteuersatzD / 100.00m, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                        }
+                        break;
+                }
+            }
+            else
+            {
+                switch (ie_ggruppe)
+                {
+                    case 1:
+                        M_Rech_FIX += e_gpreis;
+                        M_B_FIX = e_gpreis;
+                        num2 = Math.Round(e_gpreis, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                        if (deUmsatzsteuersatzH != 0.00m)
+                        {
+                            M_Rech_USTFIX += e_gpreis * deUmsatzsteuersatzD / 100.00m;
+                            M_B_USTFIX = e_gpreis * deUmsatzsteuersatzD / 100.00m;
+                            num10 = Math.Round(e_gpreis * deUmsatzsteuersatzD / 100.00m, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                        }
+                        break;
+                    case 2:
+                        M_Rech_VAR += e_gpreis;
+                        M_B_VAR = e_gpreis;
+                        num3 = Math.Round(e_gpreis, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                        if (deUmsatzsteuersatzH != 0.00m)
+                        {
+                            M_Rech_USTVAR += e_gpreis * deUmsatzsteuersatzD / 100.00m;
+                            M_B_USTVAR = e_gpreis * deUmsatzsteuersatzD / 100.00m;
+                            num11 = Math.Round(e_gpreis * deUmsatzsteuersatzD / 100.00m, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                        }
+                        break;
+                    default:
+                        M_Rech_EIN += e_gpreis;
+                        num4 = Math.Round(e_gpreis, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                        if (deUmsatzsteuersatzH != 0.00m)
+                        {
+                            M_Rech_USTEIN += e_gpreis * deUmsatzsteuersatzD / 100.00m;
+                            M_B_USTEIN = e_gpreis * deUmsatzsteuersatzD / 100.00m;
+                            num12 = Math.Round(e_gpreis * deUmsatzsteuersatzD / 100.00m, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                        }
+                        break;
+                }
+            }
+            M_B_NETTO = e_gpreis;
+            num8 = e_gpreis;
+            // Taxable base and tax for this line are set only when the line rate is non-zero.
+            // Otherwise M_B_UST keeps the value from the previous line.
+            if (deUmsatzsteuersatzD != 0.00m)
+            {
+                M_B_USTPFL = e_gpreis;
+                num9 = M_B_USTPFL;
+                num16 = (M_B_UST = e_gpreis * deUmsatzsteuersatzD / 100.00m);
+            }
+            num17 = M_B_NETTO + M_B_UST;
+            num19 = num17 + num;
+            M_WAEHRUNG = m_waehrung;
+            List<string> list = new List<string>();
+            List<object> list2 = new List<object>();
+            List<object> list3 = new List<object>();
+            List<string> list4 = new List<string>();
+            list.Add("RECH_ID");
+            list2.Add(lon_ID_Rech);
+            list3.Add(lon_ID_Rech);
+            list4.Add("RECH_ID");
+            // When no fee row exists yet for this identifier, this is its first line, so the
+            // running account totals start again from zero.
+            if (Comand.getIDbyID("RECH_JJJJ_GEBUEHREN", list.ToArray(), lon_ID_Rech, list2.ToArray(), "RECH_ID", list4.ToArray()) == -1)
+            {
+                leereBelegSummen();
+            }
+            M_BS_MPAY += num;
+            M_BS_FIX += num2;
+            M_BS_VAR += num3;
+            M_BS_EIN += num4;
+            M_BS_FREMD += num5;
+            M_BS_RABATT += num7;
+            M_BS_GUTSCHRIFT += num6;
+            M_BS_NETTO += num8;
+            M_BS_USTPFL += num9;
+            M_BS_USTFIX += num10;
+            M_BS_USTVAR += num11;
+            M_BS_USTEIN += num12;
+            M_BS_USTFREMD += num13;
+            M_BS_USTRABATT += num14;
+            M_BS_USTGUTSCHR += num15;
+            M_BS_UST += num16;
+            M_BS_BRUTTO += num17;
+            M_BS_UEBERTRAG += num18;
+            M_BS_GESAMT += num19;
+            M_BS_GESAMT_NETTO += num8;
+            num = M_BS_MPAY;
+            num2 = M_BS_FIX;
+            num3 = M_BS_VAR;
+            num4 = M_BS_EIN;
+            num5 = M_BS_FREMD;
+            num7 = M_BS_RABATT;
+            num6 = M_BS_GUTSCHRIFT;
+            num8 = M_BS_NETTO;
+            num9 = M_BS_USTPFL;
+            num10 = M_BS_USTFIX;
+            num11 = M_BS_USTVAR;
+            num12 = M_BS_USTEIN;
+            num13 = M_BS_USTFREMD;
+            num14 = M_BS_USTRABATT;
+            num15 = M_BS_USTGUTSCHR;
+            num16 = M_BS_UST;
+            num17 = M_BS_BRUTTO;
+            num18 = M_BS_UEBERTRAG;
+            num19 = M_BS_GESAMT;
+            // Only the amount sums are rounded again after summing; the tax sums, gross and total
+            // keep the precision they had when added.
+            num = Math.Round(num, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+            num2 = Math.Round(num2, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+            num3 = Math.Round(num3, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+            num4 = Math.Round(num4, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+            num5 = Math.Round(num5, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+            num7 = Math.Round(num7, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+            num6 = Math.Round(num6, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+            num8 = Math.Round(num8, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+            num9 = Math.Round(num9, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+            num18 = Math.Round(num18, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+            list.Add("MKST");
+            list2.Add("0");
+            list3.Add("0");
+            list.Add("MPAY");
+            list2.Add(num);
+            list3.Add(num);
+            list.Add("FIX");
+            list2.Add(num2);
+            list3.Add(num2);
+            list.Add("UST_FIX");
+            list2.Add(num10);
+            list3.Add(num10);
+            list.Add("VAR");
+            list2.Add(num3);
+            list3.Add(num3);
+            list.Add("UST_VAR");
+            list2.Add(num11);
+            list3.Add(num11);
+            list.Add("FREMD");
+            list2.Add(num5);
+            list3.Add(num5);
+            list.Add("UST_FREMD");
+            list2.Add(num13);
+            list3.Add(num13);
+            list.Add("RABATT");
+            list2.Add(num7);
+            list3.Add(num7);
+            list.Add("UST_RABATT");
+            list2.Add(num14);
+            list3.Add(num14);
+            list.Add("GUTSCHRIFT");
+            list2.Add(num6);
+            list3.Add(num6);
+            list.Add("UST_GUTSCHRIFT");
+            list2.Add(num15);
+            list3.Add(num15);
+            list.Add("EIN");
+            list2.Add(num4);
+            list3.Add(num4);
+            list.Add("UST_EIN");
+            list2.Add(num12);
+            list3.Add(num12);
+            list.Add("NETTO");
+            list2.Add(num8);
+            list3.Add(num8);
+            list.Add("USTPFL");
+            list2.Add(num9);
+            list3.Add(num9);
+            list.Add("UST");
+            list2.Add(num16);
+            list3.Add(num16);
+            list.Add("BRUTTO");
+            list2.Add(num17);
+            list3.Add(num17);
+            list.Add("UEBERTRAG");
+            list2.Add(M_Rech_UEBERTRAG);
+            list3.Add(M_Rech_UEBERTRAG);
+            list.Add("GESAMT");
+            list2.Add(num19);
+            list3.Add(num19);
+            M_B_GESAMT = num19;
+            list.Add("WAEHRUNG");
+            list2.Add(m_waehrung);
+            list3.Add((m_waehrung == null) ? string.Empty : m_waehrung);
+            if (Comand.getIDbyID("RECH_JJJJ_GEBUEHREN", list4.ToArray(), (long)list2.ToArray()[0], list2.ToArray(), "RECH_ID", list4.ToArray()) < 0)
+            {
+                lon_ID_Rech_GEB = Comand.InsertDataGetNewId("RECH_JJJJ_GEBUEHREN", list, list3, list2, "ID_RECH_JJJJ_GEB", list4.ToArray());
+            }
+            else
+            {
+                Comand.UpdateData("RECH_JJJJ_GEBUEHREN", list.ToArray(), list3.ToArray(), list2.ToArray(), "RECH_ID", lon_ID_Rech, "ID_RECH_JJJJ_GEB", list4.ToArray());
+            }
+            List<string> list5 = new List<string>();
+            List<object> list6 = new List<object>();
+            List<object> list7 = new List<object>();
+            List<string> list8 = new List<string>();
+            list5.Add("RECH_ID");
+            list6.Add(lon_ID_Rech);
+            list7.Add((decimal)lon_ID_Rech);
+            list8.Add("RECH_ID");
+            list5.Add("KUNDENNR");
+            list6.Add(m_kundennr);
+            list7.Add((m_kundennr == null) ? string.Empty : m_kundennr);
+            list5.Add("VONDATE");
+            // Missing period or due dates are filled with today's date, so the data row never has
+            // empty date columns.
+            list6.Add((!m_vondate.HasValue) ? DateTime.Now.ToShortDateString() : m_vondate.Value.ToShortDateString());
+            list7.Add((!m_vondate.HasValue) ? DateTime.Now.ToShortDateString() : m_vondate.Value.ToShortDateString());
+            list5.Add("BISDAT");
+            list6.Add((!m_bisdate.HasValue) ? DateTime.Now.ToShortDateString() : m_bisdate.Value.ToShortDateString());
+            list7.Add((!m_bisdate.HasValue) ? DateTime.Now.ToShortDateString() : m_bisdate.Value.ToShortDateString());
+            list5.Add("HAUPTRFN");
+            list6.Add(m_hauptrfn);
+            list7.Add((m_hauptrfn == null) ? string.Empty : m_hauptrfn);
+            list5.Add("FAELLIG");
+            list6.Add((!m_faellig.HasValue) ? DateTime.Now.ToShortDateString() : m_faellig.Value.ToShortDateString());
+            list7.Add((!m_faellig.HasValue) ? DateTime.Now.ToShortDateString() : m_faellig.Value.ToShortDateString());
+            list5.Add("ZAHLART");
+            list6.Add(m_zahlart);
+            list7.Add((m_zahlart == null) ? string.Empty : m_zahlart);
+            list5.Add("ADRESSE_ID");
+            list6.Add(lon_Adress_IV_ID);
+            list7.Add(lon_Adress_IV_ID);
+            list5.Add("VERTRAGSPARTNER_ID");
+            list6.Add(lon_Adress_BY_ID);
+            list7.Add(lon_Adress_BY_ID);
+            if (Comand.getIDbyID("RECH_JJJJ_DATEN", list8.ToArray(), (long)list6.ToArray()[0], list6.ToArray(), "RECH_ID", list8.ToArray()) < 0)
+            {
+                lon_ID_Rech = Comand.InsertDataGetNewId("RECH_JJJJ_DATEN", list5, list7, list6, "RECH_ID", list8.ToArray());
+            }
+            else
+            {
+                Comand.UpdateData("RECH_JJJJ_DATEN", list5.ToArray(), list7.ToArray(), list6.ToArray(), "RECH_ID", lon_ID_Rech, "RECH_ID", list8.ToArray());
+                lon_ID_Rech = (long)list6.ToArray()[0];
+            }
+            bool flag = false;
+            List<string> list9 = new List<string>();
+            List<object> list10 = new List<object>();
+            List<object> list11 = new List<object>();
+            List<string> list12 = new List<string>();
+            // Cost centre, field 2 and field 5 are written to master data only when the matching
+            // setting is on. setWerttoDB returns the id of the stored name.
+            if ((bool)GL_Config.getVCWert(enum_GLConfig.bSchreibeStammfeldKST_DTM, 0L))
+            {
+                flag = true;
+                list9.Add("KST_ID");
+                list10.Add(Stammdaten.setWerttoDB("STAM_KST", "VC_NAME", m_KST));
+                list11.Add(0L);
+            }
+            if ((bool)GL_Config.getVCWert(enum_GLConfig.bSchreibeStammfeld2_DTM, 0L))
+            {
+                flag = true;
+                list9.Add("STAM_FELD2_ID");
+                list10.Add(Stammdaten.setWerttoDB("STAM_FELD2", "VC_NAME", m_feld2));
+                list11.Add(0L);
+            }
+            if ((bool)GL_Config.getVCWert(enum_GLConfig.bSchreibeStammfeld5_DTM, 0L))
+            {
+                flag = true;
+                list9.Add("STAM_FELD5_ID");
+                list10.Add(Stammdaten.setWerttoDB("STAM_FELD5", "VC_NAME", m_feld5));
+                list11.Add(0L);
+            }
+            // The master data row is matched on its STAM_JJJJ_ID. Its id is then placed into the
+            // identifier lists kept by get_ID_Rech, and the identifier row is updated with it.
+            if (flag)
+            {
+                List<string> list13 = strTempSpalten_letzteRechKennung;
+                List<object> list14 = objTempWerte_letzteRechKennung;
+                List<object> list15 = objTempType_letzteRechKennung;
+                list9.Add("STAM_JJJJ_ID");
+                list10.Add(Stammdaten.setzeSTAM_JJJJ_KENNUNG(lon_ID_RFN, m_fkto, lon_ID_BKTO, null, sm_RechJahr, sm_RechMonat));
+                list11.Add(0L);
+                list12.Add("STAM_JJJJ_ID");
+                long num20 = -1L;
+                num20 = Comand.getIDbyString("STAM_JJJJ_DATEN", list9.ToArray(), list10.ToArray(), "STAM_JJJJ_ID", list12.ToArray());
+                if (num20 == -1)
+                {
+                    list14[list13.IndexOf("STAM_JJJJ_ID")] = Comand.InsertDataGetNewId("STAM_JJJJ_DATEN", list9.ToArray(), list11.ToArray(), list10.ToArray(), "STAM_JJJJ_ID", list12.ToArray());
+                }
+                else
+                {
+                    Comand.UpdateData("STAM_JJJJ_DATEN", list9.ToArray(), list11.ToArray(), list10.ToArray(), "STAM_JJJJ_ID", num20, "STAM_JJJJ_ID", list12.ToArray());
+                    list14[list13.IndexOf("STAM_JJJJ_ID")] = num20;
+                }
+                Comand.UpdateData("RECH_JJJJ_KENNUNG", list13.ToArray(), list15.ToArray(), list14.ToArray(), "ID_RECH", lon_ID_Rech, "ID_RECH", strTempKeySpalten_letzteRechKennung.ToArray());
+            }
+            be_erstre = false;
+            be_schlussre = false;
+            be_aenderung = false;
+            // The main phone number is cleared after each account line, so it does not fill the
+            // number of the next line.
+            m_hauptrfn = string.Empty;
+        }
+
+        /// <summary>
+        /// Resets the running account totals; called when a new account document starts.
+        /// </summary>
+        private void leereBelegSummen()
+        {
+            M_BS_MPAY = 0.00m;
+            M_BS_FIX = 0.00m;
+            M_BS_VAR = 0.00m;
+            M_BS_EIN = 0.00m;
+            M_BS_FREMD = 0.00m;
+            M_BS_RABATT = 0.00m;
+            M_BS_GUTSCHRIFT = 0.00m;
+            M_BS_NETTO = 0.00m;
+            M_BS_USTPFL = 0.00m;
+            M_BS_USTFIX = 0.00m;
+            M_BS_USTVAR = 0.00m;
+            M_BS_USTEIN = 0.00m;
+            M_BS_USTFREMD = 0.00m;
+            M_BS_USTRABATT = 0.00m;
+            M_BS_USTGUTSCHR = 0.00m;
+            M_BS_UST = 0.00m;
+            M_BS_BRUTTO = 0.00m;
+            M_BS_UEBERTRAG = 0.00m;
+            M_BS_GESAMT = 0.00m;
+            M_BS_GESAMT_NETTO = 0.00m;
+        }
+
+        /// <summary>
+        /// Writes the pending item to the account file and to the full listing. It does nothing
+        /// unless an item was marked for storing by a price, amount or quantity.
+        /// </summary>
+        private void B_SCHREIBEN()
+        {
+            if (!bEpSpeichern)
+            {
+                return;
+            }
+            if (lon_ID_Rech != lon_ID_LetzteRech || lon_ID_Rech == 0)
+            {
+                if (fEDIBelegDatei != null)
+                {
+                    schreibeDenBelegsatz(ref fEDIBelegDatei);
+                }
+                else if (!m_fktoSchreiben.Equals(m_fkto))
+                {
+                    lsEDIBelege.Add(strPfad_EDIS + "BELEG_" + Dateinamensteil(m_bkto) + "_" + Dateinamensteil(m_renu) + "_" + m_datum.Value.ToShortDateString() + "_" + Dateinamensteil(m_fkto) + ".txt");
+                    fEDIBelegDatei = new StreamWriter(lsEDIBelege[lsEDIBelege.Count - 1], append: false);
+                    m_fktoSchreiben = m_fkto;
+                    bErstefktoSchreiben = true;
+                    schreibeDenHeader(fEDIBelegDatei, istBelegOderAlles: true);
+                    schreibeDenBelegsatz(ref fEDIBelegDatei);
+                }
+            }
+            else if (fEDIBelegDatei != null)
+            {
+                schreibeDenBelegsatz(ref fEDIBelegDatei);
+            }
+            // The full listing always gets the item, whatever happens with the account file.
+            schreibeDenBelegsatz(ref fEDIAllesDatei);
+            sKartennummer = string.Empty;
+            sGruppe = string.Empty;
+        }
+
+        /// <summary>
+        /// Writes the account subtotal and closes the account file. The next account opens a new
+        /// one.
+        /// </summary>
+        private void beEndeDasSchreibenAufDenBelegsatz()
+        {
+            schreibeDenSatz(fEDIBelegDatei, bEnde: false);
+            fEDIBelegDatei.Flush();
+            fEDIBelegDatei.Close();
+            fEDIBelegDatei.Dispose();
+            fEDIBelegDatei = null;
+        }
+
+        /// <summary>
+        /// Writes one item as fixed-width text: 13 characters for the item number, 9 for the
+        /// quantity, 4 for the unit, 60 for the text and 18 for the amount, then the tax rate.
+        /// </summary>
+        private void schreibeDenBelegsatz(ref StreamWriter sw_FileforBelgsatz)
+        {
+            string text = e_fg_nr;
+            // The account heading goes into the account file only once per newly opened file.
+            if (m_fkto != null && !m_fkto.Equals(string.Empty) && m_fktoSchreiben == m_fkto && bErstefktoSchreiben)
+            {
+                fEDIBelegDatei.WriteLine("-  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  -  - ");
+                fEDIBelegDatei.WriteLine("Fernmeldekonto-Nr.:  " + m_fkto);
+                bErstefktoSchreiben = false;
+            }
+            if (sKartennummer != null && !sKartennummer.Equals(string.Empty))
+            {
+                sw_FileforBelgsatz.WriteLine(sKartennummer);
+            }
+            if (e_rufnummer != null && !e_rufnummer.Equals(string.Empty))
+            {
+                sw_FileforBelgsatz.WriteLine("Rufnummer:    " + e_rufnummer);
+            }
+            if (m_KST != null && !m_KST.Equals(string.Empty))
+            {
+                sw_FileforBelgsatz.Write("Kostenstelle: " + m_KST + "  ");
+            }
+            if (m_feld5 != null && !m_feld5.Equals(string.Empty))
+            {
+                sw_FileforBelgsatz.WriteLine("Kostenstellennutzer: " + m_feld5);
+            }
+            sw_FileforBelgsatz.WriteLine(string.Empty);
+            if (sGruppe != null && !sGruppe.Equals(string.Empty))
+            {
+                sw_FileforBelgsatz.WriteLine("                           " + sGruppe);
+            }
+            sw_FileforBelgsatz.Write(VariablerSubString(text + "             ", 0, 13) + " ");
+            if (e_menge == 0)
+            {
+                sw_FileforBelgsatz.Write("         ");
+            }
+            else
+            {
+                sw_FileforBelgsatz.Write(leftSubString("          " + e_menge + " ", 9));
+            }
+            sw_FileforBelgsatz.Write(VariablerSubString(e_meinheit + "    ", 0, 4));
+            string text2 = e_text;
+            // Texts longer than 60 characters are broken at the last space within the first 60.
+            // The rest follows on indented lines. A long text without any space cannot be broken
+            // this way.
+            if (e_text.Length > 60)
+            {
+                string value = text2.Substring(0, 60);
+                int num = value.LastIndexOf(" ");
+                sw_FileforBelgsatz.Write(text2.Substring(0, num));
+                text2 = text2.Substring(num + 1);
+            }
+            else
+            {
+                sw_FileforBelgsatz.Write(VariablerSubString(e_text + "                                                                    ", 0, 60));
+            }
+            sw_FileforBelgsatz.Write(VariablerSubString("      " + WaehrungsString(e_gpreis.ToString("C"), 10, " ") + "  ", 0, 18));
+            // A rate of exactly 0.01 prints no rate column.
+            if (deUmsatzsteuersatzD != 0.01m)
+            {
+                sw_FileforBelgsatz.WriteLine(VariablerSubString(deUmsatzsteuersatzD + " %", 0, 11));
+            }
+            else
+            {
+                sw_FileforBelgsatz.WriteLine(string.Empty);
+            }
+            if (e_text.Length > 60)
+            {
+                while (text2.Length > 60)
+                {
+                    string value3 = text2.Substring(0, 60);
+                    int num3 = value3.LastIndexOf(" ");
+                    sw_FileforBelgsatz.WriteLine("            " + text2.Substring(0, num3));
+                    text2 = text2.Substring(num3 + 1);
+                }
+                sw_FileforBelgsatz.WriteLine("            " + text2);
+            }
+            if (e_verbindung != 0)
+            {
+                sw_FileforBelgsatz.WriteLine("            " + VariablerSubString(e_verbindung.ToString(), 0, 10) + " Gespräche");
+            }
+            foreach (string item in ls_ZusatzText)
+            {
+                sw_FileforBelgsatz.WriteLine("                           " + item);
+            }
+            if (e_vondate.HasValue)
+            {
+                if (be_erstre)
+                {
+                    sw_FileforBelgsatz.Write("                           Zugang am: " + e_vondate.Value.ToShortDateString());
+                }
+                else
+                {
+                    sw_FileforBelgsatz.Write("                           vom: " + e_vondate.Value.ToShortDateString());
+                }
+            }
+            if (e_bisdate.HasValue)
+            {
+                if (be_schlussre)
+                {
+                    sw_FileforBelgsatz.Write("                           Wegfall am: " + e_bisdate.Value.ToShortDateString());
+                }
+                else
+                {
+                    sw_FileforBelgsatz.Write(" bis: " + e_bisdate.Value.ToShortDateString());
+                }
+                sw_FileforBelgsatz.WriteLine(string.Empty);
+            }
+            if (e_referenz != null && !e_referenz.Equals(string.Empty))
+            {
+                sw_FileforBelgsatz.WriteLine("                           Referenz: " + e_referenz);
+            }
+            sw_FileforBelgsatz.WriteLine(string.Empty);
+        }
+
+        /// <summary>
+        /// The cover sheet and full listing are opened once per message, at the first LIN. This
+        /// needs m_datum, so the header must carry an invoice date before the first line.
+        /// </summary>
+        private void H_LIN(List<string> sEdiZeile)
+        {
+            if (fEDIDeckblattDatei == null)
+            {
+                fEDIDeckblattDatei = new StreamWriter(strPfad_EDIS + "Deckblatt_" + Dateinamensteil(m_bkto) + "_" + Dateinamensteil(m_renu) + "_" + m_datum.Value.ToShortDateString() + ".txt");
+            }
+            if (fEDIAllesDatei == null)
+            {
+                fEDIAllesDatei = new StreamWriter(strPfad_EDIS + "ALLES_" + Dateinamensteil(m_bkto) + "_" + Dateinamensteil(m_renu) + "_" + m_datum.Value.ToShortDateString() + ".txt");
+            }
+            if (fEDIBelegDatei != null)
+            {
+                schreibeDenHeader(fEDIBelegDatei, istBelegOderAlles: true);
+            }
+            schreibeDenHeader(fEDIDeckblattDatei, istBelegOderAlles: false);
+            schreibeDenHeader(fEDIAllesDatei, istBelegOderAlles: true);
+        }
+
+        /// <summary>
+        /// Replaces every character not allowed in a file name with "_". null gives an empty part.
+        /// </summary>
+        private static string Dateinamensteil(string str_Wert)
+        {
+            if (str_Wert == null)
+            {
+                return string.Empty;
+            }
+            foreach (char c in Path.GetInvalidFileNameChars())
+            {
+                str_Wert = str_Wert.Replace(c, '_');
+            }
+            return str_Wert;
+        }
+
+        /// <summary>
+        /// Writes the common header. The column caption is written only for the listing and the
+        /// account files, not for the cover sheet.
+        /// </summary>
+        private void schreibeDenHeader(StreamWriter sw_FileforHeader, bool istBelegOderAlles)
+        {
+            sw_FileforHeader.WriteLine(sUNH);
+            sw_FileforHeader.WriteLine("--------------------------------------------------------------------------------------------------------------");
+            sw_FileforHeader.WriteLine("Kundenkonto:             " + m_bkto);
+            sw_FileforHeader.WriteLine(sM_renu);
+            sw_FileforHeader.WriteLine(sM_Datum);
+            sw_FileforHeader.WriteLine(sM_VonDate);
+            sw_FileforHeader.WriteLine(sM_BisDate);
+            if (sM_zDatum != null && !sM_zDatum.Equals(string.Empty))
+            {
+                sw_FileforHeader.WriteLine("Zahlungsart:             " + sM_zDatum + sM_ZahlungsArt);
+            }
+            sw_FileforHeader.WriteLine("--------------------------------------------------------------------------------------------------------------");
+            sw_FileforHeader.WriteLine("Absender:                                         Auskunftsstelle:");
+            sw_FileforHeader.WriteLine(string.Empty);
+            sw_FileforHeader.WriteLine(VariablerSubString(Ad_SE.str_Name + "                                                  ", 0, 50));
+            sw_FileforHeader.WriteLine(VariablerSubString(Ad_SE.str_Name2 + "                                                  ", 0, 50));
+            sw_FileforHeader.WriteLine(VariablerSubString(Ad_SE.getStrassenzeile() + "                                                  ", 0, 50));
+            sw_FileforHeader.WriteLine(VariablerSubString(Ad_SE.getOrtszeile() + "                                                  ", 0, 50));
+            sw_FileforHeader.WriteLine(string.Empty);
+            // Bank lines are printed only when the FII data has at least four fields; fields 2 and
+            // 3 are taken as IBAN and BIC.
+            if (ls_Bank_SE != null && ls_Bank_SE.Count >= 4)
+            {
+                sw_FileforHeader.WriteLine(VariablerSubString("IBAN: " + ls_Bank_SE[2] + "                                                     ", 0, 50) + VariablerSubString("BICC: " + ls_Bank_SE[3] + "                                                     ", 0, 50));
+            }
+            if (ls_Bank_SEBK != null && ls_Bank_SEBK.Count >= 4)
+            {
+                sw_FileforHeader.WriteLine(VariablerSubString("IBAN: " + ls_Bank_SEBK[2] + "                                                     ", 0, 50) + VariablerSubString("BICC: " + ls_Bank_SEBK[3] + "                                                     ", 0, 50));
+            }
+            if (m_HrffAHO != null && !m_HrffAHO.Equals(string.Empty))
+            {
+                sw_FileforHeader.WriteLine("Gerichtsstand,Handelsregistereintrag: " + m_HrffAHO);
+            }
+            if (m_HrffALV != null && !m_HrffALV.Equals(string.Empty))
+            {
+                sw_FileforHeader.WriteLine("Sitz der Gesellschaft: " + m_HrffALV);
+            }
+            if (m_HrffXA != null && !m_HrffXA.Equals(string.Empty) && m_HrffAHL != null && !m_HrffAHL.Equals(string.Empty))
+            {
+                sw_FileforHeader.WriteLine(VariablerSubString("WEEE-Reg.Nr.: " + m_HrffXA + "                                                     ", 0, 50) + VariablerSubString("Gläubiger-ID: " + m_HrffAHL + "                                                  ", 0, 50));
+            }
+            else if (m_HrffXA != null && !m_HrffXA.Equals(string.Empty))
+            {
+                sw_FileforHeader.WriteLine("WEEE-Reg.Nr.: " + m_HrffXA);
+            }
+            else if (m_HrffAHL != null && !m_HrffAHL.Equals(string.Empty))
+            {
+                sw_FileforHeader.WriteLine("Gläubiger-ID: " + m_HrffAHL);
+            }
+            sw_FileforHeader.WriteLine(VariablerSubString("Steuernummer: " + m_HrffFC + "                                                     ", 0, 50) + VariablerSubString("Umsatzsteuer ID: " + m_HrffVA + "                                                     ", 0, 50));
+            sw_FileforHeader.WriteLine("Tel.: " + sTelefon + "   Fax.: " + sFax);
+            if (sInternet != null && !sInternet.Equals(string.Empty))
+            {
+                sw_FileforHeader.WriteLine("Internet: " + sInternet);
+            }
+            if (sMail != null && !sMail.Equals(string.Empty))
+            {
+                sw_FileforHeader.WriteLine("E-Mail: " + sMail);
+            }
+            sw_FileforHeader.WriteLine("--------------------------------------------------------------------------------------------------------------");
+            sw_FileforHeader.WriteLine("Empfänger                                         Vertragspartner:");
+            sw_FileforHeader.WriteLine(VariablerSubString(Ad_IV.str_Name + "                                                  ", 0, 50));
+            sw_FileforHeader.WriteLine(VariablerSubString(Ad_IV.str_Name2 + "                                                  ", 0, 50));
+            sw_FileforHeader.WriteLine(VariablerSubString(Ad_IV.getStrassenzeile() + "                                                  ", 0, 50));
+            sw_FileforHeader.WriteLine(VariablerSubString(Ad_IV.getOrtszeile() + "                                                  ", 0, 50));
+            sw_FileforHeader.WriteLine(string.Empty);
+            if (ls_Bank_IV != null && ls_Bank_IV.Count >= 4)
+            {
+                sw_FileforHeader.WriteLine(VariablerSubString("IBAN: " + ls_Bank_IV[2] + "                                                     ", 0, 50) + VariablerSubString("BICC: " + ls_Bank_IV[3] + "                                                     ", 0, 50));
+            }
+            if (ls_Bank_IVBK != null && ls_Bank_IVBK.Count >= 4)
+            {
+                sw_FileforHeader.WriteLine(VariablerSubString("IBAN: " + ls_Bank_IVBK[2] + "                                                     ", 0, 50) + VariablerSubString("BICC: " + ls_Bank_IVBK[3] + "                                                     ", 0, 50));
+            }
+            if (m_HrffAHM != null && !m_HrffAHM.Equals(string.Empty))
+            {
+                sw_FileforHeader.WriteLine("Mandatsreferenz-ID: " + m_HrffAHM);
+            }
+            sw_FileforHeader.WriteLine("--------------------------------------------------------------------------------------------------------------");
+            sw_FileforHeader.WriteLine("Soweit nicht anders ausgewiesen sind alle Beträge in " + m_waehrung + " ausgewiesen. Steuersatz " + deUmsatzsteuersatzH + " %");
+            sw_FileforHeader.WriteLine("Beträge in Klammern sind nicht rechnungsrelevant sondern sind nur zur Information aufgeführt.");
+            sw_FileforHeader.WriteLine("--------------------------------------------------------------------------------------------------------------");
+            if (istBelegOderAlles)
+            {
+                sw_FileforHeader.WriteLine("Art.             Menge     Beschreibung                                                            Summe  Ust.");
+            }
+        }
+
+        /// <summary>
+        /// Field 1 part 1 is the currency code used in all amounts and text files.
+        /// </summary>
+        private void H_CUX(List<string> sEdiZeile)
+        {
+            List<string> list = explode(cES, sEdiZeile[1], cRI);
+            m_waehrung = list[1];
+        }
+
+        /// <summary>
+        /// Only a header TAX with qualifier 9 and type VAT sets the rate. It sets both the header
+        /// rate and the line rate.
+        /// </summary>
+        private void H_TAX(List<string> sEdiZeile)
+        {
+            if (sEdiZeile[1].Equals("9") && sEdiZeile[2].Equals("VAT"))
+            {
+                List<string> list = explode(cES, sEdiZeile[5], blCRLFExplode: true, cRI);
+                deUmsatzsteuersatzH = StringToDecimal(list[3]);
+                // S_TAX reads the same fourth part with decimal.Parse, which depends on the
+                // current culture, while here StringToDecimal is used.
+                deUmsatzsteuersatzD = StringToDecimal(list[3]);
+            }
+        }
+
+        /// <summary>
+        /// Contact entries: part 0 is the value and part 1 the type (TE, FX, EM, AH).
+        /// </summary>
+        private void H_COM(List<string> sEdiZeile)
+        {
+            List<string> list = explode(cES, sEdiZeile[1], cRI);
+            switch (list[1])
+            {
+                case "TE":
+                    sTelefon = list[0];
+                    break;
+                case "FX":
+                    sFax = list[0];
+                    break;
+                case "EM":
+                    sMail = list[0];
+                    break;
+                case "AH":
+                    sInternet = list[0];
+                    break;
+            }
+        }
+
+        private void H_FII(List<string> sEdiZeile)
+        {
+            switch (sEdiZeile[1])
+            {
+                case "BI":
+                    ls_Bank_BI = sEdiZeile;
+                    break;
+                case "RH":
+                    ls_Bank_RH = sEdiZeile;
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Reads a name and address. The party code in field 1 decides which address slot it fills.
+        /// The database call gets empty column lists, so only the returned id is used.
+        /// </summary>
+        private void H_NAD(List<string> sEdiZeile)
+        {
+            List<string> fields = new List<string>();
+            List<object> values = new List<object>();
+            Adresse adresse = new Adresse();
+            List<string> list = new List<string>();
+            list.AddRange(sEdiZeile);
+            if (sEdiZeile.Count > 4)
+            {
+                adresse.str_Name = sEdiZeile[4];
+            }
+            if (sEdiZeile.Count > 5 && !sEdiZeile[5].Equals(string.Empty))
+            {
+                // "POSTFACH" has eight letters, so Substring(8) leaves only the box number.
+                if (sEdiZeile[5].ToUpper().StartsWith("POSTFACH"))
+                {
+                    adresse.str_Postfach = sEdiZeile[5].Substring(8);
+                }
+                else
+                {
+                    adresse.str_Strasse = sEdiZeile[5];
+                }
+            }
+            if (sEdiZeile.Count > 6 && !sEdiZeile[6].Equals(string.Empty))
+            {
+                adresse.str_Ort = sEdiZeile[6];
+            }
+            if (sEdiZeile.Count > 8 && !sEdiZeile[8].Equals(string.Empty))
+            {
+                adresse.str_Plz = sEdiZeile[8];
+            }
+            if (sEdiZeile.Count > 9 && !sEdiZeile[9].Equals(string.Empty))
+            {
+                adresse.str_Land = sEdiZeile[9];
+            }
+            switch (sEdiZeile[1])
+            {
+                case "SE":
+                    ls_Adress_SE = list;
+                    Ad_SE = adresse;
+                    lon_Adress_SE_ID = Comand.UpdateDataGetId("DATEN_ADRESSE", fields, values, "ID_ADRESE");
+                    break;
+                // II is stored in the sender slot, the same as SE.
+                case "II":
+                    ls_Adress_SE = list;
+                    Ad_SE = adresse;
+                    lon_Adress_SE_ID = Comand.UpdateDataGetId("DATEN_ADRESSE", fields, values, "ID_ADRESE");
+                    break;
+                case "BY":
+                    ls_Adress_BY = list;
+                    Ad_BY = adresse;
+                    lon_Adress_BY_ID = Comand.UpdateDataGetId("DATEN_ADRESSE", fields, values, "ID_ADRESE");
+                    break;
+                case "IV":
+                    ls_Adress_IV = list;
+                    Ad_IV = adresse;
+                    lon_Adress_IV_ID = Comand.UpdateDataGetId("DATEN_ADRESSE", fields, values, "ID_ADRESE");
+                    // The invoicee's customer number comes from NAD field 2.
+                    m_kundennr = sEdiZeile[2];
+                    break;
+                case "PK":
+                    ls_Adress_PK = list;
+                    Ad_PK = adresse;
+                    lon_Adress_PK_ID = Comand.UpdateDataGetId("DATEN_ADRESSE", fields, values, "ID_ADRESE");
+                    break;
+            }
+            // For ABBV files, and for ELSY files with an all-zero customer account, the customer
+            // number becomes the customer account.
+            if (bABBV || (bELSY && m_bkto.Equals("0000000000")))
+            {
+                m_bkto = m_kundennr;
+            }
+        }
+
+        /// <summary>
+        /// Header references: part 0 is the qualifier and part 1 the value. IT sets both customer
+        /// number and customer account; IV sets the invoice number.
+        /// </summary>
+        private void H_RFF(List<string> sEdiZeile)
+        {
+            List<string> list = explode(cES, sEdiZeile[1], cRI);
+            switch (list[0])
+            {
+                // ADE sets the customer account and the default telecom account "<account> B".
+                case "ADE":
+                    m_bkto = list[1];
+                    m_fkto = m_bkto + " B";
+                    break;
+                case "FC":
+                    m_HrffFC = list[1];
+                    break;
+                case "VA":
+                    m_HrffVA = list[1];
+                    break;
+                case "AHO":
+                    m_HrffAHO = list[1];
+                    break;
+                case "ALV":
+                    m_HrffALV = list[1];
+                    break;
+                case "XA":
+                    m_HrffXA = list[1];
+                    break;
+                case "AHL":
+                    m_HrffAHL = list[1];
+                    break;
+                case "ACF":
+                    m_HrffACF = list[1];
+                    break;
+                case "AHM":
+                    m_HrffAHM = list[1];
+                    break;
+                case "IT":
+                    m_kundennr = list[1];
+                    m_bkto = list[1];
+                    break;
+                case "IV":
+                    m_renu = list[1];
+                    rff_RENU = list[1];
+                    break;
+                case "CN":
+                    m_hauptrfn = list[1];
+                    break;
+                case "RB":
+                    m_HrffRB = list[1];
+                    break;
+                case "CR":
+                    m_HrffCR = list[1];
+                    break;
+                case "PT":
+                    m_HrffPT = list[1];
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Free text of type INV is wrapped at the last space before 110 characters and kept for
+        /// the footer of every text file.
+        /// </summary>
+        private void H_FTX(List<string> sEdiZeile)
+        {
+            switch (sEdiZeile[1])
+            {
+                case "INV":
+                    {
+                        List<string> list8 = explode(cES, sEdiZeile[3], cRI);
+                        foreach (string item in list8)
+                        {
+                            string text5 = item.Replace(cRI, string.Empty);
+                            while (text5.Length > 110)
+                            {
+                                string value3 = text5.Substring(0, 110);
+                                int num = value3.LastIndexOf(" ");
+                                sH_FTX += text5.Substring(0, num);
+                                sH_FTX += Environment.NewLine;
+                                text5 = text5.Substring(num + 1);
+                            }
+                            sH_FTX += text5;
+                            sH_FTX += Environment.NewLine;
+                        }
+                        sH_FTX += Environment.NewLine;
+                        break;
+                    }
+                case "ACB":
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// The payment code in part 2 is stored as it is and also turned into a readable text. Code
+        /// 1 has a text only in 95A.
+        /// </summary>
+        private void H_PAI(List<string> sEdiZeile)
+        {
+            List<string> list = explode(cES, sEdiZeile[1], blCRLFExplode: true, cRI);
+            m_zahlart = list[2];
+            switch (list[2])
+            {
+                case "1":
+                    if (sVersion.Equals("95A"))
+                    {
+                        sM_ZahlungsArt = "  direkte Zahlung";
+                    }
+                    break;
+                case "3":
+                    sM_ZahlungsArt = "  Zahlung per Lastschrift";
+                    break;
+                case "20":
+                    sM_ZahlungsArt = "  Zusendung eines Schecks";
+                    break;
+                case "30":
+                    sM_ZahlungsArt = "  Zahlung per Überweisung";
+                    break;
+                case "31":
+                    sM_ZahlungsArt = "  Zahlung per Lastschrift";
+                    break;
+                case "77":
+                    sM_ZahlungsArt = "  Zahlung per Kreditkarte";
+                    break;
+                case "97":
+                    sM_ZahlungsArt = "  Verrechnung mit der nächsten Rechnung";
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Reads a header date. Only format 102 (CCYYMMDD) is parsed; any other format gives 1
+        /// January 1900 and adds an error note.
+        /// </summary>
+        private void H_DTM(List<string> sEdiZeile)
+        {
+            List<string> list = explode(cES, sEdiZeile[1], cRI);
+            DateTime value;
+            if (list[2].Equals("102"))
+            {
+                int year = 2000;
+                try
+                {
+                    year = int.Parse(list[1].Substring(0, 4));
+                }
+                catch
+                {
+                    year = 1990;
+                }
+                int month = 1;
+                try
+                {
+                    month = int.Parse(list[1].Substring(4, 2));
+                }
+                catch
+                {
+                    month = 1;
+                }
+                int day = 1;
+                try
+                {
+                    day = int.Parse(list[1].Substring(6, 2));
+                }
+                catch
+                {
+                    day = 1;
+                }
+                value = new DateTime(year, month, day);
+            }
+            else
+            {
+                value = new DateTime(1900, 1, 1);
+                sError += "Unbekanntes DatumFormat.";
+            }
+            switch (list[0])
+            {
+                case "3":
+                    m_datum = value;
+                    sM_Datum = "Rechnungsdatum:          " + value.ToShortDateString();
+                    // The bRzD_VST setting decides whether the invoice date or the period start
+                    // sets the billing year and month. A period end sets them only when neither
+                    // did.
+                    if ((bool)GL_Config.getVCWert(enum_GLConfig.bRzD_VST, 0L))
+                    {
+                        sm_RechJahr = list[1].Substring(0, 4);
+                        sm_RechMonat = list[1].Substring(4, 2);
+                    }
+                    break;
+                case "167":
+                case "51":
+                    m_vondate = value;
+                    if (!(bool)GL_Config.getVCWert(enum_GLConfig.bRzD_VST, 0L))
+                    {
+                        sm_RechJahr = list[1].Substring(0, 4);
+                        sm_RechMonat = list[1].Substring(4, 2);
+                    }
+                    sM_VonDate = "Abrechnungszeitraum vom: " + value.ToShortDateString();
+                    break;
+                case "168":
+                case "52":
+                    m_bisdate = value;
+                    sM_BisDate = "                    bis: " + value.ToShortDateString();
+                    if (sm_RechJahr == null)
+                    {
+                        sm_RechJahr = list[1].Substring(0, 4);
+                        sm_RechMonat = list[1].Substring(4, 2);
+                    }
+                    break;
+                case "194":
+                    m_datum = value;
+                    bm_erstre = true;
+                    sM_Datum = "Rechnungsdatum:          " + value.ToShortDateString() + "      Erstrechnung!";
+                    break;
+                case "206":
+                    m_datum = value;
+                    bm_schlussre = true;
+                    sM_Datum = "Rechnungsdatum:          " + value.ToShortDateString();
+                    break;
+                case "13":
+                    m_zdatum = value;
+                    sM_zDatum = value.ToShortDateString() + " " + sM_zDatum;
+                    break;
+                case "263":
+                    m_vondate = value;
+                    if (!(bool)GL_Config.getVCWert(enum_GLConfig.bRzD_VST, 0L))
+                    {
+                        sm_RechJahr = list[1].Substring(0, 4);
+                        sm_RechMonat = list[1].Substring(4, 2);
+                    }
+                    // Qualifier 263 prints only the first six characters, year and month, as the
+                    // period.
+                    sM_VonDate = "Abrechnungszeitraum:     " + list[1].Substring(0, 6);
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Reads the document type and number. Type 190 marks an account document; every other type
+        /// clears the account and cost-centre fields of the last invoice.
+        /// </summary>
+        private void H_BGM(List<string> sEdiZeile)
+        {
+            sM_renu = "Rechnung Nummer:         ";
+            m_renu = sEdiZeile[2];
+            sM_renu += m_renu;
+            if (sEdiZeile[1].Equals("190"))
+            {
+                bBeleg = true;
+            }
+            else
+            {
+                bBeleg = false;
+                m_fkto = string.Empty;
+                m_kundennr = string.Empty;
+                m_bkto = string.Empty;
+                m_feld2 = string.Empty;
+                m_feld3 = string.Empty;
+                m_feld4 = string.Empty;
+            }
+            switch (sEdiZeile[1])
+            {
+                case "190":
+                case "380":
+                    m_rfn = h_rfn;
+                    m_fkto = sEdiZeile[2];
+                    e_rufnummer = sEdiZeile[2];
+                    // A number like "030/123456" becomes a 12-character account: the area code
+                    // padded with zeros to 12 minus the length of the number, then the number.
+                    // That gives "030000123456" if VariablerSubString takes a start and a length.
+                    if (sEdiZeile[2].IndexOf("/") > 0)
+                    {
+                        e_vorwahl = sEdiZeile[2].Substring(0, sEdiZeile[2].IndexOf("/"));
+                        e_nummer = sEdiZeile[2].Substring(sEdiZeile[2].IndexOf("/") + 1);
+                        m_fkto = VariablerSubString(e_vorwahl + "00000", 0, 12 - e_nummer.Length) + e_nummer;
+                    }
+                    break;
+                case "381":
+                    m_rfn = h_rfn;
+                    if (h_rfn.Equals("EMM"))
+                    {
+                        m_bkto = m_renu;
+                    }
+                    sM_renu += "      <<SOFORTGUTSCHRIFT>>";
+                    bsofortgut = true;
+                    // A credit note turns the sign to -1. MOA amounts are multiplied by it until
+                    // leereSpeicher sets it back to 1.
+                    vorzeichen = -1;
+                    break;
+                case "326":
+                    sM_renu += "      <<Sammelrechnung, Infobeleg>>";
+                    break;
+                case "383":
+                    sM_renu += "      <<Sammelrechnungsübersicht>>";
+                    break;
+                case "385":
+                    sM_renu += "      <<Sammelrechnung>>";
+                    break;
+                case "84":
+                    sM_renu += "      <<Separate Pre-Notification>>";
+                    break;
+                // Type 130 files are single-call listings, not invoices. They are given the EST
+                // extension, removed from the file list, and processing stops.
+                case "130":
+                    oLogDatei.Log("Datei ist eine EinzelVerindungsDatei(EVN) Sie wurde nach:" + sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(".")) + ".ESTUmbenannt.");
+                    sDatei_Fertig_XYZFehler = sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(".")) + ".EST";
+                    DeleteCurrentFileFromTheFileList();
+                    bStoppen = true;
+                    break;
+                default:
+                    sM_renu += "      ";
+                    break;
+            }
+            // Outside 99B the invoice number is also used as the customer account.
+            if (!sVersion.Equals("99B"))
+            {
+                m_bkto = m_renu;
+            }
+            if (sEdiZeile.Count > 3)
+            {
+                // Field 3 is the message function. 7 is a duplicate and is read only when
+                // duplicates are allowed; any other code except 9 only adds a note to the error
+                // text.
+                switch (sEdiZeile[3])
+                {
+                    case "9":
+                        break;
+                    case "7":
+                        if ((bool)GL_Config.getVCWert(enum_GLConfig.bDuplikat_VST_Einlesen, 0L))
+                        {
+                            oLogDatei.Log("Duplikat wird Eingelesen.");
+                            Console.WriteLine("Duplikat wird Eingelesen.");
+                        }
+                        else
+                        {
+                            oLogDatei.Log("Duplikat");
+                            Console.WriteLine("Duplikat");
+                            bStoppen = true;
+                        }
+                        sM_renu += "      <<RECHNUNGSDUBLIKAT>>";
+                        break;
+                    default:
+                        sError = sError + "  Ursache:  Unerwarteter MessageFunctionCode" + Environment.NewLine;
+                        sError = sError + "  Vorgehen: Bitte setzen Sie sich mit der Firma Brivevik in Verbindung und senden Sie uns die genannte EDIFACT Datei zu." + Environment.NewLine;
+                        break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Checks the message header. Only INVOIC D 99B is accepted; anything else stops the run.
+        /// The version is kept in both cases, because the handlers branch on it.
+        /// </summary>
+        private void H_UNH(List<string> sEdiZeile)
+        {
+            string text = sEdiZeile[1].Substring(0, 4);
+            switch (text)
+            {
+                default:
+                    sError = sError + " Fehler! Unbekannte Kennung " + text + " im UNH-Segment (Message Header)." + Environment.NewLine;
+                    break;
+                case "VELI":
+                    break;
+            }
+            List<string> list = explode(cES, sEdiZeile[2], blCRLFExplode: true, cRI);
+            if (!list[0].Equals("INVOIC"))
+            {
+                bStoppen = true;
+                sError = sError + " Fehler! Unbekanntes Invoic " + sEdiZeile[2] + " im UNH-Segment (Message Header)." + Environment.NewLine;
+            }
+            if (!list[1].Equals("D"))
+            {
+                bStoppen = true;
+                sError = sError + " Fehler! Unbekanntes Invoic " + sEdiZeile[2] + " im UNH-Segment (Message Header)." + Environment.NewLine;
+            }
+            if (list[2].Equals("99B"))
+            {
+                sVersion = list[2];
+            }
+            else
+            {
+                bStoppen = true;
+                sError = sError + " Fehler! Unbekanntes Invoic " + sEdiZeile[2] + " im UNH-Segment (Message Header)." + Environment.NewLine;
+                sVersion = list[2];
+            }
+            if (sEdiZeile.Count >= 4)
+            {
+                if (!sEdiZeile[4].Equals(string.Empty))
+                {
+                    List<string> list4 = explode(cES, sEdiZeile[4], blCRLFExplode: true, cRI);
+                    SequenceOfTransfers = list4[0];
+                    if (list4.Count >= 2)
+                    {
+                        FirstAndLastTransfer = list4[1];
+                    }
+                }
+                // The transfer sequence number is stored against the file together with the
+                // first/last marker.
+                if (SequenceOfTransfers != null)
+                {
+                    UpdateCurrentFileFromTheFileList(long.Parse(SequenceOfTransfers), FirstAndLastTransfer);
+                }
+                oLogDatei.Log("Status bei Transfer: " + FirstAndLastTransfer + "|" + SequenceOfTransfers, enum_State_LOG.Detail);
+            }
+            // Builds the heading of all text files. A file name of 60 characters or more goes on
+            // its own line.
+            if (sVersion.Equals("99B"))
+            {
+                sUNH = "TELIS                                                                                               " + DateTime.Now.ToShortDateString() + Environment.NewLine;
+                if (sDatei_Orginal.Length < 60)
+                {
+                    sUNH = sUNH + text + " Detailrechnung Format " + sEdiZeile[2] + " in Datei " + sDatei_Orginal + Environment.NewLine;
+                }
+                else
+                {
+                    sUNH = sUNH + text + " Detailrechnung Format " + sEdiZeile[2] + " in Datei " + Environment.NewLine;
+                    sUNH = sUNH + sDatei_Orginal + Environment.NewLine;
+                }
+                sUNH = sUNH + "--------------------------------------------------------------------------------------------------------------" + Environment.NewLine;
+            }
+        }
+
+        private void H_UNB(List<string> sEdiZeile)
+        {
+            // Only the UNOB:2 and UNOC:4 character sets are accepted. Every message is then tagged
+            // with the provider code "VST".
+            if (sEdiZeile[1] != "UNOB:2" && sEdiZeile[1] != "UNOC:4")
+            {
+                doError("Falscher SYNTAX IDENTIFIER");
+            }
+            h_rfn = "VST";
+        }
+
+        /// <summary>
+        /// A file is complete when every UNH has a matching UNZ count.
+        /// </summary>
+        public bool isVollstaendig()
+        {
+            if (iUNH == iUNZ)
+            {
+                return true;
+            }
+            return false;
+        }
+    }
+}
