@@ -48,7 +48,7 @@ namespace Brivevik.TELIS.GL
         {
             return Comand;
         }
-        public object getVCWert(enum_GLConfig _ENUM_Eintrag, long _lon_Mandant)
+        public object getVCWert(enum_GLConfig _ENUM_Eintrag, long _lon_Mandant = 0)
         {
             object obj_Wert;
             object obj_New_Wert;

@@ -8,7 +8,6 @@ using Brivevik.TELIS.DB;
 using Brivevik.TELIS.DB.DP.pFB;
 using Brivevik.TELIS.DB.DP;
 using System.Linq;
-using Brivevik.TELIS.DB.DP.pMS;
 using System.Data.Common;
 using TEL_Konverter.DB;
 

@@ -401,7 +401,7 @@ namespace Brivevik.TELIS.Konverter
         }
         public override DialogResult KonfiguriereKonverter(string _strTitel)
         {
-            Dialogs.Konverter_ARC_Dialog f = new TELIS.Dialogs.Konverter_ARC_Dialog(strPfad_ELFE, strPfad_EDIS, strPfad_LOGS, str_Modul, GL_Config);
+            Dialogs.Konverter_ARC_Dialog f = new Dialogs.Konverter_ARC_Dialog(strPfad_ELFE, strPfad_EDIS, strPfad_LOGS, str_Modul, GL_Config);
             f.setTitelText(_strTitel);
             f.Refresh();
             return f.ShowDialog();

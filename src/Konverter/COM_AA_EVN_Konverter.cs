@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Forms;
 using System.IO;
 
-using TEL_Konverter.Kernel;
 using TEL_Konverter.DB;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Data.Common;
@@ -84,7 +83,7 @@ namespace Brivevik.TELIS.Konverter
 
         public COM_AA_EVN_Konverter(string strPfad_ELFE, string strPfad_EDIS, string strPfad_LOGS, DbConnection Con,
                                                                                     bool bo_Nutze_MS_DB)  
-            : base(Con, "AAL", bo_Nutze_MS_DB, new DB.KonvertierungsWeg())
+            : base(Con, "AAL", bo_Nutze_MS_DB, new TEL_Konverter.DB.KonvertierungsWeg())
         {
             this.bo_Nutze_MS_DB = bo_Nutze_MS_DB;
             this.Initaliesiere(strPfad_ELFE, strPfad_EDIS, strPfad_LOGS, Con);
@@ -92,7 +91,7 @@ namespace Brivevik.TELIS.Konverter
 
         public COM_AA_EVN_Konverter(string _sDatei, string strPfad_EDIS, string strPfad_LOGS, DbConnection Con, bool bSichtbar,
                                                                                               bool bo_Nutze_MS_DB)
-            : base(Con, "AAL", bo_Nutze_MS_DB, new DB.KonvertierungsWeg())
+            : base(Con, "AAL", bo_Nutze_MS_DB, new TEL_Konverter.DB.KonvertierungsWeg())
         {
             this.bo_Nutze_MS_DB = bo_Nutze_MS_DB;
 

@@ -37,6 +37,8 @@ namespace Brivevik.TELIS.Konverter
 
         protected string    sKennung;
         protected string    sUebertragung;
+        protected string    c;  // Teilnummer der Übertragung (UNH, Element 4)
+        protected string    d;  // Kennzeichen der Übertragung (C/F)
 
         protected List<string> ls_Adress_SE;
         protected Adresse Ad_SE;

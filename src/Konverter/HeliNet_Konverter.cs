@@ -1,8 +1,6 @@
-using CommonClasses;
 using Brivevik.TELIS.DB.DP.pFB;
 using Brivevik.TELIS.Dialogs;
 using Brivevik.TELIS.GL;
-using Brivevik.TELIS.GL_Config.Connection;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;

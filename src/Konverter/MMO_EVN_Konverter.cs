@@ -1,7 +1,6 @@
 using FirebirdSql.Data.FirebirdClient;
 using ICSharpCode.SharpZipLib.Zip;
 using Brivevik.TELIS.DB.DP.pFB;
-using Brivevik.TELIS.DB.Funktionen;
 using Brivevik.TELIS.GL;
 using System;
 using System.Collections.Generic;

@@ -451,7 +451,7 @@ namespace Brivevik.TELIS.Konverter
 
             if (bool_CountRecordsAfertECO)
             {
-                oLogDatei.Log("Grenze für die Eco " + GL.GLCode.KON_MMO.getAnzahl().ToString() + " Version überschritten. (B:" + lon_TooManyRecordsInBeleg.ToString() + "|R:" + lon_TooManyRecordsInRechnung.ToString() + "|EP:" + lon_TooManyRecordsInEinzelposition.ToString() + ")");
+                oLogDatei.Log("Grenze für die Eco " + GLCode.KON_MMO.getAnzahl().ToString() + " Version überschritten. (B:" + lon_TooManyRecordsInBeleg.ToString() + "|R:" + lon_TooManyRecordsInRechnung.ToString() + "|EP:" + lon_TooManyRecordsInEinzelposition.ToString() + ")");
             }
             base.KonvertierenErfolgreichFertig();
             oLogDatei.Log("Fertig mit Aufbereitung der " + sDatei_Orginal + " für ELMI-Vodafone Mobil ");
@@ -460,7 +460,7 @@ namespace Brivevik.TELIS.Konverter
         protected override bool WennECODann(string _sRechJahr, string _sRechMonat)
         {
             bool bIstGrenzeErreicht = false;
-            if (GL.GLCode.KON_MMO.getAnzahl() > this.intNumberDataInMonth(_sRechJahr, _sRechMonat, Comand))
+            if (GLCode.KON_MMO.getAnzahl() > this.intNumberDataInMonth(_sRechJahr, _sRechMonat, Comand))
             {
                 bIstGrenzeErreicht = true;
             }

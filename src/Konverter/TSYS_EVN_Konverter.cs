@@ -7,7 +7,6 @@ using Brivevik.TELIS.DB;
 using Brivevik.TELIS.GL;
 using Brivevik.TELIS.Dialogs;
 using Brivevik.TELIS.DB.DP.pFB;
-using Brivevik.TELIS.DB.BR;
 using FirebirdSql.Data.FirebirdClient;
 namespace Brivevik.TELIS.Konverter
 {

@@ -1,5 +1,4 @@
 using Brivevik.TELIS.DB;
-using Brivevik.TELIS.DB.DP.pMS;
 using Brivevik.TELIS.GL;
 using System;
 using System.Collections.Generic;

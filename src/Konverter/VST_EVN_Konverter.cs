@@ -14,8 +14,6 @@ namespace Brivevik.TELIS.Konverter
     using Brivevik.TELIS.GL;
     using Brivevik.TELIS.DB.DP.pFB;
     using FirebirdSql.Data.FirebirdClient;
-    using Brivevik.TELIS.Leistung;
-    using TEL_Konverter.Konverter;
 
     /// <summary>
     /// Converter for itemised-call invoice files. EDIZeile receives the file one segment at a time

@@ -942,7 +942,7 @@ namespace Brivevik.TELIS.Konverter
         {
             if (sEdiZeile[1].Equals("3"))
             {
-                List<string> list = explode(cES, sEdiZeile[5], blCRLFExplode: true, cRI);
+                List<string> list = explode(cES, sEdiZeile[5], bAllFelder: true, cRI);
                 if (sEdiZeile[2].Equals("VAT"))
                 {
                     deUmsatzsteuersatzH = decimal.Parse(list[3]);
@@ -2091,7 +2091,7 @@ namespace Brivevik.TELIS.Konverter
         /// </summary>
         private void D_FTX(List<string> sEdiZeile)
         {
-            List<string> list = explode(cES, sEdiZeile[3], blCRLFExplode: true, cRI);
+            List<string> list = explode(cES, sEdiZeile[3], bAllFelder: true, cRI);
             foreach (string item in list)
             {
                 ls_ZusatzText.Add(item);
@@ -2261,7 +2261,7 @@ namespace Brivevik.TELIS.Konverter
         /// </summary>
         private void D_IMD(List<string> sEdiZeile)
         {
-            List<string> list = explode(cES, sEdiZeile[3], blCRLFExplode: true, cRI);
+            List<string> list = explode(cES, sEdiZeile[3], bAllFelder: true, cRI);
             if (list[1].Equals("161") & list[2].Equals("91"))
             {
                 try
@@ -3161,7 +3161,7 @@ namespace Brivevik.TELIS.Konverter
         {
             if (sEdiZeile[1].Equals("9") && sEdiZeile[2].Equals("VAT"))
             {
-                List<string> list = explode(cES, sEdiZeile[5], blCRLFExplode: true, cRI);
+                List<string> list = explode(cES, sEdiZeile[5], bAllFelder: true, cRI);
                 deUmsatzsteuersatzH = StringToDecimal(list[3]);
                 // S_TAX reads the same fourth part with decimal.Parse, which depends on the
                 // current culture, while here StringToDecimal is used.
@@ -3383,7 +3383,7 @@ namespace Brivevik.TELIS.Konverter
         /// </summary>
         private void H_PAI(List<string> sEdiZeile)
         {
-            List<string> list = explode(cES, sEdiZeile[1], blCRLFExplode: true, cRI);
+            List<string> list = explode(cES, sEdiZeile[1], bAllFelder: true, cRI);
             m_zahlart = list[2];
             switch (list[2])
             {
@@ -3647,7 +3647,7 @@ namespace Brivevik.TELIS.Konverter
                 case "VELI":
                     break;
             }
-            List<string> list = explode(cES, sEdiZeile[2], blCRLFExplode: true, cRI);
+            List<string> list = explode(cES, sEdiZeile[2], bAllFelder: true, cRI);
             if (!list[0].Equals("INVOIC"))
             {
                 bStoppen = true;
@@ -3672,7 +3672,7 @@ namespace Brivevik.TELIS.Konverter
             {
                 if (!sEdiZeile[4].Equals(string.Empty))
                 {
-                    List<string> list4 = explode(cES, sEdiZeile[4], blCRLFExplode: true, cRI);
+                    List<string> list4 = explode(cES, sEdiZeile[4], bAllFelder: true, cRI);
                     SequenceOfTransfers = list4[0];
                     if (list4.Count >= 2)
                     {

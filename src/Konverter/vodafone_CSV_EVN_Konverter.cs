@@ -9,11 +9,8 @@ using System.Data;
 using FirebirdSql.Data;
 using FirebirdSql.Data.FirebirdClient;
 using Brivevik.TELIS.GL;
-using Brivevik.TELIS.KGL;
 using Brivevik.TELIS.DB;
 using Brivevik.TELIS.DB.DP.pFB;
-using Brivevik.TELIS.DB.VDB;
-using Brivevik.TELIS.DB.DSDK;
 using Brivevik.TELIS.DB.DP;
 using System.Data.Common;
 
@@ -204,7 +201,7 @@ namespace Brivevik.TELIS.Konverter
             {
                 Console.WriteLine(ex);
             }
-            oDB_LOG = new Brivevik.TELIS.GL.DB_LOG_BASIS(Comand, this.bo_Nutze_MS_DB);
+            oDB_LOG = new Brivevik.TELIS.Konverter.DB_LOG_BASIS(Comand, this.bo_Nutze_MS_DB);
         }
         #endregion
         /// <summary>

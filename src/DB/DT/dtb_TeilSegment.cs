@@ -1,5 +1,4 @@
 using Brivevik.TELIS.DB;
-using Brivevik.TELIS.DB.AE;
 using Brivevik.TELIS.DB.DC;
 using System;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Diagnostics;
-using Brivevik.TELIS.Dialogs.Basis_Dialog;
+using static Brivevik.TELIS.Dialogs.Basis_Dialog;
 
 namespace Brivevik.TELIS.Konverter.Settings
 {

@@ -847,7 +847,7 @@ namespace Brivevik.TELIS.DB.DP.pFB
             return 0;
         }
 
-        public long InsertDataGetNewId(string strTabelle, List<string> strTempSpalten, List<object> objTempType, List<object> objTempWerte, string strPKSpalte, string[] str_KeySpalten)
+        public long InsertDataGetNewId(string strTabelle, List<string> strTempSpalten, List<object> objTempType, List<object> objTempWerte, string strPKSpalte, string[] str_KeySpalten = null)
         {
             return InsertDataGetNewId(strTabelle, strTempSpalten.ToArray(), objTempType.ToArray(), objTempWerte.ToArray(), strPKSpalte, str_KeySpalten);
         }
@@ -951,9 +951,9 @@ namespace Brivevik.TELIS.DB.DP.pFB
                 }
             }
         }
-        public bool InsertData(string strTabelle, List<string> strTempSpalten, List<object> objTempType, List<object> objTempWerte, List<string> strTempKeySpalten)
+        public bool InsertData(string strTabelle, List<string> strTempSpalten, List<object> objTempType, List<object> objTempWerte, List<string> strTempKeySpalten = null)
         {
-            return InsertData(strTabelle, strTempSpalten.ToArray(), objTempType.ToArray(), objTempWerte.ToArray(), strTempKeySpalten.ToArray());
+            return InsertData(strTabelle, strTempSpalten.ToArray(), objTempType.ToArray(), objTempWerte.ToArray(), strTempKeySpalten?.ToArray());
         }
 
         public bool UpdateData(string strTabelle, string[] strTempSpalten, object[] objTempType, object[] objTempWerte, string strRefSpalte, object objRefWert)
