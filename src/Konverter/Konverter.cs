@@ -542,7 +542,7 @@ namespace Brivevik.TELIS.Konverter
         /// <summary>
         /// Counts billing records of one year and month for the module's RFN prefix, excluding rows
         /// whose fkto equals the account name. "DTK…" modules match every RFN that starts with '0'.
-        /// The cast to int assumes the provider returns an Int32 count.
+        /// The count is converted to int, whichever integer type the provider returns.
         /// </summary>
         protected int intNumberDataInMonth(string _strJahr, string _strMonat, cmd_BASIS _Comand)
         {
@@ -578,7 +578,7 @@ namespace Brivevik.TELIS.Konverter
                     break;
 
                 case 1:
-                    int_Anzahl = (int)(dt.Rows[0][0]);
+                    int_Anzahl = Convert.ToInt32(dt.Rows[0][0]);
                     break;
 
                 default:
