@@ -30,7 +30,7 @@ namespace Brivevik.TELIS.GL
     {
         public DateTime getZeitraum()
         {
-            return new DateTime(2000, 1, 1);
+            return DateTime.MinValue;
         }
 
         public int getAnzahl()
