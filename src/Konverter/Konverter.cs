@@ -67,7 +67,7 @@ namespace Brivevik.TELIS.Konverter
 
         /// <summary>
         /// Null means the file could not be registered or was found as a duplicate. In that case
-        /// Start opens no reader, and the later steps fall back to the ANSI path.
+        /// Start opens no reader; a duplicate is not read again (isDuplikat).
         /// </summary>
         protected Int64? lon_IDausEDI_DATEI = null;
 
@@ -953,7 +953,13 @@ namespace Brivevik.TELIS.Konverter
                 bDatei = true;
             }
 
-            if (bDatei)
+            // As in doCSVDatei, a duplicate is not read again: it stops and ends under the
+            // duplicate name.
+            if (isDuplikat)
+            {
+                bStoppen = true;
+            }
+            else if (bDatei)
             {
                 Status.doDateien();
 
