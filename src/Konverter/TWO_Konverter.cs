@@ -3529,6 +3529,8 @@ namespace Brivevik.TELIS.Konverter
         private void H_UNH(List<string> sEdiZeile)
         {
             string ad = sEdiZeile[1];
+            // Each message is its own invoice: its items must not attach to the previous one.
+            lon_ID_Rech = 0;
 
             if (sEdiZeile[2].Substring(0, 12).Equals("INVOIC:D:99B"))
             {
