@@ -5,7 +5,9 @@ set -uo pipefail
 cd "$(dirname "$0")/.."
 dotnet build -nologo -v q tests/TEL_Konverter.Tests/TEL_Konverter.Tests.csproj || { echo "0 passed, 1 failed"; exit 1; }
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
-export MONO_IOMAP=all LANG=de_DE.UTF-8
+# Deutsches Gebietsschema mit Windows-1252 als Encoding.Default, wie das Programm es auf Windows hat.
+locale -a 2>/dev/null | grep -qx de_DE || localedef -i de_DE -f ISO-8859-1 de_DE
+export MONO_IOMAP=all LANG=de_DE
 log=$(mktemp)
 xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" tests/TEL_Konverter.Tests/bin/Debug/net48/TEL_Konverter.Tests.dll -parallel none -noappdomain "$@" | tee "$log"
 rc=${PIPESTATUS[0]}

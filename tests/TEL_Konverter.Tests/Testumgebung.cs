@@ -123,7 +123,7 @@ namespace TEL_Konverter.Tests
         public string LogText()
         {
             string s = "";
-            foreach (string f in Directory.GetFiles(LOG)) s += File.ReadAllText(f, System.Text.Encoding.Default);
+            foreach (string f in Directory.GetFiles(LOG)) s += File.ReadAllText(f, System.Text.Encoding.UTF8);
             return s;
         }
 
