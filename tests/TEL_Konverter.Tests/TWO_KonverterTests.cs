@@ -62,7 +62,6 @@ namespace TEL_Konverter.Tests
                 // Ein Beleg (LIN-Ebene 3) überschreitet die ECO-Grenze der Lizenz (Stand-in: 0).
                 u.Datei("E" + kto + ".TWO", Rechnungen("E" + kto).Replace("LIN+2++2:SRV++2", "LIN+3++2:SRV++3"));
                 u.Verarbeite("TWO");
-                System.Console.WriteLine(string.Join(",", Directory.GetFiles(u.ELFE)) + u.LogText() + string.Join("|", u.Meldungen));
                 Assert.True(File.Exists(Path.Combine(u.ELFE, "E" + kto + ".KWOECO")));
                 Assert.Contains("Grenze für die Eco 0 Version überschritten", u.LogText());
             }
