@@ -963,8 +963,8 @@ namespace Brivevik.TELIS.Konverter
             {
                 Status.doDateien();
 
-                //einmal anschauen, ob überhaupt EDIFACT ist
-                if (setSonderzeichen(sDateiinhalt.Substring(0, 9)))
+                //einmal anschauen, ob überhaupt EDIFACT ist (eine leere oder zu kurze Datei ist keine)
+                if (setSonderzeichen(sDateiinhalt.PadRight(9).Substring(0, 9)))
                 {
                     oDB_LOG.SET_STATE("Aufteilen der Datei", lon_IDausEDI_DATEI);
                     // Segments are split on the terminator, and a terminator escaped by the
