@@ -905,9 +905,7 @@ namespace Brivevik.TELIS.Konverter
             if (sEdiZeile[1].Equals("3"))//USt fremd
             {
                 List<string> sv = explode(cES, sEdiZeile[3], true, cRI); //#3 MWST Satz drittanbieter
-                // sEDIDatei[2] is a single character, so comparing it with the text "VTP" is
-                // always false and the third-party rate is never set here.
-                if (sEDIDatei[2].Equals("VTP"))//MOBIL,IP
+                if (sEdiZeile[2].Equals("VTP"))//MOBIL,IP
                 {
                     deUmsatzsteuerDritte = decimal.Parse(sv[3]);
                 }
