@@ -2764,21 +2764,21 @@ namespace Brivevik.TELIS.Konverter
             List<string> list12 = new List<string>();
             // Cost centre, field 2 and field 5 are written to master data only when the matching
             // setting is on. setWerttoDB returns the id of the stored name.
-            if ((bool)GL_Config.getVCWert(enum_GLConfig.bSchreibeStammfeldKST_DTM, 0L))
+            if ((bool)GL_Config.getVCWert(enum_GLConfig.bSchreibeStammfeldKST_VST, 0L))
             {
                 flag = true;
                 list9.Add("KST_ID");
                 list10.Add(Stammdaten.setWerttoDB("STAM_KST", "VC_NAME", m_KST));
                 list11.Add(0L);
             }
-            if ((bool)GL_Config.getVCWert(enum_GLConfig.bSchreibeStammfeld2_DTM, 0L))
+            if ((bool)GL_Config.getVCWert(enum_GLConfig.bSchreibeStammfeld2_VST, 0L))
             {
                 flag = true;
                 list9.Add("STAM_FELD2_ID");
                 list10.Add(Stammdaten.setWerttoDB("STAM_FELD2", "VC_NAME", m_feld2));
                 list11.Add(0L);
             }
-            if ((bool)GL_Config.getVCWert(enum_GLConfig.bSchreibeStammfeld5_DTM, 0L))
+            if ((bool)GL_Config.getVCWert(enum_GLConfig.bSchreibeStammfeld5_VST, 0L))
             {
                 flag = true;
                 list9.Add("STAM_FELD5_ID");
@@ -3638,6 +3638,8 @@ namespace Brivevik.TELIS.Konverter
         /// </summary>
         private void H_UNH(List<string> sEdiZeile)
         {
+            // Each message is its own invoice: its items must not attach to the previous one.
+            lon_ID_Rech = 0;
             string text = sEdiZeile[1].Substring(0, 4);
             switch (text)
             {
@@ -3668,7 +3670,7 @@ namespace Brivevik.TELIS.Konverter
                 sError = sError + " Fehler! Unbekanntes Invoic " + sEdiZeile[2] + " im UNH-Segment (Message Header)." + Environment.NewLine;
                 sVersion = list[2];
             }
-            if (sEdiZeile.Count >= 4)
+            if (sEdiZeile.Count > 4)
             {
                 if (!sEdiZeile[4].Equals(string.Empty))
                 {
