@@ -953,12 +953,18 @@ namespace Brivevik.TELIS.Konverter
                 bDatei = true;
             }
 
+            // Ein Duplikat wird wie in doCSVDatei nicht eingelesen (Endung DbV), außer isDuplikatEinlesen erlaubt es.
+            if (isDuplikat && !isDuplikatEinlesen())
+            {
+                bDatei = false;
+            }
+
             if (bDatei)
             {
                 Status.doDateien();
 
                 //einmal anschauen, ob überhaupt EDIFACT ist
-                if (setSonderzeichen(sDateiinhalt.Substring(0, 9)))
+                if (setSonderzeichen(sDateiinhalt.PadRight(9).Substring(0, 9)))
                 {
                     oDB_LOG.SET_STATE("Aufteilen der Datei", lon_IDausEDI_DATEI);
                     // Segments are split on the terminator, and a terminator escaped by the
