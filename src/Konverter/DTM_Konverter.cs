@@ -5191,14 +5191,12 @@ namespace Brivevik.TELIS.Konverter
                 this.sVersion = string.Empty;
             }
 
-            // Count >= 3 does not guarantee index 3. The same applies to indexes 4 and 5 below,
-            // which can throw on short UNH segments.
-            if (!(sEdiZeile.Count < 3))
+            if (!(sEdiZeile.Count < 4))
             {
                 this.unh_RENU = sEdiZeile[3];
             }
 
-            if (!(sEdiZeile.Count < 4))
+            if (!(sEdiZeile.Count < 5))
             {
                 if (!sEdiZeile[4].Equals(string.Empty))
                 {
@@ -5230,7 +5228,7 @@ namespace Brivevik.TELIS.Konverter
                 oLogDatei.Log(@"Status bei Transfer: " + d + @"|" + c, enum_State_LOG.Detail); 
             }
 
-            if (!(sEdiZeile.Count < 5))
+            if (!(sEdiZeile.Count < 6))
             {
                 List<string> les = explode(cES, sEdiZeile[5], true, cRI);
                 switch (les[0])
