@@ -67,7 +67,7 @@ namespace Brivevik.TELIS.Konverter
 
         /// <summary>
         /// Null means the file could not be registered or was found as a duplicate. In that case
-        /// Start opens no reader; a duplicate is not read again (isDuplikat).
+        /// Start opens no reader; a duplicate is not read again (isDuplikat) and ends as DbV.
         /// </summary>
         protected Int64? lon_IDausEDI_DATEI = null;
 
@@ -953,13 +953,13 @@ namespace Brivevik.TELIS.Konverter
                 bDatei = true;
             }
 
-            // As in doCSVDatei, a duplicate is not read again: it stops and ends under the
-            // duplicate name.
-            if (isDuplikat)
+            // Ein Duplikat wird wie in doCSVDatei nicht eingelesen (Endung DbV), außer isDuplikatEinlesen erlaubt es.
+            if (isDuplikat && !isDuplikatEinlesen())
             {
-                bStoppen = true;
+                bDatei = false;
             }
-            else if (bDatei)
+
+            if (bDatei)
             {
                 Status.doDateien();
 

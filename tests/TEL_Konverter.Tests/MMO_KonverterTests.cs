@@ -119,7 +119,7 @@ namespace TEL_Konverter.Tests
                 u.Datei(str_Name, str_Inhalt);
                 u.Verarbeite("MMO");
                 Assert.Empty(u.Meldungen);
-                Assert.Equal(new[] { "D" + t + ".D_KMO" }, Dateien(u));
+                Assert.Equal(new[] { "D" + t + ".KMODbV" }, Dateien(u));
                 string log = u.LogText();
                 Assert.Contains("Datei bereits Vorhanden!", log);
                 Assert.DoesNotContain("Status bei Transfer", log);

@@ -56,7 +56,7 @@ namespace TEL_Konverter.Tests
                 u.Datei("K" + kto + ".TWO", "Das ist kein EDIFACT");
                 u.Verarbeite("TWO");
 
-                Assert.True(File.Exists(Path.Combine(u.ELFE, kto + ".D_KWO")));
+                Assert.True(File.Exists(Path.Combine(u.ELFE, kto + ".KWODbV")));
                 Assert.Equal(2, Testumgebung.Abfrage("SELECT ID_RECH FROM RECH_JJJJ_KENNUNG WHERE FKTO = @p0 AND CH_TYP_RB = 'R'", kto).Rows.Count);
                 Assert.True(File.Exists(Path.Combine(u.ELFE, "K" + kto + ".TWO.crypt")));
                 // Ein Beleg (LIN-Ebene 3) überschreitet die ECO-Grenze der Lizenz (Stand-in: 0).

@@ -71,7 +71,7 @@ namespace TEL_Konverter.Tests
                 // Dieselbe Datei noch einmal: Duplikat, keine neuen Verbindungen.
                 u.Datei(kto + ".EST", Verbindungen(kto));
                 u.Verarbeite("VST_EVN");
-                Assert.True(File.Exists(Path.Combine(u.ELFE, kto + ".D_ZST")));
+                Assert.True(File.Exists(Path.Combine(u.ELFE, kto + ".ZSTDbV")));
                 Assert.Equal(2, Testumgebung.Abfrage("SELECT ID_EVN FROM EVN WHERE KUNDENNUMMER = @p0", kto).Rows.Count);
             }
         }
