@@ -580,10 +580,11 @@ namespace Brivevik.TELIS.Konverter
                             switch (sEdiZeile[0])
                             {
                                 // Each LIN closes the previous line item: its report text is
-                                // written first, then the pending item is stored, and only then
-                                // does D_LIN start the next one.
+                                // written first, then the pending receipt and item are stored,
+                                // and only then does D_LIN start the next one.
                                 case "LIN":
                                     B_SCHREIBEN();
+                                    if (bSpeichern && brechnung) { B_SPEICHERN(); bSpeichern = false; }
                                     if (bEpSpeichern && brechnung)
                                         EPOS_SPEICHERN();
                                     D_LIN(sEdiZeile);
@@ -636,6 +637,7 @@ namespace Brivevik.TELIS.Konverter
                                 // the receipt report is closed before the footer amounts are read.
                                 case "UNS":
                                     B_SCHREIBEN();
+                                    if (bSpeichern && brechnung) { B_SPEICHERN(); bSpeichern = false; }
                                     if (bEpSpeichern && brechnung)
                                         EPOS_SPEICHERN();
                                     if (fEDIBelegDatei != null)

@@ -1,0 +1,64 @@
+using System.IO;
+using Brivevik.TELIS;
+using Xunit;
+
+namespace TEL_Konverter.Tests
+{
+    /// <summary>ELMI Vodafone (Modul MDV, *.mdv) so, wie Main ihn baut, gegen Firebird.</summary>
+    public class RUEB_VODAFONE_KonverterTests
+    {
+        /// <summary>Zwei Rechnungen (3 Positionen) in einer Zeile, Kennungen mit t eindeutig.</summary>
+        static string Probe(string t)
+        {
+            string s = "UNA:+.? 'UNB+UNOC:1+MDVEDI+TELIS+261201:1200+1'";
+            for (int i = 1; i <= 2; i++)
+                s += "UNH+ELMOD200000" + i + "+INVOIC:D:01B:UN:ELMI13'BGM+380+0172/111111" + i + "+9'DTM+3:20261130:102'DTM+167:20261101:102'DTM+168:20261130:102'"
+                   + "RFF+IV:R" + t + i + "'RFF+IT:" + t + i + "'NAD+SU+VF::9++Vodafone GmbH+Ferdinand-Braun-Platz 1+Duesseldorf++40549+DE'"
+                   + "NAD+II+VF::9++Vodafone GmbH+Rechnungsservice 40549 Duesseldorf'NAD+IV+" + t + i + "++Kunde " + t + i + "+Musterstrasse 1+Musterstadt++12345+DE'"
+                   + "CUX+2:EUR:4'PAI+::31'TAX+9+VAT+:::19'LIN+1'IMD+B++140:161:91'IMD+B++GG01:::Grundgebuehr'QTY+107:1:CO'MOA+66:10.00'TAX+7+VAT+++:::19'"
+                   + (i == 1 ? "LIN+2'IMD+B++150:161:91'IMD+B++VB01:::Verbindungen'QTY+107:1:CO'MOA+66:5.00'TAX+7+VAT+++:::19'" : "")
+                   + "UNS+S'MOA+79:15.00'MOA+125:15.00'MOA+124:2.85'MOA+304:17.85'MOA+77:17.85'TAX+7+VAT+++:::19'UNT+30+ELMOD200000" + i + "'";
+            return s + "UNZ+2+1'";
+        }
+
+        /// <summary>Das Log ist UTF-8 (StreamWriter), Log(u) liest es mit Encoding.Default.</summary>
+        static string Log(Testumgebung u) => string.Concat(System.Linq.Enumerable.Select(Directory.GetFiles(u.LOG), f => File.ReadAllText(f)));
+
+        static int Anzahl(string sql, params object[] p) => Testumgebung.Abfrage(sql, p).Rows.Count;
+
+        /// <summary>Registrierung der Datei: Zeile, Hash und Status (Mono liefert den Namen mit führendem "/").</summary>
+        static System.Data.DataTable Registrierung(string strName) => Testumgebung.Abfrage(
+            "SELECT d.ID_RECH_EDI, h.VC_HASH, s.VC_STATE FROM RECH_JJJJ_EDI_DATEI d LEFT JOIN RECH_JJJJ_EDI_DATEI_HASH h ON h.RECH_EDI_ID = d.ID_RECH_EDI"
+            + " LEFT JOIN RECH_JJJJ_EDI_DATEI_STATE s ON s.RECH_EDI_ID = d.ID_RECH_EDI WHERE d.VC_DATEI LIKE @p0", "%" + strName);
+
+        [Fact]
+        public void Verarbeite_ZweiRechnungen_RegistriertDatei_EcoGrenzeVerweigertBelege()
+        {
+            string t = Testumgebung.Eindeutig();
+            using (var u = new Testumgebung())
+            {
+                u.Datei("V" + t + ".mdv", Probe(t));
+                u.Verarbeite("MDV");
+
+                Assert.Empty(u.Meldungen);
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "V" + t + ".KdvECO")));
+                var dt = Registrierung("V" + t + ".mdv");
+                Assert.Single(dt.Rows);
+                Assert.StartsWith("MD5", dt.Rows[0]["VC_HASH"].ToString());
+                Assert.Equal("Datei eingelesen dabei die ECO-Grenze überschritten", dt.Rows[0]["VC_STATE"]);
+                string log = Log(u);
+                Assert.Contains("Die aus 64 Elementen besteht.", log);
+                Assert.Contains("Grenze für die Eco 0 Version überschritten. (B:", log);
+                Assert.Contains("|R:2|", log);
+                for (int i = 1; i <= 2; i++)
+                {
+                    // Kopfadressen werden vor der Grenze geschrieben, Rechnungen und Positionen nicht.
+                    Assert.Equal(1, Anzahl("SELECT ID_ADRESE FROM DATEN_ADRESSE WHERE VC_NAME = @p0", "Kunde " + t + i));
+                    Assert.Equal(0, Anzahl("SELECT ID_RECH FROM RECH_JJJJ_KENNUNG WHERE RENU = @p0", "R" + t + i));
+                    Assert.True(File.Exists(Path.Combine(u.DETAIL, "ALLES_" + t + i + "_R" + t + i + "_30.11.2026.txt")));
+                }
+            }
+        }
+
+    }
+}
