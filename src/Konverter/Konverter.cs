@@ -460,11 +460,12 @@ namespace Brivevik.TELIS.Konverter
         protected abstract void DeleteCurrentFileFromTheFileList();
 
         /// <summary>
-        /// Child rows are deleted before the RECH_JJJJ_EDI_DATEI row they reference. The ID is
-        /// concatenated into the SQL, so a null ID gives "= " and the statement fails.
+        /// Child rows are deleted before the RECH_JJJJ_EDI_DATEI row they reference. A duplicate
+        /// (null ID) was not registered in this run, so there is nothing to delete.
         /// </summary>
         protected void DeleteCurrentFileFromTheFileList(cmd_BASIS _Comand)
         {
+            if (lon_IDausEDI_DATEI == null) return;
             _Comand.UpdateDataTable("DELETE FROM RECH_JJJJ_EDI_DATEI_HASH WHERE RECH_EDI_ID = " + lon_IDausEDI_DATEI);
             _Comand.UpdateDataTable("DELETE FROM RECH_JJJJ_EDI_DATEI_State WHERE RECH_EDI_ID = " + lon_IDausEDI_DATEI);
             _Comand.UpdateDataTable("DELETE FROM RECH_JJJJ_EDI_DATEI WHERE ID_RECH_EDI = " + lon_IDausEDI_DATEI);
@@ -958,7 +959,7 @@ namespace Brivevik.TELIS.Konverter
                 Status.doDateien();
 
                 //einmal anschauen, ob überhaupt EDIFACT ist
-                if (setSonderzeichen(sDateiinhalt.Substring(0, 9)))
+                if (setSonderzeichen(sDateiinhalt.PadRight(9).Substring(0, 9)))
                 {
                     oDB_LOG.SET_STATE("Aufteilen der Datei", lon_IDausEDI_DATEI);
                     // Segments are split on the terminator, and a terminator escaped by the

@@ -60,5 +60,35 @@ namespace TEL_Konverter.Tests
             }
         }
 
+        [Fact]
+        public void Duplikat_NachNameUndHash_LeereDateiWirdCrypt()
+        {
+            string t = Testumgebung.Eindeutig(), x = Probe(t);
+            using (var u = new Testumgebung())
+            {
+                u.Datei("A" + t + ".mdv", x);
+                u.Verarbeite("MDV");
+                // Die fertige Datei ist abgeholt; dieselbe Datei kommt noch einmal, ihr Inhalt auch unter anderem Namen.
+                File.Delete(Path.Combine(u.ELFE, "A" + t + ".KdvECO"));
+                u.Datei("A" + t + ".mdv", x);
+                u.Datei("B" + t + ".mdv", x);
+                u.Verarbeite("MDV");
+
+                Assert.Equal(2, Log(u).Split(new[] { "Datei bereits Vorhanden!" }, System.StringSplitOptions.None).Length - 1);
+                Assert.Single(Registrierung("A" + t + ".mdv").Rows);
+                Assert.Empty(Registrierung("B" + t + ".mdv").Rows);
+                Assert.Equal("Datei eingelesen dabei die ECO-Grenze überschritten", Registrierung("A" + t + ".mdv").Rows[0]["VC_STATE"]);
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "B" + t + ".KdvECO")));
+
+                // Leere Datei: kein UNA, also der Fehlerweg "verschlüsselt" mit dem Namen .crypt, die Registrierung wird entfernt.
+                u.Datei("L" + t + ".mdv", "");
+                u.Verarbeite("MDV");
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "L" + t + ".mdv.crypt")));
+                Assert.Contains("Keine EdifactDatei", Log(u));
+                Assert.Empty(Registrierung("L" + t + ".mdv").Rows);
+                Assert.Empty(u.Meldungen);
+            }
+        }
+
     }
 }
