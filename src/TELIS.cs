@@ -29,13 +29,7 @@ namespace Brivevik.TELIS
                     // other arguments are just echoed. The settings are saved before the
                     // connection is built below, so they take effect in the same run.
                     case "Setup":
-                        TEL_Konverter.Properties.Settings.Default.Database = "TELIS";
-                        TEL_Konverter.Properties.Settings.Default.Hostname_IP = "192.168.1.60";
-                        TEL_Konverter.Properties.Settings.Default.Port = 3050;
-                        TEL_Konverter.Properties.Settings.Default.DB_User = "TELIS";
-                        TEL_Konverter.Properties.Settings.Default.DB_PassWord = "<DB_PASSWORD>";
-                        TEL_Konverter.Properties.Settings.Default.Save();
-                        MessageBox.Show("Server Einstellungen Sind gesetzt.");
+                        SpeichereServerEinstellungen();
                         break;
                     // Any other argument that names a converter's module selects that converter.
                     default:
@@ -81,6 +75,20 @@ namespace Brivevik.TELIS
             Console.WriteLine("Press any key to exit.");
             // Keeps the console open until a key is pressed.
             System.Console.ReadKey();
+        }
+
+        /// <summary>
+        /// "Setup": speichert die fünf Servereinstellungen und meldet es.
+        /// </summary>
+        internal static void SpeichereServerEinstellungen()
+        {
+            TEL_Konverter.Properties.Settings.Default.Database = "TELIS";
+            TEL_Konverter.Properties.Settings.Default.Hostname_IP = "192.168.1.60";
+            TEL_Konverter.Properties.Settings.Default.Port = 3050;
+            TEL_Konverter.Properties.Settings.Default.DB_User = "TELIS";
+            TEL_Konverter.Properties.Settings.Default.DB_PassWord = "<DB_PASSWORD>";
+            TEL_Konverter.Properties.Settings.Default.Save();
+            MessageBox.Show("Server Einstellungen Sind gesetzt.");
         }
 
         /// <summary>

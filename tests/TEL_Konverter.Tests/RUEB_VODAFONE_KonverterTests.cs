@@ -90,5 +90,25 @@ namespace TEL_Konverter.Tests
             }
         }
 
+        [Fact]
+        public void Setup_SpeichertDieFuenfEinstellungenUndMeldetEs()
+        {
+            var s = Properties.Settings.Default;
+            using (var u = new Testumgebung())
+            {
+                try
+                {
+                    // Nur speichern und melden, keine Verbindung zu der gespeicherten Adresse.
+                    u.MitMeldungen(() => { TELIS.SpeichereServerEinstellungen(); return 0; });
+                    Assert.Equal(new object[] { "TELIS", "192.168.1.60", 3050, "TELIS", "<DB_PASSWORD>" }, new object[] { s.Database, s.Hostname_IP, s.Port, s.DB_User, s.DB_PassWord });
+                    Assert.Equal(new[] { ": Server Einstellungen Sind gesetzt." }, u.Meldungen);
+                }
+                finally
+                {
+                    s.Database = "TELIS"; s.Hostname_IP = "127.0.0.1"; s.Port = 3050; s.DB_User = "TELIS"; s.DB_PassWord = Testumgebung.Passwort;
+                    s.Save();
+                }
+            }
+        }
     }
 }
