@@ -67,7 +67,7 @@ namespace Brivevik.TELIS.Konverter
 
         /// <summary>
         /// Null means the file could not be registered or was found as a duplicate. In that case
-        /// Start opens no reader, and the later steps fall back to the ANSI path.
+        /// Start opens no reader; a duplicate is not read again (isDuplikat).
         /// </summary>
         protected Int64? lon_IDausEDI_DATEI = null;
 
@@ -460,12 +460,11 @@ namespace Brivevik.TELIS.Konverter
         protected abstract void DeleteCurrentFileFromTheFileList();
 
         /// <summary>
-        /// Child rows are deleted before the RECH_JJJJ_EDI_DATEI row they reference. A duplicate
-        /// (null ID) was not registered in this run, so there is nothing to delete.
+        /// Child rows are deleted before the RECH_JJJJ_EDI_DATEI row they reference. The ID is
+        /// concatenated into the SQL, so a null ID gives "= " and the statement fails.
         /// </summary>
         protected void DeleteCurrentFileFromTheFileList(cmd_BASIS _Comand)
         {
-            if (lon_IDausEDI_DATEI == null) return;
             _Comand.UpdateDataTable("DELETE FROM RECH_JJJJ_EDI_DATEI_HASH WHERE RECH_EDI_ID = " + lon_IDausEDI_DATEI);
             _Comand.UpdateDataTable("DELETE FROM RECH_JJJJ_EDI_DATEI_State WHERE RECH_EDI_ID = " + lon_IDausEDI_DATEI);
             _Comand.UpdateDataTable("DELETE FROM RECH_JJJJ_EDI_DATEI WHERE ID_RECH_EDI = " + lon_IDausEDI_DATEI);
@@ -954,11 +953,17 @@ namespace Brivevik.TELIS.Konverter
                 bDatei = true;
             }
 
-            if (bDatei)
+            // As in doCSVDatei, a duplicate is not read again: it stops and ends under the
+            // duplicate name.
+            if (isDuplikat)
+            {
+                bStoppen = true;
+            }
+            else if (bDatei)
             {
                 Status.doDateien();
 
-                //einmal anschauen, ob überhaupt EDIFACT ist
+                //einmal anschauen, ob überhaupt EDIFACT ist (eine leere oder zu kurze Datei ist keine)
                 if (setSonderzeichen(sDateiinhalt.PadRight(9).Substring(0, 9)))
                 {
                     oDB_LOG.SET_STATE("Aufteilen der Datei", lon_IDausEDI_DATEI);

@@ -61,30 +61,34 @@ namespace TEL_Konverter.Tests
         }
 
         [Fact]
-        public void Duplikat_NachNameUndHash_LeereDateiWirdCrypt()
+        public void Duplikat_NachNameUndHash_LeereDatei()
         {
             string t = Testumgebung.Eindeutig(), x = Probe(t);
             using (var u = new Testumgebung())
             {
                 u.Datei("A" + t + ".mdv", x);
                 u.Verarbeite("MDV");
-                // Die fertige Datei ist abgeholt; dieselbe Datei kommt noch einmal, ihr Inhalt auch unter anderem Namen.
-                File.Delete(Path.Combine(u.ELFE, "A" + t + ".KdvECO"));
+                // Dieselbe Datei noch einmal, ihr Inhalt auch unter anderem Namen: nicht wieder gelesen, Duplikatname.
                 u.Datei("A" + t + ".mdv", x);
                 u.Datei("B" + t + ".mdv", x);
                 u.Verarbeite("MDV");
 
                 Assert.Equal(2, Log(u).Split(new[] { "Datei bereits Vorhanden!" }, System.StringSplitOptions.None).Length - 1);
+                Assert.Equal(1, System.Text.RegularExpressions.Regex.Matches(Log(u), "Die aus 64 Elementen besteht").Count);
                 Assert.Single(Registrierung("A" + t + ".mdv").Rows);
                 Assert.Empty(Registrierung("B" + t + ".mdv").Rows);
                 Assert.Equal("Datei eingelesen dabei die ECO-Grenze überschritten", Registrierung("A" + t + ".mdv").Rows[0]["VC_STATE"]);
-                Assert.True(File.Exists(Path.Combine(u.ELFE, "B" + t + ".KdvECO")));
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "A" + t + ".KdvECO")));
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "A" + t + ".D_Kdv")));
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "B" + t + ".D_Kdv")));
 
-                // Leere Datei: kein UNA, also der Fehlerweg "verschlüsselt" mit dem Namen .crypt, die Registrierung wird entfernt.
+                // Leere Datei: kein UNA, also der Fehlerweg "keine EDIFACT-Datei" mit dem Namen .crypt und ohne
+                // Registrierung; ist schon eine leere Datei registriert (gleicher Hash), ist sie ein Duplikat.
+                bool bo_Dup = Anzahl("SELECT RECH_EDI_ID FROM RECH_JJJJ_EDI_DATEI_HASH WHERE VC_HASH = 'MD5D41D8CD98F00B204E9800998ECF8427E'") > 0;
                 u.Datei("L" + t + ".mdv", "");
                 u.Verarbeite("MDV");
-                Assert.True(File.Exists(Path.Combine(u.ELFE, "L" + t + ".mdv.crypt")));
-                Assert.Contains("Keine EdifactDatei", Log(u));
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "L" + t + (bo_Dup ? ".D_Kdv" : ".mdv.crypt"))));
+                if (!bo_Dup) Assert.Contains("Keine EdifactDatei", Log(u));
                 Assert.Empty(Registrierung("L" + t + ".mdv").Rows);
                 Assert.Empty(u.Meldungen);
             }
