@@ -21,7 +21,7 @@ namespace TEL_Konverter.Tests
             return s + "UNZ+2+1'";
         }
 
-        /// <summary>Das Log ist UTF-8 (StreamWriter), Log(u) liest es mit Encoding.Default.</summary>
+        /// <summary>Das Log ist UTF-8 (StreamWriter), u.LogText() liest es mit Encoding.Default (Umlaute gehen verloren).</summary>
         static string Log(Testumgebung u) => string.Concat(System.Linq.Enumerable.Select(Directory.GetFiles(u.LOG), f => File.ReadAllText(f)));
 
         static int Anzahl(string sql, params object[] p) => Testumgebung.Abfrage(sql, p).Rows.Count;
