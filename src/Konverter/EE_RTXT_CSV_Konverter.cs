@@ -524,7 +524,7 @@ namespace Brivevik.TELIS.Konverter
 
             // One sum row per invoice ID: inserted when none exists, otherwise updated through
             // UpdateDataAdd.
-            long lon_Id_RDV = Comand.getIDbyID("RECH_JJJJ_GEBUEHREN", sbez[0].ToString(), (long)svalue[0], "RECH_ID");
+            long lon_Id_RDV = Comand.getIDbyID("RECH_JJJJ_GEBUEHREN", sbez[0].ToString(), (long)svalue[0], "ID_RECH_JJJJ_GEB");
             if (lon_Id_RDV < 0)
             {
                 Comand.InsertData("RECH_JJJJ_GEBUEHREN", sbez, svalue, svalue, sColums);

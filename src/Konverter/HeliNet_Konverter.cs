@@ -583,13 +583,14 @@ namespace Brivevik.TELIS.Konverter
 
             e_rufnummer = sEdiZeile[22];
 
-            if(sEdiZeile.Count < 22)
+            if(sEdiZeile.Count > 23)
                 m_faellig = StoDT(sEdiZeile[23]);
 
 
 
             // Every item line books against a document of type "B".
             lon_ID_Rech = get_ID_Rech("B");
+            Speichern_Rech_Daten();
 
             EPOS_SPEICHERN();
         }

@@ -491,9 +491,9 @@ namespace Brivevik.TELIS.Konverter
        
 
         /// <summary>
-        /// Only lines with 2 or 15 fields are processed; all other lengths and empty lines are
-        /// ignored. A 15-field line whose first field is "Kundennummer" is the column header and is
-        /// skipped.
+        /// Only lines with 15 fields are processed; all other lengths (also the 2-field marker
+        /// ["ERROR", text] of a duplicate) and empty lines are ignored. A 15-field line whose first
+        /// field is "Kundennummer" is the column header and is skipped.
         /// </summary>
         public override void EDIZeile(List<string> sEdiZeile, long lonEdiZeile)
         {
@@ -501,7 +501,6 @@ namespace Brivevik.TELIS.Konverter
             {
                 if (sEdiZeile.Count.Equals(2))
                 {
-                    LeseEinRECH_TD(sEdiZeile);
 
 
                 }
@@ -597,7 +596,8 @@ namespace Brivevik.TELIS.Konverter
             
             try
             {
-                ie_ggruppe = int.Parse(e_fg_nr.Substring(e_fg_nr.IndexOf("-")));
+                // Die Gebuehrengruppe ist die Zahl hinter dem "-" (ohne das "-"), z.B. "4711-2" gibt 2.
+                ie_ggruppe = int.Parse(e_fg_nr.Substring(e_fg_nr.IndexOf("-")).Substring(1));
             }
             catch (Exception exc)
             {
