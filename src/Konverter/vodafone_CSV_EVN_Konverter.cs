@@ -328,7 +328,7 @@ namespace Brivevik.TELIS.Konverter
             lsFelder.Add("DAUER");
             lsObjekte.Add(e_Dauer);
             lsFelder.Add("ANZAHL");
-            lsObjekte.Add(e_Menge);
+            lsObjekte.Add(e_menge);
             lsFelder.Add("EINHEITEN");
             lsObjekte.Add(e_meinheit);
             lsFelder.Add("BETRAG");

@@ -469,8 +469,7 @@ namespace Brivevik.TELIS.Konverter
                 List<string> LSDaten = new List<string>();
                 List<object> lobDatenE = new List<object>();
                 LSDaten.Add("NSTA_ID");
-                // The link uses lon_ID_Rech, not the number record id just obtained.
-                lobDatenE.Add(lon_ID_Rech);
+                lobDatenE.Add(lon_ID_NSTA);
                 LSDaten.Add("RECH_EDI_ID");
                 lobDatenE.Add(lon_IDausEDI_DATEI);
                 if (Comand.getIDbyString("NSTA_JJJJ_EDI_DATEIEN", LSDaten.ToArray(), lobDatenE.ToArray(), "NSTA_ID") < 0)
