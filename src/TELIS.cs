@@ -26,8 +26,8 @@ namespace Brivevik.TELIS
                 switch (parameter)
                 {
                     // Only the exact, case-sensitive argument "Setup" stores the server settings;
-                    // other arguments are just echoed. The settings are saved before the
-                    // connection is built below, so they take effect in the same run.
+                    // every argument is echoed. The settings are saved before the connection is
+                    // built below, so they take effect in the same run.
                     case "Setup":
                         SpeichereServerEinstellungen();
                         break;
