@@ -950,15 +950,16 @@ namespace Brivevik.TELIS.Konverter
             if (!strEncoding.Equals(Encoding.UTF8.ToString()))
             {
                 sDateiinhalt = Get_ANSI_text(sDatei);
-                bDatei = true;
+                // Ein Duplikat wird wie in doCSVDatei nicht eingelesen (Endung DbV).
+                bDatei = !isDuplikat;
             }
 
             if (bDatei)
             {
                 Status.doDateien();
 
-                //einmal anschauen, ob überhaupt EDIFACT ist
-                if (setSonderzeichen(sDateiinhalt.Substring(0, 9)))
+                //einmal anschauen, ob überhaupt EDIFACT ist (auch eine leere oder kürzere Datei)
+                if (setSonderzeichen(sDateiinhalt.PadRight(9).Substring(0, 9)))
                 {
                     oDB_LOG.SET_STATE("Aufteilen der Datei", lon_IDausEDI_DATEI);
                     // Segments are split on the terminator, and a terminator escaped by the
