@@ -1913,7 +1913,7 @@ namespace Brivevik.TELIS.Konverter
 			switch (sEdiZeile[1])
 			{
 				// These document codes mark a plain invoice rather than itemized calls. Such a
-				// file is set to be renamed to ".arc" and processing stops.
+				// file is set to be renamed to ".ARC" (read by ARC_Konverter) and processing stops.
 				case "380":
 				case "381":
 				case "326":
@@ -1921,8 +1921,8 @@ namespace Brivevik.TELIS.Konverter
 				case "385":
 				case "84":
 					oLogDatei.Log("Datei ist eine EDI-Rechnung" + sEdiZeile[1] +
-					" Sie wurde nach:" + sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(".")) + ".arcUmbenannt.");
-					sDatei_Fertig_XYZFehler = sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(".")) + ".arc";
+					" Sie wurde nach:" + sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(".")) + ".ARCUmbenannt.");
+					sDatei_Fertig_XYZFehler = sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(".")) + ".ARC";
 					DeleteCurrentFileFromTheFileList();
 					bStoppen = true;
 					break;
@@ -1972,9 +1972,8 @@ namespace Brivevik.TELIS.Konverter
 				this.sError += " Fehler! Unbekannter Nachrichtentyp Kennung " + sEdiZeile[2] + " im UNH-Segment (Message Header)." + System.Environment.NewLine;
 				sVersion = string.Empty;
 			}
-			// sEdiZeile[4] is read when the list has at least four entries, which requires five
-			// entries to be present.
-			if (!(sEdiZeile.Count < 4))
+			// The transfer status (element 4) is only read when it is present.
+			if (!(sEdiZeile.Count < 5))
 			{
 				if (!string.Equals(sEdiZeile[4], string.Empty))
 				{

@@ -4043,9 +4043,8 @@ namespace Brivevik.TELIS.Konverter
             {
             }
 
-            // The check allows Count == 4, but the code then reads sEdiZeile[4]. A non-numeric
-            // sequence number throws in long.Parse.
-            if (sEdiZeile.Count >= 4)
+            // A non-numeric sequence number throws in long.Parse.
+            if (sEdiZeile.Count > 4)
             {
 
                 if (!sEdiZeile[4].Equals(String.Empty))
