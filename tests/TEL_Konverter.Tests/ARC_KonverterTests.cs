@@ -56,6 +56,7 @@ namespace TEL_Konverter.Tests
                 u.Datei("VF_" + t + ".ARC", strInhalt);
                 u.Verarbeite("ARC");
                 Assert.True(File.Exists(Path.Combine(u.ELFE, "VF_" + t + ".ARC.ootp")));
+                Assert.Equal(2, u.LogText().Split(new[] { "Ihre Mietzeit ist ausgelaufen!" }, System.StringSplitOptions.None).Length - 1);
                 Assert.False(File.Exists(Path.Combine(u.ELFE, "VF_" + t + ".KRCDbV")));
             }
         }
