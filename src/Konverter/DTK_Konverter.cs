@@ -440,6 +440,7 @@ namespace Brivevik.TELIS.Konverter
             str_DateiEndungKonvertiert = "K";
             oLogDatei.LeereLogZeile();
             oLogDatei.Log("Verarbeitung ELFE Telekom-Festnetz.");
+            initKonverterBASE();
 
         }
         /// <summary>
@@ -872,6 +873,8 @@ namespace Brivevik.TELIS.Konverter
                 ls_Bank_IVBK.Clear();
             sH_FTX = string.Empty;
             sH_FTX_SUR = string.Empty;
+            // S_SCHREIBEN lässt bSpeichern ohne Deckblatt-Datei gesetzt; sonst speichert der erste LIN der nächsten Nachricht einen leeren Beleg.
+            bSpeichern = false;
             //BELEGE Löschen
             SVtD_RECHNUNG();
             SVtD_BELEG();
@@ -1259,14 +1262,14 @@ namespace Brivevik.TELIS.Konverter
                     j1.Add(m_zahlart);
                     w1.Add(m_zahlart ?? "");
                 }
-                // The address and contract-partner ids are only added when they are negative.
-                if (lon_Adress_IV_ID < 0)
+                // The address and contract-partner ids are only added when NAD gave one.
+                if (lon_Adress_IV_ID > 0)
                 {
                     c1.Add("ADRESSE_ID");
                     j1.Add(lon_Adress_IV_ID);
                     w1.Add(lon_Adress_IV_ID);
                 }
-                if (lon_Adress_BY_ID < 0)
+                if (lon_Adress_BY_ID > 0)
                 {
                     c1.Add("VERTRAGSPARTNER_ID");
                     j1.Add(lon_Adress_BY_ID);
