@@ -572,6 +572,7 @@ namespace Brivevik.TELIS.Konverter
             str_DateiEndungKonvertiert = "K";
             oLogDatei.LeereLogZeile();
             oLogDatei.Log("Verarbeitung ELFE British Telecommunications.");
+            initKonverterBASE();
         }
 
         protected override void vorVerarbeitung()

@@ -297,6 +297,7 @@ namespace Brivevik.TELIS.Konverter
 
             oLogDatei.Log(string.Empty);
             oLogDatei.Log("Start EDI Aufbereitung für ELMO-EVN-Telekom für die Datei: ");
+            initKonverterBASE();
         }
 
 

@@ -947,7 +947,8 @@ namespace Brivevik.TELIS.Konverter
                 bDatei = true;
             }
 
-            if (!strEncoding.Equals(Encoding.UTF8.ToString()))
+            // Wie in Start (UTF-8): eine nicht registrierte Datei (Duplikat) wird nicht gelesen und endet als DbV.
+            if (!strEncoding.Equals(Encoding.UTF8.ToString()) && lon_IDausEDI_DATEI != null)
             {
                 sDateiinhalt = Get_ANSI_text(sDatei);
                 bDatei = true;
