@@ -947,8 +947,7 @@ namespace Brivevik.TELIS.Konverter
                 bDatei = true;
             }
 
-            // Wie in Start (UTF-8): eine nicht registrierte Datei (Duplikat) wird nicht gelesen und endet als DbV.
-            if (!strEncoding.Equals(Encoding.UTF8.ToString()) && lon_IDausEDI_DATEI != null)
+            if (!strEncoding.Equals(Encoding.UTF8.ToString()))
             {
                 sDateiinhalt = Get_ANSI_text(sDatei);
                 bDatei = true;
