@@ -1963,8 +1963,8 @@ namespace Brivevik.TELIS.Konverter
                 case "383":	//Zu DA magel->Telekom: (Telekom nutzt dtm als Datenquelle für die Gutschriften) 
                 case "385":
                 case "84":
-                    oLogDatei.Log("Datei ist eine EDI-Rechnung" + sEdiZeile[1] + " Sie wurde nach:" + sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(".")) + ".dtmUmbenannt.");
-                    sDatei_Fertig_XYZFehler = sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(".")) + ".dtm";
+                    oLogDatei.Log("Datei ist eine EDI-Rechnung" + sEdiZeile[1] + " Sie wurde nach:" + sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(".")) + ".DTMUmbenannt.");
+                    sDatei_Fertig_XYZFehler = sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(".")) + ".DTM";
                     DeleteCurrentFileFromTheFileList();
                     bStoppen = true;
                     break;

@@ -5112,8 +5112,8 @@ namespace Brivevik.TELIS.Konverter
                     sM_renu += @"      <<Separate Pre-Notification>>";
                     break;
                 case @"130":
-                    oLogDatei.Log("Datei ist eine EinzelVerindungsDatei(EVN) Sie wurde nach:" + sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(@".")) + @".etmUmbenannt.");
-                    sDatei_Fertig_XYZFehler = sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(@".")) + @".etm";
+                    oLogDatei.Log("Datei ist eine EinzelVerindungsDatei(EVN) Sie wurde nach:" + sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(@".")) + @".ETMUmbenannt.");
+                    sDatei_Fertig_XYZFehler = sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(@".")) + @".ETM";
                     DeleteCurrentFileFromTheFileList(); 
                     bStoppen = true;
                     break;
@@ -5237,8 +5237,8 @@ namespace Brivevik.TELIS.Konverter
                         break;
                     case @"ETEB03":
                         this.bStoppen = true;
-                        oLogDatei.Log(@"Datei ist eine EinzelVerindungsDatei(EVN) Sie wurde nach:" + sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(@".")) + @".etmUmbenannt.");
-                        sDatei_Fertig_XYZFehler = sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(@".")) + @".etm";
+                        oLogDatei.Log(@"Datei ist eine EinzelVerindungsDatei(EVN) Sie wurde nach:" + sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(@".")) + @".ETMUmbenannt.");
+                        sDatei_Fertig_XYZFehler = sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(@".")) + @".ETM";
                         DeleteCurrentFileFromTheFileList();
                         break;
                     default:

@@ -2152,10 +2152,10 @@ namespace Brivevik.TELIS.Konverter
                 case "84":
                     {
                         // BGM codes 380, 381, 326, 383, 385 and 84 mark the file as an invoice
-                        // rather than a call list; it is renamed to ".mmo" with its last extension
+                        // rather than a call list; it is renamed to ".MMO" with its last extension
                         // cut off, removed from the file list and processing stops.
-                        oLogDatei.Log("Datei ist eine EDI-Rechnung" + sEdiZeile[1] + " Sie wurde nach:" + sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(".")) + ".mmoUmbenannt.");
-                        sDatei_Fertig_XYZFehler = sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(".")) + ".mmo";
+                        oLogDatei.Log("Datei ist eine EDI-Rechnung" + sEdiZeile[1] + " Sie wurde nach:" + sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(".")) + ".MMOUmbenannt.");
+                        sDatei_Fertig_XYZFehler = sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(".")) + ".MMO";
                         DeleteCurrentFileFromTheFileList();
                         bStoppen = true;
                         break;

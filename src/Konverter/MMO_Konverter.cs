@@ -3326,11 +3326,11 @@ namespace Brivevik.TELIS.Konverter
                 case "84":
                     sM_renu += "      <<Separate Pre-Notification>>";
                     break;
-                // Itemised connection files are not processed here. They are renamed with the .emo
+                // Itemised connection files are not processed here. They are renamed with the .EMO
                 // suffix, taken off the file list, and stopped.
                 case "130":
-                    oLogDatei.Log("Datei ist eine EinzelVerindungsDatei(EVN) Sie wurde nach:" + sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(".")) + ".emoUmbenannt.");
-                    this.sDatei_Fertig_XYZFehler = sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(".")) + ".emo";
+                    oLogDatei.Log("Datei ist eine EinzelVerindungsDatei(EVN) Sie wurde nach:" + sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(".")) + ".EMOUmbenannt.");
+                    this.sDatei_Fertig_XYZFehler = sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(".")) + ".EMO";
                     this.DeleteCurrentFileFromTheFileList();
                     this.bStoppen = true;
                     break;
@@ -3427,8 +3427,8 @@ namespace Brivevik.TELIS.Konverter
             // .mdv and not converted.
             if (_liSGElement[4].Equals("ARC31"))
             {
-                oLogDatei.Log("Datei ist eine Vodavone Festnetzrechnung Sie wurde nach:" + sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(".")) + ".arcUmbenannt.");
-                this.sDatei_Fertig_XYZFehler = sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(".")) + ".arc";
+                oLogDatei.Log("Datei ist eine Vodavone Festnetzrechnung Sie wurde nach:" + sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(".")) + ".ARCUmbenannt.");
+                this.sDatei_Fertig_XYZFehler = sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(".")) + ".ARC";
                 this.DeleteCurrentFileFromTheFileList();
                 this.bStoppen = true;
             }

@@ -106,8 +106,8 @@ namespace TEL_Konverter.Tests
                 u.Verarbeite("DTM");
 
                 Assert.Empty(u.Meldungen);
-                Assert.True(File.Exists(Path.Combine(u.ELFE, "A" + t + ".etm")));
-                Assert.True(File.Exists(Path.Combine(u.ELFE, "B" + t + ".etm")));
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "A" + t + ".ETM")));
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "B" + t + ".ETM")));
                 Assert.True(File.Exists(Path.Combine(u.ELFE, "C" + t + ".ELEG")));
                 Assert.True(File.Exists(Path.Combine(u.ELFE, "D" + t + ".DTM.ootp")));
                 Assert.Contains("(ELEG)", u.LogText());
@@ -174,8 +174,8 @@ namespace TEL_Konverter.Tests
 
                 Assert.Empty(u.Meldungen);
                 // Rechnungen und Gutschriften gehören zum DTM-Konverter: umbenannt, keine Verbindungen.
-                Assert.True(File.Exists(Path.Combine(u.ELFE, "R" + t + ".dtm")));
-                Assert.True(File.Exists(Path.Combine(u.ELFE, "G" + t + ".dtm")));
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "R" + t + ".DTM")));
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "G" + t + ".DTM")));
                 Assert.Equal(0, Anzahl("SELECT COUNT(*) FROM EVN WHERE FKTO IN (@p0, @p1)", "R" + t, "G" + t));
                 Assert.True(File.Exists(Path.Combine(u.ELFE, "X" + t + ".ETM.crypt")));
                 Assert.True(File.Exists(Path.Combine(u.ELFE, "K" + t + ".ETM.crypt")));

@@ -83,8 +83,9 @@ namespace TEL_Konverter.Tests
                 u.Verarbeite("MMO");
                 u.Verarbeite("MMO_EVN");
 
+                // Die als .EMO abgegebene Einzelverbindungsdatei liest MMO_EVN im zweiten Lauf (Lizenz: .ootp).
                 Assert.Empty(u.Meldungen);
-                Assert.Equal(new[] { "L" + t + ".MMO.crypt", "R" + t + ".mmo", "V" + t + ".emo" }, Dateien(u).OrderBy(s => s).ToArray());
+                Assert.Equal(new[] { "L" + t + ".MMO.crypt", "R" + t + ".MMO", "V" + t + ".EMO.ootp" }, Dateien(u).OrderBy(s => s).ToArray());
                 string log = u.LogText();
                 Assert.Contains("Keine EdifactDatei", log);
                 Assert.Contains("Datei ist eine EinzelVerindungsDatei(EVN)", log);
