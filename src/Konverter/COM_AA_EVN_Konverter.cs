@@ -291,9 +291,8 @@ namespace Brivevik.TELIS.Konverter
 
                     e_Startdatum = trimQuoteMark(sEdiZeile[2]);
 
-                    // This branch reads indexes 8 and 9 even though the list holds fewer than
-                    // eight entries, so it throws ArgumentOutOfRangeException when it is reached.
-                    if (sEdiZeile.Count < 8)
+                    // More than nine entries: the price was split at its decimal comma.
+                    if (sEdiZeile.Count > 9)
                     {
                         // The price is joined back together from two fields with a comma. This
                         // happens because the line was split on commas earlier, which separated a
@@ -302,8 +301,7 @@ namespace Brivevik.TELIS.Konverter
                     }
                     else
                     {
-                        // Index 8 must exist, so with fewer than nine entries this line throws. A
-                        // nine-field row fills indexes 0 to 8.
+                        // Index 8 must exist, so with fewer than nine entries this line throws.
                         e_gpreis = StringToDecimal(trimQuoteMark(sEdiZeile[8]));
                     }
                     
