@@ -497,10 +497,10 @@ namespace Brivevik.TELIS.Konverter
             }
             cDN = ".";
             // Without a total in field 12, the price is rate (field 11) times seconds / 60, e.g.
-            // 0.06 * 90 / 60 = 0.09. The result is not rounded.
+            // 0.06 * 90 / 60 = 0.09, rounded to the 4 places of BETRAG (Firebird takes no longer literal).
             if (sEdiZeile[12].Equals(string.Empty))
             {
-                e_gpreis = StringToDecimal(sEdiZeile[11]) * StringToDecimal(sEdiZeile[10]) / 60;
+                e_gpreis = decimal.Round(StringToDecimal(sEdiZeile[11]) * StringToDecimal(sEdiZeile[10]) / 60, 4, MidpointRounding.AwayFromZero);
             }
             else
             {
@@ -531,6 +531,7 @@ namespace Brivevik.TELIS.Konverter
             // For the unit "MIN", field 11 is read as HHH:MM:SS at fixed positions. "001:02:30"
             // gives 60 + 2 + 30/60 = 62.50 minutes. Other units take the quantity from field 12
             // instead, and the duration keeps its previous value.
+            cDN = ".";
             if (sEdiZeile[13].Equals("MIN"))
             {
                 e_Dauer = decimal.Parse(sEdiZeile[11].Substring(0, 3)) * 60;
@@ -565,7 +566,6 @@ namespace Brivevik.TELIS.Konverter
             e_Materialtext = sEdiZeile[8];
             m_waehrung = sEdiZeile[15];
 
-            cDN = ".";
             m_carrier = "TSYS201506";
             #region TabelleSpeichern
 
