@@ -321,6 +321,7 @@ namespace Brivevik.TELIS.Konverter
 
         protected override void vorVerarbeitung()
         {
+            base.vorVerarbeitung();
             leereSpeicher();
         }
 
