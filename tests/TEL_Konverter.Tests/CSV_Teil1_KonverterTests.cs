@@ -1,0 +1,212 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace TEL_Konverter.Tests
+{
+    /// <summary>
+    /// Issue 11: CSV-Einzelverbindungen und -Rechnungen, Teil 1 – COM_AA_EVN (AAL), TSYS_EVN (SYS),
+    /// TeleData (DAT) und TK_Kil (KIL), gebaut und gestartet wie von Main.
+    /// </summary>
+    public class CSV_Teil1_KonverterTests
+    {
+        private static int Anzahl(string strSQL, params object[] werte) => Convert.ToInt32(Testumgebung.Abfrage(strSQL, werte).Rows[0][0]);
+
+        [Fact]
+        public void AAL_Job_SchreibtEinzelverbindungen()
+        {
+            using (var u = new Testumgebung())
+            {
+                string t = Testumgebung.Eindeutig();
+                u.Datei("AAL_" + t + ".CSV",
+                    "1;A" + t + ";15.11.2026;10:15:00;01711234567;Mobilfunk;Verbindung Mobil;1001;0,12\r\n" +
+                    "1;A" + t + ";16.11.2026;11:20:30;0301234567;Deutschland;Verbindung Festnetz;1002;0,05\r\n" +
+                    "2;A" + t + ";17.11.2026;09:00:00;004412345678;Gutschrift;Gutschrift Ausland;1003;-1,25\r\n");
+                u.Verarbeite("AAL");
+
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "AAL_" + t + ".ZSV")), string.Join("|", Directory.GetFiles(u.ELFE)));
+                Assert.Empty(u.Meldungen);
+                Assert.Contains("erfolgreich Eingelesen", u.LogText());
+                var dt = Testumgebung.Abfrage("SELECT BETRAG, DA_DATUM, CH_RECHJAHR, CH_RECHMONAT, CH_ZIELORT FROM EVN WHERE FKTO = @p0 ORDER BY DA_DATUM", "A" + t);
+                Assert.Equal(3, dt.Rows.Count);
+                Assert.Equal(-1.25m, (decimal)dt.Rows[2]["BETRAG"]);
+                Assert.Equal(new DateTime(2026, 11, 15), (DateTime)dt.Rows[0]["DA_DATUM"]);
+                Assert.Equal("11", dt.Rows[0]["CH_RECHMONAT"]);
+            }
+        }
+
+        [Fact]
+        public void SYS_Job_SchreibtEinzelverbindungen()
+        {
+            using (var u = new Testumgebung())
+            {
+                string t = Testumgebung.Eindeutig();
+                u.Datei("SYS_" + t + ".CSV",
+                    "Kontonummer;Rufnummer;Kundennummer;Durchwahl;Tarif;Zielrufnummer;Materialnummer;Materialtext;Datum;Uhrzeit;Sekunden;Preis_je_Minute;Betrag;Waehrung;Frei;Zielnetz;Zielort;Frei;Servicerufnummer;Frei\r\n" +
+                    t + ";04311234567;K100;;T1;01711234567;M01;Mobilfunk;15.11.2026;10:15:00;125;0.06;0.13;EUR;;D1;Mobil;;;\r\n" +
+                    t + ";04311234567;K100;;T1;0301234567;M02;Festnetz;16.11.2026;11:20:30;60;0.02;0.02;EUR;;Festnetz;Berlin;;08001234567;\r\n");
+                u.Verarbeite("SYS");
+
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "SYS_" + t + ".ZSV")), string.Join("|", Directory.GetFiles(u.ELFE)));
+                Assert.Empty(u.Meldungen);
+                Assert.Contains("erfolgreich Eingelesen", u.LogText());
+                var dt = Testumgebung.Abfrage("SELECT BETRAG, DAUER, DA_DATUM, KUNDENNUMMER FROM EVN WHERE FKTO = @p0 ORDER BY DA_DATUM", t);
+                Assert.Equal(2, dt.Rows.Count);
+                Assert.Equal(0.13m, (decimal)dt.Rows[0]["BETRAG"]);
+            }
+        }
+
+        [Fact]
+        public void DAT_Job_SchreibtEinzelverbindungen()
+        {
+            using (var u = new Testumgebung())
+            {
+                string t = Testumgebung.Eindeutig();
+                u.Datei("DAT_" + t + ".DAT",
+                    "Material;Rufnummer;Datum;Zeit;Frei;Dauer;Ziel;Zielort;Preis;Netz\r\n" +
+                    "100;D" + t + ";15.11.2026;10:15:00;;2;01711234567;Mobil;0.12;D1\r\n" +
+                    "200;D" + t + ";16.11.26;11:20:30;;1;0301234567;Berlin;0.05;Festnetz\r\n");
+                u.Verarbeite("DAT");
+
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "DAT_" + t + ".ZAT")), string.Join("|", Directory.GetFiles(u.ELFE)));
+                Assert.Empty(u.Meldungen);
+                Assert.Contains("erfolgreich Eingelesen", u.LogText());
+                var dt = Testumgebung.Abfrage("SELECT BETRAG, DAUER, DA_DATUM, CH_RECHJAHR FROM EVN WHERE FKTO = @p0 ORDER BY DA_DATUM", "D" + t);
+                Assert.Equal(2, dt.Rows.Count);
+            }
+        }
+
+        [Fact]
+        public void KIL_Job_SchreibtRechnungen()
+        {
+            using (var u = new Testumgebung())
+            {
+                string t = Testumgebung.Eindeutig();
+                u.Datei("KIL_" + t + ".M01",
+                    "2611;K" + t + ";100;Deutschland;1,23\r\n" +
+                    "2611;K" + t + ";200;Mobilfunk;2,50\r\n" +
+                    "2611;L" + t + ";100;Weltweit;5,00\r\n");
+                u.Verarbeite("KIL");
+
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "KIL_" + t + ".K01")), string.Join("|", Directory.GetFiles(u.ELFE)));
+                Assert.Empty(u.Meldungen);
+                Assert.Contains("erfolgreich Eingelesen", u.LogText());
+                var dt = Testumgebung.Abfrage("SELECT G.NETTO, G.VAR FROM RECH_JJJJ_KENNUNG K JOIN RECH_JJJJ_GEBUEHREN G ON G.RECH_ID = K.ID_RECH WHERE K.FKTO = @p0", "K" + t);
+                Assert.Equal(1, dt.Rows.Count);
+                Assert.Equal(3.73m, (decimal)dt.Rows[0]["NETTO"]);
+            }
+        }
+    
+        [Fact]
+        public void AAL_KommaZeilen_UndUnbekannteZeile()
+        {
+            using (var u = new Testumgebung())
+            {
+                string t = Testumgebung.Eindeutig();
+                // Eine Zeile nur mit Kommas (1 Feld), eine mit 4 Feldern, deren letztes Kommas trennt:
+                // der Preis "0,12" zerfällt dabei in zwei Felder. Dazu eine unbekannte Zeile.
+                u.Datei("AAL_" + t + ".CSV",
+                    "1,B" + t + ",18.11.2026,12:00:00,01719999999,Mobilfunk,Verbindung Mobil,1004,0,12\r\n" +
+                    "Kopf;Zeile\r\n" +
+                    "2;B" + t + ";19.11.2026;13:00:00,0301111111,Deutschland,Verbindung Festnetz,1005,1,50\r\n");
+                u.Verarbeite("AAL");
+
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "AAL_" + t + ".ZSV")));
+                Assert.Single(u.Meldungen, m => m.EndsWith(": Test"));
+                var dt = Testumgebung.Abfrage("SELECT BETRAG, ZIELNUMMER FROM EVN WHERE FKTO = @p0 ORDER BY DA_DATUM", "B" + t);
+                Assert.Equal(2, dt.Rows.Count);
+                Assert.Equal(0.12m, (decimal)dt.Rows[0]["BETRAG"]);
+                Assert.Equal(1.50m, (decimal)dt.Rows[1]["BETRAG"]);
+                Assert.Equal("0301111111", dt.Rows[1]["ZIELNUMMER"]);
+            }
+        }
+
+        [Fact]
+        public void SYS_Format2015_06_MinutenUndMengen()
+        {
+            using (var u = new Testumgebung())
+            {
+                string t = Testumgebung.Eindeutig();
+                // Dauer als HHH:MM:SS (Einheit MIN), Preis mit Punkt; Durchwahl 67 am Ende der Rufnummer.
+                u.Datei("SYS_" + t + ".CSV",
+                    t + ";04311234567;K200;67;T2;01711234567;X;M03;Mobil;18.11.2026;12:00:00;000:02:30;;MIN;0.12;EUR;;D1;Mobil;\r\n" +
+                    t + ";04311234567;K200;;T2;01712222222;X;M04;SMS;19.11.2026;13:00:00;000:00:01;5;SMS;0.95;EUR;;D1;Mobil;\r\n");
+                u.Verarbeite("SYS");
+
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "SYS_" + t + ".ZSV")));
+                Assert.Empty(u.Meldungen);
+                var dt = Testumgebung.Abfrage("SELECT BETRAG, DAUER, ANZAHL, EINHEITEN, RUFNUMMER, CH_RECHMONAT FROM EVN WHERE FKTO = @p0 ORDER BY DA_DATUM", t);
+                Assert.Equal(2, dt.Rows.Count);
+                Assert.Equal(0.12m, (decimal)dt.Rows[0]["BETRAG"]);
+                Assert.Equal(2.5, (double)dt.Rows[0]["DAUER"]);
+                Assert.Equal("043112345-67", dt.Rows[0]["RUFNUMMER"]);
+                Assert.Equal(0.95m, (decimal)dt.Rows[1]["BETRAG"]);
+                Assert.Equal(5.0, (double)dt.Rows[1]["ANZAHL"]);
+                Assert.Equal("SMS", dt.Rows[1]["EINHEITEN"]);
+            }
+        }
+
+        [Fact]
+        public void SYS_OhneBetrag_PreisAusTaktUndSekunden()
+        {
+            using (var u = new Testumgebung())
+            {
+                string t = Testumgebung.Eindeutig();
+                u.Datei("SYS_" + t + ".CSV",
+                    t + ";04311234567;K100;;T1;01711234567;M01;Mobilfunk;15.11.2026;10:15:00;61;0.05;;EUR;;D1;Mobil;;;\r\n");
+                u.Verarbeite("SYS");
+
+                Assert.Empty(u.Meldungen);
+                var dt = Testumgebung.Abfrage("SELECT BETRAG FROM EVN WHERE FKTO = @p0", t);
+                Assert.Equal(1, dt.Rows.Count);
+                Assert.Equal(0.0508m, (decimal)dt.Rows[0]["BETRAG"]);
+            }
+        }
+
+        [Fact]
+        public void DAT_Preisfehler_LeererPreis_Gutschrift()
+        {
+            using (var u = new Testumgebung())
+            {
+                string t = Testumgebung.Eindeutig();
+                u.Datei("DAT_" + t + ".DAT",
+                    "100;E" + t + ";15.11.2026;10:15:00;;2;01711234567;Mobil;?,??;D1\r\n" +
+                    "100;E" + t + ";16.11.2026;10:15:00;;3;01711234567;Mobil;;D1\r\n" +
+                    "100;E" + t + ";17.11.2026;10:15:00;;0;01711234567;Gutschrift;-0.50;D1\r\n");
+                u.Verarbeite("DAT");
+
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "DAT_" + t + ".ZAT")));
+                Assert.Contains("Fehlerhafter DatenZeile in Position: 0", u.LogText());
+                var dt = Testumgebung.Abfrage("SELECT BETRAG FROM EVN WHERE FKTO = @p0 ORDER BY DA_DATUM", "E" + t);
+                Assert.Equal(3, dt.Rows.Count);
+                Assert.Equal(DBNull.Value, dt.Rows[0]["BETRAG"]);
+                Assert.Equal(0m, (decimal)dt.Rows[1]["BETRAG"]);
+                Assert.Equal(-0.50m, (decimal)dt.Rows[2]["BETRAG"]);
+            }
+        }
+
+        [Fact]
+        public void KIL_FehlerhafteZeile_StopptNurIhreDatei()
+        {
+            using (var u = new Testumgebung())
+            {
+                string t = Testumgebung.Eindeutig();
+                var k = u.Baue("KIL", out bool csv);
+                u.Datei("KIL_" + t + ".M01",
+                    "2611;F" + t + ";100;Deutschland;1,00\r\n" +
+                    "26X1;F" + t + ";100;Deutschland;2,00\r\n" +
+                    "2611;F" + t + ";100;Deutschland;4,00\r\n");
+                u.MitMeldungen(() => { k.VerarbeiteCSVDaten("KIL [TEST]", true); return 0; });
+                // Die fehlerhafte Zeile stoppt den Rest der Datei; die Zeile davor ist geschrieben.
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "KIL_" + t + ".D_K01")), string.Join("|", Directory.GetFiles(u.ELFE)));
+                Assert.Equal(1m, Convert.ToDecimal(Testumgebung.Abfrage("SELECT SUM(G.NETTO) FROM RECH_JJJJ_KENNUNG K JOIN RECH_JJJJ_GEBUEHREN G ON G.RECH_ID = K.ID_RECH WHERE K.FKTO = @p0", "F" + t).Rows[0][0]));
+
+                // Die nächste Datei desselben Laufs wird wieder gelesen.
+                u.Datei("KIL_" + t + ".M02", "2612;G" + t + ";100;Deutschland;3,00\r\n");
+                u.MitMeldungen(() => { k.VerarbeiteCSVDaten("KIL [TEST]", true); return 0; });
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "KIL_" + t + ".K02")), string.Join("|", Directory.GetFiles(u.ELFE)));
+                Assert.Equal(1, Anzahl("SELECT COUNT(*) FROM RECH_JJJJ_KENNUNG WHERE FKTO = @p0 AND CH_RECHMONAT = '12'", "G" + t));
+            }
+        }
+    }
+}
