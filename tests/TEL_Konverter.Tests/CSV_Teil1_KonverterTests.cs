@@ -71,8 +71,13 @@ namespace TEL_Konverter.Tests
                 Assert.True(File.Exists(Path.Combine(u.ELFE, "DAT_" + t + ".ZAT")), string.Join("|", Directory.GetFiles(u.ELFE)));
                 Assert.Empty(u.Meldungen);
                 Assert.Contains("erfolgreich Eingelesen", u.LogText());
+                Assert.Empty(Directory.GetFiles(u.DETAIL));
                 var dt = Testumgebung.Abfrage("SELECT BETRAG, DAUER, DA_DATUM, CH_RECHJAHR FROM EVN WHERE FKTO = @p0 ORDER BY DA_DATUM", "D" + t);
                 Assert.Equal(2, dt.Rows.Count);
+                Assert.Equal(0.12m, (decimal)dt.Rows[0]["BETRAG"]);
+                // Kurzes Datum tt.mm.jj: Jahr "20" + jj.
+                Assert.Equal("2026", dt.Rows[1]["CH_RECHJAHR"]);
+                Assert.Equal(new DateTime(2026, 11, 16), (DateTime)dt.Rows[1]["DA_DATUM"]);
             }
         }
 
@@ -85,15 +90,25 @@ namespace TEL_Konverter.Tests
                 u.Datei("KIL_" + t + ".M01",
                     "2611;K" + t + ";100;Deutschland;1,23\r\n" +
                     "2611;K" + t + ";200;Mobilfunk;2,50\r\n" +
-                    "2611;L" + t + ";100;Weltweit;5,00\r\n");
+                    "2611;L" + t + ";100;Weltweit;5,00\r\n" +
+                    "2611;L" + t + ";300;Gutschrift;-2,00\r\n");
                 u.Verarbeite("KIL");
 
                 Assert.True(File.Exists(Path.Combine(u.ELFE, "KIL_" + t + ".K01")), string.Join("|", Directory.GetFiles(u.ELFE)));
                 Assert.Empty(u.Meldungen);
                 Assert.Contains("erfolgreich Eingelesen", u.LogText());
-                var dt = Testumgebung.Abfrage("SELECT G.NETTO, G.VAR FROM RECH_JJJJ_KENNUNG K JOIN RECH_JJJJ_GEBUEHREN G ON G.RECH_ID = K.ID_RECH WHERE K.FKTO = @p0", "K" + t);
-                Assert.Equal(1, dt.Rows.Count);
+                // Eine Rechnung je Konto (Sammelrechnung wechselt mit Feld 1), Summen aus EPOS.
+                var dt = Testumgebung.Abfrage("SELECT K.FKTO, K.DA_RECHDATUM, G.NETTO, G.VAR FROM RECH_JJJJ_KENNUNG K JOIN RECH_JJJJ_GEBUEHREN G ON G.RECH_ID = K.ID_RECH WHERE K.FKTO IN (@p0, @p1) ORDER BY K.FKTO", "K" + t, "L" + t);
+                Assert.Equal(2, dt.Rows.Count);
                 Assert.Equal(3.73m, (decimal)dt.Rows[0]["NETTO"]);
+                Assert.Equal(3.00m, (decimal)dt.Rows[1]["NETTO"]);
+                Assert.Equal(3.00m, (decimal)dt.Rows[1]["VAR"]);
+                Assert.Equal(new DateTime(2026, 11, 1), (DateTime)dt.Rows[0]["DA_RECHDATUM"]);
+                var ep = Testumgebung.Abfrage("SELECT E.GPREIS, E.BISDATUM, C.CH_GEBGRUPPE_IDS FROM EPOS E JOIN EPOS_CTGGRUPPE C ON C.ID_EPOS_GEBGRUPPE = E.CH_GEBGRUPPE_ID WHERE E.RUFNUMMER = @p0 ORDER BY E.ID_EPOS", "L" + t);
+                Assert.Equal(2, ep.Rows.Count);
+                Assert.Equal("52", ep.Rows[0]["CH_GEBGRUPPE_IDS"]);
+                Assert.Equal(-2.00m, (decimal)ep.Rows[1]["GPREIS"]);
+                Assert.Equal(new DateTime(2026, 11, 30), (DateTime)ep.Rows[1]["BISDATUM"]);
             }
         }
     
@@ -118,6 +133,31 @@ namespace TEL_Konverter.Tests
                 Assert.Equal(0.12m, (decimal)dt.Rows[0]["BETRAG"]);
                 Assert.Equal(1.50m, (decimal)dt.Rows[1]["BETRAG"]);
                 Assert.Equal("0301111111", dt.Rows[1]["ZIELNUMMER"]);
+            }
+        }
+
+        [Fact]
+        public void AAL_KIL_DieselbeDateiZweimal_IstDuplikat()
+        {
+            using (var u = new Testumgebung())
+            {
+                string t = Testumgebung.Eindeutig();
+                string aal = "1;H" + t + ";15.11.2026;10:15:00;01711234567;Mobilfunk;Verbindung Mobil;1001;0,12\r\n";
+                string kil = "2611;H" + t + ";100;Deutschland;1,23\r\n";
+                for (int i = 0; i < 2; i++)
+                {
+                    u.Datei("AAL_" + t + ".CSV", aal);
+                    u.Datei("KIL_" + t + ".M01", kil);
+                    u.Verarbeite("AAL");
+                    u.Verarbeite("KIL");
+                }
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "AAL_" + t + ".ZSVDbV")), string.Join("|", Directory.GetFiles(u.ELFE)));
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "KIL_" + t + ".K01DbV")));
+                Assert.Contains("Datei bereits Vorhanden!", u.LogText());
+                // Die Fehlermarke "Keine Datei geladen." ist für COM_AA eine unbekannte Zeile: ihre Meldung.
+                Assert.Single(u.Meldungen, m => m.EndsWith(": Test"));
+                Assert.Equal(1, Anzahl("SELECT COUNT(*) FROM EVN WHERE FKTO = @p0", "H" + t));
+                Assert.Equal(1, Anzahl("SELECT COUNT(*) FROM EPOS WHERE RUFNUMMER = @p0", "H" + t));
             }
         }
 
