@@ -421,7 +421,7 @@ namespace Brivevik.TELIS.Konverter
 
                 long lon_EVN_JJJJ_EDI_DATEI_ID = Comand.InsertDataGetNewId("EVN_JJJJ_EDI_DATEI", VC_EVN_JJJJ_EDI_DATEI_SPALTE_COLLNAMEs, Prm_EVN_JJJJ_EDI_DATEI_COLLNAMEs, "ID_EVN_JJJJ_EDI_DATEI");
             }
-            
+            leereSpeicher();
             #endregion
 
         }

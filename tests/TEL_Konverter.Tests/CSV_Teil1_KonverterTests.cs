@@ -182,6 +182,7 @@ namespace TEL_Konverter.Tests
                 Assert.Equal("043112345-67", dt.Rows[0]["RUFNUMMER"]);
                 Assert.Equal(0.95m, (decimal)dt.Rows[1]["BETRAG"]);
                 Assert.Equal(5.0, (double)dt.Rows[1]["ANZAHL"]);
+                Assert.Equal(0.0, (double)dt.Rows[1]["DAUER"]);
                 Assert.Equal("SMS", dt.Rows[1]["EINHEITEN"]);
             }
         }
