@@ -271,9 +271,8 @@ namespace Brivevik.TELIS.Konverter
                     if (sEdiZeile[0].Substring(0, 1).IndexOfAny(new char[] { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9' }) == 0)
                     {
                         // A first field of exactly 7 characters with '-' at position 4 marks the
-                        // extended format. Reading index 4 requires the first field to have at
-                        // least 5 characters.
-                        if (sEdiZeile[0].Substring(4, 1).Equals("-") && sEdiZeile[0].Length.Equals(7))
+                        // extended format.
+                        if (sEdiZeile[0].Length.Equals(7) && sEdiZeile[0].Substring(4, 1).Equals("-"))
                         {
                             LeseEinErweitertEVN(sEdiZeile);
                         }

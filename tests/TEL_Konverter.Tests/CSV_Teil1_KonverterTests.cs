@@ -162,7 +162,7 @@ namespace TEL_Konverter.Tests
         }
 
         [Fact]
-        public void SYS_Format2015_06_MinutenUndMengen()
+        public void SYS_Formate2015_06Und2006_08()
         {
             using (var u = new Testumgebung())
             {
@@ -170,19 +170,23 @@ namespace TEL_Konverter.Tests
                 // Dauer als HHH:MM:SS (Einheit MIN), Preis mit Punkt; Durchwahl 67 am Ende der Rufnummer.
                 u.Datei("SYS_" + t + ".CSV",
                     t + ";04311234567;K200;67;T2;01711234567;X;M03;Mobil;18.11.2026;12:00:00;000:02:30;;MIN;0.12;EUR;;D1;Mobil;\r\n" +
-                    t + ";04311234567;K200;;T2;01712222222;X;M04;SMS;19.11.2026;13:00:00;000:00:01;5;SMS;0.95;EUR;;D1;Mobil;\r\n");
+                    t + ";04311234567;K200;;T2;01712222222;X;M04;SMS;19.11.2026;13:00:00;000:00:01;5;SMS;0.95;EUR;;D1;Mobil;\r\n" +
+                    // Format 2006-08 (17 Felder): Konto in Feld 1, Sekunden, Preis, Währung.
+                    "1;" + t + ";;;;0301234567;;Berlin;20.11.2026;14:00:00;90;0.09;EUR;;;Festnetz;\r\n");
                 u.Verarbeite("SYS");
 
                 Assert.True(File.Exists(Path.Combine(u.ELFE, "SYS_" + t + ".ZSV")));
                 Assert.Empty(u.Meldungen);
-                var dt = Testumgebung.Abfrage("SELECT BETRAG, DAUER, ANZAHL, EINHEITEN, RUFNUMMER, CH_RECHMONAT FROM EVN WHERE FKTO = @p0 ORDER BY DA_DATUM", t);
-                Assert.Equal(2, dt.Rows.Count);
+                var dt = Testumgebung.Abfrage("SELECT BETRAG, DAUER, ANZAHL, EINHEITEN, RUFNUMMER, CH_RECHMONAT FROM EVN WHERE FKTO = @p0 ORDER BY ID_EVN", t);
+                Assert.Equal(3, dt.Rows.Count);
                 Assert.Equal(0.12m, (decimal)dt.Rows[0]["BETRAG"]);
                 Assert.Equal(2.5, (double)dt.Rows[0]["DAUER"]);
                 Assert.Equal("043112345-67", dt.Rows[0]["RUFNUMMER"]);
                 Assert.Equal(0.95m, (decimal)dt.Rows[1]["BETRAG"]);
                 Assert.Equal(5.0, (double)dt.Rows[1]["ANZAHL"]);
                 Assert.Equal(0.0, (double)dt.Rows[1]["DAUER"]);
+                Assert.Equal(0.09m, (decimal)dt.Rows[2]["BETRAG"]);
+                Assert.Equal(1.5, (double)dt.Rows[2]["DAUER"]);
                 Assert.Equal("SMS", dt.Rows[1]["EINHEITEN"]);
             }
         }
