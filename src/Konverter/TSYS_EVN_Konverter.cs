@@ -586,6 +586,7 @@ namespace Brivevik.TELIS.Konverter
             m_fkto = sEdiZeile[1];
             sm_RechJahr = sEdiZeile[8].Substring(6, 4);
             sm_RechMonat = sEdiZeile[8].Substring(3, 2);
+            e_Startdatum = sEdiZeile[8];
             // Unlike the 2015 layouts, the extension is always appended, even if the number
             // already ends with it.
             if (sEdiZeile[3] == null || sEdiZeile[3].Equals(string.Empty))

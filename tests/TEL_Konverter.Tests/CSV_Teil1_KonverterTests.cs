@@ -177,7 +177,7 @@ namespace TEL_Konverter.Tests
 
                 Assert.True(File.Exists(Path.Combine(u.ELFE, "SYS_" + t + ".ZSV")));
                 Assert.Empty(u.Meldungen);
-                var dt = Testumgebung.Abfrage("SELECT BETRAG, DAUER, ANZAHL, EINHEITEN, RUFNUMMER, CH_RECHMONAT FROM EVN WHERE FKTO = @p0 ORDER BY ID_EVN", t);
+                var dt = Testumgebung.Abfrage("SELECT BETRAG, DAUER, ANZAHL, EINHEITEN, RUFNUMMER, DA_DATUM FROM EVN WHERE FKTO = @p0 ORDER BY ID_EVN", t);
                 Assert.Equal(3, dt.Rows.Count);
                 Assert.Equal(0.12m, (decimal)dt.Rows[0]["BETRAG"]);
                 Assert.Equal(2.5, (double)dt.Rows[0]["DAUER"]);
@@ -187,6 +187,7 @@ namespace TEL_Konverter.Tests
                 Assert.Equal(0.0, (double)dt.Rows[1]["DAUER"]);
                 Assert.Equal(0.09m, (decimal)dt.Rows[2]["BETRAG"]);
                 Assert.Equal(1.5, (double)dt.Rows[2]["DAUER"]);
+                Assert.Equal(new DateTime(2026, 11, 20), (DateTime)dt.Rows[2]["DA_DATUM"]);
                 Assert.Equal("SMS", dt.Rows[1]["EINHEITEN"]);
             }
         }
