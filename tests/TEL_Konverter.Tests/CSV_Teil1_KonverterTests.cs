@@ -222,6 +222,7 @@ namespace TEL_Konverter.Tests
                 u.Verarbeite("DAT");
 
                 Assert.True(File.Exists(Path.Combine(u.ELFE, "DAT_" + t + ".ZAT")));
+                Assert.Empty(u.Meldungen);
                 Assert.Contains("Fehlerhafter DatenZeile in Position: 0", u.LogText());
                 var dt = Testumgebung.Abfrage("SELECT BETRAG FROM EVN WHERE FKTO = @p0 ORDER BY DA_DATUM", "E" + t);
                 Assert.Equal(3, dt.Rows.Count);
@@ -251,6 +252,7 @@ namespace TEL_Konverter.Tests
                 u.Datei("KIL_" + t + ".M02", "2612;G" + t + ";100;Deutschland;3,00\r\n");
                 u.MitMeldungen(() => { k.VerarbeiteCSVDaten("KIL [TEST]", true); return 0; });
                 Assert.True(File.Exists(Path.Combine(u.ELFE, "KIL_" + t + ".K02")), string.Join("|", Directory.GetFiles(u.ELFE)));
+                Assert.Empty(u.Meldungen);
                 Assert.Equal(1, Anzahl("SELECT COUNT(*) FROM RECH_JJJJ_KENNUNG WHERE FKTO = @p0 AND CH_RECHMONAT = '12'", "G" + t));
             }
         }
