@@ -32,6 +32,7 @@ namespace TEL_Konverter.Tests
                 Assert.Equal(-1.25m, (decimal)dt.Rows[2]["BETRAG"]);
                 Assert.Equal(new DateTime(2026, 11, 15), (DateTime)dt.Rows[0]["DA_DATUM"]);
                 Assert.Equal("11", dt.Rows[0]["CH_RECHMONAT"]);
+                Assert.Equal(3, Anzahl("SELECT COUNT(*) FROM EVN_JJJJ_EDI_DATEI L JOIN EVN E ON E.ID_EVN = L.EVN_ID JOIN RECH_JJJJ_EDI_DATEI D ON D.ID_RECH_EDI = L.RECH_EDI_ID WHERE E.FKTO = @p0 AND D.VC_DATEI LIKE @p1", "A" + t, "%AAL_" + t + "%"));
             }
         }
 
@@ -53,6 +54,9 @@ namespace TEL_Konverter.Tests
                 var dt = Testumgebung.Abfrage("SELECT BETRAG, DAUER, DA_DATUM, KUNDENNUMMER FROM EVN WHERE FKTO = @p0 ORDER BY DA_DATUM", t);
                 Assert.Equal(2, dt.Rows.Count);
                 Assert.Equal(0.13m, (decimal)dt.Rows[0]["BETRAG"]);
+                Assert.Equal(2.08, (double)dt.Rows[0]["DAUER"]);
+                // Servicerufnummer (Feld 18) als Adresse der Verbindung.
+                Assert.Equal("08001234567", Testumgebung.Abfrage("SELECT A.VC_NAME2 FROM EVN E JOIN DATEN_ADRESSE A ON A.ID_ADRESE = E.ADRESSE_ID WHERE E.FKTO = @p0 AND E.ZIELNUMMER = @p1", t, "0301234567").Rows[0][0]);
             }
         }
 
