@@ -271,9 +271,8 @@ namespace Brivevik.TELIS.Konverter
                     if (sEdiZeile[0].Substring(0, 1).IndexOfAny(new char[] { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9' }) == 0)
                     {
                         // A first field of exactly 7 characters with '-' at position 4 marks the
-                        // extended format. Reading index 4 requires the first field to have at
-                        // least 5 characters.
-                        if (sEdiZeile[0].Substring(4, 1).Equals("-") && sEdiZeile[0].Length.Equals(7))
+                        // extended format.
+                        if (sEdiZeile[0].Length.Equals(7) && sEdiZeile[0].Substring(4, 1).Equals("-"))
                         {
                             LeseEinErweitertEVN(sEdiZeile);
                         }
@@ -421,7 +420,7 @@ namespace Brivevik.TELIS.Konverter
 
                 long lon_EVN_JJJJ_EDI_DATEI_ID = Comand.InsertDataGetNewId("EVN_JJJJ_EDI_DATEI", VC_EVN_JJJJ_EDI_DATEI_SPALTE_COLLNAMEs, Prm_EVN_JJJJ_EDI_DATEI_COLLNAMEs, "ID_EVN_JJJJ_EDI_DATEI");
             }
-            
+            leereSpeicher();
             #endregion
 
         }
@@ -497,10 +496,10 @@ namespace Brivevik.TELIS.Konverter
             }
             cDN = ".";
             // Without a total in field 12, the price is rate (field 11) times seconds / 60, e.g.
-            // 0.06 * 90 / 60 = 0.09. The result is not rounded.
+            // 0.06 * 90 / 60 = 0.09, rounded to the 4 places of BETRAG (Firebird takes no longer literal).
             if (sEdiZeile[12].Equals(string.Empty))
             {
-                e_gpreis = StringToDecimal(sEdiZeile[11]) * StringToDecimal(sEdiZeile[10]) / 60;
+                e_gpreis = decimal.Round(StringToDecimal(sEdiZeile[11]) * StringToDecimal(sEdiZeile[10]) / 60, 4, MidpointRounding.AwayFromZero);
             }
             else
             {
@@ -531,6 +530,7 @@ namespace Brivevik.TELIS.Konverter
             // For the unit "MIN", field 11 is read as HHH:MM:SS at fixed positions. "001:02:30"
             // gives 60 + 2 + 30/60 = 62.50 minutes. Other units take the quantity from field 12
             // instead, and the duration keeps its previous value.
+            cDN = ".";
             if (sEdiZeile[13].Equals("MIN"))
             {
                 e_Dauer = decimal.Parse(sEdiZeile[11].Substring(0, 3)) * 60;
@@ -565,7 +565,6 @@ namespace Brivevik.TELIS.Konverter
             e_Materialtext = sEdiZeile[8];
             m_waehrung = sEdiZeile[15];
 
-            cDN = ".";
             m_carrier = "TSYS201506";
             #region TabelleSpeichern
 
@@ -587,6 +586,7 @@ namespace Brivevik.TELIS.Konverter
             m_fkto = sEdiZeile[1];
             sm_RechJahr = sEdiZeile[8].Substring(6, 4);
             sm_RechMonat = sEdiZeile[8].Substring(3, 2);
+            e_Startdatum = sEdiZeile[8];
             // Unlike the 2015 layouts, the extension is always appended, even if the number
             // already ends with it.
             if (sEdiZeile[3] == null || sEdiZeile[3].Equals(string.Empty))
