@@ -13,6 +13,12 @@ namespace Brivevik.TELIS.Dialogs
 		public static translatorData Translator = new translatorData("de");
 		public translator objtranslator;
 		#endregion
+		/// <summary>
+		/// Jede Ebene (Basis_Dialog, Konverter_Dialog, Dialog) setzt in InitializeComponent die
+		/// Entwurfsgröße neu; Mono skaliert dann die schon skalierten Steuerelemente erneut, bis
+		/// der Speichern-Knopf außerhalb des Fensters liegt. Die Dialoge bleiben in Entwurfsgröße.
+		/// </summary>
+		public new System.Drawing.SizeF AutoScaleDimensions { get { return base.AutoScaleDimensions; } set { } }
 
 		#region Forms-Designer generated code
 		private Controls.TitleBar pan_TitleBar;

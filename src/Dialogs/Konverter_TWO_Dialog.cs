@@ -406,7 +406,7 @@ namespace Brivevik.TELIS.Dialogs
 			this.cbk_bTeilrabatt.Name = "cbk_bTeilrabatt";
 			this.cbk_bTeilrabatt.Size = new Size(236, 17);
 			this.cbk_bTeilrabatt.TabIndex = 13;
-			this.cbk_bTeilrabatt.Text = "LT_Aufteilung_der_Rabatte_auf_Belegsatze\r\n";
+			this.cbk_bTeilrabatt.Text = "LT_Aufteilung_der_Rabatte_auf_Belegsatze";
 			this.cbk_bTeilrabatt.UseVisualStyleBackColor = true;
 			this.cbk_bTeilrabatt.CheckedChanged += new EventHandler(this.cbk_bTeilrabatt_CheckedChanged);
 			// 

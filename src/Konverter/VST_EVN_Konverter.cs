@@ -471,7 +471,10 @@ namespace Brivevik.TELIS.Konverter
 
         public override DialogResult KonfiguriereKonverter(string _strTitel)
         {
-            return DialogResult.None;
+            Dialogs.Konverter_VST_EVN_Dialog konverter_VST_EVN_Dialog = new Dialogs.Konverter_VST_EVN_Dialog(strPfad_ELFE, strPfad_EDIS, strPfad_LOGS, str_Modul, GL_Config);
+            konverter_VST_EVN_Dialog.setTitelText(_strTitel);
+            konverter_VST_EVN_Dialog.Refresh();
+            return konverter_VST_EVN_Dialog.ShowDialog();
         }
 
         public override void KonvertierenErfolgreichFertig()

@@ -28,7 +28,7 @@ namespace Brivevik.TELIS.Konverter.Settings
                 if (!dic_Sprachen.ContainsKey(language))
                 {
                     Dictionary<string, string> dic = new Dictionary<string, string>();
-                    string strDatei = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Sprache_" + language + ".txt");
+                    string strDatei = Path.Combine(Path.GetDirectoryName(typeof(translatorData).Assembly.Location), "Sprache_" + language + ".txt");
                     if (File.Exists(strDatei))
                     {
                         foreach (string strZeile in File.ReadAllLines(strDatei))
