@@ -157,6 +157,20 @@ namespace TEL_Konverter.Tests
         }
 
         [Fact]
+        public void Statusfenster_ZeigtDateizahl_UndSchliesstAmEnde()
+        {
+            using (var u = new Testumgebung())
+            {
+                var k = u.Verarbeite("MDV");
+                var status = (Status)typeof(Brivevik.TELIS.Konverter.Konverter).GetField("Status", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(k);
+                Assert.Equal("0", ((Label)typeof(Status).GetField("lbl_MaxDateien", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(status)).Text);
+                Assert.Equal("MDV [TEST]", status.Text);
+                Assert.True(status.IsDisposed);
+                Assert.DoesNotContain(status, Application.OpenForms.Cast());
+            }
+        }
+
+        [Fact]
         public void GLConfig_TypNachErstemBuchstaben_Vorgaben_UndAktualisierung()
         {
             // Eigener Mandant, den kein Konverter liest (Konverter lesen Mandant 0).
