@@ -1131,15 +1131,15 @@ namespace Brivevik.TELIS.Konverter
                     ls_WerteDefault.Add((m_zahlart == null) ? "" : m_zahlart);
                 }
 
-                // Address IDs are added only when they are negative.
-                if (lon_Adress_IV_ID < 0)
+                // Address IDs are added when NAD gave one.
+                if (lon_Adress_IV_ID > 0)
                 {
                     ls_Spalten.Add("ADRESSE_ID");
                     ls_Werte.Add(lon_Adress_IV_ID);
                     ls_WerteDefault.Add(lon_Adress_IV_ID);
                 }
 
-                if (lon_Adress_BY_ID < 0)
+                if (lon_Adress_BY_ID > 0)
                 {
                     ls_Spalten.Add("VERTRAGSPARTNER_ID");
                     ls_Werte.Add(lon_Adress_BY_ID);

@@ -1439,14 +1439,14 @@ namespace Brivevik.TELIS.Konverter
                         list10.Add(m_zahlart);
                         list11.Add((m_zahlart == null) ? string.Empty : m_zahlart);
                     }
-                    // The address ids are written only when below zero.
-                    if (lon_Adress_IV_ID < 0L)
+                    // The address ids are written when NAD gave one.
+                    if (lon_Adress_IV_ID > 0L)
                     {
                         list9.Add("ADRESSE_ID");
                         list10.Add(lon_Adress_IV_ID);
                         list11.Add(lon_Adress_IV_ID);
                     }
-                    if (lon_Adress_BY_ID < 0L)
+                    if (lon_Adress_BY_ID > 0L)
                     {
                         list9.Add("VERTRAGSPARTNER_ID");
                         list10.Add(lon_Adress_BY_ID);

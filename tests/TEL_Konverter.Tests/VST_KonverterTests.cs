@@ -42,6 +42,8 @@ namespace TEL_Konverter.Tests
                 Assert.Equal(2, dt.Rows.Count);
                 Assert.Equal(new object[] { "R-" + kto + "-1", "2025", "11", 11.89m }, dt.Rows[0].ItemArray);
                 Assert.Equal(-5.95m, dt.Rows[1]["BRUTTO"]);
+                // Die Rechnungsdaten verweisen auf die Adressen aus NAD+IV und NAD+BY.
+                Assert.Equal(2, Testumgebung.Abfrage("SELECT d.ADRESSE_ID FROM RECH_JJJJ_DATEN d JOIN RECH_JJJJ_KENNUNG k ON k.ID_RECH = d.RECH_ID WHERE k.RENU STARTING WITH @p0 AND k.CH_TYP_RB = 'R' AND d.ADRESSE_ID > 0", "R-" + kto).Rows.Count);
                 // Die Position der zweiten Nachricht gehört zur zweiten Rechnung.
                 var epos = Testumgebung.Abfrage("SELECT k.RENU FROM EPOS e JOIN RECH_JJJJ_KENNUNG k ON k.ID_RECH = e.RECH_ID WHERE e.FKTO = @p0", "FK2" + kto);
                 Assert.Equal("R-" + kto + "-2", Assert.Single(epos.Rows.Cast<System.Data.DataRow>())[0]);
