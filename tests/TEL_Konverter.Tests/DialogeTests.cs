@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Brivevik.TELIS;
@@ -35,7 +36,7 @@ namespace TEL_Konverter.Tests
             {
                 t.Tick += (s, e) =>
                 {
-                    foreach (Form f in new List<Form>(Application.OpenForms.Cast()))
+                    foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
                     {
                         if (!(f is Konverter_Dialog) || !f.Visible || bo_Gefunden) continue;
                         bo_Gefunden = true;
@@ -166,7 +167,7 @@ namespace TEL_Konverter.Tests
                 Assert.Equal("0", ((Label)typeof(Status).GetField("lbl_MaxDateien", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(status)).Text);
                 Assert.Equal("MDV [TEST]", status.Text);
                 Assert.True(status.IsDisposed);
-                Assert.DoesNotContain(status, Application.OpenForms.Cast());
+                Assert.DoesNotContain(status, Application.OpenForms.Cast<Form>());
             }
         }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Brivevik.TELIS;
 using Brivevik.TELIS.GL;
@@ -91,7 +92,7 @@ namespace TEL_Konverter.Tests
             {
                 timer.Tick += (s, e) =>
                 {
-                    foreach (Form form in new List<Form>(Application.OpenForms.Cast()))
+                    foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
                     {
                         if (form.GetType().Name == "MessageBoxForm")
                         {
@@ -130,14 +131,6 @@ namespace TEL_Konverter.Tests
         public void Dispose()
         {
             try { Directory.Delete(Ordner, true); } catch (IOException) { }
-        }
-    }
-
-    static class FormListe
-    {
-        public static IEnumerable<Form> Cast(this FormCollection c)
-        {
-            foreach (Form f in c) yield return f;
         }
     }
 }
