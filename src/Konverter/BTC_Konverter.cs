@@ -4311,7 +4311,7 @@ namespace Brivevik.TELIS.Konverter
                 sError = sError + " Fehler! Unbekanntes Invoic " + sM_UNH + " im UNH-Segment (Message Header)." + Environment.NewLine;
                 sVersion = string.Empty;
             }
-            if (!(sEdiZeile.Count < 4))
+            if (!(sEdiZeile.Count < 5))
             {
                 List<string> massage = explode(cES, sEdiZeile[4], true, cRI);
                 string s3740 = massage[0];

@@ -4509,11 +4509,11 @@ namespace Brivevik.TELIS.Konverter
                 }
             }
 
-            if (!(sEdiZeile.Count < 3))
+            if (!(sEdiZeile.Count < 4))
             {
                 unh_RENU = sEdiZeile[3];
             }
-            if (!(sEdiZeile.Count < 4))
+            if (!(sEdiZeile.Count < 5))
             {
                 if (!sEdiZeile[4].Equals(string.Empty))
                 {
@@ -4532,7 +4532,7 @@ namespace Brivevik.TELIS.Konverter
                 }
                 oLogDatei.Log("Status bei Transfer: " + FirstAndLastTransfer + "|" + SequenceOfTransfers, enum_State_LOG.Detail);
             }
-            if (!(sEdiZeile.Count < 5))
+            if (!(sEdiZeile.Count < 6))
             {
                 List<string> ei = explode(cES, sEdiZeile[5], true, cRI);
                 // Only subset ETEB01 is processed. ETEB03 renames the file as call detail, and any
@@ -4543,8 +4543,8 @@ namespace Brivevik.TELIS.Konverter
                         break;
                     case "ETEB03":					//elektronischen Einzelverbindungsnachweis (EVN) im offenen Datenstandard der Telekom Deutschland GmbH mit PDF Anlage
                         this.bStoppen = true;
-                        oLogDatei.Log("Datei ist eine EinzelVerindungsDatei(EVN) Sie wurde nach:" + sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(".")) + ".v" + sDatei_Orginal.Substring(sDatei_Orginal.Length - 2) + "Umbenannt.");
-                        sDatei_Fertig_XYZFehler = sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(".")) + ".v" + sDatei_Orginal.Substring(sDatei_Orginal.Length - 2);
+                        oLogDatei.Log("Datei ist eine EinzelVerindungsDatei(EVN) Sie wurde nach:" + sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(".")) + ".V" + sDatei_Orginal.Substring(sDatei_Orginal.Length - 2) + "Umbenannt.");
+                        sDatei_Fertig_XYZFehler = sDatei_Orginal.Substring(0, sDatei_Orginal.LastIndexOf(".")) + ".V" + sDatei_Orginal.Substring(sDatei_Orginal.Length - 2);
                         DeleteCurrentFileFromTheFileList();
                         break;
                     default:

@@ -3441,9 +3441,9 @@ namespace Brivevik.TELIS.Konverter
                 this.bStoppen = true;
             }
 
-            // Transfer sequence and first/last marker are only read when the UNH has at most five
-            // elements. A sequence that is not a number makes long.Parse throw.
-            if (!(sEdiZeile.Count > 5))
+            // Transfer sequence and first/last marker are only read when the UNH has element 4. A
+            // sequence that is not a number makes long.Parse throw.
+            if (sEdiZeile.Count > 4)
             {
                 List<String> lstStrTrans = explode(cES, sEdiZeile[4], true, cRI);
                SequenceOfTransfers = lstStrTrans[0];

@@ -195,6 +195,27 @@ namespace TEL_Konverter.Tests
             }
         }
 
+        /// <summary>DTK gibt Verbindungsdateien an EVA weiter: kurzer UNH (nur bis Element 2) mit BGM 130, Untermenge ETEB03 im UNH.</summary>
+        [Fact]
+        public void DTK_KurzerUNH_und_ETEB03_GehenAnEVA()
+        {
+            string e = Testumgebung.Eindeutig();
+            using (var u = new Testumgebung())
+            {
+                u.Datei("K" + e + ".R07", EVA_Datei("K" + e, "130"));
+                u.Datei("T" + e + ".R08", EVA_Datei("T" + e, "130").Replace("INVOIC:D:99B:UN'", "INVOIC:D:99B:UN+EVN" + e + "+1:F+ETEB03'"));
+                u.Verarbeite("DTK");
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "K" + e + ".V07")));
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "T" + e + ".V08")));
+
+                u.Verarbeite("EVA");
+                Assert.Empty(u.Meldungen);
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "K" + e + ".Z07")));
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "T" + e + ".Z08")));
+                Assert.Equal(3, Verbindungen("T" + e).Rows.Count);
+            }
+        }
+
         private static string BTC_Rechnung(int nr, string renu, string bgm, string betrag)
         {
             return "UNH+BT00000" + nr + "+INVOIC:D:95A:UN'BGM+" + bgm + "+" + renu + "+9'DTM+3:20251130:102'DTM+155:20251101:102'DTM+156:20251130:102'DTM+13:20251215:102'"
@@ -217,7 +238,8 @@ namespace TEL_Konverter.Tests
             string e = Testumgebung.Eindeutig();
             using (var u = new Testumgebung())
             {
-                u.Datei("B" + e + ".BTC", BTC_Datei(BTC_Rechnung(1, "A" + e, "380", "10.00"), BTC_Rechnung(2, "B" + e, "380", "20.00")));
+                // Die zweite Nachricht hat eine Common Access Reference (Element 3) und kein Element 4.
+                u.Datei("B" + e + ".BTC", BTC_Datei(BTC_Rechnung(1, "A" + e, "380", "10.00"), BTC_Rechnung(2, "B" + e, "380", "20.00").Replace("95A:UN'", "95A:UN+CAR123'")));
                 u.Verarbeite("BTC");
 
                 Assert.Empty(u.Meldungen);

@@ -31,12 +31,14 @@ namespace TEL_Konverter.Tests
             using (var u = new Testumgebung())
             {
                 u.Datei("M" + t + ".MMO", str_UNB_MMO + Rechnung(t, 1) + Rechnung(t, 2) + "UNZ+2+1'");
+                // UNH ohne das freie Element 4 (Übertragungsstatus)
+                u.Datei("K" + t + ".MMO", str_UNB_MMO + Rechnung(t, 3).Replace("ELMO20++3:F'", "ELMO20'") + "UNZ+1+1'");
                 u.Verarbeite("MMO");
 
                 Assert.Empty(u.Meldungen);
-                Assert.Equal(new[] { "M" + t + ".MMO.ootp" }, Dateien(u));
+                Assert.Equal(new[] { "K" + t + ".MMO.ootp", "M" + t + ".MMO.ootp" }, Dateien(u).OrderBy(s => s).ToArray());
                 string log = u.LogText();
-                Assert.Contains("Anzahl gefundene EDI-Dateien:1", log);
+                Assert.Contains("Anzahl gefundene EDI-Dateien:2", log);
                 Assert.Contains("Ihre Mietzeit ist ausgelaufen!", log);
                 Assert.Contains("EDI-Konvertierung beendet.", log);
                 // Die Anmeldung der Datei wird zurückgenommen, vor dem DTM ist nichts geschrieben.
