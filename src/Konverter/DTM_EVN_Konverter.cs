@@ -814,6 +814,10 @@ namespace Brivevik.TELIS.Konverter
             Values.Add(lon_ID_EVN_CARRIER);
             Parameter.Add(lon_ID_EVN_CARRIER);
 
+            Keys.Add("EVN_MATERIAL_ID");
+            Values.Add(lon_ID_Material);
+            Parameter.Add(lon_ID_Material);
+
             lon_ID_EVN = Comand.InsertDataGetNewId("EVN", Keys, Parameter, Values, "ID_EVN", KeyCheck.ToArray());
             // Makes sure the year/month pair of this item has a row in EVN_VIEW_INFO; this is
             // called once per stored item.

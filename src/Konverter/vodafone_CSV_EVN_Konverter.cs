@@ -441,7 +441,7 @@ namespace Brivevik.TELIS.Konverter
             {
                 // An unreadable tax rate becomes -1, again as a marker; anything summing tax rates
                 // must exclude it.
-                this.deUmsatzsteuersatzD = Convert.ToDecimal(sEdiZeile[15]);
+                this.deUmsatzsteuersatzD = Convert.ToDecimal(sEdiZeile[15], System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (Exception ex)
             {
@@ -453,7 +453,7 @@ namespace Brivevik.TELIS.Konverter
             {
                 // Unreadable unit and total prices fall back to 0, so a zero amount can mean
                 // either a free item or a parse failure; the log line tells them apart.
-                e_epreis = Convert.ToDecimal(sEdiZeile[16]);
+                e_epreis = Convert.ToDecimal(sEdiZeile[16], System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (Exception ex)
             {
@@ -463,7 +463,7 @@ namespace Brivevik.TELIS.Konverter
 
             try
             {
-                e_gpreis = Convert.ToDecimal(sEdiZeile[18]);
+                e_gpreis = Convert.ToDecimal(sEdiZeile[18], System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (Exception ex)
             {

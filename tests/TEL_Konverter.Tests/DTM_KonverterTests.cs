@@ -32,7 +32,7 @@ namespace TEL_Konverter.Tests
             return UNA + UNB("EVM/1") + "UNH+EVM00001+INVOIC:D:99B:UN'BGM+" + bgm + "+EVN/" + fkto + "+9'DTM+3:20260301:102'DTM+167:20260101:102'DTM+168:20260131:102"
                 + "'RFF+ADE:1234567890'NAD+SE+4000000000000+Telekom Deutschland GmbH'NAD+PK+4000000000000+Telekom Kundenservice'CUX+2:EUR:4"
                 + "'LIN+1++++0'IMD+F++F88:ZZZ:ZZZ:" + fkto + "'LIN+2++++1'IMD+F++ZZZ:ZZZ:ZZZ:01711234567"
-                + "'LIN+3++++3'DTM+163:20260105143005:204'DTM+48:000230:402'DTM+326:Hauptzeit'LOC+8+01521234567:Mobilfunk'QTY+107:150:SEC'MOA+38:0.39'XYZ+unbekannt"
+                + "'LIN+3++++3'IMD+C++ZZZ:88:ZZZ:x:MATM59224'DTM+163:20260105143005:204'DTM+48:000230:402'DTM+326:Hauptzeit'LOC+8+01521234567:Mobilfunk'QTY+107:150:SEC'MOA+38:0.39'XYZ+unbekannt"
                 + "'LIN+4++++3'DTM+163:20260106091500:204'DTM+48:000100:402'LOC+8+0228123456:Bonn'QTY+107:60:SEC'MOA+38:0.09'UNS+S'UNT+28+EVM00001'UNZ+1+EVM/1'";
         }
 
@@ -149,6 +149,8 @@ namespace TEL_Konverter.Tests
                 Assert.Equal(2, Anzahl("SELECT COUNT(*) FROM EVN_JJJJ_EDI_DATEI l JOIN EVN e ON e.ID_EVN = l.EVN_ID JOIN RECH_JJJJ_EDI_DATEI d ON d.ID_RECH_EDI = l.RECH_EDI_ID WHERE e.FKTO = @p0 AND d.VC_DATEI LIKE @p1", t, "%EVN" + t + ".ETM"));
                 Assert.True(Anzahl("SELECT COUNT(*) FROM EVN_VIEW_INFO WHERE CH_RECHJAHR = '2026' AND CH_RECHMONAT = '01'") > 0);
                 Assert.Equal(1, Anzahl("SELECT COUNT(*) FROM EVN e JOIN EVN_TARIFZEIT z ON z.ID_EVN_TARIFZEIT = e.EVN_TARIFZEIT_ID WHERE e.FKTO = @p0 AND e.CH_ZEIT = '14:30:05' AND z.CH_TARIFZEIT = 'Hauptzeit'", t));
+                // Das Material der Verbindung (IMD+C Codeliste 88) ist mit ihr verknüpft.
+                Assert.Equal(1, Anzahl("SELECT COUNT(*) FROM EVN e JOIN EVN_MATERIAL m ON m.ID_EVN_MATERIAL = e.EVN_MATERIAL_ID WHERE e.FKTO = @p0 AND e.CH_ZEIT = '14:30:05' AND m.CH_MATNUMMER = 'MATM59224'", t));
 
                 // Dieselbe Datei ein zweites Mal: Duplikat (DbV), keine weiteren Verbindungen.
                 u.Datei("EVN" + t + ".ETM", inhalt);

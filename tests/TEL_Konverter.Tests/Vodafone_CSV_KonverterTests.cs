@@ -18,7 +18,7 @@ namespace TEL_Konverter.Tests
         static string Inhalt(string z) => Kopf
             + Zeile("0171" + z, "BK-" + z, "Inland", "030123456", "Deutschland", "Berlin", "3", "3")
             + Zeile("0171" + z, "BK-" + z, "Mobil", "01727654321", "Mobilfunk", "D2", "2", "2", "01.02.2025", "28.02.2025")
-            + Zeile("0172" + z, "BK-" + z, "Ausland", "0044201234567", "Weltweit", "London", "5", "10");
+            + Zeile("0172" + z, "BK-" + z, "Ausland", "0044201234567", "Weltweit", "London", "5", "2.50");
 
         [Fact]
         public void VCSV_Nummernstamm_Gebuehrenzeilen_und_Dateiverknuepfung()
@@ -74,7 +74,8 @@ namespace TEL_Konverter.Tests
                     + "JOIN EVN_MATERIAL M ON M.ID_EVN_MATERIAL = E.EVN_MATERIAL_ID JOIN RECH_JJJJ_EDI_RFN R ON R.ID_RFN = E.RFN_ID WHERE E.FKTO IN (@p0, @p1) ORDER BY E.FKTO, E.BETRAG", "0171" + z, "0172" + z);
                 Assert.Equal(3, t.Rows.Count);
                 Assert.Equal(new object[] { "0171" + z, "2025", "03", "01727654321", 2.0, 2m, "D2", "ART-Mobil", "Mobil", "Vcsv" }, t.Rows[0].ItemArray);
-                Assert.Equal(new object[] { 5.0, 10m, "London" }, new[] { t.Rows[2][4], t.Rows[2][5], t.Rows[2][6] });
+                // Betrag mit Dezimalpunkt, wie die Datei ihn schreibt
+                Assert.Equal(new object[] { 5.0, 2.50m, "London" }, new[] { t.Rows[2][4], t.Rows[2][5], t.Rows[2][6] });
                 Assert.Equal(3, CSV_Teil2_KonverterTests.Anzahl("SELECT COUNT(*) FROM EVN_JJJJ_EDI_DATEI L JOIN EVN E ON E.ID_EVN = L.EVN_ID WHERE E.FKTO IN (@p0, @p1)", "0171" + z, "0172" + z));
             }
         }
