@@ -104,7 +104,8 @@ namespace TEL_Konverter.Tests
         {
             using (var u = new Testumgebung())
             {
-                string z = Testumgebung.Eindeutig();
+                // Endet nicht auf B: ein B am Ende des Kontos speichert der Konverter als R.
+                string z = Testumgebung.Eindeutig() + "0";
                 u.Datei("HELI_" + z + ".TXT", HELI_Zeile(z, "A", "-1", "A100", "10,00", "0725", "GEB")
                     + HELI_Zeile(z, "A", "-1", "A200", "1,20", "0725", "VER", ",\"15.08.2025\"")
                     + HELI_Zeile(z, "B", "-2", "A100", "-3,50", "0725", "RAB"));
