@@ -30,12 +30,33 @@ namespace Brivevik.TELIS.DB.DC {
 		}
 
 		/// <summary>
-		/// MemberwiseClone is a shallow copy, so reference-type fields stay shared with the
-		/// original column.
+		/// Creates a new column of the same type with the settings of this column. The clone
+		/// belongs to no table.
 		/// </summary>
 		public object Clone() {
 			//Klon der Spalte erstellen
-			object clone = this.MemberwiseClone();
+			DO_BASIS clone = (DO_BASIS)Activator.CreateInstance(this.GetType());
+			clone.ColumnName = this.ColumnName;
+			clone.Caption = this.Caption;
+			clone.DataType = this.DataType;
+			clone.DateTimeMode = this.DateTimeMode;
+			clone.AllowDBNull = this.AllowDBNull;
+			clone.MaxLength = this.MaxLength;
+			clone.DefaultValue = this.DefaultValue;
+			clone.AutoIncrement = this.AutoIncrement;
+			clone.AutoIncrementSeed = this.AutoIncrementSeed;
+			clone.AutoIncrementStep = this.AutoIncrementStep;
+			clone.Unique = this.Unique;
+			clone.ReadOnly = this.ReadOnly;
+			clone.ColumnMapping = this.ColumnMapping;
+			clone.Prefix = this.Prefix;
+			clone.Expression = this.Expression;
+			foreach (System.Collections.DictionaryEntry eintrag in this.ExtendedProperties) {
+				clone.ExtendedProperties[eintrag.Key] = eintrag.Value;
+			}
+			clone.bo_ErlaubeSummeUeber = this.bo_ErlaubeSummeUeber;
+			clone.str_MutterTabellenName = this.str_MutterTabellenName;
+			clone.SpaltenTyp = this.SpaltenTyp;
 
 			//..und Reference des Clons zurückgeben
 			return clone;
