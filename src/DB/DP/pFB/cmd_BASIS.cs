@@ -107,10 +107,15 @@ namespace Brivevik.TELIS.DB.DP.pFB
                         {
                             cmdTemp.Connection.Open();
                         }
+                        cmdTemp.Transaction = transaction;
                         cmdTemp.CommandText = strQRY;
                         cmdTemp.ExecuteNonQuery();
-                        cmdTemp.Connection.Close();
+                        if (transaction == null)
+                        {
+                            cmdTemp.Connection.Close();
+                        }
                         cmdTemp.Dispose();
+                        boMerde = true;
                     }
                     catch (Exception e)
                     {
@@ -135,38 +140,38 @@ namespace Brivevik.TELIS.DB.DP.pFB
                     if (cmdTemp.Connection.State != ConnectionState.Open)
                     {
                         cmdTemp.Connection.Open();
-                        var transaction = _transaction ?? cmdTemp.Connection.BeginTransaction(IsolationLevel.Unspecified);
-                        cmdTemp.Transaction = transaction;
+                    }
+                    var transaction = _transaction ?? cmdTemp.Connection.BeginTransaction(IsolationLevel.Unspecified);
+                    cmdTemp.Transaction = transaction;
 
-                        if (bo_Nutze_MS_DB)
+                    if (bo_Nutze_MS_DB)
+                    {
+                        foreach (var x in lsdbpParameter)
                         {
-                            foreach (var x in lsdbpParameter)
-                            {
-                                cmdTemp.Parameters.Add(x.toSqlParameter());
-                            }
+                            cmdTemp.Parameters.Add(x.toSqlParameter());
                         }
-                        else
+                    }
+                    else
+                    {
+                        foreach (var x in lsdbpParameter)
                         {
-                            foreach (var x in lsdbpParameter)
-                            {
-                                cmdTemp.Parameters.Add(x.toFbParameter());
-                            }
+                            cmdTemp.Parameters.Add(x.toFbParameter());
                         }
+                    }
 
-                        cmdTemp.CommandText = strQRY;
-                        try
-                        {
-                            cmdTemp.ExecuteNonQuery();
-                            transaction.Commit();
-                            boResult = true;
-                            cmdTemp.Connection.Close();
-                            cmdTemp.Dispose();
-                        }
-                        catch (Exception e)
-                        {
-                            transaction?.Rollback();
-                            MessageBox.Show($"{e.Message}\r\n SQL:{strQRY}", "DA_BASE UpdateDataTable(Parameters)", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                        }
+                    cmdTemp.CommandText = strQRY;
+                    try
+                    {
+                        cmdTemp.ExecuteNonQuery();
+                        transaction.Commit();
+                        boResult = true;
+                        cmdTemp.Connection.Close();
+                        cmdTemp.Dispose();
+                    }
+                    catch (Exception e)
+                    {
+                        transaction?.Rollback();
+                        MessageBox.Show($"{e.Message}\r\n SQL:{strQRY}", "DA_BASE UpdateDataTable(Parameters)", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }
                 }
             }
@@ -289,6 +294,7 @@ namespace Brivevik.TELIS.DB.DP.pFB
                     cmdTemp.CommandText = strQRY;
                     object obj = cmdTemp.ExecuteScalar();
                     lonMerde = Convert.ToInt64(obj);
+                    transaction.Commit();
                 }
                 catch (Exception x)
                 {
@@ -297,7 +303,6 @@ namespace Brivevik.TELIS.DB.DP.pFB
                 }
                 finally
                 {
-                    transaction.Commit();
                     Connection.Close();
                 }
             }
@@ -394,6 +399,7 @@ namespace Brivevik.TELIS.DB.DP.pFB
                     cmdTemp.CommandText = strQRY;
                     object obj = cmdTemp.ExecuteScalar();
                     lonMerde = Convert.ToInt64(obj);
+                    transaction.Commit();
                 }
                 catch (Exception x)
                 {
@@ -402,7 +408,6 @@ namespace Brivevik.TELIS.DB.DP.pFB
                 }
                 finally
                 {
-                    transaction.Commit();
                     Connection.Close();
                 }
             }
@@ -465,10 +470,12 @@ namespace Brivevik.TELIS.DB.DP.pFB
                 cmdTemp = new FbCommand { Connection = (FbConnection)Connection };
             }
 
+            bool boEigeneTransaktion = false;
             if (cmdTemp.Connection.State != ConnectionState.Open)
             {
                 cmdTemp.Connection.Open();
                 transaction = cmdTemp.Connection.BeginTransaction();
+                boEigeneTransaktion = true;
             }
             if (!string.IsNullOrEmpty(strQRY))
             {
@@ -480,18 +487,18 @@ namespace Brivevik.TELIS.DB.DP.pFB
                     cmdTemp.Transaction = transaction;
                     dr = cmdTemp.ExecuteReader();
                     res.Load(dr);
-                    transaction.Commit();
+                    if (boEigeneTransaktion) transaction.Commit();
                 }
                 catch (Exception x)
                 {
-                    transaction.Rollback();
+                    if (boEigeneTransaktion) transaction.Rollback();
                     MessageBox.Show($"{x.Message}/n SQL:{strQRY}", "cmd_BASiS LoadDataTable", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
                 finally
                 {
                     if (dr != null) dr.Close();
                     res.EndLoadData();
-                    Connection.Close();
+                    if (boEigeneTransaktion) Connection.Close();
                 }
             }
             return res;
@@ -567,7 +574,7 @@ namespace Brivevik.TELIS.DB.DP.pFB
             {
                 lonMerde = InsertDataGetNewId(strTabelle, strTempSpalten, objTempType, objTempWerte, strPKSpalte, str_KeySpalten);
             }
-            if (bo_SchreibeZuDB)
+            if (bo_SchreibeZuDB || bo_SchreibeDS)
             {
                 return lonMerde;
             }
@@ -1799,7 +1806,7 @@ namespace Brivevik.TELIS.DB.DP.pFB
             {
                 lonMerde = InsertDataGetNewId(strTabelle, strTempSpalten, objTempWerte, strPKSpalte);
             }
-            if (bo_SchreibeZuDB)
+            if (bo_SchreibeZuDB || bo_SchreibeDS)
             {
                 return lonMerde;
             }
@@ -1841,18 +1848,20 @@ namespace Brivevik.TELIS.DB.DP.pFB
                     DataTable outTable = null;
                     if (!ds.Tables.Contains(strTabelle))
                     {
-                        outTable = new DataTable();
+                        outTable = new DataTable(strTabelle);
                         ds.Tables.Add(outTable);
                     }
                     else
                     {
                         outTable = ds.Tables[strTabelle];
                     }
-                    outTable = new DataTable();
                     foreach (var item in strTempSpalten)
                     {
-                        DataColumn dataCIsRowFirm = new DataColumn(item, typeof(string));
-                        outTable.Columns.Add(dataCIsRowFirm);
+                        if (!outTable.Columns.Contains(item))
+                        {
+                            DataColumn dataCIsRowFirm = new DataColumn(item, typeof(string));
+                            outTable.Columns.Add(dataCIsRowFirm);
+                        }
                     }
                     DataRow dr = outTable.NewRow();
                     for (int i = 0; i < strTempSpalten.Length; i++)
