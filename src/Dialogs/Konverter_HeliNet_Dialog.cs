@@ -25,11 +25,11 @@ namespace Brivevik.TELIS.Dialogs
 			Initaliesiere();
 		}
 		/// <summary>
-		/// The module argument is ignored and "TMX" is always passed to the base, which also
+		/// The module argument is passed to the base, which also
 		/// becomes the window title.
 		/// </summary>
 		public Konverter_HeliNet_Dialog(string _strPfad_ELFE, string _strPfad_EDIS, string _strPfad_LOGS, string _str_Modul, GL.GL_Config _GL_Config)
-			: base(_strPfad_ELFE, _strPfad_EDIS, _strPfad_LOGS, "TMX", _GL_Config)
+			: base(_strPfad_ELFE, _strPfad_EDIS, _strPfad_LOGS, _str_Modul, _GL_Config)
 		{
 			// The base constructor has already built its controls; this adds only this class's own
 			// controls on top.
@@ -38,9 +38,10 @@ namespace Brivevik.TELIS.Dialogs
 		protected void Initaliesiere()
 		{
 			InitializeComponent();
-			// Needs GL_Config, which the parameterless constructor leaves null, so that path fails
-			// here.
-			new Brivevik.TELIS.Konverter.Settings.translatorData().AddFeldNamentoDIC(GL_Config.GetComand());
+			// Needs GL_Config, which the parameterless constructor leaves null, so that path skips
+			// this.
+			if (GL_Config != null)
+				new Brivevik.TELIS.Konverter.Settings.translatorData().AddFeldNamentoDIC(GL_Config.GetComand());
 			translator.GetObjectString(this);
 			setTitelText(str_Modul);
 		}
