@@ -148,7 +148,7 @@ namespace Brivevik.TELIS.Dialogs
             Initaliesiere();
         }
         public Konverter_EE_RTXT_CSV_Dialog(string _strPfad_ELFE, string _strPfad_EDIS, string _strPfad_LOGS, string _str_Modul, GL_Config _GL_Config)
-            : base(_strPfad_ELFE, _strPfad_EDIS, _strPfad_LOGS, "TMX", _GL_Config)
+            : base(_strPfad_ELFE, _strPfad_EDIS, _strPfad_LOGS, _str_Modul, _GL_Config)
         {
             Initaliesiere();
         }
