@@ -167,8 +167,8 @@ namespace Brivevik.TELIS.GL
                     break;
             }
 
-            // Looks up the existing row only in the cached table; a row inserted below is not
-            // added to that cache, so a second call for the same key inserts again.
+            // Looks up the existing row only in the cached table; a row written below is also
+            // applied to that cache, so later calls see it.
             drows_Data = dt_Data.Select("MANDANT_ID=" + _lon_Mandant.ToString() + " AND BI_EINTRAG =" + ((long)_Eintrag).ToString());
 
             List<string> strFeldNamen = new List<string>();
@@ -190,6 +190,7 @@ namespace Brivevik.TELIS.GL
                 Comand.bo_SchreibeZuDB = true;
                 Comand.UpdateData("GL_CONFIG", strFeldNamen, objValue, "ID_CONFIG", drows_Data[0]["ID_CONFIG"]);
                 Comand.bo_SchreibeZuDB = bo_schreibeZuDB;
+                drows_Data[0]["VC_WERT"] = objWert ?? DBNull.Value;
             }
             else
             {
@@ -197,6 +198,12 @@ namespace Brivevik.TELIS.GL
                 Comand.bo_SchreibeZuDB = true;
                 long lonID = Comand.InsertDataGetNewId("GL_CONFIG", strFeldNamen, objValue, "ID_CONFIG");
                 Comand.bo_SchreibeZuDB = bo_schreibeZuDB;
+                DataRow drow_Neu = dt_Data.NewRow();
+                drow_Neu["ID_CONFIG"] = lonID;
+                drow_Neu["MANDANT_ID"] = _lon_Mandant;
+                drow_Neu["BI_EINTRAG"] = (long)_Eintrag;
+                drow_Neu["VC_WERT"] = objWert ?? DBNull.Value;
+                dt_Data.Rows.Add(drow_Neu);
             }
         }
     }
