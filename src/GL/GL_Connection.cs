@@ -113,9 +113,11 @@ namespace Brivevik.TELIS.GL
             {
                 // Datenbankverbindung prüfen
                 Con = GLConnection.Connection;
-                // Connection never opens the connection, so this check depends on the returned
-                // object's state.
+                // Connection never opens the connection, so it is opened here before its
+                // state is checked.
+                Con.Open();
                 if (Con.State == ConnectionState.Open) bo_liefereWert = true;
+                Con.Close();
             }
             catch (Exception ex)
             {
