@@ -50,8 +50,8 @@ namespace Brivevik.TELIS.GL
 			TZip.ExtractAll();
 		}
 		/// <summary>
-		/// Extracts only file entries; folder entries are skipped and their folders are not created
-		/// here.
+		/// Extracts only file entries; folder entries are skipped, and the folders of a file are
+		/// created before it is written.
 		/// </summary>
 		protected void doExtract()
 		{
@@ -74,6 +74,8 @@ namespace Brivevik.TELIS.GL
 
 					// only write entries that stay within the extract path
 					if (!LiegtImOrdner(str_ExtractPath, strFile)) continue;
+
+					Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(strFile)));
 
 					using (Stream fsSenke = ZipFile.GetInputStream(ZipEntry))
 					{
@@ -104,16 +106,18 @@ namespace Brivevik.TELIS.GL
 		}
 		public void AddFile(string[] allFiles)
 		{
-			using (ZipFile ZipFile = new ZipFile(File.OpenWrite(str_ZipFile)))
+			using (ZipFile ZipFile = File.Exists(str_ZipFile) ? new ZipFile(str_ZipFile) : ICSharpCode.SharpZipLib.Zip.ZipFile.Create(str_ZipFile))
 			{
 				byte[] buf = new byte[4096];
+				ZipFile.BeginUpdate();
 
 				foreach (string file in allFiles)
 				{
 					ZipEntry newEntry = new ZipEntry(Path.GetFileName(file));
 					newEntry.DateTime = DateTime.Now;
-					ZipFile.Add(newEntry);
+					ZipFile.Add(new StaticDiskDataSource(file), newEntry);
 				}
+				ZipFile.CommitUpdate();
 			}
 		}
 	}
