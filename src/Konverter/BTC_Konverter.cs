@@ -453,9 +453,9 @@ namespace Brivevik.TELIS.Konverter
         private bool _bSichtbar = false;
 
         /// <summary>
-        /// Processes one file immediately inside the constructor. Initaliesiere is not called, so
-        /// Comand is still null when doWork runs. Stammdaten is only created after processing is
-        /// finished.
+        /// Processes one file immediately inside the constructor. Initaliesiere is not called; the
+        /// command is created and its connection opened before doWork runs. Stammdaten is only
+        /// created after processing is finished.
         /// </summary>
         public BTC_Konverter(string _sDatei, string strPfad_EDIS, string strPfad_LOGS, DbConnection Con, bool bSichtbar
             , bool bo_Nutze_MS_DB)
@@ -465,6 +465,11 @@ namespace Brivevik.TELIS.Konverter
             this.strPfad_LOGS = strPfad_LOGS;
             _bSichtbar = bSichtbar;
             str_DateiEndungKonvertiert = "K";
+            Comand = new cmd_BASIS(Con, bo_Nutze_MS_DB);
+            if (Comand.Connection.State != System.Data.ConnectionState.Open)
+            {
+                Comand.Connection.Open();
+            }
             this.doWork(_sDatei);
             Stammdaten = new Vorbelegung(Comand, bo_Nutze_MS_DB);
         }
@@ -788,6 +793,7 @@ namespace Brivevik.TELIS.Konverter
                                 if (ie_ggruppe == 8)
                                 {
                                     B_SPEICHERN(true);
+                                    bSpeichern = false;
                                 }
                                 break;
 
@@ -1509,8 +1515,8 @@ namespace Brivevik.TELIS.Konverter
 
                 StrKey.Add("RECH_ID");
                 // A lon_ID_Rech of 0 means no invoice key row has been created yet. In that case a
-                // message box is shown and no value is added for RECH_ID, so the key and value
-                // lists stop lining up.
+                // message box is shown and DBNull is written for RECH_ID, so the key and value
+                // lists stay aligned.
                 if (!lon_ID_Rech.Equals(0))
                 {
                     ObjWert.Add(lon_ID_Rech);
@@ -1518,6 +1524,7 @@ namespace Brivevik.TELIS.Konverter
                 else
                 {
                     MessageBox.Show("EPOSRECHID");
+                    ObjWert.Add(DBNull.Value);
                 }
                 StrKey.Add("KUNDENNR");
                 if (!m_bkto.Equals(string.Empty))
@@ -1915,9 +1922,8 @@ namespace Brivevik.TELIS.Konverter
                     {
                         m_KST = sEdiZeile[2];
                     }
-                    // The check "Count >= 4" still reads index 4, so a DP segment with exactly
-                    // four elements throws.
-                    if (sEdiZeile.Count >= 4)
+                    // Index 4 needs at least five elements.
+                    if (sEdiZeile.Count >= 5)
                     {
                         m_feld5 = sEdiZeile[4];
                         ls_ZusatzText.AddWithCheck(sEdiZeile[4]);
@@ -1936,8 +1942,7 @@ namespace Brivevik.TELIS.Konverter
                     break;
 
                 case "P1":
-                    // The same off-by-one applies here: index 9 needs Count >= 10. Element 7 is
-                    // not used.
+                    // Element 7 is not used; the country (index 9) may be left out.
                     if (sEdiZeile.Count >= 9)
                     {
                         Ad_Standort = new Adresse();
@@ -1945,7 +1950,10 @@ namespace Brivevik.TELIS.Konverter
                         Ad_Standort.str_Strasse = sEdiZeile[5];
                         Ad_Standort.str_Ort = sEdiZeile[6];
                         Ad_Standort.str_Plz = sEdiZeile[8];
-                        Ad_Standort.str_Land = sEdiZeile[9];
+                        if (sEdiZeile.Count >= 10)
+                        {
+                            Ad_Standort.str_Land = sEdiZeile[9];
+                        }
                     }
                     break;
 
@@ -2778,11 +2786,10 @@ namespace Brivevik.TELIS.Konverter
 
                     #region STUFFE
 
-                    // Fee groups: 26–49 fixed charges, 50–59 variable, 75 third party, 8
-                    // discounts, and anything else, including null, one-off charges. Because 26 is
-                    // already caught by the 26–49 range, the credit branch is never reached.
+                    // Fee groups: 27–49 fixed charges, 50–59 variable, 75 third party, 26
+                    // credits, 8 discounts, and anything else, including null, one-off charges.
                     M_B_MPAY = M_Rech_MPAY;
-                    if ((ie_ggruppe > 25) && (ie_ggruppe < 50))
+                    if ((ie_ggruppe > 26) && (ie_ggruppe < 50))
                     {
                         M_Rech_FIX = M_Rech_FIX + e_gpreis;
                         M_B_FIX = e_gpreis;
@@ -4237,6 +4244,7 @@ namespace Brivevik.TELIS.Konverter
             m_renu = m_renu_bgm;
             sM_renu = sM_renu + m_renu;
             h_bgm = sEdiZeile[1];
+            brechnung = true;
             switch (sEdiZeile[1])
             {
                 case "380":
