@@ -191,11 +191,11 @@ namespace Brivevik.TELIS.Konverter
             this.bo_Nutze_MS_DB = bo_Nutze_MS_DB;
             str_DateiEndungKonvertiert = "Z";
 
-            doWork(_sDatei);
-
-            // Here Initaliesiere runs after doWork, unlike in the other constructor that converts
+            // Here Initaliesiere runs before doWork, as in the other constructor that converts
             // a file.
             Initaliesiere(".", ".", ".", new GL_Connection(this.bo_Nutze_MS_DB).Connection);
+
+            doWork(_sDatei);
         }
 
 
@@ -797,6 +797,10 @@ namespace Brivevik.TELIS.Konverter
             be_erstre = false;
             be_schlussre = false;
             be_aenderung = false;
+            e_Dauer = 0.00M;
+            e_gpreis = 0.00M;
+            e_zielrufnummer = string.Empty;
+            e_Zielort = string.Empty;
         }
 
         private void S_TAX(List<string> sEdiZeile)
@@ -1386,8 +1390,8 @@ namespace Brivevik.TELIS.Konverter
                         ls_AdresseWhereSpatle.Add("VC_STRASSE");
                     }
                 }
-                // Count >= 4 does not ensure index 4 exists; t1[4] needs at least five components.
-                if (t1.Count >= 4)
+                // t1[4] needs at least five components.
+                if (t1.Count >= 5)
                 {
                     ls_AdresseSpatle.Add("VC_PLZ");
                     ls_AdresseWert.Add(t1[4].Substring(0, t1[4].LastIndexOfAny(new char[] { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9' }) + 1));
@@ -1442,7 +1446,9 @@ namespace Brivevik.TELIS.Konverter
             {
                 if (!sEdiZeile[7].Equals(string.Empty))
                 {
-                    ls_AdresseWert[ls_AdresseSpatle.IndexOf("VC_NAME")] = ls_AdresseWert[ls_AdresseSpatle.IndexOf("VC_NAME")]?.ToString() + sEdiZeile[7];
+                    int i_Name = ls_AdresseSpatle.IndexOf("VC_NAME");
+                    if (i_Name >= 0)
+                        ls_AdresseWert[i_Name] = ls_AdresseWert[i_Name]?.ToString() + sEdiZeile[7];
                 }
             }
             if (sEdiZeile.Count > 8)
@@ -1552,11 +1558,12 @@ namespace Brivevik.TELIS.Konverter
                         string temp = s1.Replace(cRI, string.Empty);
                         // The text is wrapped at the last space within 110 characters. The
                         // remainder keeps that space at its start, so the next line begins with a
-                        // space.
+                        // space. Without a space after the first character it is cut at 110.
                         while (temp.Length > 110)
                         {
                             string temp2 = temp.Substring(0, 110);
                             int imax = temp2.LastIndexOf(" ");
+                            if (imax <= 0) imax = 110;
                             sH_FTX += temp.Substring(0, imax);
                             sH_FTX += System.Environment.NewLine;
                             temp = temp.Substring(imax);
@@ -1710,9 +1717,9 @@ namespace Brivevik.TELIS.Konverter
 
         private void H_UNH(List<string> sEdiZeile)
         {
-            // The first four characters of the message reference identify the kind of message;
+            // The first three characters of the message reference identify the kind of message;
             // only EVA is accepted without an error.
-            string t1 = sEdiZeile[1].Substring(0, 4);
+            string t1 = sEdiZeile[1].Substring(0, 3);
             switch (t1)
             {
                 case "EVA":
