@@ -1141,11 +1141,11 @@ namespace Brivevik.TELIS.Konverter
             bSpeichern = true;
             List<string> ls_Temp = explode(cES, sEdiZeile[1], cRI);
             decimal m_Wert;
-            // The dot is replaced by a comma and the value is converted with the current culture.
-            // This relies on a culture with comma as decimal separator: "12.34" becomes "12,34"
+            // The dot is replaced by a comma and the value is converted with the de-DE culture,
+            // which uses comma as decimal separator: "12.34" becomes "12,34"
             // and reads as 12.34.
             string s_Temp = ls_Temp[1].Replace(".", ",");
-            m_Wert = Convert.ToDecimal(s_Temp);
+            m_Wert = Convert.ToDecimal(s_Temp, System.Globalization.CultureInfo.GetCultureInfo("de-DE"));
             switch (ls_Temp[0])
             {
                 case "38":
@@ -1818,6 +1818,8 @@ namespace Brivevik.TELIS.Konverter
                             {
                                 string temp = m.Substring(0, 110);
                                 int i = temp.LastIndexOf(" ");
+                                if (i <= 0)
+                                    i = 110;
                                 sH_FTX += m.Substring(0, i);
                                 sH_FTX += Environment.NewLine;
                                 // The remainder keeps the space it was split at, so each following
@@ -2016,9 +2018,9 @@ namespace Brivevik.TELIS.Konverter
         /// </summary>
         private void H_UNH(List<string> sEdiZeile)
         {	// Kürzung der Anzeige Kopfdaten / Auswahl von detailierter und Einzelverbindungsrechnung
-            // The first four characters of the message reference must be "EVM"; other prefixes
+            // The first three characters of the message reference must be "EVM"; other prefixes
             // only add an error text.
-            string evm = sEdiZeile[1].Substring(0, 4);
+            string evm = sEdiZeile[1].Substring(0, 3);
             switch (evm)
             {
                 case "EVM":	// Inbound   
