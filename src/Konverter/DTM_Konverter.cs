@@ -333,10 +333,10 @@ namespace Brivevik.TELIS.Konverter
             this.bo_Nutze_MS_DB = bo_Nutze_MS_DB;
             str_DateiEndungKonvertiert = "K";
 
-            doWork(_sDatei);
-
             // Sonderfall in der Inneren Abarbeitung kann nur durch Konfigurationsgespr?ch im Vorfeld gemacht werden
             this.Initaliesiere(@".", @".", @".", new GL_Connection(this.bo_Nutze_MS_DB).Connection);
+
+            doWork(_sDatei);
         }
 
         public DTM_Konverter(string strPfad_ELFE, string strPfad_EDIS, string strPfad_LOGS, DbConnection Con, bool bo_Nutze_MS_DB, TEL_Konverter.DB.KonvertierungsWeg konvertierungsWeg)
@@ -2058,6 +2058,8 @@ namespace Brivevik.TELIS.Konverter
 
             #region F?r R_SPEICHERN Rechnungswerte
 
+            M_Rech_ALIB = 0.00M;
+            m_last = 0.00M;
             M_Rech_MPAY = 0.00M;
             M_Rech_FIX = 0.00M;
             M_Rech_VAR = 0.00M;
@@ -2609,16 +2611,22 @@ namespace Brivevik.TELIS.Konverter
                     }
                     break;
                 case @"P1":
-                    // This is guarded by Count >= 9 but reads index 9, which needs 10 elements. It
-                    // also writes to Ad_Standort without creating it, so the object must already
-                    // exist.
+                    // The country (index 9) may be left out. It creates Ad_Standort when it does not
+                    // exist yet.
                     if (sEdiZeile.Count >= 9)
                     {
+                        if (Ad_Standort == null)
+                        {
+                            Ad_Standort = new Adresse();
+                        }
                         Ad_Standort.str_Name = sEdiZeile[4];
                         Ad_Standort.str_Strasse = sEdiZeile[5];
                         Ad_Standort.str_Ort = sEdiZeile[6];
                         Ad_Standort.str_Plz = sEdiZeile[8];
-                        Ad_Standort.str_Land = sEdiZeile[9];
+                        if (sEdiZeile.Count >= 10)
+                        {
+                            Ad_Standort.str_Land = sEdiZeile[9];
+                        }
                     }
                     break;
                 default:
@@ -2651,9 +2659,8 @@ namespace Brivevik.TELIS.Konverter
         private void D_RFF(List<string> sEdiZeile)
         {
             List<string> les = explode(cES, sEdiZeile[1], cRI);
-            // This compares the raw element, not les[0], so it matches only when element 1 is just
-            // "CT" without a value.
-            if (sEdiZeile[1].Equals("CT"))
+            // The qualifier is the first component of element 1.
+            if (les[0].Equals("CT"))
             {
                 if (iStufe == 0)
                 {
@@ -3303,7 +3310,7 @@ namespace Brivevik.TELIS.Konverter
             List<string> les = explode(cES, sEdiZeile[3], cRI);
             if (iStufe == 2)
             {
-                if (les.Count >= 3)
+                if (les.Count >= 4)
                 {
                     try
                     {
@@ -3588,8 +3595,8 @@ namespace Brivevik.TELIS.Konverter
 
                             else
                             {
-                                // A null se_ggruppe makes Equals throw when the group is 8.
-                                if (ie_ggruppe.Equals(8) && (se_ggruppe.Equals("TD")))
+                                // Group 8 counts as data usage only when the text group is TD.
+                                if (ie_ggruppe.Equals(8) && ("TD".Equals(se_ggruppe)))
                                 {
                                     lon_ALIB = e_gpreis;
                                 }
