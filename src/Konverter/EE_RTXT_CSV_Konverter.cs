@@ -353,7 +353,7 @@ namespace Brivevik.TELIS.Konverter
             oLogDatei.Log("Start CSV Aufbereitung für EinsEnergie für die Datei: " + _sDatei);
             try
             {
-                MessageBox.Show("doWork" + bo_Nutze_MS_DB.ToString());
+                System.Console.WriteLine("doWork" + bo_Nutze_MS_DB.ToString());
                 Comand = new cmd_BASIS(Con,bo_Nutze_MS_DB);
                 Comand.Connection.Open();
                 if ((Comand.Connection.State != System.Data.ConnectionState.Open))
@@ -472,9 +472,8 @@ namespace Brivevik.TELIS.Konverter
             // Every invoice of this format goes under the fixed carrier key "EE".
             h_rfn = "EE";
             m_rfn = h_rfn;
-            // Substring(0, 35) throws when field 16 is shorter than 35 characters. Longer names
-            // are cut to 35.
-            m_rfn_name = sEdiZeile[16].Substring(0, 35);
+            // Shorter names are kept whole. Longer names are cut to 35.
+            m_rfn_name = VariablerSubString(sEdiZeile[16], 0, 35);
             // "R" marks an invoice key row. Items use "B". The returned ID also becomes the
             // current invoice for later D_ER lines.
             lon_ID_Rech = get_ID_Rech("R");
@@ -876,9 +875,16 @@ namespace Brivevik.TELIS.Konverter
             svalue.Add(m_waehrung);
             svalueDefault.Add(m_waehrung != null ? m_waehrung : "");
 
-            // Always an insert, with no lookup first, so every item line adds one sum row under
-            // the current ID.
-            Comand.InsertData("RECH_JJJJ_GEBUEHREN", sbez, svalueDefault, svalue, sColums);
+            // One sum row per ID: inserted when none exists, otherwise overwritten with the
+            // running totals.
+            if (Comand.getIDbyID("RECH_JJJJ_GEBUEHREN", "RECH_ID", lon_ID_Rech, "RECH_ID") < 0)
+            {
+                Comand.InsertData("RECH_JJJJ_GEBUEHREN", sbez, svalueDefault, svalue, sColums);
+            }
+            else
+            {
+                Comand.UpdateOnlyEDITData("RECH_JJJJ_GEBUEHREN", sbez, svalue, "RECH_ID", lon_ID_Rech);
+            }
             #endregion
 
             #region Einfuegen in die Datenbank #HTR_EDIKAM004
