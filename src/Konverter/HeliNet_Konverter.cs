@@ -391,9 +391,10 @@ namespace Brivevik.TELIS.Konverter
                 }
                 else
                 {
-                    // The first dot is dropped as a thousands separator and any further dot
-                    // becomes a decimal comma, e.g. "1.234.50" becomes "1234,50".
-                    String str = sEdiZeile[7].Remove(sEdiZeile[7].IndexOf('.'), 1);
+                    // With a decimal comma or more than one dot the first dot is dropped as a
+                    // thousands separator, e.g. "1.234,50" and "1.234.50" become "1234,50"; a
+                    // single dot alone is the decimal point.
+                    String str = sEdiZeile[7].IndexOf(',') >= 0 || sEdiZeile[7].IndexOf('.') != sEdiZeile[7].LastIndexOf('.') ? sEdiZeile[7].Remove(sEdiZeile[7].IndexOf('.'), 1) : sEdiZeile[7];
                     e_epreis = Decimal.Parse(str.Replace('.', ','));
                 }
             }
@@ -414,9 +415,9 @@ namespace Brivevik.TELIS.Konverter
                 }
                 else
                 {
-                    // Same rule as the unit price: the first dot is removed and any remaining dot
-                    // becomes a decimal comma.
-                    String str = sEdiZeile[8].Remove(sEdiZeile[8].IndexOf('.'), 1);
+                    // Same rule as the unit price: with a decimal comma or more than one dot the
+                    // first dot is removed, and a remaining dot becomes a decimal comma.
+                    String str = sEdiZeile[8].IndexOf(',') >= 0 || sEdiZeile[8].IndexOf('.') != sEdiZeile[8].LastIndexOf('.') ? sEdiZeile[8].Remove(sEdiZeile[8].IndexOf('.'), 1) : sEdiZeile[8];
                     e_gpreis = Decimal.Parse(str.Replace('.', ','));
                 }
             }
