@@ -1496,7 +1496,7 @@ namespace Brivevik.TELIS.Konverter
                         case "HOU":
                             e_meinheit = "STD";
                             // Hours are turned into minutes and added. Example: "1.5" adds 90.00.
-                            e_Dauer = e_Dauer + decimal.Round(decimal.Parse(sv[1]) * 60, 2, MidpointRounding.AwayFromZero);
+                            e_Dauer = e_Dauer + decimal.Round(decimal.Parse(sv[1].Replace(".", ",")) * 60, 2, MidpointRounding.AwayFromZero);
                             break;
                         case "XXX":
                             e_meinheit = "cent";
@@ -2282,12 +2282,12 @@ namespace Brivevik.TELIS.Konverter
 
 
         /// <summary>
-        /// The file counts as complete when every UNH has a matching UNZ; a file with neither also
-        /// counts as complete.
+        /// The file counts as complete when an interchange trailer UNZ has been read for its UNH
+        /// messages; a file with neither also counts as complete.
         /// </summary>
         public bool isVollstaendig()
         {
-            if (iUNH == iUNZ)
+            if ((iUNZ > 0 && iUNH >= iUNZ) || iUNH == iUNZ)
             {
                 return true;
             }
