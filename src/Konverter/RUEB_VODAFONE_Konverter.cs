@@ -297,9 +297,9 @@ namespace Brivevik.TELIS.Konverter
             this.bo_Nutze_MS_DB = bo_Nutze_MS_DB;
 
             
+			Initaliesiere("." , "." , "." , new GL_Connection(bo_Nutze_MS_DB).Connection);
             str_DateiEndungKonvertiert = "K";
             doWork(_sDatei);
-			Initaliesiere("." , "." , "." , new GL_Connection(bo_Nutze_MS_DB).Connection);
         }
         public RUEB_VODAFONE_Konverter(string strPfad_ELFE, string strPfad_EDIS, string strPfad_LOGS, System.Data.Common.DbConnection Con,bool bo_Nutze_MS_DB,TEL_Konverter.DB.KonvertierungsWeg konvertierungsWeg)
             : base(Con, "MDV",bo_Nutze_MS_DB,konvertierungsWeg)
@@ -692,7 +692,7 @@ namespace Brivevik.TELIS.Konverter
 
 	foreach (System.Data.DataRow dr in this.ds_Ziel.Tables["RECH_JJJJ_KENNUNG"].Rows)
 	{
-		if (dr["CH_TYP_RB"] == (object)"R")
+		if (dr["CH_TYP_RB"].ToString() == "R")
 			dic_RENU.Add(dr["RENU"].ToString(), (long)dr["ID_RECH"]);
 		dic_ReqIDCheck.Add((long)dr["ID_RECH"], dr["RENU"].ToString());
 	
@@ -831,6 +831,7 @@ where t.name = '" + tbl.TableName.Replace("'", "''") + @"'");
 	
 	    fEDIBelegDatei =null;
 	    fEDIDeckblattDatei = null;
+	    lon_ID_Rech = 0;
 	    fEDIAllesDatei = null;
         }
 
