@@ -65,7 +65,7 @@ namespace Brivevik.TELIS.Konverter.Settings
                     GetObjectString(childCtrl);
                 }
             }
-            if (control is Panel)
+            if (control is Panel && !(control is FlowLayoutPanel))
             {
                 foreach (Control childCtrl in (control as Panel).Controls)
                 {
@@ -128,11 +128,13 @@ namespace Brivevik.TELIS.Konverter.Settings
                     {
                         string text = (menuItem as ToolStripMenuItem).Text;
                         (menuItem as ToolStripMenuItem).Text = GetString(text);
-                        // Unlike buttons, menu texts are not length-checked before the two
-                        // characters are removed.
-                        text = text.Remove(0, 2);
-                        text = text.Insert(0, "TT");
-                        (menuItem as ToolStripMenuItem).ToolTipText = GetString(text);
+                        // Menu texts with fewer than 2 characters get no tooltip.
+                        if (text != null && text.Length >= 2)
+                        {
+                            text = text.Remove(0, 2);
+                            text = text.Insert(0, "TT");
+                            (menuItem as ToolStripMenuItem).ToolTipText = GetString(text);
+                        }
                     }
                 }
             }
@@ -162,6 +164,7 @@ namespace Brivevik.TELIS.Konverter.Settings
                                     if (dropDown is ToolStripMenuItem)
                                     {
                                         string _text = (dropDown as ToolStripMenuItem).Text;
+                                        if (_text.Length == 0) { _text = "LT_EMPTY"; }
                                         (dropDown as ToolStripMenuItem).Text = GetString(_text);
                                         _text = _text.Remove(0, 2);
                                         _text = _text.Insert(0, "TT");
