@@ -191,7 +191,6 @@ namespace Brivevik.TELIS.Konverter
             Start(_sDatei);
             doCSVDatei();
             build_Belege_aus_EPOS();
-            MessageBox.Show("Test");
             oLogDatei.Log("Fertig mit Aufbereitung der " + _sDatei + " für TK Kiel ");
             KonvertierenErfolgreichFertig();
             Comand.Connection.Close();
