@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 using System.Data;
 using System.Data.Odbc;
 using System.Data.OleDb;
@@ -399,10 +400,10 @@ namespace Brivevik.TELIS.Konverter {
                 e_gpreis = StringToDecimal(sEdiZeile[7]);
             }
             else {
-                // Replacing the dot with a comma means parsing relies on a culture where the comma
+                // The dot is replaced with a comma and parsed with the German culture, where the comma
                 // is the decimal separator. Unlike TeleData, "?,??" is not handled and makes
                 // decimal.Parse throw.
-                e_gpreis = decimal.Parse(sEdiZeile[7].Replace('.', ','));
+                e_gpreis = decimal.Parse(sEdiZeile[7].Replace('.', ','), CultureInfo.GetCultureInfo("de-DE"));
             }
 
             m_waehrung = "EUR";
