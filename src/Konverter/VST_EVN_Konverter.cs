@@ -326,12 +326,11 @@ namespace Brivevik.TELIS.Konverter
 
             str_DateiEndungKonvertiert = "K";
 
+            Initaliesiere(".", ".", ".", new GL_Connection(this.bo_Nutze_MS_DB).Connection);
+
             // The file is processed inside the constructor, and the connection is closed at the
             // end of doWork.
             doWork(_sDatei);
-
-
-            Initaliesiere(".", ".", ".", new GL_Connection(this.bo_Nutze_MS_DB).Connection);
         }
 
         public VST_EVN_Konverter(string strPfad_ELFE, string strPfad_EDIS, string strPfad_LOGS, System.Data.Common.DbConnection Con, bool bo_Nutze_MS_DB)
@@ -1780,6 +1779,9 @@ namespace Brivevik.TELIS.Konverter
                     oSplitStringOfPart.Clear();
                 }
             }
+            // The layout needs at least two parts; a segment with fewer stores no address.
+            if (oSplitString.Count < 2)
+                return;
             #region ADRESSEN_SPEICHERN
 
             bool b_Land = false;
@@ -1844,9 +1846,9 @@ namespace Brivevik.TELIS.Konverter
             }
             else
             {
-                // Without a country, or with 4 parts or fewer, the fourth part is used as the
-                // city.
-                tmp_Adresse.str_Ort = oSplitString[3];
+                // With a country the part before postcode and country is the city; without one
+                // the fourth part, or the last when there are fewer.
+                tmp_Adresse.str_Ort = b_Land ? oSplitString[Math.Max(oSplitString.Count - 3, 0)] : oSplitString[Math.Min(3, oSplitString.Count - 1)];
                 sColumnName.Add("VC_ORT"); sColumnValue.Add(tmp_Adresse.str_Ort);
             }
 
