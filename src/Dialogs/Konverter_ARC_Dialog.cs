@@ -49,7 +49,8 @@ namespace Brivevik.TELIS.Dialogs
             InitializeComponent();
             // The field names must be in the translator dictionary before GetObjectString replaces
             // the LT_ and LTF_ placeholder texts of the controls.
-            new translatorData().AddFeldNamentoDIC(GL_Config.GetComand());
+            if (GL_Config != null)
+                new translatorData().AddFeldNamentoDIC(GL_Config.GetComand());
             translator.GetObjectString(this);
             // str_Modul is set by the base constructor, which always receives "ARC" here. The
             // parameterless constructor leaves it to the base class default.

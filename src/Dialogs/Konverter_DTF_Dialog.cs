@@ -25,7 +25,8 @@ namespace Brivevik.TELIS.Dialogs
 
             InitializeComponent();
             translatorData _tranData = new translatorData();
-            _tranData.AddFeldNamentoDIC(GL_Config.GetComand());
+            if (GL_Config != null)
+                _tranData.AddFeldNamentoDIC(GL_Config.GetComand());
             translator.GetObjectString(this);
             setTitelText(str_Modul);
         }

@@ -45,7 +45,8 @@ namespace Brivevik.TELIS.Dialogs {
 
                 this.InitializeComponent();
 
-                (new translatorData()).AddFeldNamentoDIC(this.GL_Config.GetComand());
+                if (GL_Config != null)
+                    (new translatorData()).AddFeldNamentoDIC(this.GL_Config.GetComand());
 
                 translator.GetObjectString(this);
 

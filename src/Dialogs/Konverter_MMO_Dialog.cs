@@ -63,7 +63,8 @@ namespace Brivevik.TELIS.Dialogs
             translatorData TData = new translatorData();
             // The field names from the configuration command are registered before the form is
             // translated, so the LT_ placeholder texts can be resolved.
-            TData.AddFeldNamentoDIC(GL_Config.GetComand());
+            if (GL_Config != null)
+                TData.AddFeldNamentoDIC(GL_Config.GetComand());
             translator.GetObjectString(this);
             setTitelText(str_Modul);
         }

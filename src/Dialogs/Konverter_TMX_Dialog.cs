@@ -34,7 +34,8 @@ namespace Brivevik.TELIS.Dialogs
         {
             InitializeComponent();
             translatorData tld = new translatorData();
-            tld.AddFeldNamentoDIC(GL_Config.GetComand());
+            if (GL_Config != null)
+                tld.AddFeldNamentoDIC(GL_Config.GetComand());
             translator.GetObjectString(this);
             setTitelText(str_Modul);
         }
@@ -156,7 +157,8 @@ namespace Brivevik.TELIS.Dialogs
         {
             InitializeComponent();
             translatorData tld = new translatorData();
-            tld.AddFeldNamentoDIC(GL_Config.GetComand());
+            if (GL_Config != null)
+                tld.AddFeldNamentoDIC(GL_Config.GetComand());
             translator.GetObjectString(this);
             setTitelText(str_Modul);
         }

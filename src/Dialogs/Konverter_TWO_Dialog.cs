@@ -53,7 +53,8 @@ namespace Brivevik.TELIS.Dialogs
 		protected void Initaliesiere()
 		{
 			InitializeComponent();
-			new translatorData().AddFeldNamentoDIC(GL_Config.GetComand());
+			if (GL_Config != null)
+				new translatorData().AddFeldNamentoDIC(GL_Config.GetComand());
 			translator.GetObjectString(this);
 			setTitelText(str_Modul);
 		}

@@ -21,7 +21,8 @@ namespace Brivevik.TELIS.Dialogs
             InitializeComponent();
             // The field name dictionary is filled before the controls are translated, so the texts
             // can be resolved by GetObjectString.
-            new Konverter.Settings.translatorData().AddFeldNamentoDIC(GL_Config.GetComand());
+            if (GL_Config != null)
+                new Konverter.Settings.translatorData().AddFeldNamentoDIC(GL_Config.GetComand());
             Konverter.Settings.translator.GetObjectString(this);
             setTitelText(str_Modul);
         }
