@@ -2003,7 +2003,10 @@ namespace Brivevik.TELIS.Konverter
                         Ad_Standort.str_Strasse = sEdiZeile[5];
                         Ad_Standort.str_Ort = sEdiZeile[6];
                         Ad_Standort.str_Plz = sEdiZeile[8];
-                        Ad_Standort.str_Land = sEdiZeile[9];
+                        if (!(sEdiZeile.Count < 10))
+                        {
+                            Ad_Standort.str_Land = sEdiZeile[9];
+                        }
                     }
                     break;
             }//Verwendungszwecke 
