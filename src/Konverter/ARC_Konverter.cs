@@ -1884,7 +1884,7 @@ namespace Brivevik.TELIS.Konverter
             {
                 case "DP":
                     if (sEdiZeile.Count >= 3) { m_KST = sEdiZeile[2]; }
-                    if (sEdiZeile.Count >= 4) { m_feld5 = sEdiZeile[4]; ls_ZusatzText.Add(sEdiZeile[4]); }
+                    if (sEdiZeile.Count >= 5) { m_feld5 = sEdiZeile[4]; ls_ZusatzText.Add(sEdiZeile[4]); }
                     break;
 
                 case "SU":

@@ -1980,7 +1980,7 @@ namespace Brivevik.TELIS.Konverter
                     {
                         m_KST = sEdiZeile[2];
                     }
-                    if (!(sEdiZeile.Count < 4))
+                    if (!(sEdiZeile.Count < 5))
                     {
                         m_feld5 = sEdiZeile[4];
                     }
