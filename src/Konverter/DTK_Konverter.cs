@@ -4365,6 +4365,7 @@ namespace Brivevik.TELIS.Konverter
             this.m_renu = m_renu_bgm;
             sM_renu = sM_renu + m_renu;
             h_bgm = sEdiZeile[1];
+            brechnung = true;
             switch (sEdiZeile[1])
             {
                 case "380":
@@ -4419,7 +4420,7 @@ namespace Brivevik.TELIS.Konverter
                 default:
                     sM_renu = sM_renu + "      ";
                     // Unknown codes still produce text files, but brechnung=false prevents every
-                    // database save for the rest of the run.
+                    // database save of this message.
                     brechnung = false;
                     break;
             }

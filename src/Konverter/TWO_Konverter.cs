@@ -3471,6 +3471,7 @@ namespace Brivevik.TELIS.Konverter
             }
             m_renu = replacer;
             sM_renu += m_renu;
+            brechnung = true;
 
             switch (sEdiZeile[1])
             {
