@@ -4006,6 +4006,8 @@ namespace Brivevik.TELIS.Konverter
         /// </summary>
         private void H_UNH(List<String> sEdiZeile)
         {
+            // Each message starts without an invoice id, so its items get their own invoice row.
+            lon_ID_Rech = 0;
             String sUNH_Akt = sEdiZeile[1].Substring(0, 4);
 
             // The message identifier element must be at least 12 characters long, or Substring

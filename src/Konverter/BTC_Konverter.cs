@@ -4306,6 +4306,8 @@ namespace Brivevik.TELIS.Konverter
         /// </summary>
         private void H_UNH(List<string> sEdiZeile)
         {
+            // Each message starts without an invoice id, so its items get their own invoice row.
+            lon_ID_Rech = 0;
             string sM_UNH = sEdiZeile[1];
             h_rfn = "BT";
 

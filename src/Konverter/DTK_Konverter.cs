@@ -4462,6 +4462,8 @@ namespace Brivevik.TELIS.Konverter
         /// <param name="sEdiZeile"></param>
         private void H_UNH(List<string> sEdiZeile)
         {
+            // Each message starts without an invoice id, so its items get their own invoice row.
+            lon_ID_Rech = 0;
             string syntaxIdex = sEdiZeile[1].Substring(0, 4);
             switch (syntaxIdex)
             {

@@ -5166,6 +5166,8 @@ namespace Brivevik.TELIS.Konverter
         /// </summary>
         private void H_UNH(List<string> sEdiZeile)
         {
+            // Each message starts without an invoice id, so its items get their own invoice row.
+            lon_ID_Rech = 0;
             string str = sEdiZeile[1].Substring(0, 4);
             switch (str)
             {
