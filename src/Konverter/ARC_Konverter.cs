@@ -1433,6 +1433,8 @@ namespace Brivevik.TELIS.Konverter
             bm_schlussre = false;
             bm_aenderung = false;
             m_rechendate = String.Empty;
+            m_sonst = 0.00m;
+            m_last = 0.00m;
             M_Rech_MPAY = 0.00m;
             M_Rech_FIX = 0.00m;
             M_Rech_VAR = 0.00m;

@@ -1438,6 +1438,8 @@ namespace Brivevik.TELIS.Konverter
             bm_schlussre = false;
             bm_aenderung = false;
             m_rechendate = string.Empty;
+            m_sonst = new decimal(0.00);
+            m_last = new decimal(0.00);
             M_Rech_MPAY = new decimal(0.00);
             M_Rech_FIX = new decimal(0.00);
             M_Rech_VAR = new decimal(0.00);

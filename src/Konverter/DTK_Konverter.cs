@@ -1496,6 +1496,8 @@ namespace Brivevik.TELIS.Konverter
             bm_aenderung = false;
             m_rechendate = string.Empty;
 
+            m_sonst = 0.00M;
+            m_last = 0.00M;
             M_Rech_MPAY = 0.00M;
             M_Rech_FIX = 0.00M;
             M_Rech_VAR = 0.00M;

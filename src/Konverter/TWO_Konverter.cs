@@ -1319,8 +1319,7 @@ namespace Brivevik.TELIS.Konverter
         #region leereSpeicher
         /// <summary>
         /// Resets the invoice memory, the invoice items and the voucher amounts, and resets the
-        /// sign to +1. The running voucher sums M_BS_*, the item fields, M_Rech_ALIB, m_sonst and
-        /// m_last are not reset here.
+        /// sign to +1. The running voucher sums M_BS_* and the item fields are not reset here.
         /// </summary>
         private void leereSpeicher()
         {
@@ -1339,6 +1338,9 @@ namespace Brivevik.TELIS.Konverter
             bm_schlussre = false;
             bm_aenderung = false;
             m_rechendate = string.Empty;
+            M_Rech_ALIB = 0.00m;
+            m_sonst = 0.00m;
+            m_last = 0.00m;
             M_Rech_MPAY = 0.00m;
             M_Rech_FIX = 0.00m;
             M_Rech_VAR = 0.00m;
