@@ -2467,8 +2467,7 @@ namespace Brivevik.TELIS.Konverter
             List<String> sIMD = explode(cES, sEdiZeile[3], cRI);
             if (iStufe == 2)
             {
-                // The check allows Count == 3, but the code then reads sIMD[3].
-                if (sIMD.Count >= 3)
+                if (sIMD.Count >= 4)
                 {
                     try { ie_ggruppe = int.Parse(sIMD[3]); }
                     catch (Exception)

@@ -2586,7 +2586,7 @@ namespace Brivevik.TELIS.Konverter
             List<string> ei = explode(cES, sEdiZeile[3], cRI);
             if (iStufe == 2)
             {
-                if (!(ei.Count < 3))
+                if (!(ei.Count < 4))
                 {
                     // A numeric group sets ie_ggruppe, which B_SPEICHERN uses to pick the amount
                     // category. A non-numeric group is kept as text and leaves ie_ggruppe null.
