@@ -736,7 +736,7 @@ namespace Brivevik.TELIS.Konverter
             {
                 // Only rows of type "R" are candidates for the reference. A second "R" row with
                 // the same RENU makes Add throw.
-                if (dr_Recj["CH_TYP_RB"] == "R")
+                if (dr_Recj["CH_TYP_RB"].ToString() == "R")
                     dic_rid.Add(dr_Recj["RENU"].ToString(), (long)dr_Recj["ID_RECH"]);
                 // Every row is mapped from id to RENU, whether it is type "R" or "B".
                 dic_RENU_ID_RECH.Add((long)dr_Recj["ID_RECH"], dr_Recj["RENU"].ToString());

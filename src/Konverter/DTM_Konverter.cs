@@ -847,9 +847,7 @@ namespace Brivevik.TELIS.Konverter
 
             foreach (System.Data.DataRow r in ds_Ziel.Tables["RECH_JJJJ_KENNUNG"].Rows)
             {
-                // Comparing to a boxed string literal is a reference comparison, not a value
-                // comparison. A cell value is matched only when it is that same interned instance.
-                if (r["CH_TYP_RB"] == (object)"R")
+                if (r["CH_TYP_RB"].ToString() == "R")
                 {
                     // Dictionary.Add throws on a duplicate key, so two "R" rows with the same
                     // RENU, or duplicate ID_RECH values below, stop the whole run.
