@@ -248,8 +248,8 @@ namespace Brivevik.TELIS.Konverter
         {
             this.bo_Nutze_MS_DB = bo_Nutze_MS_DB;
             str_DateiEndungKonvertiert = "K";
-            doWork(_sDatei);
             Initaliesiere(".", ".", ".", new GL_Connection(bo_Nutze_MS_DB).Connection);
+            doWork(_sDatei);
         }
 
         public TWO_Konverter(string strPfad_ELFE, string strPfad_EDIS, string strPfad_LOGS, DbConnection Con,

@@ -133,8 +133,8 @@ namespace Brivevik.TELIS.Konverter
         {
             this.bo_Nutze_MS_DB = bo_Nutze_MS_DB;
             str_DateiEndungKonvertiert = "K";
-            doWork(_sDatei);
             Initaliesiere(".", ".", ".",new Brivevik.TELIS.GL.GL_Connection(this.bo_Nutze_MS_DB).Connection);
+            doWork(_sDatei);
             
         }
 

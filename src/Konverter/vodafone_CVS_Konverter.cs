@@ -121,8 +121,8 @@ namespace Brivevik.TELIS.Konverter
         {
             this.bo_Nutze_MS_DB = bo_Nutze_MS_DB;
             str_DateiEndungKonvertiert = "K";
-            doWork(_sDatei);
             Initaliesiere(".", ".", ".", new GL_Connection(this.bo_Nutze_MS_DB).Connection);
+            doWork(_sDatei);
         }
 
         public vodafone_CVS_Konverter(string strPfad_ELFE, string strPfad_EDIS,
