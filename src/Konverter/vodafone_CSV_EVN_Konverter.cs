@@ -214,7 +214,6 @@ namespace Brivevik.TELIS.Konverter
             oLogDatei.Log("Start CSV Aufbereitung für Vodafone-CSV für die Datei: " + _sDatei);
             Start(_sDatei);
             doCSVDatei();
-            MessageBox.Show("Test");
             oLogDatei.Log("Fertig mit Aufbereitung der " + _sDatei + " für Vodafone CSV ");
             KonvertierenErfolgreichFertig();
             // The connection is closed here, so this instance cannot convert a second file

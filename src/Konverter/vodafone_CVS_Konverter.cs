@@ -209,7 +209,6 @@ namespace Brivevik.TELIS.Konverter
             oLogDatei.Log("Start CSV Aufbereitung für Vodafone-CSV für die Datei: " + _sDatei);
             Start(_sDatei);
             doCSVDatei();
-            MessageBox.Show("Test");
             oLogDatei.Log("Fertig mit Aufbereitung der " + _sDatei + " für Vodafone CSV ");
 
             KonvertierenErfolgreichFertig();
