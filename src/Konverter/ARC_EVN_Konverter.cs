@@ -2042,8 +2042,8 @@ namespace Brivevik.TELIS.Konverter
 		///<aufwand>1734</aufwand>
 		public bool isVollstaendig()
 		{
-			// The file counts as complete only when every UNH seen was matched by a UNZ count.
-			if (iUNH == iUNZ)
+			// The file counts as complete when a UNZ closed its UNH messages, or when it has neither.
+			if ((iUNZ > 0 && iUNH >= iUNZ) || iUNH == iUNZ)
 			{
 				return true;
 			}

@@ -4393,12 +4393,12 @@ namespace Brivevik.TELIS.Konverter
         #endregion Rechnungsdatei UNB Kopf
 
         /// <summary>
-        /// The file is complete when every UNH was matched by a UNZ. Both counters are reset in
+        /// The file is complete when a UNZ closed its UNH messages. Both counters are reset in
         /// initKonverter and doWork.
         /// </summary>
         public bool isVollstaendig()
         {
-            if (iUNH == iUNZ)
+            if ((iUNZ > 0 && iUNH >= iUNZ) || iUNH == iUNZ)
             {
                 return true;
             }

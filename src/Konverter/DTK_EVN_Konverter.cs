@@ -1800,12 +1800,12 @@ namespace Brivevik.TELIS.Konverter
         }
 
         /// <summary>
-        /// A file is complete when every UNH has a matching UNZ count; unequal counts mean a broken
+        /// A file is complete when a UNZ closed its UNH messages; UNH without UNZ mean a broken
         /// interchange.
         /// </summary>
         public bool isVollstaendig()
         {
-            if (iUNH == iUNZ)
+            if ((iUNZ > 0 && iUNH >= iUNZ) || iUNH == iUNZ)
             {
                 return true;
             }

@@ -4642,7 +4642,7 @@ namespace Brivevik.TELIS.Konverter
             // Footer VAT presence is tracked per interchange.
             this.bisSTAX = false;
         }//H_UNB
-        public bool isVollstaendig() { if (iUNH == iUNZ) { return true; } else { return false; } }
+        public bool isVollstaendig() { if ((iUNZ > 0 && iUNH >= iUNZ) || iUNH == iUNZ) { return true; } else { return false; } }
         public int iAPPGL_SystemiSRA { get; set; }
         #endregion
         #endregion

@@ -2117,13 +2117,13 @@ namespace Brivevik.TELIS.Konverter
             sKennung = sEdiZeile[5].Substring(0, (sEdiZeile[5].IndexOf("/")));
         }
         /// <summary>
-        /// The file counts as complete only when the number of UNH segments equals the number of
-        /// UNZ segments. For example, two messages and two interchange trailers give true, and two
-        /// messages with one trailer give false.
+        /// The file counts as complete when a UNZ closed its UNH segments. For example, two
+        /// messages with one interchange trailer give true, and two messages without a trailer
+        /// give false.
         /// </summary>
         public bool isVollstaendig()
         {
-            if (iUNH == iUNZ)
+            if ((iUNZ > 0 && iUNH >= iUNZ) || iUNH == iUNZ)
                 return true;
             else
                 return false;

@@ -5312,11 +5312,11 @@ namespace Brivevik.TELIS.Konverter
         #region Eigenschaften
 
         /// <summary>
-        /// The file counts as complete when every UNH had a matching S_UNZ.
+        /// The file counts as complete when an S_UNZ closed its UNH messages.
         /// </summary>
         public bool isVollstaendig()
         {
-            if (iUNH == iUNZ)
+            if ((iUNZ > 0 && iUNH >= iUNZ) || iUNH == iUNZ)
             {
                 return true;
             }

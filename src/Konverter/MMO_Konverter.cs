@@ -3493,13 +3493,12 @@ namespace Brivevik.TELIS.Konverter
         }
 
         /// <summary>
-        /// The file counts as complete only if the number of UNH segments equals the number of UNZ
-        /// segments.
+        /// The file counts as complete when a UNZ closed its UNH messages.
         /// </summary>
         public Boolean isVollstaendig()
         {
             //zum Prüfen, ob alle UNH mit den UNZ in einer Datei übereinstimmen
-            if (this.iUNH == this.iUNZ)
+            if ((this.iUNZ > 0 && this.iUNH >= this.iUNZ) || this.iUNH == this.iUNZ)
             {
                 return true;
             }

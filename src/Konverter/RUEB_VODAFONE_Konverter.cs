@@ -3869,11 +3869,11 @@ where t.name = '" + tbl.TableName.Replace("'", "''") + @"'");
 
 
         /// <summary>
-        /// Complete when every UNH header has a matching UNZ trailer.
+        /// Complete when a UNZ trailer closed the UNH headers.
         /// </summary>
         public bool isVollstaendig()
         {
-            if (this.iUNH == this.iUNZ)
+            if ((this.iUNZ > 0 && this.iUNH >= this.iUNZ) || this.iUNH == this.iUNZ)
                 return true;
             else
                 return false;

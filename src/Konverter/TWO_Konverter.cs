@@ -3659,11 +3659,11 @@ namespace Brivevik.TELIS.Konverter
         #endregion Methoden
 
         /// <summary>
-        /// Complete when every UNH segment had a matching UNZ.
+        /// Complete when a UNZ closed the UNH segments.
         /// </summary>
         public bool isVollstaendig()
         {
-            if (iUNH == iUNZ)
+            if ((iUNZ > 0 && iUNH >= iUNZ) || iUNH == iUNZ)
             {
                 return true;
             }

@@ -2353,11 +2353,11 @@ namespace Brivevik.TELIS.Konverter
         }
 
         /// <summary>
-        /// The file is complete only when every UNH has a matching UNZ.
+        /// The file is complete only when a UNZ closed its UNH messages.
         /// </summary>
         public bool isVollstaendig()
         {
-            if (iUNH == iUNZ)
+            if ((iUNZ > 0 && iUNH >= iUNZ) || iUNH == iUNZ)
                 return true;
             return false;
         }

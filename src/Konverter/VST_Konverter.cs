@@ -3719,11 +3719,11 @@ namespace Brivevik.TELIS.Konverter
         }
 
         /// <summary>
-        /// A file is complete when every UNH has a matching UNZ count.
+        /// A file is complete when a UNZ closed its UNH messages.
         /// </summary>
         public bool isVollstaendig()
         {
-            if (iUNH == iUNZ)
+            if ((iUNZ > 0 && iUNH >= iUNZ) || iUNH == iUNZ)
             {
                 return true;
             }
