@@ -3081,11 +3081,12 @@ namespace Brivevik.TELIS.Konverter
                         // Header texts wrap at 110 characters, at the last space within them.
                         // Example: a 150-character text with a space at position 100 gives two
                         // lines of 100 and 49 characters. A part with no space in its first 110
-                        // characters makes Substring throw.
+                        // characters is cut there.
                         while (s.Length > 110)
                         {
                             string t = s.Substring(0, 110);
                             int i = t.LastIndexOf(" ");
+                            if (i < 0) { s = s.Insert(110, " "); i = 110; }
                             // sH_FTX keeps growing until S_UNT clears it. It is printed at the end
                             // of each report file.
                             sH_FTX += s.Substring(0, i);

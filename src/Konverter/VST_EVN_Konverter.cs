@@ -1995,6 +1995,7 @@ namespace Brivevik.TELIS.Konverter
                             {
                                 string str_pruef = tmp_str.Substring(0, 110);
                                 int neuerString = str_pruef.LastIndexOf(" ");
+                                if (neuerString < 0) { tmp_str = tmp_str.Insert(110, " "); neuerString = 110; }
                                 sH_FTX += tmp_str.Substring(0, neuerString);
                                 sH_FTX += Environment.NewLine;
                                 tmp_str = tmp_str.Substring(neuerString + 1);
