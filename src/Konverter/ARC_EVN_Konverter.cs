@@ -1619,8 +1619,9 @@ namespace Brivevik.TELIS.Konverter
 			{
 				if (!string.Equals(sEdiZeile[7], string.Empty))
 				{
-					// This throws if no VC_NAME was added earlier, because IndexOf returns -1.
-					ls_Werte[ls_Spalten.IndexOf("VC_NAME")] += sEdiZeile[7];
+					// Appended only when VC_NAME was added earlier.
+					if (ls_Spalten.IndexOf("VC_NAME") >= 0)
+						ls_Werte[ls_Spalten.IndexOf("VC_NAME")] += sEdiZeile[7];
 				}
 			}
 			if (sEdiZeile.Count > 8)

@@ -1693,9 +1693,9 @@ namespace Brivevik.TELIS.Konverter
             {
                 if (!sEdiZeile[7].Equals(String.Empty))
                 {
-                    // Element 7 is appended to the name, so VC_NAME must already have been added
-                    // by one of the forms above.
-                    Values[Keys.IndexOf("VC_NAME")] += sEdiZeile[7];
+                    // Element 7 is appended to the name when one of the forms above added VC_NAME.
+                    if (Keys.IndexOf("VC_NAME") >= 0)
+                        Values[Keys.IndexOf("VC_NAME")] += sEdiZeile[7];
                 }
             }
             if (sEdiZeile.Count > 8)

@@ -1923,9 +1923,9 @@ namespace Brivevik.TELIS.Konverter
             {
                 if (!sEdiZeile[7].Equals(string.Empty))
                 {
-                    // Requires that VC_NAME was added earlier; otherwise IndexOf gives -1 and the
-                    // indexer fails.
-                    vals[cols.IndexOf("VC_NAME")] = vals[cols.IndexOf("VC_NAME")] + sEdiZeile[7];
+                    // Appended only when VC_NAME was added earlier.
+                    if (cols.IndexOf("VC_NAME") >= 0)
+                        vals[cols.IndexOf("VC_NAME")] = vals[cols.IndexOf("VC_NAME")] + sEdiZeile[7];
                 }
             }
             if (sEdiZeile.Count > 8)
