@@ -3582,6 +3582,9 @@ namespace Brivevik.TELIS.Konverter
                 }
             }
 
+            // The layout needs at least two parts; a segment with fewer stores no address.
+            if (sizAdresse.Count < 2) { return; }
+
             bool booo_Land = false;
             if ((sizAdresse[sizAdresse.Count - 1].Length) == 2)
             {

@@ -3750,8 +3750,12 @@ namespace Brivevik.TELIS.Konverter
                     sNAD_Composite.Clear();
                 }
             }
+            // The layout needs at least two parts; a segment with fewer stores no address.
+            if (NAD.Count < 2)
+            {
+                return;
+            }
             bo_LetztesElementExistend = false;
-            // A segment with fewer than three elements leaves NAD empty, so this index throws.
             if (NAD[NAD.Count - 1].Length.Equals(2))
             {
                 str_Adresse.str_Land = NAD[NAD.Count - 1];

@@ -3841,8 +3841,12 @@ namespace Brivevik.TELIS.Konverter
                     sZe.Clear();
                 }
             }
+            // The layout needs at least two parts; a segment with fewer stores no address.
+            if (ei.Count < 2)
+            {
+                return;
+            }
             bool bLand = false;
-            // A segment with fewer than three elements leaves ei empty, and this index throws.
             if (ei[ei.Count - 1].Length.Equals(2))
             {
                 d.str_Land = ei[ei.Count - 1];

@@ -4680,8 +4680,12 @@ namespace Brivevik.TELIS.Konverter
                 }
             }
 
+            // The layout needs at least two parts; a segment with fewer stores no address.
+            if (str.Count < 2)
+            {
+                return;
+            }
             bool boLandErkannt = false;
-            // An NAD with fewer than three elements leaves str empty, and this index then throws.
             if (str[str.Count - 1].Length.Equals(2)) // so der ist immer 2 gross
             {
                 Ad.str_Land = str[str.Count - 1];
