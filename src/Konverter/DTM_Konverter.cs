@@ -4767,9 +4767,9 @@ namespace Brivevik.TELIS.Konverter
             {
                 if (str.Count > 2)
                 {
-                    // With only three or four parts and no country, the place is read from index
-                    // 3, which throws when there are exactly 3 parts.
-                    Ad.str_Ort = str[3];
+                    // With a country the part before postcode and country is the place; without one
+                    // the fourth part, or the last when there are fewer.
+                    Ad.str_Ort = boLandErkannt ? str[Math.Max(str.Count - 3, 0)] : str[Math.Min(3, str.Count - 1)];
                     MElemID.Add("VC_ORT");
                     MWert.Add(Ad.str_Ort);
                     Mtyp.Add((Ad.str_Ort ?? string.Empty));
