@@ -12,14 +12,18 @@ namespace TEL_Konverter.Tests
         {
             string s = "UNA:+.? 'UNB+UNOC:1+MDVEDI+TELIS+261201:1200+1'";
             for (int i = 1; i <= 2; i++)
-                s += "UNH+ELMOD200000" + i + "+INVOIC:D:01B:UN:ELMI13'BGM+380+0172/111111" + i + "+9'DTM+3:20261130:102'DTM+167:20261101:102'DTM+168:20261130:102'"
-                   + "RFF+IV:R" + t + i + "'RFF+IT:" + t + i + "'NAD+SU+VF::9++Vodafone GmbH+Ferdinand-Braun-Platz 1+Duesseldorf++40549+DE'"
-                   + "NAD+II+VF::9++Vodafone GmbH+Rechnungsservice 40549 Duesseldorf'NAD+IV+" + t + i + "++Kunde " + t + i + "+Musterstrasse 1+Musterstadt++12345+DE'"
-                   + "CUX+2:EUR:4'PAI+::31'TAX+9+VAT+:::19'LIN+1'IMD+B++140:161:91'IMD+B++GG01:::Grundgebuehr'QTY+107:1:CO'MOA+66:10.00'TAX+7+VAT+++:::19'"
+                s += Kopf(t, i) + "LIN+1'IMD+B++140:161:91'IMD+B++GG01:::Grundgebuehr'QTY+107:1:CO'MOA+66:10.00'TAX+7+VAT+++:::19'"
                    + (i == 1 ? "LIN+2'IMD+B++150:161:91'IMD+B++VB01:::Verbindungen'QTY+107:1:CO'MOA+66:5.00'TAX+7+VAT+++:::19'" : "")
                    + "UNS+S'MOA+79:15.00'MOA+125:15.00'MOA+124:2.85'MOA+304:17.85'MOA+77:17.85'TAX+7+VAT+++:::19'UNT+30+ELMOD200000" + i + "'";
             return s + "UNZ+2+1'";
         }
+
+        /// <summary>Kopf der Nachricht i bis vor die erste Position.</summary>
+        static string Kopf(string t, int i) =>
+            "UNH+ELMOD200000" + i + "+INVOIC:D:01B:UN:ELMI13'BGM+380+0172/111111" + i + "+9'DTM+3:20261130:102'DTM+167:20261101:102'DTM+168:20261130:102'"
+            + "RFF+IV:R" + t + i + "'RFF+IT:" + t + i + "'NAD+SU+VF::9++Vodafone GmbH+Ferdinand-Braun-Platz 1+Duesseldorf++40549+DE'"
+            + "NAD+II+VF::9++Vodafone GmbH+Rechnungsservice 40549 Duesseldorf'NAD+IV+" + t + i + "++Kunde " + t + i + "+Musterstrasse 1+Musterstadt++12345+DE'"
+            + "CUX+2:EUR:4'PAI+::31'TAX+9+VAT+:::19'";
 
         /// <summary>Das Log ist UTF-8 (StreamWriter), u.LogText() liest es mit Encoding.Default (Umlaute gehen verloren).</summary>
         static string Log(Testumgebung u) => string.Concat(System.Linq.Enumerable.Select(Directory.GetFiles(u.LOG), f => File.ReadAllText(f)));
@@ -57,6 +61,24 @@ namespace TEL_Konverter.Tests
                     Assert.Equal(0, Anzahl("SELECT ID_RECH FROM RECH_JJJJ_KENNUNG WHERE RENU = @p0", "R" + t + i));
                     Assert.True(File.Exists(Path.Combine(u.DETAIL, "ALLES_" + t + i + "_R" + t + i + "_30.11.2026.txt")));
                 }
+            }
+        }
+
+        [Fact]
+        public void ZweiNachrichten_OhneBelegSumme_PositionJeRechnung()
+        {
+            // Ohne MOA+66 und Fuß-TAX wird kein Beleg gespeichert (ECO-Grenze nicht erreicht), die Positionen schon.
+            string t = Testumgebung.Eindeutig(), s = "UNA:+.? 'UNB+UNOC:1+MDVEDI+TELIS+261201:1200+1'";
+            for (int i = 1; i <= 2; i++)
+                s += Kopf(t, i) + "LIN+1'IMD+B++140:161:91'IMD+B++DV01:::Daten'QTY+107:1:CO'MOA+203:1.00'UNS+S'MOA+79:1.00'MOA+77:1.00'UNT+20+ELMOD200000" + i + "'";
+            using (var u = new Testumgebung())
+            {
+                u.Datei("Z" + t + ".mdv", s + "UNZ+2+1'");
+                u.Verarbeite("MDV");
+
+                // Jede Rechnung hat genau ihre eine Position (vorher landete die zweite unter der ersten).
+                for (int i = 1; i <= 2; i++)
+                    Assert.Equal(1, Anzahl("SELECT p.ID_EPOS FROM EPOS p JOIN RECH_JJJJ_KENNUNG k ON k.ID_RECH = p.RECH_ID WHERE k.RENU = @p0", "R" + t + i));
             }
         }
 
