@@ -175,6 +175,29 @@ namespace TEL_Konverter.Tests
         }
 
         [Fact]
+        public void EVA_VerbindungOhneDauerBetragZiel_und_KurzeNAD()
+        {
+            string e = Testumgebung.Eindeutig();
+            using (var u = new Testumgebung())
+            {
+                // NAD mit genau vier Adressteilen; NAD mit mehr als sieben Elementen und leerem Element 3.
+                // Zuletzt eine Verbindung ohne Dauer, Betrag und Ziel.
+                u.Datei("E" + e + ".V01", EVA_Datei(e, "130")
+                    .Replace("'CUX+", "'NAD+SE+DTAG+Telekom:::Landgrabenweg 151'NAD+IV+4711000001++Teil2+Hauptstr 5+Koeln+Zusatz+50667'CUX+")
+                    .Replace("'UNS+S'", "'LIN+6++3'IMD+C++CITY:003:ZZZ:Cityverbindung'DTM+163:2025112112000000'DTM+326:HT'QTY+107:1:SEC'UNS+S'"));
+                u.Verarbeite("EVA");
+
+                Assert.Empty(u.Meldungen);
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "E" + e + ".Z01")));
+                DataTable v = Verbindungen(e);
+                Assert.Equal(4, v.Rows.Count);
+                // Nichts von der vorigen Verbindung (Hamburg, 300 s, 0.30) übernommen.
+                DataRow z = v.Rows[3];
+                Assert.Equal(new object[] { 0.0, 0m, DBNull.Value, DBNull.Value }, new[] { z["DAUER"], z["BETRAG"], z["ZIELNUMMER"], z["CH_ZIELORT"] });
+            }
+        }
+
+        [Fact]
         public void EVA_Rechnungsdatei_und_Duplikat()
         {
             string e = Testumgebung.Eindeutig();
@@ -257,6 +280,50 @@ namespace TEL_Konverter.Tests
                 Assert.Equal(new[] { 10.00m, 5.00m, 20.00m, 5.00m }, Positionen(e).Rows.Cast<DataRow>().Select(z => (decimal)z["GPREIS"]));
                 Assert.Equal(2, Directory.GetFiles(u.DETAIL, "ALLES_BK*" + e + "_30.11.2025.txt").Length);
                 Assert.Equal(2, Directory.GetFiles(u.DETAIL, "DECKBLATT_BK*" + e + "_30.11.2025.txt").Length);
+            }
+        }
+
+        [Fact]
+        public void BTC_NachNachrichtOhneRechnungsCode_WirdRechnungGeschrieben()
+        {
+            string e = Testumgebung.Eindeutig();
+            using (var u = new Testumgebung())
+            {
+                // Nach einer Nachricht mit BGM 325 (keine Rechnung) wird die folgende Rechnung (380) wieder gespeichert.
+                u.Datei("P" + e + ".BTC", BTC_Datei(BTC_Rechnung(1, "A" + e, "325", "10.00"), BTC_Rechnung(2, "B" + e, "380", "10.00")));
+                u.Verarbeite("BTC");
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "P" + e + ".KTC")));
+                Assert.Equal(new[] { "B", "R" }, Rechnungen("B" + e).Rows.Cast<DataRow>().Select(z => (string)z["CH_TYP_RB"]));
+                Assert.Equal(new[] { 10.00m, 5.00m }, Positionen("B" + e).Rows.Cast<DataRow>().Select(z => (decimal)z["GPREIS"]));
+            }
+        }
+
+        [Fact]
+        public void BTC_Kostenstelle_NAD_DP_MitVierElementen()
+        {
+            string e = Testumgebung.Eindeutig();
+            using (var u = new Testumgebung())
+            {
+                // NAD+DP nur mit Kostenstelle (vier Elemente, ohne Nutzer in Element 4).
+                u.Datei("K" + e + ".BTC", BTC_Datei(BTC_Rechnung(1, "A" + e, "380", "10.00").Replace("'LIN+3++", "'NAD+DP+KST" + e + "+X'LIN+3++")));
+                u.Verarbeite("BTC");
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "K" + e + ".KTC")));
+                Assert.Equal(new[] { 10.00m, 5.00m }, Positionen(e).Rows.Cast<DataRow>().Select(z => (decimal)z["GPREIS"]));
+            }
+        }
+
+        [Fact]
+        public void BTC_Rabatt_MOA8_WirdEinmalAlsBelegGebucht()
+        {
+            string e = Testumgebung.Eindeutig();
+            using (var u = new Testumgebung())
+            {
+                // Rabatt (MOA 8) auf Stufe 3 wird sofort als Beleg gebucht, an UNS nicht noch einmal;
+                // der Lizenz-Stand-in (ECO, 0 im Monat) weist ihn ab und zählt ihn im Log.
+                u.Datei("R" + e + ".BTC", BTC_Datei(BTC_Rechnung(1, "A" + e, "380", "10.00").Replace("'UNS+S'", "'LIN+4++X:ZZ+3'MOA+8:1.00'UNS+S'")));
+                u.Verarbeite("BTC");
+                Assert.Contains("die Eco 0 Version", u.LogText());
+                Assert.Contains("(B:1|R:1|", u.LogText());
             }
         }
 
