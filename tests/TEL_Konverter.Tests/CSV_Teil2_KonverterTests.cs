@@ -125,6 +125,21 @@ namespace TEL_Konverter.Tests
         }
 
         [Fact]
+        public void HELI_Preise_MitDezimalpunkt_und_Tausenderpunkt()
+        {
+            using (var u = new Testumgebung())
+            {
+                string z = Testumgebung.Eindeutig() + "0";
+                // Ein einzelner Punkt ist der Dezimalpunkt; neben einem Komma ist er Tausendertrenner.
+                u.Datei("HELI_" + z + ".TXT", HELI_Zeile(z, "A", "-1", "A100", "12.50", "0725", "GEB") + HELI_Zeile(z, "A", "-1", "A200", "1.234,50", "0725", "VER"));
+                u.Verarbeite("HELI");
+                Fertig(u, "HELI_" + z + ".KXT");
+                DataTable t = Testumgebung.Abfrage("SELECT E.GPREIS FROM EPOS E JOIN RECH_JJJJ_KENNUNG K ON K.ID_RECH = E.RECH_ID WHERE K.RENU = @p0 ORDER BY E.ARTIKELNR", "RE-" + z + "-1");
+                Assert.Equal(new object[] { 12.5m, 1234.5m }, new[] { t.Rows[0][0], t.Rows[1][0] });
+            }
+        }
+
+        [Fact]
         public void HELI_FehlerhafteRechnungsperiode_und_Duplikat()
         {
             using (var u = new Testumgebung())
@@ -175,6 +190,8 @@ namespace TEL_Konverter.Tests
                 Assert.Equal(3, Anzahl("SELECT COUNT(*) FROM EPOS WHERE KUNDENNR IN (@p0, @p1)", "KTOA" + z, "KTOB" + z));
                 DataRow b = Zeile("SELECT MAX(G.FIX), MAX(G.VAR), MAX(G.NETTO), MAX(D.BISDAT) FROM RECH_JJJJ_GEBUEHREN G JOIN RECH_JJJJ_KENNUNG K ON K.ID_RECH = G.RECH_ID JOIN RECH_JJJJ_DATEN D ON D.RECH_ID = K.ID_RECH WHERE K.CH_TYP_RB = 'B' AND K.FKTO = @p0", "VK-A" + z);
                 Assert.Equal(new object[] { 10m, 100m, 110m, new DateTime(2025, 3, 31) }, b.ItemArray);
+                // Zwei Positionen desselben Belegs: eine Summenzeile, nicht eine je Position.
+                Assert.Equal(1, Anzahl("SELECT COUNT(*) FROM RECH_JJJJ_GEBUEHREN G JOIN RECH_JJJJ_KENNUNG K ON K.ID_RECH = G.RECH_ID WHERE K.CH_TYP_RB = 'B' AND K.FKTO = @p0", "VK-A" + z));
                 Assert.Equal(-8m, Zeile("SELECT G.RABATT FROM RECH_JJJJ_GEBUEHREN G JOIN RECH_JJJJ_KENNUNG K ON K.ID_RECH = G.RECH_ID WHERE K.CH_TYP_RB = 'B' AND K.FKTO = @p0", "VK-B" + z)[0]);
             }
         }

@@ -121,7 +121,8 @@ namespace TEL_Konverter.Tests
             string t = Testumgebung.Eindeutig();
             using (var u = new Testumgebung())
             {
-                string inhalt = Verbindungen("130", t);
+                // Rechnungshinweis (FTX+INV) mit einem Textteil über 110 Zeichen ohne Leerzeichen: hart umbrochen.
+                string inhalt = Verbindungen("130", t).Replace("'CUX+", "'FTX+INV++Hinweis:" + new string('x', 120) + "'CUX+");
                 u.Datei("EVN" + t + ".ETM", inhalt);
                 u.Verarbeite("ETM");
 
