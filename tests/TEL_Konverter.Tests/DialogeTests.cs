@@ -184,6 +184,10 @@ namespace TEL_Konverter.Tests
                 Assert.True(Math.Abs(((DateTime)c.getVCWert(enum_GLConfig.dDBVersionsDatum, m) - DateTime.Now).TotalMinutes) < 1);
 
                 c.setVCWert(enum_GLConfig.iSRA_DTM, m, 2);
+                // Dieselbe Instanz liest den neuen Wert; ein zweites Setzen legt keine zweite Zeile an.
+                Assert.Equal(2, c.getVCWert(enum_GLConfig.iSRA_DTM, m));
+                c.setVCWert(enum_GLConfig.iSRA_DTM, m, 2);
+                Assert.Equal(1, Convert.ToInt32(Testumgebung.Abfrage("SELECT COUNT(*) FROM GL_CONFIG WHERE MANDANT_ID = @p0 AND BI_EINTRAG = @p1", m, (long)enum_GLConfig.iSRA_DTM).Rows[0][0]));
                 c.setVCWert(enum_GLConfig.bRzD_VST, m, true);
                 c.setVCWert(enum_GLConfig.dDBVersionsDatum, m, new DateTime(2025, 11, 30));
                 c = NeueConfig();

@@ -77,5 +77,19 @@ namespace TEL_Konverter.Tests
                 Assert.Equal(2, Testumgebung.Abfrage("SELECT ID_EVN FROM EVN WHERE KUNDENNUMMER = @p0", kto).Rows.Count);
             }
         }
+
+        [Fact]
+        public void Verbindungen_MitKurzenKopfadressen()
+        {
+            using (var u = new Testumgebung())
+            {
+                string kto = "X" + Testumgebung.Eindeutig();
+                // NAD nur mit Partei-Id; Anschrift aus vier Teilen mit Land: Ort ist der Teil vor PLZ und Land.
+                u.Datei(kto + ".EST", Verbindungen(kto).Replace("CUX+2:EUR:4'", "NAD+IV+" + kto + "'NAD+SE+VST01+Versatel " + kto + ":Duesseldorf:40000:DE'CUX+2:EUR:4'"));
+                u.Verarbeite("VST_EVN");
+                Assert.True(File.Exists(Path.Combine(u.ELFE, kto + ".ZST")));
+                Assert.Equal("Duesseldorf", Testumgebung.Abfrage("SELECT VC_ORT FROM DATEN_ADRESSE WHERE VC_NAME = @p0", "Versatel " + kto).Rows[0][0]);
+            }
+        }
     }
 }
