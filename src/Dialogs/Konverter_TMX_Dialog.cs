@@ -34,7 +34,8 @@ namespace Brivevik.TELIS.Dialogs
         {
             InitializeComponent();
             translatorData tld = new translatorData();
-            tld.AddFeldNamentoDIC(GL_Config.GetComand());
+            if (GL_Config != null)
+                tld.AddFeldNamentoDIC(GL_Config.GetComand());
             translator.GetObjectString(this);
             setTitelText(str_Modul);
         }
@@ -148,7 +149,7 @@ namespace Brivevik.TELIS.Dialogs
             Initaliesiere();
         }
         public Konverter_EE_RTXT_CSV_Dialog(string _strPfad_ELFE, string _strPfad_EDIS, string _strPfad_LOGS, string _str_Modul, GL_Config _GL_Config)
-            : base(_strPfad_ELFE, _strPfad_EDIS, _strPfad_LOGS, "TMX", _GL_Config)
+            : base(_strPfad_ELFE, _strPfad_EDIS, _strPfad_LOGS, _str_Modul, _GL_Config)
         {
             Initaliesiere();
         }
@@ -156,7 +157,8 @@ namespace Brivevik.TELIS.Dialogs
         {
             InitializeComponent();
             translatorData tld = new translatorData();
-            tld.AddFeldNamentoDIC(GL_Config.GetComand());
+            if (GL_Config != null)
+                tld.AddFeldNamentoDIC(GL_Config.GetComand());
             translator.GetObjectString(this);
             setTitelText(str_Modul);
         }

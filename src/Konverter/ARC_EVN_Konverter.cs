@@ -1619,8 +1619,9 @@ namespace Brivevik.TELIS.Konverter
 			{
 				if (!string.Equals(sEdiZeile[7], string.Empty))
 				{
-					// This throws if no VC_NAME was added earlier, because IndexOf returns -1.
-					ls_Werte[ls_Spalten.IndexOf("VC_NAME")] += sEdiZeile[7];
+					// Appended only when VC_NAME was added earlier.
+					if (ls_Spalten.IndexOf("VC_NAME") >= 0)
+						ls_Werte[ls_Spalten.IndexOf("VC_NAME")] += sEdiZeile[7];
 				}
 			}
 			if (sEdiZeile.Count > 8)
@@ -2042,8 +2043,8 @@ namespace Brivevik.TELIS.Konverter
 		///<aufwand>1734</aufwand>
 		public bool isVollstaendig()
 		{
-			// The file counts as complete only when every UNH seen was matched by a UNZ count.
-			if (iUNH == iUNZ)
+			// The file counts as complete when a UNZ closed its UNH messages, or when it has neither.
+			if ((iUNZ > 0 && iUNH >= iUNZ) || iUNH == iUNZ)
 			{
 				return true;
 			}

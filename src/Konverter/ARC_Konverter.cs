@@ -289,8 +289,8 @@ namespace Brivevik.TELIS.Konverter
         {
             this.bo_Nutze_MS_DB = bo_Nutze_MS_DB;
             str_DateiEndungKonvertiert = "K";
-            doWork(_sDatei);
             Initaliesiere(".", ".", ".", (new GL_Connection(this.bo_Nutze_MS_DB)).Connection);
+            doWork(_sDatei);
         }
 
         public ARC_Konverter(string strPfad_ELFE, string strPfad_EDIS, string strPfad_LOGS, System.Data.Common.DbConnection Con, Boolean bo_Nutze_MS_DB, KonvertierungsWeg konvertierungsWeg)
@@ -1433,6 +1433,8 @@ namespace Brivevik.TELIS.Konverter
             bm_schlussre = false;
             bm_aenderung = false;
             m_rechendate = String.Empty;
+            m_sonst = 0.00m;
+            m_last = 0.00m;
             M_Rech_MPAY = 0.00m;
             M_Rech_FIX = 0.00m;
             M_Rech_VAR = 0.00m;
@@ -1884,7 +1886,7 @@ namespace Brivevik.TELIS.Konverter
             {
                 case "DP":
                     if (sEdiZeile.Count >= 3) { m_KST = sEdiZeile[2]; }
-                    if (sEdiZeile.Count >= 4) { m_feld5 = sEdiZeile[4]; ls_ZusatzText.Add(sEdiZeile[4]); }
+                    if (sEdiZeile.Count >= 5) { m_feld5 = sEdiZeile[4]; ls_ZusatzText.Add(sEdiZeile[4]); }
                     break;
 
                 case "SU":
@@ -2465,8 +2467,7 @@ namespace Brivevik.TELIS.Konverter
             List<String> sIMD = explode(cES, sEdiZeile[3], cRI);
             if (iStufe == 2)
             {
-                // The check allows Count == 3, but the code then reads sIMD[3].
-                if (sIMD.Count >= 3)
+                if (sIMD.Count >= 4)
                 {
                     try { ie_ggruppe = int.Parse(sIMD[3]); }
                     catch (Exception)
@@ -3581,6 +3582,9 @@ namespace Brivevik.TELIS.Konverter
                 }
             }
 
+            // The layout needs at least two parts; a segment with fewer stores no address.
+            if (sizAdresse.Count < 2) { return; }
+
             bool booo_Land = false;
             if ((sizAdresse[sizAdresse.Count - 1].Length) == 2)
             {
@@ -4006,6 +4010,8 @@ namespace Brivevik.TELIS.Konverter
         /// </summary>
         private void H_UNH(List<String> sEdiZeile)
         {
+            // Each message starts without an invoice id, so its items get their own invoice row.
+            lon_ID_Rech = 0;
             String sUNH_Akt = sEdiZeile[1].Substring(0, 4);
 
             // The message identifier element must be at least 12 characters long, or Substring

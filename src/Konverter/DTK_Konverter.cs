@@ -336,6 +336,11 @@ namespace Brivevik.TELIS.Konverter
             this._bSichtbar = bSichtbar;
             this.str_DateiEndungKonvertiert = "K";
             // This constructor converts the given file immediately, before Stammdaten is created.
+            Comand = new cmd_BASIS(Con, bo_Nutze_MS_DB);
+            if (Comand.Connection.State != System.Data.ConnectionState.Open)
+            {
+                Comand.Connection.Open();
+            }
             doWork(_sDatei);
             Stammdaten = new Vorbelegung(this.Comand, bo_Nutze_MS_DB);
         }
@@ -736,7 +741,7 @@ namespace Brivevik.TELIS.Konverter
             {
                 // Only rows of type "R" are candidates for the reference. A second "R" row with
                 // the same RENU makes Add throw.
-                if (dr_Recj["CH_TYP_RB"] == "R")
+                if (dr_Recj["CH_TYP_RB"].ToString() == "R")
                     dic_rid.Add(dr_Recj["RENU"].ToString(), (long)dr_Recj["ID_RECH"]);
                 // Every row is mapped from id to RENU, whether it is type "R" or "B".
                 dic_RENU_ID_RECH.Add((long)dr_Recj["ID_RECH"], dr_Recj["RENU"].ToString());
@@ -1496,6 +1501,8 @@ namespace Brivevik.TELIS.Konverter
             bm_aenderung = false;
             m_rechendate = string.Empty;
 
+            m_sonst = 0.00M;
+            m_last = 0.00M;
             M_Rech_MPAY = 0.00M;
             M_Rech_FIX = 0.00M;
             M_Rech_VAR = 0.00M;
@@ -1980,7 +1987,7 @@ namespace Brivevik.TELIS.Konverter
                     {
                         m_KST = sEdiZeile[2];
                     }
-                    if (!(sEdiZeile.Count < 4))
+                    if (!(sEdiZeile.Count < 5))
                     {
                         m_feld5 = sEdiZeile[4];
                     }
@@ -2003,7 +2010,10 @@ namespace Brivevik.TELIS.Konverter
                         Ad_Standort.str_Strasse = sEdiZeile[5];
                         Ad_Standort.str_Ort = sEdiZeile[6];
                         Ad_Standort.str_Plz = sEdiZeile[8];
-                        Ad_Standort.str_Land = sEdiZeile[9];
+                        if (!(sEdiZeile.Count < 10))
+                        {
+                            Ad_Standort.str_Land = sEdiZeile[9];
+                        }
                     }
                     break;
             }//Verwendungszwecke 
@@ -2581,7 +2591,7 @@ namespace Brivevik.TELIS.Konverter
             List<string> ei = explode(cES, sEdiZeile[3], cRI);
             if (iStufe == 2)
             {
-                if (!(ei.Count < 3))
+                if (!(ei.Count < 4))
                 {
                     // A numeric group sets ie_ggruppe, which B_SPEICHERN uses to pick the amount
                     // category. A non-numeric group is kept as text and leaves ie_ggruppe null.
@@ -3831,8 +3841,12 @@ namespace Brivevik.TELIS.Konverter
                     sZe.Clear();
                 }
             }
+            // The layout needs at least two parts; a segment with fewer stores no address.
+            if (ei.Count < 2)
+            {
+                return;
+            }
             bool bLand = false;
-            // A segment with fewer than three elements leaves ei empty, and this index throws.
             if (ei[ei.Count - 1].Length.Equals(2))
             {
                 d.str_Land = ei[ei.Count - 1];
@@ -4362,6 +4376,7 @@ namespace Brivevik.TELIS.Konverter
             this.m_renu = m_renu_bgm;
             sM_renu = sM_renu + m_renu;
             h_bgm = sEdiZeile[1];
+            brechnung = true;
             switch (sEdiZeile[1])
             {
                 case "380":
@@ -4416,7 +4431,7 @@ namespace Brivevik.TELIS.Konverter
                 default:
                     sM_renu = sM_renu + "      ";
                     // Unknown codes still produce text files, but brechnung=false prevents every
-                    // database save for the rest of the run.
+                    // database save of this message.
                     brechnung = false;
                     break;
             }
@@ -4458,6 +4473,8 @@ namespace Brivevik.TELIS.Konverter
         /// <param name="sEdiZeile"></param>
         private void H_UNH(List<string> sEdiZeile)
         {
+            // Each message starts without an invoice id, so its items get their own invoice row.
+            lon_ID_Rech = 0;
             string syntaxIdex = sEdiZeile[1].Substring(0, 4);
             switch (syntaxIdex)
             {
@@ -4629,7 +4646,7 @@ namespace Brivevik.TELIS.Konverter
             // Footer VAT presence is tracked per interchange.
             this.bisSTAX = false;
         }//H_UNB
-        public bool isVollstaendig() { if (iUNH == iUNZ) { return true; } else { return false; } }
+        public bool isVollstaendig() { if ((iUNZ > 0 && iUNH >= iUNZ) || iUNH == iUNZ) { return true; } else { return false; } }
         public int iAPPGL_SystemiSRA { get; set; }
         #endregion
         #endregion

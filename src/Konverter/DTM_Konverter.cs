@@ -333,10 +333,10 @@ namespace Brivevik.TELIS.Konverter
             this.bo_Nutze_MS_DB = bo_Nutze_MS_DB;
             str_DateiEndungKonvertiert = "K";
 
-            doWork(_sDatei);
-
             // Sonderfall in der Inneren Abarbeitung kann nur durch Konfigurationsgespr?ch im Vorfeld gemacht werden
             this.Initaliesiere(@".", @".", @".", new GL_Connection(this.bo_Nutze_MS_DB).Connection);
+
+            doWork(_sDatei);
         }
 
         public DTM_Konverter(string strPfad_ELFE, string strPfad_EDIS, string strPfad_LOGS, DbConnection Con, bool bo_Nutze_MS_DB, TEL_Konverter.DB.KonvertierungsWeg konvertierungsWeg)
@@ -847,9 +847,7 @@ namespace Brivevik.TELIS.Konverter
 
             foreach (System.Data.DataRow r in ds_Ziel.Tables["RECH_JJJJ_KENNUNG"].Rows)
             {
-                // Comparing to a boxed string literal is a reference comparison, not a value
-                // comparison. A cell value is matched only when it is that same interned instance.
-                if (r["CH_TYP_RB"] == (object)"R")
+                if (r["CH_TYP_RB"].ToString() == "R")
                 {
                     // Dictionary.Add throws on a duplicate key, so two "R" rows with the same
                     // RENU, or duplicate ID_RECH values below, stop the whole run.
@@ -2058,6 +2056,8 @@ namespace Brivevik.TELIS.Konverter
 
             #region F?r R_SPEICHERN Rechnungswerte
 
+            M_Rech_ALIB = 0.00M;
+            m_last = 0.00M;
             M_Rech_MPAY = 0.00M;
             M_Rech_FIX = 0.00M;
             M_Rech_VAR = 0.00M;
@@ -2609,16 +2609,22 @@ namespace Brivevik.TELIS.Konverter
                     }
                     break;
                 case @"P1":
-                    // This is guarded by Count >= 9 but reads index 9, which needs 10 elements. It
-                    // also writes to Ad_Standort without creating it, so the object must already
-                    // exist.
+                    // The country (index 9) may be left out. It creates Ad_Standort when it does not
+                    // exist yet.
                     if (sEdiZeile.Count >= 9)
                     {
+                        if (Ad_Standort == null)
+                        {
+                            Ad_Standort = new Adresse();
+                        }
                         Ad_Standort.str_Name = sEdiZeile[4];
                         Ad_Standort.str_Strasse = sEdiZeile[5];
                         Ad_Standort.str_Ort = sEdiZeile[6];
                         Ad_Standort.str_Plz = sEdiZeile[8];
-                        Ad_Standort.str_Land = sEdiZeile[9];
+                        if (sEdiZeile.Count >= 10)
+                        {
+                            Ad_Standort.str_Land = sEdiZeile[9];
+                        }
                     }
                     break;
                 default:
@@ -2651,9 +2657,8 @@ namespace Brivevik.TELIS.Konverter
         private void D_RFF(List<string> sEdiZeile)
         {
             List<string> les = explode(cES, sEdiZeile[1], cRI);
-            // This compares the raw element, not les[0], so it matches only when element 1 is just
-            // "CT" without a value.
-            if (sEdiZeile[1].Equals("CT"))
+            // The qualifier is the first component of element 1.
+            if (les[0].Equals("CT"))
             {
                 if (iStufe == 0)
                 {
@@ -3303,7 +3308,7 @@ namespace Brivevik.TELIS.Konverter
             List<string> les = explode(cES, sEdiZeile[3], cRI);
             if (iStufe == 2)
             {
-                if (les.Count >= 3)
+                if (les.Count >= 4)
                 {
                     try
                     {
@@ -3588,8 +3593,8 @@ namespace Brivevik.TELIS.Konverter
 
                             else
                             {
-                                // A null se_ggruppe makes Equals throw when the group is 8.
-                                if (ie_ggruppe.Equals(8) && (se_ggruppe.Equals("TD")))
+                                // Group 8 counts as data usage only when the text group is TD.
+                                if (ie_ggruppe.Equals(8) && ("TD".Equals(se_ggruppe)))
                                 {
                                     lon_ALIB = e_gpreis;
                                 }
@@ -4675,8 +4680,12 @@ namespace Brivevik.TELIS.Konverter
                 }
             }
 
+            // The layout needs at least two parts; a segment with fewer stores no address.
+            if (str.Count < 2)
+            {
+                return;
+            }
             bool boLandErkannt = false;
-            // An NAD with fewer than three elements leaves str empty, and this index then throws.
             if (str[str.Count - 1].Length.Equals(2)) // so der ist immer 2 gross
             {
                 Ad.str_Land = str[str.Count - 1];
@@ -4758,9 +4767,9 @@ namespace Brivevik.TELIS.Konverter
             {
                 if (str.Count > 2)
                 {
-                    // With only three or four parts and no country, the place is read from index
-                    // 3, which throws when there are exactly 3 parts.
-                    Ad.str_Ort = str[3];
+                    // With a country the part before postcode and country is the place; without one
+                    // the fourth part, or the last when there are fewer.
+                    Ad.str_Ort = boLandErkannt ? str[Math.Max(str.Count - 3, 0)] : str[Math.Min(3, str.Count - 1)];
                     MElemID.Add("VC_ORT");
                     MWert.Add(Ad.str_Ort);
                     Mtyp.Add((Ad.str_Ort ?? string.Empty));
@@ -5159,6 +5168,8 @@ namespace Brivevik.TELIS.Konverter
         /// </summary>
         private void H_UNH(List<string> sEdiZeile)
         {
+            // Each message starts without an invoice id, so its items get their own invoice row.
+            lon_ID_Rech = 0;
             string str = sEdiZeile[1].Substring(0, 4);
             switch (str)
             {
@@ -5305,11 +5316,11 @@ namespace Brivevik.TELIS.Konverter
         #region Eigenschaften
 
         /// <summary>
-        /// The file counts as complete when every UNH had a matching S_UNZ.
+        /// The file counts as complete when an S_UNZ closed its UNH messages.
         /// </summary>
         public bool isVollstaendig()
         {
-            if (iUNH == iUNZ)
+            if ((iUNZ > 0 && iUNH >= iUNZ) || iUNH == iUNZ)
             {
                 return true;
             }

@@ -1444,7 +1444,7 @@ namespace Brivevik.TELIS.Konverter
                             e_meinheit = "Sek.";
                             // Seconds are added to any duration already held, in minutes. Example:
                             // 90 seconds add 1.50.
-                            e_Dauer = e_Dauer + decimal.Round(decimal.Parse(sv[1]) / 60, 2, MidpointRounding.AwayFromZero);
+                            e_Dauer = e_Dauer + decimal.Round(decimal.Parse(sv[1].Replace(".", ",")) / 60, 2, MidpointRounding.AwayFromZero);
                             break;
                         case "KBS":
                             e_meinheit = "Kbps";
@@ -1463,7 +1463,7 @@ namespace Brivevik.TELIS.Konverter
                             break;
                         case "KB":
                             e_meinheit = "KByte";
-                            e_Dauer = decimal.Round(decimal.Parse(sv[1]), 2, MidpointRounding.AwayFromZero);
+                            e_Dauer = decimal.Round(decimal.Parse(sv[1].Replace(".", ",")), 2, MidpointRounding.AwayFromZero);
                             break;
                         case "SMS":
                             e_meinheit = "SMS";
@@ -1471,11 +1471,11 @@ namespace Brivevik.TELIS.Konverter
                             break;
                         case "MB":
                             e_meinheit = "MByte";
-                            e_Dauer = decimal.Round(decimal.Parse(sv[1]), 2, MidpointRounding.AwayFromZero);
+                            e_Dauer = decimal.Round(decimal.Parse(sv[1].Replace(".", ",")), 2, MidpointRounding.AwayFromZero);
                             break;
                         case "TAK":
                             e_meinheit = "Takte";
-                            e_Dauer = decimal.Round(decimal.Parse(sv[1]), 2, MidpointRounding.AwayFromZero);
+                            e_Dauer = decimal.Round(decimal.Parse(sv[1].Replace(".", ",")), 2, MidpointRounding.AwayFromZero);
                             break;
                         case "ZSK":
                             e_meinheit = "s";
@@ -1483,7 +1483,7 @@ namespace Brivevik.TELIS.Konverter
                             break;
                         case "MBS":
                             e_meinheit = "Mbps";
-                            e_Dauer = decimal.Round(decimal.Parse(sv[1]), 2, MidpointRounding.AwayFromZero);
+                            e_Dauer = decimal.Round(decimal.Parse(sv[1].Replace(".", ",")), 2, MidpointRounding.AwayFromZero);
                             break;
                         case "EUR":
                             e_meinheit = "euro";
@@ -1491,12 +1491,12 @@ namespace Brivevik.TELIS.Konverter
                             break;
                         case "MIN":
                             e_meinheit = "MIN";
-                            e_Dauer = e_Dauer + decimal.Round(decimal.Parse(sv[1]), 2, MidpointRounding.AwayFromZero);
+                            e_Dauer = e_Dauer + decimal.Round(decimal.Parse(sv[1].Replace(".", ",")), 2, MidpointRounding.AwayFromZero);
                             break;
                         case "HOU":
                             e_meinheit = "STD";
                             // Hours are turned into minutes and added. Example: "1.5" adds 90.00.
-                            e_Dauer = e_Dauer + decimal.Round(decimal.Parse(sv[1]) * 60, 2, MidpointRounding.AwayFromZero);
+                            e_Dauer = e_Dauer + decimal.Round(decimal.Parse(sv[1].Replace(".", ",")) * 60, 2, MidpointRounding.AwayFromZero);
                             break;
                         case "XXX":
                             e_meinheit = "cent";
@@ -1510,7 +1510,7 @@ namespace Brivevik.TELIS.Konverter
                             e_meinheit = "GByte";
                             // Gigabytes are stored in the duration field as megabytes, factor
                             // 1000. Example: "2.5" gives 2500.00.
-                            e_Dauer = decimal.Round(decimal.Parse(sv[1]) * 1000, 2, MidpointRounding.AwayFromZero);
+                            e_Dauer = decimal.Round(decimal.Parse(sv[1].Replace(".", ",")) * 1000, 2, MidpointRounding.AwayFromZero);
                             break;
                         case "MTR":
                             e_meinheit = "m";
@@ -1531,7 +1531,7 @@ namespace Brivevik.TELIS.Konverter
                             break;
                         case "BPS":
                             e_meinheit = "bps";
-                            e_Dauer = decimal.Round(decimal.Parse(sv[1]), 2, MidpointRounding.AwayFromZero);
+                            e_Dauer = decimal.Round(decimal.Parse(sv[1].Replace(".", ",")), 2, MidpointRounding.AwayFromZero);
                             break;
                         case "SER":
                             e_meinheit = "servi";
@@ -1923,9 +1923,9 @@ namespace Brivevik.TELIS.Konverter
             {
                 if (!sEdiZeile[7].Equals(string.Empty))
                 {
-                    // Requires that VC_NAME was added earlier; otherwise IndexOf gives -1 and the
-                    // indexer fails.
-                    vals[cols.IndexOf("VC_NAME")] = vals[cols.IndexOf("VC_NAME")] + sEdiZeile[7];
+                    // Appended only when VC_NAME was added earlier.
+                    if (cols.IndexOf("VC_NAME") >= 0)
+                        vals[cols.IndexOf("VC_NAME")] = vals[cols.IndexOf("VC_NAME")] + sEdiZeile[7];
                 }
             }
             if (sEdiZeile.Count > 8)
@@ -2282,12 +2282,12 @@ namespace Brivevik.TELIS.Konverter
 
 
         /// <summary>
-        /// The file counts as complete when every UNH has a matching UNZ; a file with neither also
-        /// counts as complete.
+        /// The file counts as complete when an interchange trailer UNZ has been read for its UNH
+        /// messages; a file with neither also counts as complete.
         /// </summary>
         public bool isVollstaendig()
         {
-            if (iUNH == iUNZ)
+            if ((iUNZ > 0 && iUNH >= iUNZ) || iUNH == iUNZ)
             {
                 return true;
             }

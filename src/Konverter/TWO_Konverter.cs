@@ -248,8 +248,8 @@ namespace Brivevik.TELIS.Konverter
         {
             this.bo_Nutze_MS_DB = bo_Nutze_MS_DB;
             str_DateiEndungKonvertiert = "K";
-            doWork(_sDatei);
             Initaliesiere(".", ".", ".", new GL_Connection(bo_Nutze_MS_DB).Connection);
+            doWork(_sDatei);
         }
 
         public TWO_Konverter(string strPfad_ELFE, string strPfad_EDIS, string strPfad_LOGS, DbConnection Con,
@@ -1319,8 +1319,7 @@ namespace Brivevik.TELIS.Konverter
         #region leereSpeicher
         /// <summary>
         /// Resets the invoice memory, the invoice items and the voucher amounts, and resets the
-        /// sign to +1. The running voucher sums M_BS_*, the item fields, M_Rech_ALIB, m_sonst and
-        /// m_last are not reset here.
+        /// sign to +1. The running voucher sums M_BS_* and the item fields are not reset here.
         /// </summary>
         private void leereSpeicher()
         {
@@ -1339,6 +1338,9 @@ namespace Brivevik.TELIS.Konverter
             bm_schlussre = false;
             bm_aenderung = false;
             m_rechendate = string.Empty;
+            M_Rech_ALIB = 0.00m;
+            m_sonst = 0.00m;
+            m_last = 0.00m;
             M_Rech_MPAY = 0.00m;
             M_Rech_FIX = 0.00m;
             M_Rech_VAR = 0.00m;
@@ -3471,6 +3473,7 @@ namespace Brivevik.TELIS.Konverter
             }
             m_renu = replacer;
             sM_renu += m_renu;
+            brechnung = true;
 
             switch (sEdiZeile[1])
             {
@@ -3656,11 +3659,11 @@ namespace Brivevik.TELIS.Konverter
         #endregion Methoden
 
         /// <summary>
-        /// Complete when every UNH segment had a matching UNZ.
+        /// Complete when a UNZ closed the UNH segments.
         /// </summary>
         public bool isVollstaendig()
         {
-            if (iUNH == iUNZ)
+            if ((iUNZ > 0 && iUNH >= iUNZ) || iUNH == iUNZ)
             {
                 return true;
             }

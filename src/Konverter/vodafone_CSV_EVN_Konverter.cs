@@ -133,8 +133,8 @@ namespace Brivevik.TELIS.Konverter
         {
             this.bo_Nutze_MS_DB = bo_Nutze_MS_DB;
             str_DateiEndungKonvertiert = "K";
-            doWork(_sDatei);
             Initaliesiere(".", ".", ".",new Brivevik.TELIS.GL.GL_Connection(this.bo_Nutze_MS_DB).Connection);
+            doWork(_sDatei);
             
         }
 
@@ -214,7 +214,6 @@ namespace Brivevik.TELIS.Konverter
             oLogDatei.Log("Start CSV Aufbereitung für Vodafone-CSV für die Datei: " + _sDatei);
             Start(_sDatei);
             doCSVDatei();
-            MessageBox.Show("Test");
             oLogDatei.Log("Fertig mit Aufbereitung der " + _sDatei + " für Vodafone CSV ");
             KonvertierenErfolgreichFertig();
             // The connection is closed here, so this instance cannot convert a second file

@@ -121,8 +121,8 @@ namespace Brivevik.TELIS.Konverter
         {
             this.bo_Nutze_MS_DB = bo_Nutze_MS_DB;
             str_DateiEndungKonvertiert = "K";
-            doWork(_sDatei);
             Initaliesiere(".", ".", ".", new GL_Connection(this.bo_Nutze_MS_DB).Connection);
+            doWork(_sDatei);
         }
 
         public vodafone_CVS_Konverter(string strPfad_ELFE, string strPfad_EDIS,
@@ -209,7 +209,6 @@ namespace Brivevik.TELIS.Konverter
             oLogDatei.Log("Start CSV Aufbereitung für Vodafone-CSV für die Datei: " + _sDatei);
             Start(_sDatei);
             doCSVDatei();
-            MessageBox.Show("Test");
             oLogDatei.Log("Fertig mit Aufbereitung der " + _sDatei + " für Vodafone CSV ");
 
             KonvertierenErfolgreichFertig();
