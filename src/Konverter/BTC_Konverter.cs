@@ -3160,7 +3160,7 @@ namespace Brivevik.TELIS.Konverter
                             values.Add(Stammdaten.setzeSTAM_JJJJ_KENNUNG(lon_ID_RFN, m_fkto, lon_ID_BKTO,  null, sm_RechJahr, sm_RechMonat));
                             ObjWert5.Add(Comand.InsertDataGetNewId("STAM_JJJJ_DATEN", fields, values, "STAM_JJJJ_ID", 1));
 
-                            Comand.UpdateData("RECH_JJJJ_KENNUNG", StrKey5, ObjWert5, "ID_RECH", (object)lon_ID_Rech);
+                            Comand.UpdateData("RECH_JJJJ_KENNUNG", StrKey5, ObjWert5, "ID_RECH", lon_ID_Rech);
                         }
                         SVtD_BELEG();
                     }

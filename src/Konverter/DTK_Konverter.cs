@@ -2513,7 +2513,7 @@ namespace Brivevik.TELIS.Konverter
                     {
                         // Casting to object makes this a plain null test; an empty string still
                         // overwrites the main number.
-                        if ((object)ei[3] != null) { m_hauptrfn = ei[3]; }
+                        if (ei[3] != null) { m_hauptrfn = ei[3]; }
                         else
                         {
                             oLogDatei.Log("Hinweis! auf leere Kennung, Haupt Rufnummer", enum_State_LOG.Detail);
@@ -4543,7 +4543,7 @@ namespace Brivevik.TELIS.Konverter
                 }
                 // The file record is updated with the transfer sequence; long.Parse throws on a
                 // non-numeric value.
-                if ((object)this.SequenceOfTransfers != null)
+                if (this.SequenceOfTransfers != null)
                 {
                     this.UpdateCurrentFileFromTheFileList(long.Parse(this.SequenceOfTransfers), this.FirstAndLastTransfer);
                 }

@@ -864,7 +864,7 @@ where t.name = '" + tbl.TableName.Replace("'", "''") + @"'");
 
 	    strSpalten.Add("CH_RFN");
 	    objWerte.Add(h_rfn);
-	    objType.Add((object)(h_rfn != null? h_rfn : ""));
+	    objType.Add(h_rfn != null? h_rfn : "");
 	    strKeySpalten.Add("CH_RFN");
 
 	    strSpalten.Add("SERVICEPROVIDER_ID");
@@ -890,7 +890,7 @@ where t.name = '" + tbl.TableName.Replace("'", "''") + @"'");
 
 		    strSpalten2.Add("VC_NAME");
 		    objWerte2.Add(m_bkto);
-		    objType2.Add((object)(m_bkto != null? m_bkto : ""));
+		    objType2.Add(m_bkto != null? m_bkto : "");
 		    strKeySpalten2.Add("VC_NAME");
 		
 		    this.lon_ID_BKTO = Comand.UpdateDataGetId("STAM_BKTO",strSpalten2,objType2,objWerte2,"ID_BKTO",strKeySpalten2.ToArray());
@@ -907,7 +907,7 @@ where t.name = '" + tbl.TableName.Replace("'", "''") + @"'");
 
 	    strSpalten.Add("CH_TYP_RB");
 	    objWerte.Add(str_RechnungBeleg);
-	    objType.Add((object)(str_RechnungBeleg != null? str_RechnungBeleg : ""));
+	    objType.Add(str_RechnungBeleg != null? str_RechnungBeleg : "");
 	    strKeySpalten.Add("CH_TYP_RB");
 	
 	    strSpalten.Add("RFN_ID");
@@ -936,7 +936,7 @@ where t.name = '" + tbl.TableName.Replace("'", "''") + @"'");
 
 	    strSpalten.Add("RENU");
 	    objWerte.Add(m_renu);
-	    objType.Add((object)(m_renu != null? m_renu : ""));
+	    objType.Add(m_renu != null? m_renu : "");
 	    strKeySpalten.Add("RENU");
 	
 	    if (m_datum != null)
@@ -2889,24 +2889,24 @@ where t.name = '" + tbl.TableName.Replace("'", "''") + @"'");
  
                 if (bBeleg)
                 {
-                    if ((object)e_rufnummer != null && !e_rufnummer.Equals(string.Empty))
+                    if (e_rufnummer != null && !e_rufnummer.Equals(string.Empty))
                     {
                         sw_FileforBelgsatz.WriteLine("Rufnummer:    " + e_rufnummer);
                     }
                 }
 
 
-                if ((object)m_KST != null && !m_KST.Equals(string.Empty))
+                if (m_KST != null && !m_KST.Equals(string.Empty))
                 {
                     sw_FileforBelgsatz.Write("Kostenstelle: " + m_KST + "  ");
                 }
-                if ((object)m_feld5 != null && !m_feld5.Equals(string.Empty))
+                if (m_feld5 != null && !m_feld5.Equals(string.Empty))
                 {
                     sw_FileforBelgsatz.WriteLine("Kostenstellennutzer: " + m_feld5);
                 }
                     sw_FileforBelgsatz.WriteLine(string.Empty);
  
-                    if ((object)sGruppe != null && !sGruppe.Equals(string.Empty))
+                    if (sGruppe != null && !sGruppe.Equals(string.Empty))
                 {
                     sw_FileforBelgsatz.WriteLine("                           " + sGruppe);
                 }
@@ -3009,7 +3009,7 @@ where t.name = '" + tbl.TableName.Replace("'", "''") + @"'");
 
                      sw_FileforBelgsatz.WriteLine(string.Empty);
                 }
-                    if ((object)e_referenz != null && !e_referenz.Equals(string.Empty))
+                    if (e_referenz != null && !e_referenz.Equals(string.Empty))
                 {
                     sw_FileforBelgsatz.WriteLine("                           Referenz: " + e_referenz);
                 }
@@ -3072,7 +3072,7 @@ where t.name = '" + tbl.TableName.Replace("'", "''") + @"'");
                 sw_FileforHeader.WriteLine(sMd_VetragKündigungsfrist);
 
 
-                if ((object)sM_zDatum != null && !(sM_zDatum.Equals(string.Empty)))
+                if (sM_zDatum != null && !(sM_zDatum.Equals(string.Empty)))
                     sw_FileforHeader.WriteLine("Zahlungsart:             " + sM_zDatum + sM_ZahlungsArt);
                 sw_FileforHeader.WriteLine("--------------------------------------------------------------------------------------------------------------");
 
@@ -3109,9 +3109,9 @@ where t.name = '" + tbl.TableName.Replace("'", "''") + @"'");
 
                 sw_FileforHeader.WriteLine("Tel.: " + sTelefon + "   Fax.: " + sFax);
 
-                if ((object)sInternet != null && !sInternet.Equals(string.Empty))
+                if (sInternet != null && !sInternet.Equals(string.Empty))
                     sw_FileforHeader.WriteLine("Internet: " + sInternet);
-                if ((object)sMail != null && !sMail.Equals(string.Empty))
+                if (sMail != null && !sMail.Equals(string.Empty))
                     sw_FileforHeader.WriteLine("E-Mail: " + sMail);
                 sw_FileforHeader.WriteLine("--------------------------------------------------------------------------------------------------------------");
 

@@ -632,7 +632,7 @@ namespace Brivevik.TELIS.Konverter
                     // KeepIdentity keeps the preassigned IDs, so the foreign keys between the
                     // copied tables stay consistent.
                     copyOptions = SqlBulkCopyOptions.KeepIdentity;
-                    SqlBulkCopy sqlBulk = new SqlBulkCopy((SqlConnection)(object)Comand.Connection, copyOptions, null);
+                    SqlBulkCopy sqlBulk = new SqlBulkCopy((SqlConnection)Comand.Connection, copyOptions, null);
                     sqlBulk.DestinationTableName = dt.TableName;
                     // The timeout is in seconds, so large files are not cut off during the copy.
                     sqlBulk.BulkCopyTimeout = 50000;
