@@ -47,7 +47,7 @@ namespace Brivevik.TELIS.DB.DP.pFB
 
         public bool UpdateDataTable(string strQRY)
         {
-            bool boMerde = false;
+            bool boErgebnis = false;
             DbTransaction transaction = null;
             if (!string.IsNullOrEmpty(strQRY))
             {
@@ -76,7 +76,7 @@ namespace Brivevik.TELIS.DB.DP.pFB
                         transaction.Commit();
                         cmdTemp.Connection.Close();
                         cmdTemp.Dispose();
-                        boMerde = true;
+                        boErgebnis = true;
                     }
                     catch (Exception e)
                     {
@@ -88,12 +88,12 @@ namespace Brivevik.TELIS.DB.DP.pFB
                     }
                 }
             }
-            return boMerde;
+            return boErgebnis;
         }
 
         public bool UpdateDataTable(string strQRY, DbTransaction transaction)
         {
-            bool boMerde = false;
+            bool boErgebnis = false;
             if (!string.IsNullOrEmpty(strQRY))
             {
                 using (DbCommand cmdTemp =
@@ -115,17 +115,17 @@ namespace Brivevik.TELIS.DB.DP.pFB
                             cmdTemp.Connection.Close();
                         }
                         cmdTemp.Dispose();
-                        boMerde = true;
+                        boErgebnis = true;
                     }
                     catch (Exception e)
                     {
                         transaction.Rollback();
                         MessageBox.Show($"{e.Message}\r\n SQL:{strQRY}", "DA_BASE UpdateDataTable ", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                        return boMerde;
+                        return boErgebnis;
                     }
                 }
             }
-            return boMerde;
+            return boErgebnis;
         }
 
         public bool UpdateDataTable(string strQRY, List<dbp_Parameter_BASIS> lsdbpParameter, DbTransaction _transaction)
@@ -180,7 +180,7 @@ namespace Brivevik.TELIS.DB.DP.pFB
 
         public long UpdateDataTableGetNewId(string strQRY)
         {
-            long lonMerde = -1;
+            long lonErgebnis = -1;
             DbCommand cmdTemp = null;
 
             if (bo_Nutze_MS_DB)
@@ -204,7 +204,7 @@ namespace Brivevik.TELIS.DB.DP.pFB
                 {
                     cmdTemp.CommandText = strQRY;
                     object objTemp = cmdTemp.ExecuteScalar();
-                    lonMerde = objTemp != DBNull.Value ? (long)objTemp : 0;
+                    lonErgebnis = objTemp != DBNull.Value ? (long)objTemp : 0;
                 }
                 catch (Exception x)
                 {
@@ -215,12 +215,12 @@ namespace Brivevik.TELIS.DB.DP.pFB
                     Connection.Close();
                 }
             }
-            return lonMerde;
+            return lonErgebnis;
         }
 
         public long UpdateDataTableGetNewId(string strQRY, int i_IDimQuelltextErzeugt, string str_Tabelle)
         {
-            long lonMerde = -1;
+            long lonErgebnis = -1;
             DbCommand cmdTemp = null;
 
             if (bo_Nutze_MS_DB)
@@ -246,7 +246,7 @@ namespace Brivevik.TELIS.DB.DP.pFB
                         cmdTemp.ExecuteNonQuery();
                         cmdTemp.CommandText = strQRY;
                         object obj = cmdTemp.ExecuteScalar();
-                        lonMerde = Convert.ToInt64(obj);
+                        lonErgebnis = Convert.ToInt64(obj);
                         cmdTemp.CommandText = "SET IDENTITY_INSERT dbo." + str_Tabelle + " OFF";
                         cmdTemp.ExecuteNonQuery();
                     }
@@ -254,7 +254,7 @@ namespace Brivevik.TELIS.DB.DP.pFB
                     {
                         cmdTemp.CommandText = strQRY;
                         object obj = cmdTemp.ExecuteScalar();
-                        lonMerde = Convert.ToInt64(obj);
+                        lonErgebnis = Convert.ToInt64(obj);
                     }
                 }
                 catch (Exception x)
@@ -266,12 +266,12 @@ namespace Brivevik.TELIS.DB.DP.pFB
                     Connection.Close();
                 }
             }
-            return lonMerde;
+            return lonErgebnis;
         }
 
         public long UpdateDataTableGetNewId(string strQRY, DbTransaction transaction)
         {
-            long lonMerde = -1;
+            long lonErgebnis = -1;
             DbCommand cmdTemp = null;
             if (bo_Nutze_MS_DB)
             {
@@ -293,7 +293,7 @@ namespace Brivevik.TELIS.DB.DP.pFB
                 {
                     cmdTemp.CommandText = strQRY;
                     object obj = cmdTemp.ExecuteScalar();
-                    lonMerde = Convert.ToInt64(obj);
+                    lonErgebnis = Convert.ToInt64(obj);
                     transaction.Commit();
                 }
                 catch (Exception x)
@@ -306,12 +306,12 @@ namespace Brivevik.TELIS.DB.DP.pFB
                     Connection.Close();
                 }
             }
-            return lonMerde;
+            return lonErgebnis;
         }
 
         public long UpdateDataTableGetNewId(string strQRY, DbParameter[] _DbP, DbTransaction transaction)
         {
-            long lonMerde = -1;
+            long lonErgebnis = -1;
 
             DbCommand cmdTemp = null;
             if (bo_Nutze_MS_DB)
@@ -340,7 +340,7 @@ namespace Brivevik.TELIS.DB.DP.pFB
                 {
                     cmdTemp.CommandText = strQRY;
                     object obj = cmdTemp.ExecuteScalar();
-                    lonMerde = Convert.ToInt64(obj);
+                    lonErgebnis = Convert.ToInt64(obj);
                 }
                 catch (Exception x)
                 {
@@ -352,12 +352,12 @@ namespace Brivevik.TELIS.DB.DP.pFB
                     Connection.Close();
                 }
             }
-            return lonMerde;
+            return lonErgebnis;
         }
 
         public long UpdateDataTableGetNewId(string strQRY, List<dbp_Parameter_BASIS> _DbP, bool bo_Nutze_MS_DB, DbTransaction transaction)
         {
-            long lonMerde = -1;
+            long lonErgebnis = -1;
 
             DbCommand cmdTemp = null;
             if (this.bo_Nutze_MS_DB)
@@ -398,7 +398,7 @@ namespace Brivevik.TELIS.DB.DP.pFB
                 {
                     cmdTemp.CommandText = strQRY;
                     object obj = cmdTemp.ExecuteScalar();
-                    lonMerde = Convert.ToInt64(obj);
+                    lonErgebnis = Convert.ToInt64(obj);
                     transaction.Commit();
                 }
                 catch (Exception x)
@@ -411,7 +411,7 @@ namespace Brivevik.TELIS.DB.DP.pFB
                     Connection.Close();
                 }
             }
-            return lonMerde;
+            return lonErgebnis;
         }
 
         public DataTable LoadDataTable(string strQRY)
@@ -568,15 +568,15 @@ namespace Brivevik.TELIS.DB.DP.pFB
         }
         public long InsertDataIfNotExistsGetId(string strTabelle, string[] strTempSpalten, object[] objTempType, object[] objTempWerte, string strPKSpalte, string[] str_KeySpalten)
         {
-            long lonMerde = -1;
-            lonMerde = getIDbyString(strTabelle, strTempSpalten, objTempWerte, strPKSpalte, str_KeySpalten);
-            if (lonMerde == -1)
+            long lonErgebnis = -1;
+            lonErgebnis = getIDbyString(strTabelle, strTempSpalten, objTempWerte, strPKSpalte, str_KeySpalten);
+            if (lonErgebnis == -1)
             {
-                lonMerde = InsertDataGetNewId(strTabelle, strTempSpalten, objTempType, objTempWerte, strPKSpalte, str_KeySpalten);
+                lonErgebnis = InsertDataGetNewId(strTabelle, strTempSpalten, objTempType, objTempWerte, strPKSpalte, str_KeySpalten);
             }
             if (bo_SchreibeZuDB || bo_SchreibeDS)
             {
-                return lonMerde;
+                return lonErgebnis;
             }
             return 0;
         }
@@ -1337,26 +1337,26 @@ namespace Brivevik.TELIS.DB.DP.pFB
 
         public long UpdateDataGetId(string strTabelle, string[] strTempSpalten, object[] objTempType, object[] objTempWerte, string strPKSpalte, string[] str_KeySpalten)
         {
-            long lonMerde = -1;
-            lonMerde = getIDbyString(strTabelle, strTempSpalten, objTempWerte, strPKSpalte, str_KeySpalten);
-            if (lonMerde == -1)
+            long lonErgebnis = -1;
+            lonErgebnis = getIDbyString(strTabelle, strTempSpalten, objTempWerte, strPKSpalte, str_KeySpalten);
+            if (lonErgebnis == -1)
             {
-                lonMerde = InsertDataGetNewId(strTabelle, strTempSpalten, objTempType, objTempWerte, strPKSpalte, str_KeySpalten);
+                lonErgebnis = InsertDataGetNewId(strTabelle, strTempSpalten, objTempType, objTempWerte, strPKSpalte, str_KeySpalten);
             }
-            return lonMerde;
+            return lonErgebnis;
         }
 
         public long UpdateDataGetId(string strTabelle, string[] strTempSpalten, object[] objTempWerte, string strPKSpalte, DbTransaction transaction)
         {
-            long lonMerde = -1;
-            lonMerde = getIDbyString(strTabelle, strTempSpalten, objTempWerte, strPKSpalte);
-            if (lonMerde == -1)
+            long lonErgebnis = -1;
+            lonErgebnis = getIDbyString(strTabelle, strTempSpalten, objTempWerte, strPKSpalte);
+            if (lonErgebnis == -1)
             {
-                lonMerde = InsertDataGetNewId(strTabelle, strTempSpalten, objTempWerte, strPKSpalte, transaction);
+                lonErgebnis = InsertDataGetNewId(strTabelle, strTempSpalten, objTempWerte, strPKSpalte, transaction);
             }
             if (bo_SchreibeZuDB)
             {
-                return lonMerde;
+                return lonErgebnis;
             }
             return 0;
         }
@@ -1800,15 +1800,15 @@ namespace Brivevik.TELIS.DB.DP.pFB
 
         public long InsertDataIfNotExistsGetId(string strTabelle, string[] strTempSpalten, object[] objTempWerte, string strPKSpalte)
         {
-            long lonMerde = -1;
-            lonMerde = getIDbyString(strTabelle, strTempSpalten, objTempWerte, strPKSpalte);
-            if (lonMerde == -1)
+            long lonErgebnis = -1;
+            lonErgebnis = getIDbyString(strTabelle, strTempSpalten, objTempWerte, strPKSpalte);
+            if (lonErgebnis == -1)
             {
-                lonMerde = InsertDataGetNewId(strTabelle, strTempSpalten, objTempWerte, strPKSpalte);
+                lonErgebnis = InsertDataGetNewId(strTabelle, strTempSpalten, objTempWerte, strPKSpalte);
             }
             if (bo_SchreibeZuDB || bo_SchreibeDS)
             {
-                return lonMerde;
+                return lonErgebnis;
             }
             return 0;
         }
@@ -2017,13 +2017,13 @@ namespace Brivevik.TELIS.DB.DP.pFB
 
         public long UpdateDataGetId(string strTabelle, string[] strTempSpalten, object[] objTempWerte, string strPKSpalte)
         {
-            long lonMerde = -1;
-            lonMerde = getIDbyString(strTabelle, strTempSpalten, objTempWerte, strPKSpalte);
-            if (lonMerde == -1)
+            long lonErgebnis = -1;
+            lonErgebnis = getIDbyString(strTabelle, strTempSpalten, objTempWerte, strPKSpalte);
+            if (lonErgebnis == -1)
             {
-                lonMerde = InsertDataGetNewId(strTabelle, strTempSpalten, objTempWerte, strPKSpalte);
+                lonErgebnis = InsertDataGetNewId(strTabelle, strTempSpalten, objTempWerte, strPKSpalte);
             }
-            return lonMerde;
+            return lonErgebnis;
         }
     }
 }
