@@ -95,8 +95,7 @@ namespace Brivevik.TELIS.Dialogs
 		{
 			// The stored value is an int; a missing row yields 0. It is clamped to the 2 to 4 range
 			// of the NumericUpDown, which rejects other values with an exception.
-			decimal dNachkommastellen = (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0);
-			nud_AnzahlNachkommastellen.Value = Math.Max(nud_AnzahlNachkommastellen.Minimum, Math.Min(nud_AnzahlNachkommastellen.Maximum, dNachkommastellen));
+			nud_AnzahlNachkommastellen.Value = Math.Max(nud_AnzahlNachkommastellen.Minimum, Math.Min(nud_AnzahlNachkommastellen.Maximum, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0)));
 			txt_Pfad_ELFE.Text = strPfad_ELFE;
 			txt_Pfad_Log.Text = strPfad_LOGS;
 			txt_Pfad_Detail.Text = strPfad_EDIS;
