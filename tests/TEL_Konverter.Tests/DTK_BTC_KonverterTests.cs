@@ -6,7 +6,7 @@ using Xunit;
 
 namespace TEL_Konverter.Tests
 {
-    /// <summary>Issue 6: DTK_Konverter (DTK, *.R??), DTK_EVN_Konverter (EVA, *.V0?), BTC_Konverter (BTC, *.BTC).</summary>
+    /// <summary>DTK_Konverter (DTK, *.R??), DTK_EVN_Konverter (EVA, *.V0?), BTC_Konverter (BTC, *.BTC).</summary>
     public class DTK_BTC_KonverterTests
     {
         private const string UNA = "UNA:+.? '";

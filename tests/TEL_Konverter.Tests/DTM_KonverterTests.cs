@@ -5,7 +5,7 @@ using Xunit;
 namespace TEL_Konverter.Tests
 {
     /// <summary>
-    /// Issue 5: T-Mobile-Rechnungen (DTM_Konverter, Modul DTM, *.DTM) und Einzelverbindungen
+    /// T-Mobile-Rechnungen (DTM_Konverter, Modul DTM, *.DTM) und Einzelverbindungen
     /// (DTM_EVN_Konverter, Modul ETM, *.ETM), so gebaut und gestartet wie Main.
     /// Der Lizenz-Stand-in beendet jede DTM-Datei am ersten Kopf-DTM (.ootp): das ist das erwartete Ergebnis.
     /// </summary>

@@ -5,7 +5,7 @@ using Xunit;
 namespace TEL_Konverter.Tests
 {
     /// <summary>
-    /// Issue 8: MMO_Konverter (Modul MMO, *.MMO) und MMO_EVN_Konverter (Modul MMO_EVN, *.EMO), so gebaut wie Main.
+    /// MMO_Konverter (Modul MMO, *.MMO) und MMO_EVN_Konverter (Modul MMO_EVN, *.EMO), so gebaut wie Main.
     /// Die Lizenz-Attrappe stoppt jede Datei am ersten Kopf-DTM (.ootp); geprüft wird, was davor und daneben geschieht.
     /// </summary>
     public class MMO_KonverterTests

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace TEL_Konverter.Tests
 {
-    /// <summary>Issue 13: Vodafone-CSV (VCSV, Nummernstamm) und Vodafone-CSV-EVN (VCSV_EVN, Verbindungen) über VerarbeiteCSVDaten wie Main.</summary>
+    /// <summary>Vodafone-CSV (VCSV, Nummernstamm) und Vodafone-CSV-EVN (VCSV_EVN, Verbindungen) über VerarbeiteCSVDaten wie Main.</summary>
     public class Vodafone_CSV_KonverterTests
     {
         const string Kopf = "\"USER_ID\",\"ACCOUNT\",\"BILLING_ACCOUNT\",\"INVOICE_DATE\",\"F4\",\"F5\",\"DESCRIPTION\",\"ARTICLE\",\"CALLER\",\"TARGET\",\"ZONE\",\"DESTINATION\",\"UNIT\",\"QUANTITY\",\"F14\",\"VAT\",\"UNIT_PRICE\",\"F17\",\"TOTAL\",\"PERIOD_FROM\",\"PERIOD_TO\",\"END\"\n";
@@ -29,18 +29,18 @@ namespace TEL_Konverter.Tests
                 u.Datei("VODAFONE_CSV_Rechnung_2025_03_" + z + ".CSV", Inhalt(z));
                 u.Verarbeite("VCSV");
 
-                CSV_Teil2_KonverterTests.Fertig(u, "VODAFONE_CSV_Rechnung_2025_03_" + z + ".KSV");
+                TMX_TXT_HELI_EE_KonverterTests.Fertig(u, "VODAFONE_CSV_Rechnung_2025_03_" + z + ".KSV");
                 DataTable t = Testumgebung.Abfrage("SELECT N.ID_NSTA, N.CH_TYP_RB, N.STARTRUFNUMMER, N.DA_RECHDATUM, N.CH_RECHJAHR, N.CH_RECHMONAT, B.VC_NAME, R.CH_RFN FROM NSTA_JJJJ_KENNUNG N "
                     + "JOIN STAM_BKTO B ON B.ID_BKTO = N.BKTO_ID JOIN RECH_JJJJ_EDI_RFN R ON R.ID_RFN = N.RFN_ID WHERE N.FKTO IN (@p0, @p1) ORDER BY N.FKTO", "0171" + z, "0172" + z);
                 Assert.Equal(2, t.Rows.Count);
                 Assert.Equal(new object[] { "N", "0171" + z, new DateTime(2025, 3, 15), "2025", "03", "BK-" + z, "VCSV" }, new[] { t.Rows[0][1], t.Rows[0][2], t.Rows[0][3], t.Rows[0][4], t.Rows[0][5], t.Rows[0][6], t.Rows[0][7] });
                 long id = (long)t.Rows[0][0];
                 // Eine Gebührenzeile je Datenzeile, eine Datenzeile je Nummer.
-                Assert.Equal(2, CSV_Teil2_KonverterTests.Anzahl("SELECT COUNT(*) FROM NSTA_JJJJ_GEBUEHREN WHERE NSTA_ID = @p0", id));
-                Assert.Equal(1, CSV_Teil2_KonverterTests.Anzahl("SELECT COUNT(*) FROM NSTA_JJJJ_DATEN WHERE NSTA_ID = @p0", id));
-                Assert.Equal(1, CSV_Teil2_KonverterTests.Anzahl("SELECT COUNT(*) FROM NST_AUSW_VIEW_INFO WHERE CH_RECHJAHR = '2025' AND CH_RECHMONAT = '03'"));
+                Assert.Equal(2, TMX_TXT_HELI_EE_KonverterTests.Anzahl("SELECT COUNT(*) FROM NSTA_JJJJ_GEBUEHREN WHERE NSTA_ID = @p0", id));
+                Assert.Equal(1, TMX_TXT_HELI_EE_KonverterTests.Anzahl("SELECT COUNT(*) FROM NSTA_JJJJ_DATEN WHERE NSTA_ID = @p0", id));
+                Assert.Equal(1, TMX_TXT_HELI_EE_KonverterTests.Anzahl("SELECT COUNT(*) FROM NST_AUSW_VIEW_INFO WHERE CH_RECHJAHR = '2025' AND CH_RECHMONAT = '03'"));
                 // Die Nummer ist mit der eingelesenen Datei verknüpft.
-                Assert.Equal(1, CSV_Teil2_KonverterTests.Anzahl("SELECT COUNT(*) FROM NSTA_JJJJ_EDI_DATEIEN L JOIN RECH_JJJJ_EDI_DATEI D ON D.ID_RECH_EDI = L.RECH_EDI_ID WHERE L.NSTA_ID = @p0 AND D.VC_DATEI CONTAINING @p1", id, z));
+                Assert.Equal(1, TMX_TXT_HELI_EE_KonverterTests.Anzahl("SELECT COUNT(*) FROM NSTA_JJJJ_EDI_DATEIEN L JOIN RECH_JJJJ_EDI_DATEI D ON D.ID_RECH_EDI = L.RECH_EDI_ID WHERE L.NSTA_ID = @p0 AND D.VC_DATEI CONTAINING @p1", id, z));
             }
         }
 
@@ -56,7 +56,7 @@ namespace TEL_Konverter.Tests
                 u.Verarbeite("VCSV");
 
                 Assert.True(File.Exists(Path.Combine(u.ELFE, "VODAFONE_CSV_Rechnung_2025_03_" + z + ".KSVDbV")));
-                Assert.Equal(3, CSV_Teil2_KonverterTests.Anzahl("SELECT COUNT(*) FROM NSTA_JJJJ_GEBUEHREN G JOIN NSTA_JJJJ_KENNUNG N ON N.ID_NSTA = G.NSTA_ID WHERE N.FKTO IN (@p0, @p1)", "0171" + z, "0172" + z));
+                Assert.Equal(3, TMX_TXT_HELI_EE_KonverterTests.Anzahl("SELECT COUNT(*) FROM NSTA_JJJJ_GEBUEHREN G JOIN NSTA_JJJJ_KENNUNG N ON N.ID_NSTA = G.NSTA_ID WHERE N.FKTO IN (@p0, @p1)", "0171" + z, "0172" + z));
             }
         }
 
@@ -69,14 +69,14 @@ namespace TEL_Konverter.Tests
                 u.Datei("VODAFONE_CSV_Rechnung_2025_03_" + z + ".C01", Inhalt(z));
                 u.Verarbeite("VCSV_EVN");
 
-                CSV_Teil2_KonverterTests.Fertig(u, "VODAFONE_CSV_Rechnung_2025_03_" + z + ".K01");
+                TMX_TXT_HELI_EE_KonverterTests.Fertig(u, "VODAFONE_CSV_Rechnung_2025_03_" + z + ".K01");
                 DataTable t = Testumgebung.Abfrage("SELECT E.RUFNUMMER, E.CH_RECHJAHR, E.CH_RECHMONAT, E.ZIELNUMMER, E.ANZAHL, E.BETRAG, E.CH_ZIELORT, M.CH_MATNUMMER, M.VC_MATTEXT, R.CH_RFN FROM EVN E "
                     + "JOIN EVN_MATERIAL M ON M.ID_EVN_MATERIAL = E.EVN_MATERIAL_ID JOIN RECH_JJJJ_EDI_RFN R ON R.ID_RFN = E.RFN_ID WHERE E.FKTO IN (@p0, @p1) ORDER BY E.FKTO, E.BETRAG", "0171" + z, "0172" + z);
                 Assert.Equal(3, t.Rows.Count);
                 Assert.Equal(new object[] { "0171" + z, "2025", "03", "01727654321", 2.0, 2m, "D2", "ART-Mobil", "Mobil", "Vcsv" }, t.Rows[0].ItemArray);
                 // Betrag mit Dezimalpunkt, wie die Datei ihn schreibt
                 Assert.Equal(new object[] { 5.0, 2.50m, "London" }, new[] { t.Rows[2][4], t.Rows[2][5], t.Rows[2][6] });
-                Assert.Equal(3, CSV_Teil2_KonverterTests.Anzahl("SELECT COUNT(*) FROM EVN_JJJJ_EDI_DATEI L JOIN EVN E ON E.ID_EVN = L.EVN_ID WHERE E.FKTO IN (@p0, @p1)", "0171" + z, "0172" + z));
+                Assert.Equal(3, TMX_TXT_HELI_EE_KonverterTests.Anzahl("SELECT COUNT(*) FROM EVN_JJJJ_EDI_DATEI L JOIN EVN E ON E.ID_EVN = L.EVN_ID WHERE E.FKTO IN (@p0, @p1)", "0171" + z, "0172" + z));
             }
         }
 
@@ -90,7 +90,7 @@ namespace TEL_Konverter.Tests
                 u.Datei("VODAFONE_CSV_Rechnung_2025_03_" + z + ".CSV", inhalt);
                 u.Verarbeite("VCSV_EVN");
                 // Unlesbare Menge wird -1, unlesbarer Betrag 0, beides im Log.
-                DataRow r = CSV_Teil2_KonverterTests.Zeile("SELECT ANZAHL, BETRAG FROM EVN WHERE FKTO = @p0", "0173" + z);
+                DataRow r = TMX_TXT_HELI_EE_KonverterTests.Zeile("SELECT ANZAHL, BETRAG FROM EVN WHERE FKTO = @p0", "0173" + z);
                 Assert.Equal(new object[] { -1.0, 0m }, r.ItemArray);
                 Assert.Contains("Menge:[drei]-> -1", u.LogText());
                 Assert.Contains("GPreis:[x]-> 0", u.LogText());
@@ -98,7 +98,7 @@ namespace TEL_Konverter.Tests
                 u.Datei("VODAFONE_CSV_Rechnung_2025_03_" + z + ".CSV", inhalt);
                 u.Verarbeite("VCSV_EVN");
                 Assert.True(File.Exists(Path.Combine(u.ELFE, "VODAFONE_CSV_Rechnung_2025_03_" + z + ".KSVDbV")));
-                Assert.Equal(1, CSV_Teil2_KonverterTests.Anzahl("SELECT COUNT(*) FROM EVN WHERE FKTO = @p0", "0173" + z));
+                Assert.Equal(1, TMX_TXT_HELI_EE_KonverterTests.Anzahl("SELECT COUNT(*) FROM EVN WHERE FKTO = @p0", "0173" + z));
             }
         }
     }

@@ -5,10 +5,10 @@ using Xunit;
 namespace TEL_Konverter.Tests
 {
     /// <summary>
-    /// Issue 11: CSV-Einzelverbindungen und -Rechnungen, Teil 1 – COM_AA_EVN (AAL), TSYS_EVN (SYS),
+    /// CSV-Einzelverbindungen und -Rechnungen: COM_AA_EVN (AAL), TSYS_EVN (SYS),
     /// TeleData (DAT) und TK_Kil (KIL), gebaut und gestartet wie von Main.
     /// </summary>
-    public class CSV_Teil1_KonverterTests
+    public class AAL_SYS_DAT_KIL_KonverterTests
     {
         private static int Anzahl(string strSQL, params object[] werte) => Convert.ToInt32(Testumgebung.Abfrage(strSQL, werte).Rows[0][0]);
 

@@ -5,8 +5,8 @@ using Xunit;
 
 namespace TEL_Konverter.Tests
 {
-    /// <summary>Issue 12: TeleMaxX (TMX), TeleMaxX-EVN (TXT), HeliNet (HELI) und EinsEnergie (EE) über VerarbeiteCSVDaten wie Main.</summary>
-    public class CSV_Teil2_KonverterTests
+    /// <summary>TeleMaxX (TMX), TeleMaxX-EVN (TXT), HeliNet (HELI) und EinsEnergie (EE) über VerarbeiteCSVDaten wie Main.</summary>
+    public class TMX_TXT_HELI_EE_KonverterTests
     {
         internal static DataRow Zeile(string sql, params object[] p) => Testumgebung.Abfrage(sql, p).Rows[0];
         internal static int Anzahl(string sql, params object[] p) => Convert.ToInt32(Zeile(sql, p)[0]);
