@@ -942,14 +942,14 @@ namespace Brivevik.TELIS.Konverter
         {
             if (sEdiZeile[1].Equals("3"))
             {
-                List<string> list = explode(cES, sEdiZeile[5], bAllFelder: true, cRI);
+                List<string> ls_Elemente = explode(cES, sEdiZeile[5], bAllFelder: true, cRI);
                 if (sEdiZeile[2].Equals("VAT"))
                 {
-                    deUmsatzsteuersatzH = decimal.Parse(list[3]);
+                    deUmsatzsteuersatzH = decimal.Parse(ls_Elemente[3]);
                 }
                 if (sEdiZeile[2].Equals("VTP"))
                 {
-                    deUmsatzsteuerDritte = StringToDecimal(list[3]);
+                    deUmsatzsteuerDritte = StringToDecimal(ls_Elemente[3]);
                 }
             }
         }
@@ -961,90 +961,90 @@ namespace Brivevik.TELIS.Konverter
         /// </summary>
         private long get_ID_Rech(string str_RechnungBeleg)
         {
-            List<string> list = new List<string>();
-            List<object> list2 = new List<object>();
-            List<object> list3 = new List<object>();
-            List<string> list4 = new List<string>();
-            list.Add("CH_RFN");
-            list2.Add(h_rfn);
-            list3.Add((h_rfn == null) ? ((object)"") : ((object)h_rfn));
-            list4.Add("CH_RFN");
-            list.Add("SERVICEPROVIDER_ID");
-            list2.Add(lon_Adress_SE_ID);
-            list3.Add(lon_Adress_SE_ID);
-            list4.Add("SERVICEPROVIDER_ID");
-            list.Add("AUSKUNFTSSTELLE_ID");
-            list2.Add(lon_Adress_PK_ID);
-            list3.Add(lon_Adress_PK_ID);
-            list4.Add("AUSKUNFTSSTELLE_ID");
+            List<string> ls_SpaltenRFN = new List<string>();
+            List<object> ls_WerteRFN = new List<object>();
+            List<object> ls_WerteRFNDefault = new List<object>();
+            List<string> ls_KeySpaltenRFN = new List<string>();
+            ls_SpaltenRFN.Add("CH_RFN");
+            ls_WerteRFN.Add(h_rfn);
+            ls_WerteRFNDefault.Add((h_rfn == null) ? ((object)"") : ((object)h_rfn));
+            ls_KeySpaltenRFN.Add("CH_RFN");
+            ls_SpaltenRFN.Add("SERVICEPROVIDER_ID");
+            ls_WerteRFN.Add(lon_Adress_SE_ID);
+            ls_WerteRFNDefault.Add(lon_Adress_SE_ID);
+            ls_KeySpaltenRFN.Add("SERVICEPROVIDER_ID");
+            ls_SpaltenRFN.Add("AUSKUNFTSSTELLE_ID");
+            ls_WerteRFN.Add(lon_Adress_PK_ID);
+            ls_WerteRFNDefault.Add(lon_Adress_PK_ID);
+            ls_KeySpaltenRFN.Add("AUSKUNFTSSTELLE_ID");
             // The phone number record is matched on the provider code together with the sender and
             // information-office address ids.
-            lon_ID_RFN = Comand.UpdateDataGetId("RECH_JJJJ_EDI_RFN", list, list3, list2, "ID_RFN", list4.ToArray());
+            lon_ID_RFN = Comand.UpdateDataGetId("RECH_JJJJ_EDI_RFN", ls_SpaltenRFN, ls_WerteRFNDefault, ls_WerteRFN, "ID_RFN", ls_KeySpaltenRFN.ToArray());
             // An empty customer account gives a null BKTO_ID, so no empty name is stored in
             // STAM_BKTO.
             if (!m_bkto.Equals(string.Empty))
             {
-                List<string> list5 = new List<string>();
-                List<object> list6 = new List<object>();
-                List<object> list7 = new List<object>();
-                List<string> list8 = new List<string>();
-                list5.Add("VC_NAME");
-                list6.Add(m_bkto);
-                list7.Add((m_bkto == null) ? ((object)"") : ((object)m_bkto));
-                list8.Add("VC_NAME");
-                lon_ID_BKTO = Comand.UpdateDataGetId("STAM_BKTO", list5, list7, list6, "ID_BKTO", list8.ToArray());
+                List<string> ls_SpaltenBKTO = new List<string>();
+                List<object> ls_WerteBKTO = new List<object>();
+                List<object> ls_WerteBKTODefault = new List<object>();
+                List<string> ls_KeySpaltenBKTO = new List<string>();
+                ls_SpaltenBKTO.Add("VC_NAME");
+                ls_WerteBKTO.Add(m_bkto);
+                ls_WerteBKTODefault.Add((m_bkto == null) ? ((object)"") : ((object)m_bkto));
+                ls_KeySpaltenBKTO.Add("VC_NAME");
+                lon_ID_BKTO = Comand.UpdateDataGetId("STAM_BKTO", ls_SpaltenBKTO, ls_WerteBKTODefault, ls_WerteBKTO, "ID_BKTO", ls_KeySpaltenBKTO.ToArray());
             }
             else
             {
                 lon_ID_BKTO = null;
             }
-            List<string> list9 = new List<string>();
-            List<object> list10 = new List<object>();
-            List<object> list11 = new List<object>();
-            List<string> list12 = new List<string>();
-            list9.Add("CH_TYP_RB");
-            list10.Add(str_RechnungBeleg);
-            list11.Add((str_RechnungBeleg == null) ? ((object)"") : ((object)str_RechnungBeleg));
-            list12.Add("CH_TYP_RB");
-            list9.Add("RFN_ID");
-            list10.Add(lon_ID_RFN);
-            list11.Add(lon_ID_RFN);
+            List<string> ls_Spalten = new List<string>();
+            List<object> ls_Werte = new List<object>();
+            List<object> ls_WerteDefault = new List<object>();
+            List<string> ls_KeySpalten = new List<string>();
+            ls_Spalten.Add("CH_TYP_RB");
+            ls_Werte.Add(str_RechnungBeleg);
+            ls_WerteDefault.Add((str_RechnungBeleg == null) ? ((object)"") : ((object)str_RechnungBeleg));
+            ls_KeySpalten.Add("CH_TYP_RB");
+            ls_Spalten.Add("RFN_ID");
+            ls_Werte.Add(lon_ID_RFN);
+            ls_WerteDefault.Add(lon_ID_RFN);
             // FKTO is part of the key. An invoice uses the customer account; an account document
             // uses the telecom account number, so each account gets its own identifier row under
             // one invoice.
-            list9.Add("FKTO");
-            list11.Add("");
+            ls_Spalten.Add("FKTO");
+            ls_WerteDefault.Add("");
             if (str_RechnungBeleg.Equals("R"))
             {
-                list10.Add(m_bkto);
+                ls_Werte.Add(m_bkto);
             }
             else
             {
-                list10.Add(m_fkto);
+                ls_Werte.Add(m_fkto);
             }
-            list12.Add("FKTO");
-            list9.Add("BKTO_ID");
+            ls_KeySpalten.Add("FKTO");
+            ls_Spalten.Add("BKTO_ID");
             if (lon_ID_BKTO.HasValue)
             {
-                list10.Add(lon_ID_BKTO.Value);
+                ls_Werte.Add(lon_ID_BKTO.Value);
             }
             else
             {
-                list10.Add(DBNull.Value);
+                ls_Werte.Add(DBNull.Value);
             }
-            list11.Add(0L);
-            list12.Add("BKTO_ID");
-            list9.Add("RENU");
-            list10.Add(m_renu);
-            list11.Add((m_renu == null) ? ((object)"") : ((object)m_renu));
-            list12.Add("RENU");
+            ls_WerteDefault.Add(0L);
+            ls_KeySpalten.Add("BKTO_ID");
+            ls_Spalten.Add("RENU");
+            ls_Werte.Add(m_renu);
+            ls_WerteDefault.Add((m_renu == null) ? ((object)"") : ((object)m_renu));
+            ls_KeySpalten.Add("RENU");
             // An invoice without a date cannot be stored. The error is logged and thrown, which
             // aborts the message.
             if (m_datum.HasValue)
             {
-                list9.Add("DA_RECHDATUM");
-                list10.Add(m_datum.Value.ToShortDateString());
-                list11.Add((m_datum.Value.ToShortDateString() == null) ? ((object)"") : ((object)m_datum.Value.ToShortDateString()));
+                ls_Spalten.Add("DA_RECHDATUM");
+                ls_Werte.Add(m_datum.Value.ToShortDateString());
+                ls_WerteDefault.Add((m_datum.Value.ToShortDateString() == null) ? ((object)"") : ((object)m_datum.Value.ToShortDateString()));
             }
             else
             {
@@ -1052,44 +1052,44 @@ namespace Brivevik.TELIS.Konverter
                 Console.WriteLine("Kein RechnungsDatum gesetzt!");
                 throw new Exception("Kein RechnungsDatum gesetzt!");
             }
-            list9.Add("CH_RECHJAHR");
-            list10.Add(sm_RechJahr);
-            list11.Add((sm_RechJahr == null) ? ((object)"") : ((object)sm_RechJahr));
-            list9.Add("CH_RECHMONAT");
-            list10.Add(sm_RechMonat);
-            list11.Add((sm_RechMonat == null) ? ((object)"") : ((object)sm_RechMonat));
+            ls_Spalten.Add("CH_RECHJAHR");
+            ls_Werte.Add(sm_RechJahr);
+            ls_WerteDefault.Add((sm_RechJahr == null) ? ((object)"") : ((object)sm_RechJahr));
+            ls_Spalten.Add("CH_RECHMONAT");
+            ls_Werte.Add(sm_RechMonat);
+            ls_WerteDefault.Add((sm_RechMonat == null) ? ((object)"") : ((object)sm_RechMonat));
             // STAM_JJJJ_ID is written as null here. B_SPEICHERN fills it in later through the
             // lists kept below.
-            list9.Add("STAM_JJJJ_ID");
-            list10.Add(DBNull.Value);
-            list11.Add(0L);
-            lon_ID_Rech = Comand.UpdateDataGetId("RECH_JJJJ_KENNUNG", list9, list11, list10, "ID_RECH", list12.ToArray());
+            ls_Spalten.Add("STAM_JJJJ_ID");
+            ls_Werte.Add(DBNull.Value);
+            ls_WerteDefault.Add(0L);
+            lon_ID_Rech = Comand.UpdateDataGetId("RECH_JJJJ_KENNUNG", ls_Spalten, ls_WerteDefault, ls_Werte, "ID_RECH", ls_KeySpalten.ToArray());
             // These four lists are kept so B_SPEICHERN can update this exact identifier row again
             // once the master data id is known.
-            strTempSpalten_letzteRechKennung = list9;
-            objTempWerte_letzteRechKennung = list10;
-            objTempType_letzteRechKennung = list11;
-            strTempKeySpalten_letzteRechKennung = list12;
+            strTempSpalten_letzteRechKennung = ls_Spalten;
+            objTempWerte_letzteRechKennung = ls_Werte;
+            objTempType_letzteRechKennung = ls_WerteDefault;
+            strTempKeySpalten_letzteRechKennung = ls_KeySpalten;
             SetzeINFOTabellen(sm_RechJahr, sm_RechMonat, Comand);
             // The link between invoice and EDI file is inserted only once, when no row with this
             // pair exists yet.
             if (lon_IDausEDI_DATEI.HasValue)
             {
-                List<string> list13 = new List<string>();
-                List<object> list14 = new List<object>();
-                List<object> list15 = new List<object>();
-                List<string> list16 = new List<string>();
-                list13.Add("RECH_ID");
-                list14.Add(lon_ID_Rech);
-                list15.Add(lon_ID_Rech);
-                list16.Add("RECH_ID");
-                list13.Add("RECH_EDI_ID");
-                list14.Add(lon_IDausEDI_DATEI);
-                list15.Add(lon_IDausEDI_DATEI.HasValue ? lon_IDausEDI_DATEI : ((long?)0L));
-                list16.Add("RECH_EDI_ID");
-                if (Comand.getIDbyString("RECH_JJJJ_EDI_DATEIEN", list13.ToArray(), list14.ToArray(), "RECH_ID", list16.ToArray()) < 0)
+                List<string> ls_SpaltenEDIRENU = new List<string>();
+                List<object> ls_WerteEDIRENU = new List<object>();
+                List<object> ls_WerteEDIRENUDefault = new List<object>();
+                List<string> ls_KeySpaltenEDIRENU = new List<string>();
+                ls_SpaltenEDIRENU.Add("RECH_ID");
+                ls_WerteEDIRENU.Add(lon_ID_Rech);
+                ls_WerteEDIRENUDefault.Add(lon_ID_Rech);
+                ls_KeySpaltenEDIRENU.Add("RECH_ID");
+                ls_SpaltenEDIRENU.Add("RECH_EDI_ID");
+                ls_WerteEDIRENU.Add(lon_IDausEDI_DATEI);
+                ls_WerteEDIRENUDefault.Add(lon_IDausEDI_DATEI.HasValue ? lon_IDausEDI_DATEI : ((long?)0L));
+                ls_KeySpaltenEDIRENU.Add("RECH_EDI_ID");
+                if (Comand.getIDbyString("RECH_JJJJ_EDI_DATEIEN", ls_SpaltenEDIRENU.ToArray(), ls_WerteEDIRENU.ToArray(), "RECH_ID", ls_KeySpaltenEDIRENU.ToArray()) < 0)
                 {
-                    Comand.InsertData("RECH_JJJJ_EDI_DATEIEN", list13, list15, list14, list16);
+                    Comand.InsertData("RECH_JJJJ_EDI_DATEIEN", ls_SpaltenEDIRENU, ls_WerteEDIRENUDefault, ls_WerteEDIRENU, ls_KeySpaltenEDIRENU);
                 }
             }
             return lon_ID_Rech;
@@ -1109,8 +1109,8 @@ namespace Brivevik.TELIS.Konverter
             {
                 if (bELSY && m_datum.HasValue)
                 {
-                    DateTime value = m_datum.Value;
-                    m_rechendate = value.ToShortDateString().Substring(2, 4);
+                    DateTime dt_Rechnungsdatum = m_datum.Value;
+                    m_rechendate = dt_Rechnungsdatum.ToShortDateString().Substring(2, 4);
                 }
                 // Summary invoices (reference code 383) are either skipped or stored with zero
                 // amounts, depending on the iSRA_VST setting. The line price is moved to the unit
@@ -1168,11 +1168,11 @@ namespace Brivevik.TELIS.Konverter
                     // The invoice type is a bit set: first, changed and final invoice flags from
                     // the line dates, plus Sammel for code 383.
                     enum_RECHSTATE enum_RECHSTATE = enum_RECHSTATE.NULL;
-                    string[] arr = new string[2];
-                    object[] array = new object[2];
-                    arr[0] = "RECH_ID";
-                    array[0] = lon_ID_Rech;
-                    arr[1] = "IN_RECHTYP";
+                    string[] st_Spalten = new string[2];
+                    object[] ob_Werte = new object[2];
+                    st_Spalten[0] = "RECH_ID";
+                    ob_Werte[0] = lon_ID_Rech;
+                    st_Spalten[1] = "IN_RECHTYP";
                     enum_RECHSTATE |= enum_RECHSTATE.Rechnung;
                     if (be_erstre)
                     {
@@ -1190,129 +1190,129 @@ namespace Brivevik.TELIS.Konverter
                     {
                         enum_RECHSTATE |= enum_RECHSTATE.Sammel;
                     }
-                    array[1] = (long)enum_RECHSTATE;
-                    Comand.UpdateData("RECH_JJJJ_TYP", arr, array, "RECH_ID", lon_ID_Rech);
+                    ob_Werte[1] = (long)enum_RECHSTATE;
+                    Comand.UpdateData("RECH_JJJJ_TYP", st_Spalten, ob_Werte, "RECH_ID", lon_ID_Rech);
                     // An account document stores the values of the last stored account line from
                     // M_B_*. If a fee row already exists it is updated; otherwise it is inserted.
                     if (bBeleg)
                     {
-                        decimal m_rECH_MPAY = 0.00m;
-                        decimal m_fIX = 0.00m;
-                        decimal m_vAR = 0.00m;
-                        decimal m_eIN = 0.00m;
-                        decimal m_rECH_FREMD = 0.00m;
-                        decimal m_rABATT = 0.00m;
-                        decimal m_gUTSCHRIFT = 0.00m;
-                        decimal m_nETTO = 0.00m;
-                        decimal m_uSTPFL = 0.00m;
-                        decimal m_uST_FIX = 0.00m;
-                        decimal m_uST_VAR = 0.00m;
-                        decimal m_uST_EIN = 0.00m;
-                        decimal m_uST_FREMD = 0.00m;
-                        decimal m_uST_RABATT = 0.00m;
-                        decimal m_uST_GUTSCHRIFT = 0.00m;
-                        decimal m_uST = 0.00m;
-                        decimal m_bRUTTO = 0.00m;
-                        decimal m_uEBERTRAG = 0.00m;
-                        decimal m_gESAMT = 0.00m;
-                        m_rECH_MPAY = M_B_MPAY;
-                        m_fIX = M_B_FIX;
-                        m_vAR = M_B_VAR;
-                        m_eIN = M_B_EIN;
-                        m_rECH_FREMD = M_B_FREMD;
-                        m_rABATT = M_B_RABATT;
-                        m_gUTSCHRIFT = M_B_GUTSCHRIFT;
-                        m_nETTO = M_B_NETTO;
-                        m_uSTPFL = M_B_USTPFL;
-                        m_uST_FIX = M_B_USTFIX;
-                        m_uST_VAR = M_B_USTVAR;
-                        m_uST_EIN = M_B_USTEIN;
-                        m_uST_FREMD = M_B_USTFREMD;
-                        m_uST_RABATT = M_B_USTRABATT;
-                        m_uST_GUTSCHRIFT = M_B_USTGUTSCHR;
-                        m_uST = M_B_UST;
-                        m_bRUTTO = M_B_BRUTTO;
-                        m_uEBERTRAG = M_B_UEBERTRAG;
-                        m_gESAMT = M_B_GESAMT;
-                        List<string> list = new List<string>();
-                        List<object> list2 = new List<object>();
-                        List<object> list3 = new List<object>();
-                        List<string> list4 = new List<string>();
-                        list.Add("RECH_ID");
-                        list2.Add(lon_ID_Rech);
-                        list3.Add(lon_ID_Rech);
-                        list4.Add("RECH_ID");
-                        list.Add("MKST");
-                        list2.Add("0");
-                        list3.Add("0");
-                        list.Add("MPAY");
-                        list2.Add(m_rECH_MPAY);
-                        list3.Add(m_rECH_MPAY);
-                        list.Add("FIX");
-                        list2.Add(m_fIX);
-                        list3.Add(m_fIX);
-                        list.Add("UST_FIX");
-                        list2.Add(m_uST_FIX);
-                        list3.Add(m_uST_FIX);
-                        list.Add("VAR");
-                        list2.Add(m_vAR);
-                        list3.Add(m_vAR);
-                        list.Add("UST_VAR");
-                        list2.Add(m_uST_VAR);
-                        list3.Add(m_uST_VAR);
-                        list.Add("FREMD");
-                        list2.Add(m_rECH_FREMD);
-                        list3.Add(m_rECH_FREMD);
-                        list.Add("UST_FREMD");
-                        list2.Add(m_uST_FREMD);
-                        list3.Add(m_uST_FREMD);
-                        list.Add("RABATT");
-                        list2.Add(m_rABATT);
-                        list3.Add(m_rABATT);
-                        list.Add("UST_RABATT");
-                        list2.Add(m_uST_RABATT);
-                        list3.Add(m_uST_RABATT);
-                        list.Add("GUTSCHRIFT");
-                        list2.Add(m_gUTSCHRIFT);
-                        list3.Add(m_gUTSCHRIFT);
-                        list.Add("UST_GUTSCHRIFT");
-                        list2.Add(m_uST_GUTSCHRIFT);
-                        list3.Add(m_uST_GUTSCHRIFT);
-                        list.Add("EIN");
-                        list2.Add(m_eIN);
-                        list3.Add(m_eIN);
-                        list.Add("UST_EIN");
-                        list2.Add(m_uST_EIN);
-                        list3.Add(m_uST_EIN);
-                        list.Add("NETTO");
-                        list2.Add(m_nETTO);
-                        list3.Add(m_nETTO);
-                        list.Add("USTPFL");
-                        list2.Add(m_uSTPFL);
-                        list3.Add(m_uSTPFL);
-                        list.Add("UST");
-                        list2.Add(m_uST);
-                        list3.Add(m_uST);
-                        list.Add("BRUTTO");
-                        list2.Add(m_bRUTTO);
-                        list3.Add(m_bRUTTO);
-                        list.Add("UEBERTRAG");
-                        list2.Add(M_Rech_UEBERTRAG);
-                        list3.Add(M_Rech_UEBERTRAG);
-                        list.Add("GESAMT");
-                        list2.Add(m_gESAMT);
-                        list3.Add(m_gESAMT);
-                        M_B_GESAMT = m_gESAMT;
-                        list.Add("WAEHRUNG");
-                        list2.Add(m_waehrung);
-                        list3.Add((m_waehrung == null) ? string.Empty : m_waehrung);
-                        if (Comand.getIDbyID("RECH_JJJJ_GEBUEHREN", list4.ToArray(), (long)list2.ToArray()[0], list2.ToArray(), "RECH_ID", list4.ToArray()) < 0)
+                        decimal m_MPAY = 0.00m;
+                        decimal m_FIX = 0.00m;
+                        decimal m_VAR = 0.00m;
+                        decimal m_EIN = 0.00m;
+                        decimal m_FREMD = 0.00m;
+                        decimal m_RABATT = 0.00m;
+                        decimal m_GUTSCHRIFT = 0.00m;
+                        decimal m_NETTO = 0.00m;
+                        decimal m_USTPFL = 0.00m;
+                        decimal m_USTFIX = 0.00m;
+                        decimal m_USTVAR = 0.00m;
+                        decimal m_USTEIN = 0.00m;
+                        decimal m_USTFREMD = 0.00m;
+                        decimal m_USTRABATT = 0.00m;
+                        decimal m_USTGUTSCHR = 0.00m;
+                        decimal m_UST = 0.00m;
+                        decimal m_BRUTTO = 0.00m;
+                        decimal m_UEBERTRAG = 0.00m;
+                        decimal m_GESAMT = 0.00m;
+                        m_MPAY = M_B_MPAY;
+                        m_FIX = M_B_FIX;
+                        m_VAR = M_B_VAR;
+                        m_EIN = M_B_EIN;
+                        m_FREMD = M_B_FREMD;
+                        m_RABATT = M_B_RABATT;
+                        m_GUTSCHRIFT = M_B_GUTSCHRIFT;
+                        m_NETTO = M_B_NETTO;
+                        m_USTPFL = M_B_USTPFL;
+                        m_USTFIX = M_B_USTFIX;
+                        m_USTVAR = M_B_USTVAR;
+                        m_USTEIN = M_B_USTEIN;
+                        m_USTFREMD = M_B_USTFREMD;
+                        m_USTRABATT = M_B_USTRABATT;
+                        m_USTGUTSCHR = M_B_USTGUTSCHR;
+                        m_UST = M_B_UST;
+                        m_BRUTTO = M_B_BRUTTO;
+                        m_UEBERTRAG = M_B_UEBERTRAG;
+                        m_GESAMT = M_B_GESAMT;
+                        List<string> ls_SpaltenGEB = new List<string>();
+                        List<object> ls_WerteGEB = new List<object>();
+                        List<object> ls_WerteGEBDefault = new List<object>();
+                        List<string> ls_KeySpaltenGEB = new List<string>();
+                        ls_SpaltenGEB.Add("RECH_ID");
+                        ls_WerteGEB.Add(lon_ID_Rech);
+                        ls_WerteGEBDefault.Add(lon_ID_Rech);
+                        ls_KeySpaltenGEB.Add("RECH_ID");
+                        ls_SpaltenGEB.Add("MKST");
+                        ls_WerteGEB.Add("0");
+                        ls_WerteGEBDefault.Add("0");
+                        ls_SpaltenGEB.Add("MPAY");
+                        ls_WerteGEB.Add(m_MPAY);
+                        ls_WerteGEBDefault.Add(m_MPAY);
+                        ls_SpaltenGEB.Add("FIX");
+                        ls_WerteGEB.Add(m_FIX);
+                        ls_WerteGEBDefault.Add(m_FIX);
+                        ls_SpaltenGEB.Add("UST_FIX");
+                        ls_WerteGEB.Add(m_USTFIX);
+                        ls_WerteGEBDefault.Add(m_USTFIX);
+                        ls_SpaltenGEB.Add("VAR");
+                        ls_WerteGEB.Add(m_VAR);
+                        ls_WerteGEBDefault.Add(m_VAR);
+                        ls_SpaltenGEB.Add("UST_VAR");
+                        ls_WerteGEB.Add(m_USTVAR);
+                        ls_WerteGEBDefault.Add(m_USTVAR);
+                        ls_SpaltenGEB.Add("FREMD");
+                        ls_WerteGEB.Add(m_FREMD);
+                        ls_WerteGEBDefault.Add(m_FREMD);
+                        ls_SpaltenGEB.Add("UST_FREMD");
+                        ls_WerteGEB.Add(m_USTFREMD);
+                        ls_WerteGEBDefault.Add(m_USTFREMD);
+                        ls_SpaltenGEB.Add("RABATT");
+                        ls_WerteGEB.Add(m_RABATT);
+                        ls_WerteGEBDefault.Add(m_RABATT);
+                        ls_SpaltenGEB.Add("UST_RABATT");
+                        ls_WerteGEB.Add(m_USTRABATT);
+                        ls_WerteGEBDefault.Add(m_USTRABATT);
+                        ls_SpaltenGEB.Add("GUTSCHRIFT");
+                        ls_WerteGEB.Add(m_GUTSCHRIFT);
+                        ls_WerteGEBDefault.Add(m_GUTSCHRIFT);
+                        ls_SpaltenGEB.Add("UST_GUTSCHRIFT");
+                        ls_WerteGEB.Add(m_USTGUTSCHR);
+                        ls_WerteGEBDefault.Add(m_USTGUTSCHR);
+                        ls_SpaltenGEB.Add("EIN");
+                        ls_WerteGEB.Add(m_EIN);
+                        ls_WerteGEBDefault.Add(m_EIN);
+                        ls_SpaltenGEB.Add("UST_EIN");
+                        ls_WerteGEB.Add(m_USTEIN);
+                        ls_WerteGEBDefault.Add(m_USTEIN);
+                        ls_SpaltenGEB.Add("NETTO");
+                        ls_WerteGEB.Add(m_NETTO);
+                        ls_WerteGEBDefault.Add(m_NETTO);
+                        ls_SpaltenGEB.Add("USTPFL");
+                        ls_WerteGEB.Add(m_USTPFL);
+                        ls_WerteGEBDefault.Add(m_USTPFL);
+                        ls_SpaltenGEB.Add("UST");
+                        ls_WerteGEB.Add(m_UST);
+                        ls_WerteGEBDefault.Add(m_UST);
+                        ls_SpaltenGEB.Add("BRUTTO");
+                        ls_WerteGEB.Add(m_BRUTTO);
+                        ls_WerteGEBDefault.Add(m_BRUTTO);
+                        ls_SpaltenGEB.Add("UEBERTRAG");
+                        ls_WerteGEB.Add(M_Rech_UEBERTRAG);
+                        ls_WerteGEBDefault.Add(M_Rech_UEBERTRAG);
+                        ls_SpaltenGEB.Add("GESAMT");
+                        ls_WerteGEB.Add(m_GESAMT);
+                        ls_WerteGEBDefault.Add(m_GESAMT);
+                        M_B_GESAMT = m_GESAMT;
+                        ls_SpaltenGEB.Add("WAEHRUNG");
+                        ls_WerteGEB.Add(m_waehrung);
+                        ls_WerteGEBDefault.Add((m_waehrung == null) ? string.Empty : m_waehrung);
+                        if (Comand.getIDbyID("RECH_JJJJ_GEBUEHREN", ls_KeySpaltenGEB.ToArray(), (long)ls_WerteGEB.ToArray()[0], ls_WerteGEB.ToArray(), "RECH_ID", ls_KeySpaltenGEB.ToArray()) < 0)
                         {
-                            lon_ID_Rech_GEB = Comand.InsertDataGetNewId("RECH_JJJJ_GEBUEHREN", list, list3, list2, "ID_RECH_JJJJ_GEB", list4.ToArray());
+                            lon_ID_Rech_GEB = Comand.InsertDataGetNewId("RECH_JJJJ_GEBUEHREN", ls_SpaltenGEB, ls_WerteGEBDefault, ls_WerteGEB, "ID_RECH_JJJJ_GEB", ls_KeySpaltenGEB.ToArray());
                         }
                         else
                         {
-                            Comand.UpdateData("RECH_JJJJ_GEBUEHREN", list.ToArray(), list3.ToArray(), list2.ToArray(), "RECH_ID", lon_ID_Rech, "ID_RECH_JJJJ_GEB", list4.ToArray());
+                            Comand.UpdateData("RECH_JJJJ_GEBUEHREN", ls_SpaltenGEB.ToArray(), ls_WerteGEBDefault.ToArray(), ls_WerteGEB.ToArray(), "RECH_ID", lon_ID_Rech, "ID_RECH_JJJJ_GEB", ls_KeySpaltenGEB.ToArray());
                         }
                     }
                     else
@@ -1320,148 +1320,148 @@ namespace Brivevik.TELIS.Konverter
                         // An invoice always inserts a new fee row. Only tax and gross are rounded
                         // to the configured number of decimal places in the value list; the
                         // default list keeps the unrounded figures.
-                        List<string> list5 = new List<string>();
-                        List<object> list6 = new List<object>();
-                        List<object> list7 = new List<object>();
-                        List<string> list8 = new List<string>();
-                        list5.Add("RECH_ID");
-                        list6.Add(lon_ID_Rech);
-                        list7.Add(lon_ID_Rech);
-                        list8.Add("RECH_ID");
-                        list5.Add("MKST");
-                        list6.Add("0");
-                        list7.Add("0");
-                        list5.Add("MPAY");
-                        list6.Add(M_Rech_MPAY);
-                        list7.Add(M_Rech_MPAY);
-                        list5.Add("FIX");
-                        list6.Add(M_Rech_FIX);
-                        list7.Add(M_Rech_FIX);
-                        list5.Add("UST_FIX");
-                        list6.Add(M_Rech_USTFIX);
-                        list7.Add(M_Rech_USTFIX);
-                        list5.Add("VAR");
-                        list6.Add(M_Rech_VAR);
-                        list7.Add(M_Rech_VAR);
-                        list5.Add("UST_VAR");
-                        list6.Add(M_Rech_USTVAR);
-                        list7.Add(M_Rech_USTVAR);
-                        list5.Add("FREMD");
-                        list6.Add(M_Rech_FREMD);
-                        list7.Add(M_Rech_FREMD);
-                        list5.Add("UST_FREMD");
-                        list6.Add(M_Rech_USTFREMD);
-                        list7.Add(M_Rech_USTFREMD);
-                        list5.Add("GUTSCHRIFT");
-                        list6.Add(M_Rech_GUTSCHRIFT);
-                        list7.Add(M_Rech_GUTSCHRIFT);
-                        list5.Add("UST_GUTSCHRIFT");
-                        list6.Add(M_Rech_USTGUTSCHR);
-                        list7.Add(M_Rech_USTGUTSCHR);
-                        list5.Add("RABATT");
-                        list6.Add(M_Rech_RABATT);
-                        list7.Add(M_Rech_RABATT);
-                        list5.Add("UST_RABATT");
-                        list6.Add(M_Rech_USTRABATT);
-                        list7.Add(M_Rech_USTRABATT);
-                        list5.Add("EIN");
-                        list6.Add(M_Rech_EIN);
-                        list7.Add(M_Rech_EIN);
-                        list5.Add("UST_EIN");
-                        list6.Add(M_Rech_USTEIN);
-                        list7.Add(M_Rech_USTEIN);
-                        list5.Add("NETTO");
-                        list6.Add(M_Rech_NETTO);
-                        list7.Add(M_Rech_NETTO);
-                        list5.Add("UST");
-                        list6.Add(Math.Round(M_Rech_UST, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L)));
-                        list7.Add(M_Rech_UST);
-                        list5.Add("BRUTTO");
-                        list6.Add(Math.Round(M_Rech_BRUTTO, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L)));
-                        list7.Add(M_Rech_BRUTTO);
-                        list5.Add("UEBERTRAG");
-                        list6.Add(M_Rech_UEBERTRAG);
-                        list7.Add(M_Rech_UEBERTRAG);
-                        list5.Add("USTPFL");
-                        list6.Add(M_Rech_USTPFL);
-                        list7.Add(M_Rech_USTPFL);
-                        list5.Add("GESAMT");
-                        list6.Add(M_Rech_GESAMT);
-                        list7.Add(M_Rech_GESAMT);
-                        list5.Add("WAEHRUNG");
-                        list6.Add(m_waehrung);
-                        list7.Add((m_waehrung == null) ? string.Empty : m_waehrung);
-                        lon_ID_Rech_GEB = Comand.InsertDataGetNewId("RECH_JJJJ_GEBUEHREN", list5, list7, list6, "ID_RECH_JJJJ_GEB", null);
+                        List<string> ls_SpaltenGEB = new List<string>();
+                        List<object> ls_WerteGEB = new List<object>();
+                        List<object> ls_WerteGEBDefault = new List<object>();
+                        List<string> ls_KeySpaltenGEB = new List<string>();
+                        ls_SpaltenGEB.Add("RECH_ID");
+                        ls_WerteGEB.Add(lon_ID_Rech);
+                        ls_WerteGEBDefault.Add(lon_ID_Rech);
+                        ls_KeySpaltenGEB.Add("RECH_ID");
+                        ls_SpaltenGEB.Add("MKST");
+                        ls_WerteGEB.Add("0");
+                        ls_WerteGEBDefault.Add("0");
+                        ls_SpaltenGEB.Add("MPAY");
+                        ls_WerteGEB.Add(M_Rech_MPAY);
+                        ls_WerteGEBDefault.Add(M_Rech_MPAY);
+                        ls_SpaltenGEB.Add("FIX");
+                        ls_WerteGEB.Add(M_Rech_FIX);
+                        ls_WerteGEBDefault.Add(M_Rech_FIX);
+                        ls_SpaltenGEB.Add("UST_FIX");
+                        ls_WerteGEB.Add(M_Rech_USTFIX);
+                        ls_WerteGEBDefault.Add(M_Rech_USTFIX);
+                        ls_SpaltenGEB.Add("VAR");
+                        ls_WerteGEB.Add(M_Rech_VAR);
+                        ls_WerteGEBDefault.Add(M_Rech_VAR);
+                        ls_SpaltenGEB.Add("UST_VAR");
+                        ls_WerteGEB.Add(M_Rech_USTVAR);
+                        ls_WerteGEBDefault.Add(M_Rech_USTVAR);
+                        ls_SpaltenGEB.Add("FREMD");
+                        ls_WerteGEB.Add(M_Rech_FREMD);
+                        ls_WerteGEBDefault.Add(M_Rech_FREMD);
+                        ls_SpaltenGEB.Add("UST_FREMD");
+                        ls_WerteGEB.Add(M_Rech_USTFREMD);
+                        ls_WerteGEBDefault.Add(M_Rech_USTFREMD);
+                        ls_SpaltenGEB.Add("GUTSCHRIFT");
+                        ls_WerteGEB.Add(M_Rech_GUTSCHRIFT);
+                        ls_WerteGEBDefault.Add(M_Rech_GUTSCHRIFT);
+                        ls_SpaltenGEB.Add("UST_GUTSCHRIFT");
+                        ls_WerteGEB.Add(M_Rech_USTGUTSCHR);
+                        ls_WerteGEBDefault.Add(M_Rech_USTGUTSCHR);
+                        ls_SpaltenGEB.Add("RABATT");
+                        ls_WerteGEB.Add(M_Rech_RABATT);
+                        ls_WerteGEBDefault.Add(M_Rech_RABATT);
+                        ls_SpaltenGEB.Add("UST_RABATT");
+                        ls_WerteGEB.Add(M_Rech_USTRABATT);
+                        ls_WerteGEBDefault.Add(M_Rech_USTRABATT);
+                        ls_SpaltenGEB.Add("EIN");
+                        ls_WerteGEB.Add(M_Rech_EIN);
+                        ls_WerteGEBDefault.Add(M_Rech_EIN);
+                        ls_SpaltenGEB.Add("UST_EIN");
+                        ls_WerteGEB.Add(M_Rech_USTEIN);
+                        ls_WerteGEBDefault.Add(M_Rech_USTEIN);
+                        ls_SpaltenGEB.Add("NETTO");
+                        ls_WerteGEB.Add(M_Rech_NETTO);
+                        ls_WerteGEBDefault.Add(M_Rech_NETTO);
+                        ls_SpaltenGEB.Add("UST");
+                        ls_WerteGEB.Add(Math.Round(M_Rech_UST, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L)));
+                        ls_WerteGEBDefault.Add(M_Rech_UST);
+                        ls_SpaltenGEB.Add("BRUTTO");
+                        ls_WerteGEB.Add(Math.Round(M_Rech_BRUTTO, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L)));
+                        ls_WerteGEBDefault.Add(M_Rech_BRUTTO);
+                        ls_SpaltenGEB.Add("UEBERTRAG");
+                        ls_WerteGEB.Add(M_Rech_UEBERTRAG);
+                        ls_WerteGEBDefault.Add(M_Rech_UEBERTRAG);
+                        ls_SpaltenGEB.Add("USTPFL");
+                        ls_WerteGEB.Add(M_Rech_USTPFL);
+                        ls_WerteGEBDefault.Add(M_Rech_USTPFL);
+                        ls_SpaltenGEB.Add("GESAMT");
+                        ls_WerteGEB.Add(M_Rech_GESAMT);
+                        ls_WerteGEBDefault.Add(M_Rech_GESAMT);
+                        ls_SpaltenGEB.Add("WAEHRUNG");
+                        ls_WerteGEB.Add(m_waehrung);
+                        ls_WerteGEBDefault.Add((m_waehrung == null) ? string.Empty : m_waehrung);
+                        lon_ID_Rech_GEB = Comand.InsertDataGetNewId("RECH_JJJJ_GEBUEHREN", ls_SpaltenGEB, ls_WerteGEBDefault, ls_WerteGEB, "ID_RECH_JJJJ_GEB", null);
                     }
-                    List<string> list9 = new List<string>();
-                    List<object> list10 = new List<object>();
-                    List<object> list11 = new List<object>();
-                    List<string> list12 = new List<string>();
-                    list9.Add("RECH_ID");
-                    list10.Add(lon_ID_Rech);
-                    list11.Add(lon_ID_Rech);
-                    list12.Add("RECH_ID");
+                    List<string> ls_SpaltenDATEN = new List<string>();
+                    List<object> ls_WerteDATEN = new List<object>();
+                    List<object> ls_WerteDATENDefault = new List<object>();
+                    List<string> ls_KeySpaltenDATEN = new List<string>();
+                    ls_SpaltenDATEN.Add("RECH_ID");
+                    ls_WerteDATEN.Add(lon_ID_Rech);
+                    ls_WerteDATENDefault.Add(lon_ID_Rech);
+                    ls_KeySpaltenDATEN.Add("RECH_ID");
                     // Optional header fields are added only when present, so an existing row keeps
                     // its stored values for fields the file does not carry.
                     if (!m_kundennr.Equals(string.Empty))
                     {
-                        list9.Add("KUNDENNR");
-                        list10.Add(m_kundennr);
-                        list11.Add((m_kundennr == null) ? string.Empty : m_kundennr);
+                        ls_SpaltenDATEN.Add("KUNDENNR");
+                        ls_WerteDATEN.Add(m_kundennr);
+                        ls_WerteDATENDefault.Add((m_kundennr == null) ? string.Empty : m_kundennr);
                     }
                     if (m_vondate.HasValue)
                     {
-                        list9.Add("VONDATE");
-                        list10.Add(m_vondate.Value.ToShortDateString());
-                        list11.Add((m_vondate.Value.ToShortDateString() == null) ? string.Empty : m_vondate.Value.ToShortDateString());
+                        ls_SpaltenDATEN.Add("VONDATE");
+                        ls_WerteDATEN.Add(m_vondate.Value.ToShortDateString());
+                        ls_WerteDATENDefault.Add((m_vondate.Value.ToShortDateString() == null) ? string.Empty : m_vondate.Value.ToShortDateString());
                     }
                     if (m_bisdate.HasValue)
                     {
-                        list9.Add("BISDAT");
-                        list10.Add(m_bisdate.Value.ToShortDateString());
-                        list11.Add((m_bisdate.Value.ToShortDateString() == null) ? string.Empty : m_bisdate.Value.ToShortDateString());
+                        ls_SpaltenDATEN.Add("BISDAT");
+                        ls_WerteDATEN.Add(m_bisdate.Value.ToShortDateString());
+                        ls_WerteDATENDefault.Add((m_bisdate.Value.ToShortDateString() == null) ? string.Empty : m_bisdate.Value.ToShortDateString());
                     }
                     if (!m_hauptrfn.Equals(string.Empty))
                     {
-                        list9.Add("HAUPTRFN");
-                        list10.Add(m_hauptrfn);
-                        list11.Add((m_hauptrfn == null) ? string.Empty : m_hauptrfn);
+                        ls_SpaltenDATEN.Add("HAUPTRFN");
+                        ls_WerteDATEN.Add(m_hauptrfn);
+                        ls_WerteDATENDefault.Add((m_hauptrfn == null) ? string.Empty : m_hauptrfn);
                     }
                     if (m_faellig.HasValue)
                     {
-                        list9.Add("FAELLIG");
-                        list10.Add(m_faellig.Value.ToShortDateString());
-                        list11.Add((m_faellig.Value.ToShortDateString() == null) ? string.Empty : m_faellig.Value.ToShortDateString());
+                        ls_SpaltenDATEN.Add("FAELLIG");
+                        ls_WerteDATEN.Add(m_faellig.Value.ToShortDateString());
+                        ls_WerteDATENDefault.Add((m_faellig.Value.ToShortDateString() == null) ? string.Empty : m_faellig.Value.ToShortDateString());
                     }
                     if (!m_zahlart.Equals(string.Empty))
                     {
-                        list9.Add("ZAHLART");
-                        list10.Add(m_zahlart);
-                        list11.Add((m_zahlart == null) ? string.Empty : m_zahlart);
+                        ls_SpaltenDATEN.Add("ZAHLART");
+                        ls_WerteDATEN.Add(m_zahlart);
+                        ls_WerteDATENDefault.Add((m_zahlart == null) ? string.Empty : m_zahlart);
                     }
                     // The address ids are written when NAD gave one.
                     if (lon_Adress_IV_ID > 0L)
                     {
-                        list9.Add("ADRESSE_ID");
-                        list10.Add(lon_Adress_IV_ID);
-                        list11.Add(lon_Adress_IV_ID);
+                        ls_SpaltenDATEN.Add("ADRESSE_ID");
+                        ls_WerteDATEN.Add(lon_Adress_IV_ID);
+                        ls_WerteDATENDefault.Add(lon_Adress_IV_ID);
                     }
                     if (lon_Adress_BY_ID > 0L)
                     {
-                        list9.Add("VERTRAGSPARTNER_ID");
-                        list10.Add(lon_Adress_BY_ID);
-                        list11.Add(lon_Adress_BY_ID);
+                        ls_SpaltenDATEN.Add("VERTRAGSPARTNER_ID");
+                        ls_WerteDATEN.Add(lon_Adress_BY_ID);
+                        ls_WerteDATENDefault.Add(lon_Adress_BY_ID);
                     }
                     // RECH_JJJJ_DATEN is keyed by RECH_ID. An update keeps the invoice id instead
                     // of taking a new one.
-                    if (Comand.getIDbyID("RECH_JJJJ_DATEN", list12.ToArray(), (long)list10.ToArray()[0], list10.ToArray(), "RECH_ID", list12.ToArray()) < 0)
+                    if (Comand.getIDbyID("RECH_JJJJ_DATEN", ls_KeySpaltenDATEN.ToArray(), (long)ls_WerteDATEN.ToArray()[0], ls_WerteDATEN.ToArray(), "RECH_ID", ls_KeySpaltenDATEN.ToArray()) < 0)
                     {
-                        lon_ID_Rech = Comand.InsertDataGetNewId("RECH_JJJJ_DATEN", list9, list11, list10, "RECH_ID", list12.ToArray());
+                        lon_ID_Rech = Comand.InsertDataGetNewId("RECH_JJJJ_DATEN", ls_SpaltenDATEN, ls_WerteDATENDefault, ls_WerteDATEN, "RECH_ID", ls_KeySpaltenDATEN.ToArray());
                     }
                     else
                     {
-                        Comand.UpdateData("RECH_JJJJ_DATEN", list9.ToArray(), list11.ToArray(), list10.ToArray(), "RECH_ID", lon_ID_Rech, "RECH_ID", list12.ToArray());
-                        lon_ID_Rech = (long)list10.ToArray()[0];
+                        Comand.UpdateData("RECH_JJJJ_DATEN", ls_SpaltenDATEN.ToArray(), ls_WerteDATENDefault.ToArray(), ls_WerteDATEN.ToArray(), "RECH_ID", lon_ID_Rech, "RECH_ID", ls_KeySpaltenDATEN.ToArray());
+                        lon_ID_Rech = (long)ls_WerteDATEN.ToArray()[0];
                     }
                 }
             }
@@ -1660,109 +1660,109 @@ namespace Brivevik.TELIS.Konverter
             }
             else
             {
-                List<string> list = new List<string>();
-                List<object> list2 = new List<object>();
-                List<object> list3 = new List<object>();
-                list.Add("RECH_ID");
+                List<string> ls_Spalten = new List<string>();
+                List<object> ls_Werte = new List<object>();
+                List<object> ls_WerteDefault = new List<object>();
+                ls_Spalten.Add("RECH_ID");
                 // An item seen before any identifier exists creates the account document
                 // identifier first.
                 if (!lon_ID_Rech.Equals(0L))
                 {
-                    list2.Add(lon_ID_Rech);
-                    list3.Add(lon_ID_Rech);
+                    ls_Werte.Add(lon_ID_Rech);
+                    ls_WerteDefault.Add(lon_ID_Rech);
                 }
                 else
                 {
-                    list2.Add(get_ID_Rech("B"));
-                    list3.Add(lon_ID_Rech);
+                    ls_Werte.Add(get_ID_Rech("B"));
+                    ls_WerteDefault.Add(lon_ID_Rech);
                 }
-                list.Add("FKTO");
-                list2.Add(m_fkto);
-                list3.Add("");
-                list.Add("BKTO_ID");
+                ls_Spalten.Add("FKTO");
+                ls_Werte.Add(m_fkto);
+                ls_WerteDefault.Add("");
+                ls_Spalten.Add("BKTO_ID");
                 if (lon_ID_BKTO.HasValue)
                 {
-                    list2.Add(lon_ID_BKTO.Value);
+                    ls_Werte.Add(lon_ID_BKTO.Value);
                 }
                 else
                 {
-                    list2.Add(DBNull.Value);
+                    ls_Werte.Add(DBNull.Value);
                 }
-                list3.Add(0L);
-                list.Add("KUNDENNR");
+                ls_WerteDefault.Add(0L);
+                ls_Spalten.Add("KUNDENNR");
                 if (!m_bkto.Equals(string.Empty))
                 {
-                    list2.Add(m_bkto);
+                    ls_Werte.Add(m_bkto);
                 }
                 else
                 {
-                    list2.Add(DBNull.Value);
+                    ls_Werte.Add(DBNull.Value);
                 }
-                list3.Add("");
+                ls_WerteDefault.Add("");
                 // Optional columns are added when they have a value, or always in DataSet mode, so
                 // every row there carries the same set of columns.
                 if (!e_fg_nr.Equals(string.Empty) || !Comand.bo_SchreibeZuDB)
                 {
-                    list.Add("ARTIKELNR");
-                    list2.Add(e_fg_nr);
-                    list3.Add((e_fg_nr == null) ? string.Empty : e_fg_nr);
+                    ls_Spalten.Add("ARTIKELNR");
+                    ls_Werte.Add(e_fg_nr);
+                    ls_WerteDefault.Add((e_fg_nr == null) ? string.Empty : e_fg_nr);
                 }
-                list.Add("VERBINDUNG");
-                list2.Add(e_verbindung);
-                list3.Add(e_verbindung);
-                list.Add("MENGE");
-                list2.Add(e_menge);
-                list3.Add(e_menge);
+                ls_Spalten.Add("VERBINDUNG");
+                ls_Werte.Add(e_verbindung);
+                ls_WerteDefault.Add(e_verbindung);
+                ls_Spalten.Add("MENGE");
+                ls_Werte.Add(e_menge);
+                ls_WerteDefault.Add(e_menge);
                 if (!e_text.Equals(string.Empty) || !Comand.bo_SchreibeZuDB)
                 {
-                    list.Add("TEXT");
-                    list2.Add(e_text);
-                    list3.Add((e_text == null) ? string.Empty : e_text);
+                    ls_Spalten.Add("TEXT");
+                    ls_Werte.Add(e_text);
+                    ls_WerteDefault.Add((e_text == null) ? string.Empty : e_text);
                 }
-                list.Add("EPREIS");
-                list2.Add(e_epreis);
-                list3.Add(e_epreis);
-                list.Add("GPREIS");
-                list2.Add(e_gpreis);
-                list3.Add(e_gpreis);
-                list.Add("UST");
-                list2.Add(deUmsatzsteuersatzD);
-                list3.Add(deUmsatzsteuersatzD);
+                ls_Spalten.Add("EPREIS");
+                ls_Werte.Add(e_epreis);
+                ls_WerteDefault.Add(e_epreis);
+                ls_Spalten.Add("GPREIS");
+                ls_Werte.Add(e_gpreis);
+                ls_WerteDefault.Add(e_gpreis);
+                ls_Spalten.Add("UST");
+                ls_Werte.Add(deUmsatzsteuersatzD);
+                ls_WerteDefault.Add(deUmsatzsteuersatzD);
                 if (e_vondate.HasValue || !Comand.bo_SchreibeZuDB)
                 {
-                    list.Add("VONDATUM");
-                    list2.Add(e_vondate.HasValue ? e_vondate.Value.ToShortDateString() : null);
-                    list3.Add(e_vondate.HasValue ? e_vondate.Value.ToShortDateString() : string.Empty);
+                    ls_Spalten.Add("VONDATUM");
+                    ls_Werte.Add(e_vondate.HasValue ? e_vondate.Value.ToShortDateString() : null);
+                    ls_WerteDefault.Add(e_vondate.HasValue ? e_vondate.Value.ToShortDateString() : string.Empty);
                 }
                 if (e_bisdate.HasValue || !Comand.bo_SchreibeZuDB)
                 {
-                    list.Add("BISDATUM");
-                    list2.Add(e_bisdate.HasValue ? e_bisdate.Value.ToShortDateString() : null);
-                    list3.Add(e_bisdate.HasValue ? e_bisdate.Value.ToShortDateString() : string.Empty);
+                    ls_Spalten.Add("BISDATUM");
+                    ls_Werte.Add(e_bisdate.HasValue ? e_bisdate.Value.ToShortDateString() : null);
+                    ls_WerteDefault.Add(e_bisdate.HasValue ? e_bisdate.Value.ToShortDateString() : string.Empty);
                 }
                 // The product family is looked up or created by family code plus provider code.
                 // Its id is linked only when the lookup gives a valid id, or always in DataSet
                 // mode.
                 if (!e_pf.Equals(string.Empty) || !Comand.bo_SchreibeZuDB)
                 {
-                    List<string> list4 = new List<string>();
-                    List<object> list5 = new List<object>();
-                    List<object> list6 = new List<object>();
-                    List<string> list7 = new List<string>();
-                    list4.Add("CH_PRODFAM_IDS");
-                    list5.Add(e_pf);
-                    list6.Add((e_pf == null) ? "" : e_pf);
-                    list7.Add("CH_PRODFAM_IDS");
-                    list4.Add("CH_RFN");
-                    list5.Add(m_rfn);
-                    list6.Add((m_rfn == null) ? "" : m_rfn);
-                    list7.Add("CH_RFN");
-                    long num = Comand.UpdateDataGetId("EPOS_CTPF", list4, list6, list5, "ID_EPOS_CTPF", list7.ToArray());
-                    if (num >= 0 || !Comand.bo_SchreibeZuDB)
+                    List<string> ls_SpaltenPROD = new List<string>();
+                    List<object> ls_WertePROD = new List<object>();
+                    List<object> ls_WertePRODDefault = new List<object>();
+                    List<string> ls_KeySpaltenPROD = new List<string>();
+                    ls_SpaltenPROD.Add("CH_PRODFAM_IDS");
+                    ls_WertePROD.Add(e_pf);
+                    ls_WertePRODDefault.Add((e_pf == null) ? "" : e_pf);
+                    ls_KeySpaltenPROD.Add("CH_PRODFAM_IDS");
+                    ls_SpaltenPROD.Add("CH_RFN");
+                    ls_WertePROD.Add(m_rfn);
+                    ls_WertePRODDefault.Add((m_rfn == null) ? "" : m_rfn);
+                    ls_KeySpaltenPROD.Add("CH_RFN");
+                    long lon_ID_Prod = Comand.UpdateDataGetId("EPOS_CTPF", ls_SpaltenPROD, ls_WertePRODDefault, ls_WertePROD, "ID_EPOS_CTPF", ls_KeySpaltenPROD.ToArray());
+                    if (lon_ID_Prod >= 0 || !Comand.bo_SchreibeZuDB)
                     {
-                        list.Add("CH_PRODFAM_ID");
-                        list2.Add(num);
-                        list3.Add(num);
+                        ls_Spalten.Add("CH_PRODFAM_ID");
+                        ls_Werte.Add(lon_ID_Prod);
+                        ls_WerteDefault.Add(lon_ID_Prod);
                     }
                 }
                 // A numeric group id wins over a text group. A text longer than eight characters
@@ -1770,119 +1770,119 @@ namespace Brivevik.TELIS.Konverter
                 // eight characters adds no group column, so only the provider code is matched.
                 if (ie_ggruppe.HasValue || se_ggruppe != null)
                 {
-                    List<string> list8 = new List<string>();
-                    List<object> list9 = new List<object>();
-                    List<object> list10 = new List<object>();
-                    List<string> list11 = new List<string>();
+                    List<string> ls_SpaltenGG = new List<string>();
+                    List<object> ls_WerteGG = new List<object>();
+                    List<object> ls_WerteGGDefault = new List<object>();
+                    List<string> ls_KeySpaltenGG = new List<string>();
                     if (ie_ggruppe.HasValue)
                     {
-                        list8.Add("CH_GEBGRUPPE_IDS");
+                        ls_SpaltenGG.Add("CH_GEBGRUPPE_IDS");
                         // The format string writes the number as plain text, for example 6 becomes
                         // "6".
-                        list9.Add(string.Format("{00}", ie_ggruppe));
-                        list10.Add((!ie_ggruppe.HasValue) ? 0 : ie_ggruppe);
-                        list11.Add("CH_GEBGRUPPE_IDS");
+                        ls_WerteGG.Add(string.Format("{00}", ie_ggruppe));
+                        ls_WerteGGDefault.Add((!ie_ggruppe.HasValue) ? 0 : ie_ggruppe);
+                        ls_KeySpaltenGG.Add("CH_GEBGRUPPE_IDS");
                     }
                     else if (se_ggruppe != null)
                     {
                         if (se_ggruppe.Length > 8)
                         {
-                            list8.Add("CH_GEBGRUPPE_IDS");
-                            list9.Add(se_ggruppe.Substring(0, 8));
-                            list10.Add((se_ggruppe.Substring(0, 8) == null) ? string.Empty : se_ggruppe.Substring(0, 8));
-                            list8.Add("VC_NAME");
-                            list9.Add(se_ggruppe);
-                            list10.Add((!ie_ggruppe.HasValue) ? 0 : ie_ggruppe);
+                            ls_SpaltenGG.Add("CH_GEBGRUPPE_IDS");
+                            ls_WerteGG.Add(se_ggruppe.Substring(0, 8));
+                            ls_WerteGGDefault.Add((se_ggruppe.Substring(0, 8) == null) ? string.Empty : se_ggruppe.Substring(0, 8));
+                            ls_SpaltenGG.Add("VC_NAME");
+                            ls_WerteGG.Add(se_ggruppe);
+                            ls_WerteGGDefault.Add((!ie_ggruppe.HasValue) ? 0 : ie_ggruppe);
                         }
                         else if (se_ggruppe.Length < 8)
                         {
-                            list8.Add("CH_GEBGRUPPE_IDS");
-                            list9.Add(se_ggruppe);
-                            list10.Add((se_ggruppe == null) ? string.Empty : se_ggruppe);
-                            list11.Add("CH_GEBGRUPPE_IDS");
+                            ls_SpaltenGG.Add("CH_GEBGRUPPE_IDS");
+                            ls_WerteGG.Add(se_ggruppe);
+                            ls_WerteGGDefault.Add((se_ggruppe == null) ? string.Empty : se_ggruppe);
+                            ls_KeySpaltenGG.Add("CH_GEBGRUPPE_IDS");
                         }
                     }
-                    list8.Add("CH_RFN");
-                    list9.Add(m_rfn);
-                    list10.Add((m_rfn == null) ? string.Empty : m_rfn);
-                    list11.Add("CH_RFN");
-                    long num2 = Comand.UpdateDataGetId("EPOS_CTGGRUPPE", list8, list10, list9, "ID_EPOS_GEBGRUPPE", list11.ToArray());
-                    if (num2 >= 0)
+                    ls_SpaltenGG.Add("CH_RFN");
+                    ls_WerteGG.Add(m_rfn);
+                    ls_WerteGGDefault.Add((m_rfn == null) ? string.Empty : m_rfn);
+                    ls_KeySpaltenGG.Add("CH_RFN");
+                    long lon_ID_GG = Comand.UpdateDataGetId("EPOS_CTGGRUPPE", ls_SpaltenGG, ls_WerteGGDefault, ls_WerteGG, "ID_EPOS_GEBGRUPPE", ls_KeySpaltenGG.ToArray());
+                    if (lon_ID_GG >= 0)
                     {
-                        list.Add("CH_GEBGRUPPE_ID");
-                        list2.Add(num2);
-                        list3.Add(num2);
+                        ls_Spalten.Add("CH_GEBGRUPPE_ID");
+                        ls_Werte.Add(lon_ID_GG);
+                        ls_WerteDefault.Add(lon_ID_GG);
                     }
                 }
                 // In DataSet mode this expects m_datum to be set. get_ID_Rech has already required
                 // an invoice date by this point.
                 if (m_datum.HasValue || !Comand.bo_SchreibeZuDB)
                 {
-                    list.Add("EXDATE");
-                    list2.Add(m_datum.Value.ToShortDateString());
-                    list3.Add((m_datum.Value.ToShortDateString() == null) ? string.Empty : m_datum.Value.ToShortDateString());
+                    ls_Spalten.Add("EXDATE");
+                    ls_Werte.Add(m_datum.Value.ToShortDateString());
+                    ls_WerteDefault.Add((m_datum.Value.ToShortDateString() == null) ? string.Empty : m_datum.Value.ToShortDateString());
                 }
                 if (!m_waehrung.Equals(string.Empty) || !Comand.bo_SchreibeZuDB)
                 {
-                    list.Add("WAEHRUNG");
-                    list2.Add(m_waehrung);
-                    list3.Add((m_waehrung == null) ? string.Empty : m_waehrung);
+                    ls_Spalten.Add("WAEHRUNG");
+                    ls_Werte.Add(m_waehrung);
+                    ls_WerteDefault.Add((m_waehrung == null) ? string.Empty : m_waehrung);
                 }
                 if (!e_meinheit.Equals(string.Empty) || !Comand.bo_SchreibeZuDB)
                 {
-                    list.Add("MEINHEIT");
-                    list2.Add(e_meinheit);
-                    list3.Add((e_meinheit == null) ? string.Empty : e_meinheit);
+                    ls_Spalten.Add("MEINHEIT");
+                    ls_Werte.Add(e_meinheit);
+                    ls_WerteDefault.Add((e_meinheit == null) ? string.Empty : e_meinheit);
                 }
                 // The item number is used first; when it is empty, the main phone number of the
                 // invoice is used instead.
                 if (!(e_rufnummer.Equals(string.Empty) && m_hauptrfn.Equals(string.Empty)) || !Comand.bo_SchreibeZuDB)
                 {
-                    list.Add("RUFNUMMER");
+                    ls_Spalten.Add("RUFNUMMER");
                     if (!e_rufnummer.Equals(string.Empty))
                     {
-                        list2.Add(e_rufnummer);
-                        list3.Add((e_rufnummer == null) ? string.Empty : e_rufnummer);
+                        ls_Werte.Add(e_rufnummer);
+                        ls_WerteDefault.Add((e_rufnummer == null) ? string.Empty : e_rufnummer);
                     }
                     else
                     {
-                        list2.Add(m_hauptrfn);
-                        list3.Add((m_hauptrfn == null) ? string.Empty : m_hauptrfn);
+                        ls_Werte.Add(m_hauptrfn);
+                        ls_WerteDefault.Add((m_hauptrfn == null) ? string.Empty : m_hauptrfn);
                     }
                 }
                 if (!e_referenz.Equals(string.Empty) || !Comand.bo_SchreibeZuDB)
                 {
-                    list.Add("REFERENZ");
-                    list2.Add(e_referenz);
-                    list3.Add((e_referenz == null) ? string.Empty : e_referenz);
+                    ls_Spalten.Add("REFERENZ");
+                    ls_Werte.Add(e_referenz);
+                    ls_WerteDefault.Add((e_referenz == null) ? string.Empty : e_referenz);
                 }
-                lon_ID_EPOS.Add(Comand.InsertDataGetNewId("EPOS", list, list3, list2, "ID_EPOS", null));
-                List<string> list12 = new List<string>();
-                List<object> list13 = new List<object>();
-                List<object> list14 = new List<object>();
-                List<string> list15 = new List<string>();
-                long num3 = 0L;
+                lon_ID_EPOS.Add(Comand.InsertDataGetNewId("EPOS", ls_Spalten, ls_WerteDefault, ls_Werte, "ID_EPOS", null));
+                List<string> ls_SpaltenET = new List<string>();
+                List<object> ls_WerteET = new List<object>();
+                List<object> ls_WerteETDefault = new List<object>();
+                List<string> ls_KeySpaltenET = new List<string>();
+                long lon_Position = 0L;
                 // IN_POSITION counts only the non-empty texts, starting at 0, so stored positions
                 // have no gaps.
-                foreach (string item in ls_ZusatzText)
+                foreach (string str_ZusatzText in ls_ZusatzText)
                 {
-                    if (!item.Equals(string.Empty))
+                    if (!str_ZusatzText.Equals(string.Empty))
                     {
-                        list12.Add("EPOS_ID");
-                        list13.Add(lon_ID_EPOS[lon_ID_EPOS.Count - 1]);
-                        list14.Add(lon_ID_EPOS[lon_ID_EPOS.Count - 1]);
-                        list12.Add("VC_TEXT");
-                        list13.Add(item);
-                        list14.Add((item == null) ? string.Empty : item);
-                        list12.Add("IN_POSITION");
-                        list13.Add(num3);
-                        list14.Add(num3);
-                        Comand.InsertData("EPOS_TEXT", list12, list14, list13, list15);
-                        num3++;
-                        list12.Clear();
-                        list13.Clear();
-                        list14.Clear();
-                        list15.Clear();
+                        ls_SpaltenET.Add("EPOS_ID");
+                        ls_WerteET.Add(lon_ID_EPOS[lon_ID_EPOS.Count - 1]);
+                        ls_WerteETDefault.Add(lon_ID_EPOS[lon_ID_EPOS.Count - 1]);
+                        ls_SpaltenET.Add("VC_TEXT");
+                        ls_WerteET.Add(str_ZusatzText);
+                        ls_WerteETDefault.Add((str_ZusatzText == null) ? string.Empty : str_ZusatzText);
+                        ls_SpaltenET.Add("IN_POSITION");
+                        ls_WerteET.Add(lon_Position);
+                        ls_WerteETDefault.Add(lon_Position);
+                        Comand.InsertData("EPOS_TEXT", ls_SpaltenET, ls_WerteETDefault, ls_WerteET, ls_KeySpaltenET);
+                        lon_Position++;
+                        ls_SpaltenET.Clear();
+                        ls_WerteET.Clear();
+                        ls_WerteETDefault.Clear();
+                        ls_KeySpaltenET.Clear();
                     }
                 }
                 bEpSpeichern = false;
@@ -1907,41 +1907,41 @@ namespace Brivevik.TELIS.Konverter
         /// </summary>
         private void S_MOA(List<string> sEdiZeile)
         {
-            List<string> list = explode(cES, sEdiZeile[1], cRI);
-            decimal num = StringToDecimal(list[1]);
-            switch (list[0])
+            List<string> ls_Elemente = explode(cES, sEdiZeile[1], cRI);
+            decimal de_Betrag = StringToDecimal(ls_Elemente[1]);
+            switch (ls_Elemente[0])
             {
                 case "9":
-                    M_Rech_GESAMT = num * vorzeichen;
+                    M_Rech_GESAMT = de_Betrag * vorzeichen;
                     break;
                 case "79":
-                    M_Rech_NETTO = num * vorzeichen;
+                    M_Rech_NETTO = de_Betrag * vorzeichen;
                     break;
                 // For tax and taxable amount the first value wins. A later MOA with the same
                 // qualifier is ignored while the stored value is non-zero.
                 case "124":
                     if (M_Rech_UST == 0.00m)
                     {
-                        M_Rech_UST = num * vorzeichen;
+                        M_Rech_UST = de_Betrag * vorzeichen;
                     }
                     break;
                 case "125":
                     if (M_Rech_USTPFL == 0.00m)
                     {
-                        M_Rech_USTPFL = num * vorzeichen;
+                        M_Rech_USTPFL = de_Betrag * vorzeichen;
                     }
                     // The taxable amount also becomes the net amount, and it overwrites any
                     // earlier 79 or 340 value.
                     M_Rech_NETTO = M_Rech_USTPFL;
                     break;
                 case "263":
-                    M_Rech_UEBERTRAG = num * vorzeichen;
+                    M_Rech_UEBERTRAG = de_Betrag * vorzeichen;
                     break;
                 case "77":
-                    M_Rech_BRUTTO = num * vorzeichen;
+                    M_Rech_BRUTTO = de_Betrag * vorzeichen;
                     break;
                 case "340":
-                    M_Rech_NETTO = num * vorzeichen;
+                    M_Rech_NETTO = de_Betrag * vorzeichen;
                     break;
             }
         }
@@ -1951,10 +1951,10 @@ namespace Brivevik.TELIS.Konverter
         /// </summary>
         private void D_RNG(List<string> sEdiZeile)
         {
-            List<string> list = explode(cES, sEdiZeile[2], cRI);
-            r_einh = list[0];
-            r_von = list[1];
-            r_bis = list[2];
+            List<string> ls_Elemente = explode(cES, sEdiZeile[2], cRI);
+            r_einh = ls_Elemente[0];
+            r_von = ls_Elemente[1];
+            r_bis = ls_Elemente[2];
         }
 
         /// <summary>
@@ -1962,8 +1962,8 @@ namespace Brivevik.TELIS.Konverter
         /// </summary>
         private void D_PCD(List<string> sEdiZeile)
         {
-            List<string> list = explode(cES, sEdiZeile[1], cRI);
-            r_proz = list[1];
+            List<string> ls_Elemente = explode(cES, sEdiZeile[1], cRI);
+            r_proz = ls_Elemente[1];
         }
 
         private void D_COM(List<string> sEdiZeile)
@@ -2012,8 +2012,8 @@ namespace Brivevik.TELIS.Konverter
         /// </summary>
         private void D_TAX(List<string> sEdiZeile)
         {
-            List<string> list = explode(cES, sEdiZeile[sEdiZeile.Count - 1], cRI);
-            deUmsatzsteuersatzD = StringToDecimal(list[list.Count - 1]);
+            List<string> ls_Elemente = explode(cES, sEdiZeile[sEdiZeile.Count - 1], cRI);
+            deUmsatzsteuersatzD = StringToDecimal(ls_Elemente[ls_Elemente.Count - 1]);
         }
 
         /// <summary>
@@ -2022,21 +2022,21 @@ namespace Brivevik.TELIS.Konverter
         /// </summary>
         private void D_RFF(List<string> sEdiZeile)
         {
-            List<string> list = explode(cES, sEdiZeile[1], cRI);
+            List<string> ls_Elemente = explode(cES, sEdiZeile[1], cRI);
             if (bABBV || bTTDN)
             {
                 if (iStufe == 0)
                 {
-                    m_fkto = list[1];
+                    m_fkto = ls_Elemente[1];
                 }
                 if (iStufe == 1)
                 {
-                    m_fkto += list[1];
+                    m_fkto += ls_Elemente[1];
                 }
             }
             else
             {
-                e_referenz = e_referenz + list[1] + " ";
+                e_referenz = e_referenz + ls_Elemente[1] + " ";
             }
         }
 
@@ -2045,8 +2045,8 @@ namespace Brivevik.TELIS.Konverter
         /// </summary>
         private void D_PRI(List<string> sEdiZeile)
         {
-            List<string> list = explode(cES, sEdiZeile[1], cRI);
-            e_epreis = StringToDecimal(list[1]);
+            List<string> ls_Elemente = explode(cES, sEdiZeile[1], cRI);
+            e_epreis = StringToDecimal(ls_Elemente[1]);
             bSpeichern = true;
             bEpSpeichern = true;
         }
@@ -2058,28 +2058,28 @@ namespace Brivevik.TELIS.Konverter
         /// </summary>
         private void D_MOA(List<string> sEdiZeile)
         {
-            List<string> list = explode(cES, sEdiZeile[1], cRI);
-            decimal num = StringToDecimal(list[1]);
-            switch (list[0])
+            List<string> ls_Elemente = explode(cES, sEdiZeile[1], cRI);
+            decimal de_Betrag = StringToDecimal(ls_Elemente[1]);
+            switch (ls_Elemente[0])
             {
                 case "66":
                 case "38":
-                    e_gpreis = num * vorzeichen;
+                    e_gpreis = de_Betrag * vorzeichen;
                     bSpeichern = true;
                     break;
                 case "25":
-                    ls_ZusatzText.Add(" Rabatt " + r_proz + " % aus " + num);
+                    ls_ZusatzText.Add(" Rabatt " + r_proz + " % aus " + de_Betrag);
                     r_proz = "0";
                     // The discount amount is taken as it is, without the credit note sign.
-                    e_gpreis = num;
+                    e_gpreis = de_Betrag;
                     break;
                 case "203":
                     se_ggruppe = "TD";
-                    e_gpreis = num * vorzeichen;
+                    e_gpreis = de_Betrag * vorzeichen;
                     break;
                 case "204":
                     se_ggruppe = "MP";
-                    e_gpreis = num * vorzeichen;
+                    e_gpreis = de_Betrag * vorzeichen;
                     bSpeichern = true;
                     break;
             }
@@ -2091,10 +2091,10 @@ namespace Brivevik.TELIS.Konverter
         /// </summary>
         private void D_FTX(List<string> sEdiZeile)
         {
-            List<string> list = explode(cES, sEdiZeile[3], bAllFelder: true, cRI);
-            foreach (string item in list)
+            List<string> ls_Elemente = explode(cES, sEdiZeile[3], bAllFelder: true, cRI);
+            foreach (string str_Element in ls_Elemente)
             {
-                ls_ZusatzText.Add(item);
+                ls_ZusatzText.Add(str_Element);
             }
         }
 
@@ -2104,11 +2104,11 @@ namespace Brivevik.TELIS.Konverter
         /// </summary>
         private void D_DTM(List<string> sEdiZeile)
         {
-            List<string> list = explode(":", sEdiZeile[1]);
-            if (list[0].Equals("48"))
+            List<string> ls_Elemente = explode(":", sEdiZeile[1]);
+            if (ls_Elemente[0].Equals("48"))
             {
-                e_menge = long.Parse(list[1]);
-                if (list[2].Equals("807"))
+                e_menge = long.Parse(ls_Elemente[1]);
+                if (ls_Elemente[2].Equals("807"))
                 {
                     e_meinheit = "SEC";
                 }
@@ -2119,7 +2119,7 @@ namespace Brivevik.TELIS.Konverter
             int year = 2000;
             try
             {
-                year = int.Parse(list[1].Substring(0, 4));
+                year = int.Parse(ls_Elemente[1].Substring(0, 4));
             }
             catch
             {
@@ -2128,7 +2128,7 @@ namespace Brivevik.TELIS.Konverter
             int month = 1;
             try
             {
-                month = int.Parse(list[1].Substring(4, 2));
+                month = int.Parse(ls_Elemente[1].Substring(4, 2));
             }
             catch
             {
@@ -2137,39 +2137,39 @@ namespace Brivevik.TELIS.Konverter
             int day = 1;
             try
             {
-                day = int.Parse(list[1].Substring(6, 2));
+                day = int.Parse(ls_Elemente[1].Substring(6, 2));
             }
             catch
             {
                 day = 1;
             }
-            DateTime dateTime = new DateTime(year, month, day);
+            DateTime dt_Datum = new DateTime(year, month, day);
             // 18 marks a service start and 36 a service end. They also set the first/final and
             // changed flags that R_SPEICHERN and B_SPEICHERN turn into the invoice type.
-            switch (list[0])
+            switch (ls_Elemente[0])
             {
                 case "7":
-                    e_vondate = dateTime;
+                    e_vondate = dt_Datum;
                     break;
                 case "18":
-                    e_vondate = dateTime;
+                    e_vondate = dt_Datum;
                     be_erstre = true;
                     be_aenderung = true;
                     break;
                 case "36":
-                    e_bisdate = dateTime;
+                    e_bisdate = dt_Datum;
                     be_schlussre = true;
                     be_aenderung = true;
                     break;
                 case "126":
-                    e_bisdate = dateTime;
+                    e_bisdate = dt_Datum;
                     break;
                 case "194":
-                    e_vondate = dateTime;
+                    e_vondate = dt_Datum;
                     break;
                 case "206":
                 case "91":
-                    e_bisdate = dateTime;
+                    e_bisdate = dt_Datum;
                     break;
             }
         }
@@ -2180,12 +2180,12 @@ namespace Brivevik.TELIS.Konverter
         /// </summary>
         private void D_QTY(List<string> sEdiZeile)
         {
-            List<string> list = explode(cES, sEdiZeile[1], cRI);
-            switch (list[0])
+            List<string> ls_Elemente = explode(cES, sEdiZeile[1], cRI);
+            switch (ls_Elemente[0])
             {
                 case "141":
                 case "74":
-                    switch (list[list.Count - 1])
+                    switch (ls_Elemente[ls_Elemente.Count - 1])
                     {
                         case "SEC":
                             e_meinheit = "SEK";
@@ -2223,13 +2223,13 @@ namespace Brivevik.TELIS.Konverter
             }
             // The number is read only when the field has at least three parts. Qualifier 74 is a
             // number of calls; anything else is a quantity. Unreadable numbers become 0.
-            if (list.Count >= 3)
+            if (ls_Elemente.Count >= 3)
             {
-                if (list[0].Equals("74"))
+                if (ls_Elemente[0].Equals("74"))
                 {
                     try
                     {
-                        e_verbindung = long.Parse(list[1]);
+                        e_verbindung = long.Parse(ls_Elemente[1]);
                     }
                     catch
                     {
@@ -2240,7 +2240,7 @@ namespace Brivevik.TELIS.Konverter
                 {
                     try
                     {
-                        e_menge = long.Parse(list[1]);
+                        e_menge = long.Parse(ls_Elemente[1]);
                     }
                     catch
                     {
@@ -2261,21 +2261,21 @@ namespace Brivevik.TELIS.Konverter
         /// </summary>
         private void D_IMD(List<string> sEdiZeile)
         {
-            List<string> list = explode(cES, sEdiZeile[3], bAllFelder: true, cRI);
-            if (list[1].Equals("161") & list[2].Equals("91"))
+            List<string> ls_Elemente = explode(cES, sEdiZeile[3], bAllFelder: true, cRI);
+            if (ls_Elemente[1].Equals("161") & ls_Elemente[2].Equals("91"))
             {
                 try
                 {
-                    ie_ggruppe = int.Parse(list[0]);
+                    ie_ggruppe = int.Parse(ls_Elemente[0]);
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show("Segment-Error D_IMD:" + list[0] + Environment.NewLine + ex.Message);
+                    MessageBox.Show("Segment-Error D_IMD:" + ls_Elemente[0] + Environment.NewLine + ex.Message);
                 }
             }
-            else if (list.Count > 3)
+            else if (ls_Elemente.Count > 3)
             {
-                e_text = list[3];
+                e_text = ls_Elemente[3];
             }
             switch (sEdiZeile[1])
             {
@@ -2288,7 +2288,7 @@ namespace Brivevik.TELIS.Konverter
                     {
                         if (m_fkto.Equals(string.Empty))
                         {
-                            m_fkto = list[3];
+                            m_fkto = ls_Elemente[3];
                             if (m_fkto == m_bkto)
                             {
                                 m_fkto += " B";
@@ -2302,27 +2302,27 @@ namespace Brivevik.TELIS.Konverter
                     }
                     if (iStufe.Equals(3))
                     {
-                        ls_ZusatzText.Add(list[2]);
+                        ls_ZusatzText.Add(ls_Elemente[2]);
                     }
                     break;
                 case "B":
-                    ls_ZusatzText.Add(list[2]);
+                    ls_ZusatzText.Add(ls_Elemente[2]);
                     break;
                 // At level 3, type C carries "PP?NNN…": the first two characters are the product
                 // family and everything after the third is the item number. Fewer than four parts
                 // abort the message.
                 case "C":
-                    if (iStufe.Equals(2) && list.Count > 0)
+                    if (iStufe.Equals(2) && ls_Elemente.Count > 0)
                     {
-                        se_ggruppe = list[0];
-                        ie_ggruppe = int.Parse(list[0]);
+                        se_ggruppe = ls_Elemente[0];
+                        ie_ggruppe = int.Parse(ls_Elemente[0]);
                     }
                     if (iStufe.Equals(3))
                     {
-                        if (list.Count >= 4)
+                        if (ls_Elemente.Count >= 4)
                         {
-                            e_pf = list[3].Substring(0, 2);
-                            e_fg_nr = list[3].Substring(3);
+                            e_pf = ls_Elemente[3].Substring(0, 2);
+                            e_fg_nr = ls_Elemente[3].Substring(3);
                         }
                         else
                         {
@@ -2388,8 +2388,8 @@ namespace Brivevik.TELIS.Konverter
             }
             if (bELSY && m_datum.HasValue)
             {
-                DateTime value = m_datum.Value;
-                m_rechendate = value.ToShortDateString().Substring(2, 4);
+                DateTime dt_Rechnungsdatum = m_datum.Value;
+                m_rechendate = dt_Rechnungsdatum.ToShortDateString().Substring(2, 4);
             }
             if (m_rfn.Equals("383") && (enum_Konverter_Sammelrechnung)GL_Config.getVCWert(enum_GLConfig.iSRA_VST, 0L) == enum_Konverter_Sammelrechnung.Nicht_Einlesen)
             {
@@ -2402,13 +2402,13 @@ namespace Brivevik.TELIS.Konverter
             }
             lon_ID_Rech = get_ID_Rech("B");
             enum_RECHSTATE enum_RECHSTATE = enum_RECHSTATE.NULL;
-            string[] array = new string[2];
-            object[] array2 = new object[2];
-            object[] array3 = new object[2];
-            array[0] = "RECH_ID";
-            array2[0] = lon_ID_Rech;
-            array3[0] = lon_ID_Rech;
-            array[1] = "IN_RECHTYP";
+            string[] st_Spalten = new string[2];
+            object[] ob_Werte = new object[2];
+            object[] ob_WerteDefault = new object[2];
+            st_Spalten[0] = "RECH_ID";
+            ob_Werte[0] = lon_ID_Rech;
+            ob_WerteDefault[0] = lon_ID_Rech;
+            st_Spalten[1] = "IN_RECHTYP";
             enum_RECHSTATE |= enum_RECHSTATE.Beleg;
             if (be_erstre)
             {
@@ -2426,32 +2426,32 @@ namespace Brivevik.TELIS.Konverter
             {
                 enum_RECHSTATE |= enum_RECHSTATE.Sammel;
             }
-            array2[1] = (long)enum_RECHSTATE;
-            array3[1] = (long)enum_RECHSTATE;
-            Comand.UpdateData("RECH_JJJJ_TYP", array, array3, array2, "RECH_ID", lon_ID_Rech);
-            // num..num19 hold the values of this item in the order of the fee columns: MPAY, FIX,
+            ob_Werte[1] = (long)enum_RECHSTATE;
+            ob_WerteDefault[1] = (long)enum_RECHSTATE;
+            Comand.UpdateData("RECH_JJJJ_TYP", st_Spalten, ob_WerteDefault, ob_Werte, "RECH_ID", lon_ID_Rech);
+            // m_MPAY..m_GESAMT hold the values of this item in the order of the fee columns: MPAY, FIX,
             // VAR, EIN, FREMD, GUTSCHRIFT, RABATT, NETTO, USTPFL, then the tax parts, tax, gross,
             // carry-over and total.
-            decimal num = 0.00m;
-            decimal num2 = 0.00m;
-            decimal num3 = 0.00m;
-            decimal num4 = 0.00m;
-            decimal num5 = 0.00m;
-            decimal num6 = 0.00m;
-            decimal num7 = 0.00m;
-            decimal num8 = 0.00m;
-            decimal num9 = 0.00m;
-            decimal num10 = 0.00m;
-            decimal num11 = 0.00m;
-            decimal num12 = 0.00m;
-            decimal num13 = 0.00m;
-            decimal num14 = 0.00m;
-            decimal num15 = 0.00m;
-            decimal num16 = 0.00m;
-            decimal num17 = 0.00m;
-            decimal num18 = 0.00m;
-            decimal num19 = 0.00m;
-            num = M_Rech_MPAY;
+            decimal m_MPAY = 0.00m;
+            decimal m_FIX = 0.00m;
+            decimal m_VAR = 0.00m;
+            decimal m_EIN = 0.00m;
+            decimal m_FREMD = 0.00m;
+            decimal m_GUTSCHRIFT = 0.00m;
+            decimal m_RABATT = 0.00m;
+            decimal m_NETTO = 0.00m;
+            decimal m_USTPFL = 0.00m;
+            decimal m_USTFIX = 0.00m;
+            decimal m_USTVAR = 0.00m;
+            decimal m_USTEIN = 0.00m;
+            decimal m_USTFREMD = 0.00m;
+            decimal m_USTRABATT = 0.00m;
+            decimal m_USTGUTSCHR = 0.00m;
+            decimal m_UST = 0.00m;
+            decimal m_BRUTTO = 0.00m;
+            decimal m_UEBERTRAG = 0.00m;
+            decimal m_GESAMT = 0.00m;
+            m_MPAY = M_Rech_MPAY;
             // The charge group decides which bucket the price goes to, and the mapping differs by
             // message version. In 99B, groups 1, 6, 7 and 8 are variable, 2 is fixed, 4 is credit
             // and 9 is discount. Otherwise 1 is fixed and 2 is variable. Every other group counts
@@ -2466,36 +2466,36 @@ namespace Brivevik.TELIS.Konverter
                     case 8:
                         M_Rech_VAR += e_gpreis;
                         M_B_VAR = e_gpreis;
-                        num3 = Math.Round(e_gpreis, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                        m_VAR = Math.Round(e_gpreis, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
                         // Tax is added only when the header rate is non-zero, but it is computed
                         // with the line rate. For example, 10.00 at 19 gives 1.90.
                         if (deUmsatzsteuersatzH != 0.00m)
                         {
                             M_Rech_USTVAR += e_gpreis * deUmsatzsteuersatzD / 100.00m;
                             M_B_USTVAR = e_gpreis * deUmsatzsteuersatzD / 100.00m;
-                            num11 = Math.Round(e_gpreis * deUmsatzsteuersatzD / 100.00m, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                            m_USTVAR = Math.Round(e_gpreis * deUmsatzsteuersatzD / 100.00m, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
                         }
                         break;
                     case 2:
                         M_Rech_FIX += e_gpreis;
                         M_B_FIX = e_gpreis;
-                        num2 = Math.Round(e_gpreis, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                        m_FIX = Math.Round(e_gpreis, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
                         if (deUmsatzsteuersatzH != 0.00m)
                         {
                             M_Rech_USTFIX += e_gpreis * deUmsatzsteuersatzD / 100.00m;
                             M_B_USTFIX = e_gpreis * deUmsatzsteuersatzD / 100.00m;
-                            num10 = Math.Round(e_gpreis * deUmsatzsteuersatzD / 100.00m, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                            m_USTFIX = Math.Round(e_gpreis * deUmsatzsteuersatzD / 100.00m, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
                         }
                         break;
                     case 4:
                         M_Rech_GUTSCHRIFT += e_gpreis;
                         M_B_GUTSCHRIFT = e_gpreis;
-                        num6 = Math.Round(e_gpreis, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                        m_GUTSCHRIFT = Math.Round(e_gpreis, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
                         if (deUmsatzsteuersatzH != 0.00m)
                         {
                             M_Rech_USTGUTSCHR += e_gpreis * deUmsatzsteuersatzD / 100.00m;
                             M_B_USTGUTSCHR = e_gpreis * deUmsatzsteuersatzD / 100.00m;
-                            num15 = Math.Round(e_gpreis * deUmsatzsteuersatzD / 100.00m, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                            m_USTGUTSCHR = Math.Round(e_gpreis * deUmsatzsteuersatzD / 100.00m, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
                         }
                         break;
                     case 9:
@@ -2505,23 +2505,23 @@ namespace Brivevik.TELIS.Konverter
                         {
                             M_Rech_RABATT += e_gpreis;
                             M_B_RABATT = e_gpreis;
-                            num7 = Math.Round(e_gpreis, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                            m_RABATT = Math.Round(e_gpreis, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
                             if (deUmsatzsteuersatzH != 0.00m)
                             {
                                 M_Rech_USTRABATT += e_gpreis * deUmsatzsteuersatzD / 100.00m;
                                 M_B_USTRABATT = e_gpreis * deUmsatzsteuersatzD / 100.00m;
-                                num14 = Math.Round(e_gpreis * deUmsatzsteuersatzD / 100.00m, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                                m_USTRABATT = Math.Round(e_gpreis * deUmsatzsteuersatzD / 100.00m, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
                             }
                         }
                         break;
                     default:
                         M_Rech_EIN += e_gpreis;
-                        num4 = Math.Round(e_gpreis, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                        m_EIN = Math.Round(e_gpreis, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
                         if (deUmsatzsteuersatzH != 0.00m)
                         {
                             M_Rech_USTEIN += e_gpreis * deUmsatzsteuersatzD / 100.00m;
                             M_B_USTEIN = e_gpreis * deUmsatzsteuersatzD / 100.00m;
-                            num12 = Math.Round(e_gpreis * deUmsatzsteuersatzD / 100.00m, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                            m_USTEIN = Math.Round(e_gpreis * deUmsatzsteuersatzD / 100.00m, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
                         }
                         break;
                 }
@@ -2533,281 +2533,281 @@ namespace Brivevik.TELIS.Konverter
                     case 1:
                         M_Rech_FIX += e_gpreis;
                         M_B_FIX = e_gpreis;
-                        num2 = Math.Round(e_gpreis, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                        m_FIX = Math.Round(e_gpreis, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
                         if (deUmsatzsteuersatzH != 0.00m)
                         {
                             M_Rech_USTFIX += e_gpreis * deUmsatzsteuersatzD / 100.00m;
                             M_B_USTFIX = e_gpreis * deUmsatzsteuersatzD / 100.00m;
-                            num10 = Math.Round(e_gpreis * deUmsatzsteuersatzD / 100.00m, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                            m_USTFIX = Math.Round(e_gpreis * deUmsatzsteuersatzD / 100.00m, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
                         }
                         break;
                     case 2:
                         M_Rech_VAR += e_gpreis;
                         M_B_VAR = e_gpreis;
-                        num3 = Math.Round(e_gpreis, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                        m_VAR = Math.Round(e_gpreis, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
                         if (deUmsatzsteuersatzH != 0.00m)
                         {
                             M_Rech_USTVAR += e_gpreis * deUmsatzsteuersatzD / 100.00m;
                             M_B_USTVAR = e_gpreis * deUmsatzsteuersatzD / 100.00m;
-                            num11 = Math.Round(e_gpreis * deUmsatzsteuersatzD / 100.00m, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                            m_USTVAR = Math.Round(e_gpreis * deUmsatzsteuersatzD / 100.00m, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
                         }
                         break;
                     default:
                         M_Rech_EIN += e_gpreis;
-                        num4 = Math.Round(e_gpreis, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                        m_EIN = Math.Round(e_gpreis, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
                         if (deUmsatzsteuersatzH != 0.00m)
                         {
                             M_Rech_USTEIN += e_gpreis * deUmsatzsteuersatzD / 100.00m;
                             M_B_USTEIN = e_gpreis * deUmsatzsteuersatzD / 100.00m;
-                            num12 = Math.Round(e_gpreis * deUmsatzsteuersatzD / 100.00m, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+                            m_USTEIN = Math.Round(e_gpreis * deUmsatzsteuersatzD / 100.00m, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
                         }
                         break;
                 }
             }
             M_B_NETTO = e_gpreis;
-            num8 = e_gpreis;
+            m_NETTO = e_gpreis;
             // Taxable base and tax for this line are set only when the line rate is non-zero.
             // Otherwise M_B_UST keeps the value from the previous line.
             if (deUmsatzsteuersatzD != 0.00m)
             {
                 M_B_USTPFL = e_gpreis;
-                num9 = M_B_USTPFL;
-                num16 = (M_B_UST = e_gpreis * deUmsatzsteuersatzD / 100.00m);
+                m_USTPFL = M_B_USTPFL;
+                m_UST = (M_B_UST = e_gpreis * deUmsatzsteuersatzD / 100.00m);
             }
-            num17 = M_B_NETTO + M_B_UST;
-            num19 = num17 + num;
+            m_BRUTTO = M_B_NETTO + M_B_UST;
+            m_GESAMT = m_BRUTTO + m_MPAY;
             M_WAEHRUNG = m_waehrung;
-            List<string> list = new List<string>();
-            List<object> list2 = new List<object>();
-            List<object> list3 = new List<object>();
-            List<string> list4 = new List<string>();
-            list.Add("RECH_ID");
-            list2.Add(lon_ID_Rech);
-            list3.Add(lon_ID_Rech);
-            list4.Add("RECH_ID");
+            List<string> ls_SpaltenGEB = new List<string>();
+            List<object> ls_WerteGEB = new List<object>();
+            List<object> ls_WerteGEBDefault = new List<object>();
+            List<string> ls_KeySpaltenGEB = new List<string>();
+            ls_SpaltenGEB.Add("RECH_ID");
+            ls_WerteGEB.Add(lon_ID_Rech);
+            ls_WerteGEBDefault.Add(lon_ID_Rech);
+            ls_KeySpaltenGEB.Add("RECH_ID");
             // When no fee row exists yet for this identifier, this is its first line, so the
             // running account totals start again from zero.
-            if (Comand.getIDbyID("RECH_JJJJ_GEBUEHREN", list.ToArray(), lon_ID_Rech, list2.ToArray(), "RECH_ID", list4.ToArray()) == -1)
+            if (Comand.getIDbyID("RECH_JJJJ_GEBUEHREN", ls_SpaltenGEB.ToArray(), lon_ID_Rech, ls_WerteGEB.ToArray(), "RECH_ID", ls_KeySpaltenGEB.ToArray()) == -1)
             {
                 leereBelegSummen();
             }
-            M_BS_MPAY += num;
-            M_BS_FIX += num2;
-            M_BS_VAR += num3;
-            M_BS_EIN += num4;
-            M_BS_FREMD += num5;
-            M_BS_RABATT += num7;
-            M_BS_GUTSCHRIFT += num6;
-            M_BS_NETTO += num8;
-            M_BS_USTPFL += num9;
-            M_BS_USTFIX += num10;
-            M_BS_USTVAR += num11;
-            M_BS_USTEIN += num12;
-            M_BS_USTFREMD += num13;
-            M_BS_USTRABATT += num14;
-            M_BS_USTGUTSCHR += num15;
-            M_BS_UST += num16;
-            M_BS_BRUTTO += num17;
-            M_BS_UEBERTRAG += num18;
-            M_BS_GESAMT += num19;
-            M_BS_GESAMT_NETTO += num8;
-            num = M_BS_MPAY;
-            num2 = M_BS_FIX;
-            num3 = M_BS_VAR;
-            num4 = M_BS_EIN;
-            num5 = M_BS_FREMD;
-            num7 = M_BS_RABATT;
-            num6 = M_BS_GUTSCHRIFT;
-            num8 = M_BS_NETTO;
-            num9 = M_BS_USTPFL;
-            num10 = M_BS_USTFIX;
-            num11 = M_BS_USTVAR;
-            num12 = M_BS_USTEIN;
-            num13 = M_BS_USTFREMD;
-            num14 = M_BS_USTRABATT;
-            num15 = M_BS_USTGUTSCHR;
-            num16 = M_BS_UST;
-            num17 = M_BS_BRUTTO;
-            num18 = M_BS_UEBERTRAG;
-            num19 = M_BS_GESAMT;
+            M_BS_MPAY += m_MPAY;
+            M_BS_FIX += m_FIX;
+            M_BS_VAR += m_VAR;
+            M_BS_EIN += m_EIN;
+            M_BS_FREMD += m_FREMD;
+            M_BS_RABATT += m_RABATT;
+            M_BS_GUTSCHRIFT += m_GUTSCHRIFT;
+            M_BS_NETTO += m_NETTO;
+            M_BS_USTPFL += m_USTPFL;
+            M_BS_USTFIX += m_USTFIX;
+            M_BS_USTVAR += m_USTVAR;
+            M_BS_USTEIN += m_USTEIN;
+            M_BS_USTFREMD += m_USTFREMD;
+            M_BS_USTRABATT += m_USTRABATT;
+            M_BS_USTGUTSCHR += m_USTGUTSCHR;
+            M_BS_UST += m_UST;
+            M_BS_BRUTTO += m_BRUTTO;
+            M_BS_UEBERTRAG += m_UEBERTRAG;
+            M_BS_GESAMT += m_GESAMT;
+            M_BS_GESAMT_NETTO += m_NETTO;
+            m_MPAY = M_BS_MPAY;
+            m_FIX = M_BS_FIX;
+            m_VAR = M_BS_VAR;
+            m_EIN = M_BS_EIN;
+            m_FREMD = M_BS_FREMD;
+            m_RABATT = M_BS_RABATT;
+            m_GUTSCHRIFT = M_BS_GUTSCHRIFT;
+            m_NETTO = M_BS_NETTO;
+            m_USTPFL = M_BS_USTPFL;
+            m_USTFIX = M_BS_USTFIX;
+            m_USTVAR = M_BS_USTVAR;
+            m_USTEIN = M_BS_USTEIN;
+            m_USTFREMD = M_BS_USTFREMD;
+            m_USTRABATT = M_BS_USTRABATT;
+            m_USTGUTSCHR = M_BS_USTGUTSCHR;
+            m_UST = M_BS_UST;
+            m_BRUTTO = M_BS_BRUTTO;
+            m_UEBERTRAG = M_BS_UEBERTRAG;
+            m_GESAMT = M_BS_GESAMT;
             // Only the amount sums are rounded again after summing; the tax sums, gross and total
             // keep the precision they had when added.
-            num = Math.Round(num, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
-            num2 = Math.Round(num2, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
-            num3 = Math.Round(num3, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
-            num4 = Math.Round(num4, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
-            num5 = Math.Round(num5, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
-            num7 = Math.Round(num7, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
-            num6 = Math.Round(num6, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
-            num8 = Math.Round(num8, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
-            num9 = Math.Round(num9, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
-            num18 = Math.Round(num18, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
-            list.Add("MKST");
-            list2.Add("0");
-            list3.Add("0");
-            list.Add("MPAY");
-            list2.Add(num);
-            list3.Add(num);
-            list.Add("FIX");
-            list2.Add(num2);
-            list3.Add(num2);
-            list.Add("UST_FIX");
-            list2.Add(num10);
-            list3.Add(num10);
-            list.Add("VAR");
-            list2.Add(num3);
-            list3.Add(num3);
-            list.Add("UST_VAR");
-            list2.Add(num11);
-            list3.Add(num11);
-            list.Add("FREMD");
-            list2.Add(num5);
-            list3.Add(num5);
-            list.Add("UST_FREMD");
-            list2.Add(num13);
-            list3.Add(num13);
-            list.Add("RABATT");
-            list2.Add(num7);
-            list3.Add(num7);
-            list.Add("UST_RABATT");
-            list2.Add(num14);
-            list3.Add(num14);
-            list.Add("GUTSCHRIFT");
-            list2.Add(num6);
-            list3.Add(num6);
-            list.Add("UST_GUTSCHRIFT");
-            list2.Add(num15);
-            list3.Add(num15);
-            list.Add("EIN");
-            list2.Add(num4);
-            list3.Add(num4);
-            list.Add("UST_EIN");
-            list2.Add(num12);
-            list3.Add(num12);
-            list.Add("NETTO");
-            list2.Add(num8);
-            list3.Add(num8);
-            list.Add("USTPFL");
-            list2.Add(num9);
-            list3.Add(num9);
-            list.Add("UST");
-            list2.Add(num16);
-            list3.Add(num16);
-            list.Add("BRUTTO");
-            list2.Add(num17);
-            list3.Add(num17);
-            list.Add("UEBERTRAG");
-            list2.Add(M_Rech_UEBERTRAG);
-            list3.Add(M_Rech_UEBERTRAG);
-            list.Add("GESAMT");
-            list2.Add(num19);
-            list3.Add(num19);
-            M_B_GESAMT = num19;
-            list.Add("WAEHRUNG");
-            list2.Add(m_waehrung);
-            list3.Add((m_waehrung == null) ? string.Empty : m_waehrung);
-            if (Comand.getIDbyID("RECH_JJJJ_GEBUEHREN", list4.ToArray(), (long)list2.ToArray()[0], list2.ToArray(), "RECH_ID", list4.ToArray()) < 0)
+            m_MPAY = Math.Round(m_MPAY, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+            m_FIX = Math.Round(m_FIX, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+            m_VAR = Math.Round(m_VAR, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+            m_EIN = Math.Round(m_EIN, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+            m_FREMD = Math.Round(m_FREMD, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+            m_RABATT = Math.Round(m_RABATT, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+            m_GUTSCHRIFT = Math.Round(m_GUTSCHRIFT, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+            m_NETTO = Math.Round(m_NETTO, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+            m_USTPFL = Math.Round(m_USTPFL, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+            m_UEBERTRAG = Math.Round(m_UEBERTRAG, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
+            ls_SpaltenGEB.Add("MKST");
+            ls_WerteGEB.Add("0");
+            ls_WerteGEBDefault.Add("0");
+            ls_SpaltenGEB.Add("MPAY");
+            ls_WerteGEB.Add(m_MPAY);
+            ls_WerteGEBDefault.Add(m_MPAY);
+            ls_SpaltenGEB.Add("FIX");
+            ls_WerteGEB.Add(m_FIX);
+            ls_WerteGEBDefault.Add(m_FIX);
+            ls_SpaltenGEB.Add("UST_FIX");
+            ls_WerteGEB.Add(m_USTFIX);
+            ls_WerteGEBDefault.Add(m_USTFIX);
+            ls_SpaltenGEB.Add("VAR");
+            ls_WerteGEB.Add(m_VAR);
+            ls_WerteGEBDefault.Add(m_VAR);
+            ls_SpaltenGEB.Add("UST_VAR");
+            ls_WerteGEB.Add(m_USTVAR);
+            ls_WerteGEBDefault.Add(m_USTVAR);
+            ls_SpaltenGEB.Add("FREMD");
+            ls_WerteGEB.Add(m_FREMD);
+            ls_WerteGEBDefault.Add(m_FREMD);
+            ls_SpaltenGEB.Add("UST_FREMD");
+            ls_WerteGEB.Add(m_USTFREMD);
+            ls_WerteGEBDefault.Add(m_USTFREMD);
+            ls_SpaltenGEB.Add("RABATT");
+            ls_WerteGEB.Add(m_RABATT);
+            ls_WerteGEBDefault.Add(m_RABATT);
+            ls_SpaltenGEB.Add("UST_RABATT");
+            ls_WerteGEB.Add(m_USTRABATT);
+            ls_WerteGEBDefault.Add(m_USTRABATT);
+            ls_SpaltenGEB.Add("GUTSCHRIFT");
+            ls_WerteGEB.Add(m_GUTSCHRIFT);
+            ls_WerteGEBDefault.Add(m_GUTSCHRIFT);
+            ls_SpaltenGEB.Add("UST_GUTSCHRIFT");
+            ls_WerteGEB.Add(m_USTGUTSCHR);
+            ls_WerteGEBDefault.Add(m_USTGUTSCHR);
+            ls_SpaltenGEB.Add("EIN");
+            ls_WerteGEB.Add(m_EIN);
+            ls_WerteGEBDefault.Add(m_EIN);
+            ls_SpaltenGEB.Add("UST_EIN");
+            ls_WerteGEB.Add(m_USTEIN);
+            ls_WerteGEBDefault.Add(m_USTEIN);
+            ls_SpaltenGEB.Add("NETTO");
+            ls_WerteGEB.Add(m_NETTO);
+            ls_WerteGEBDefault.Add(m_NETTO);
+            ls_SpaltenGEB.Add("USTPFL");
+            ls_WerteGEB.Add(m_USTPFL);
+            ls_WerteGEBDefault.Add(m_USTPFL);
+            ls_SpaltenGEB.Add("UST");
+            ls_WerteGEB.Add(m_UST);
+            ls_WerteGEBDefault.Add(m_UST);
+            ls_SpaltenGEB.Add("BRUTTO");
+            ls_WerteGEB.Add(m_BRUTTO);
+            ls_WerteGEBDefault.Add(m_BRUTTO);
+            ls_SpaltenGEB.Add("UEBERTRAG");
+            ls_WerteGEB.Add(M_Rech_UEBERTRAG);
+            ls_WerteGEBDefault.Add(M_Rech_UEBERTRAG);
+            ls_SpaltenGEB.Add("GESAMT");
+            ls_WerteGEB.Add(m_GESAMT);
+            ls_WerteGEBDefault.Add(m_GESAMT);
+            M_B_GESAMT = m_GESAMT;
+            ls_SpaltenGEB.Add("WAEHRUNG");
+            ls_WerteGEB.Add(m_waehrung);
+            ls_WerteGEBDefault.Add((m_waehrung == null) ? string.Empty : m_waehrung);
+            if (Comand.getIDbyID("RECH_JJJJ_GEBUEHREN", ls_KeySpaltenGEB.ToArray(), (long)ls_WerteGEB.ToArray()[0], ls_WerteGEB.ToArray(), "RECH_ID", ls_KeySpaltenGEB.ToArray()) < 0)
             {
-                lon_ID_Rech_GEB = Comand.InsertDataGetNewId("RECH_JJJJ_GEBUEHREN", list, list3, list2, "ID_RECH_JJJJ_GEB", list4.ToArray());
+                lon_ID_Rech_GEB = Comand.InsertDataGetNewId("RECH_JJJJ_GEBUEHREN", ls_SpaltenGEB, ls_WerteGEBDefault, ls_WerteGEB, "ID_RECH_JJJJ_GEB", ls_KeySpaltenGEB.ToArray());
             }
             else
             {
-                Comand.UpdateData("RECH_JJJJ_GEBUEHREN", list.ToArray(), list3.ToArray(), list2.ToArray(), "RECH_ID", lon_ID_Rech, "ID_RECH_JJJJ_GEB", list4.ToArray());
+                Comand.UpdateData("RECH_JJJJ_GEBUEHREN", ls_SpaltenGEB.ToArray(), ls_WerteGEBDefault.ToArray(), ls_WerteGEB.ToArray(), "RECH_ID", lon_ID_Rech, "ID_RECH_JJJJ_GEB", ls_KeySpaltenGEB.ToArray());
             }
-            List<string> list5 = new List<string>();
-            List<object> list6 = new List<object>();
-            List<object> list7 = new List<object>();
-            List<string> list8 = new List<string>();
-            list5.Add("RECH_ID");
-            list6.Add(lon_ID_Rech);
-            list7.Add((decimal)lon_ID_Rech);
-            list8.Add("RECH_ID");
-            list5.Add("KUNDENNR");
-            list6.Add(m_kundennr);
-            list7.Add((m_kundennr == null) ? string.Empty : m_kundennr);
-            list5.Add("VONDATE");
+            List<string> ls_SpaltenDATEN = new List<string>();
+            List<object> ls_WerteDATEN = new List<object>();
+            List<object> ls_WerteDATENDefault = new List<object>();
+            List<string> ls_KeySpaltenDATEN = new List<string>();
+            ls_SpaltenDATEN.Add("RECH_ID");
+            ls_WerteDATEN.Add(lon_ID_Rech);
+            ls_WerteDATENDefault.Add((decimal)lon_ID_Rech);
+            ls_KeySpaltenDATEN.Add("RECH_ID");
+            ls_SpaltenDATEN.Add("KUNDENNR");
+            ls_WerteDATEN.Add(m_kundennr);
+            ls_WerteDATENDefault.Add((m_kundennr == null) ? string.Empty : m_kundennr);
+            ls_SpaltenDATEN.Add("VONDATE");
             // Missing period or due dates are filled with today's date, so the data row never has
             // empty date columns.
-            list6.Add((!m_vondate.HasValue) ? DateTime.Now.ToShortDateString() : m_vondate.Value.ToShortDateString());
-            list7.Add((!m_vondate.HasValue) ? DateTime.Now.ToShortDateString() : m_vondate.Value.ToShortDateString());
-            list5.Add("BISDAT");
-            list6.Add((!m_bisdate.HasValue) ? DateTime.Now.ToShortDateString() : m_bisdate.Value.ToShortDateString());
-            list7.Add((!m_bisdate.HasValue) ? DateTime.Now.ToShortDateString() : m_bisdate.Value.ToShortDateString());
-            list5.Add("HAUPTRFN");
-            list6.Add(m_hauptrfn);
-            list7.Add((m_hauptrfn == null) ? string.Empty : m_hauptrfn);
-            list5.Add("FAELLIG");
-            list6.Add((!m_faellig.HasValue) ? DateTime.Now.ToShortDateString() : m_faellig.Value.ToShortDateString());
-            list7.Add((!m_faellig.HasValue) ? DateTime.Now.ToShortDateString() : m_faellig.Value.ToShortDateString());
-            list5.Add("ZAHLART");
-            list6.Add(m_zahlart);
-            list7.Add((m_zahlart == null) ? string.Empty : m_zahlart);
-            list5.Add("ADRESSE_ID");
-            list6.Add(lon_Adress_IV_ID);
-            list7.Add(lon_Adress_IV_ID);
-            list5.Add("VERTRAGSPARTNER_ID");
-            list6.Add(lon_Adress_BY_ID);
-            list7.Add(lon_Adress_BY_ID);
-            if (Comand.getIDbyID("RECH_JJJJ_DATEN", list8.ToArray(), (long)list6.ToArray()[0], list6.ToArray(), "RECH_ID", list8.ToArray()) < 0)
+            ls_WerteDATEN.Add((!m_vondate.HasValue) ? DateTime.Now.ToShortDateString() : m_vondate.Value.ToShortDateString());
+            ls_WerteDATENDefault.Add((!m_vondate.HasValue) ? DateTime.Now.ToShortDateString() : m_vondate.Value.ToShortDateString());
+            ls_SpaltenDATEN.Add("BISDAT");
+            ls_WerteDATEN.Add((!m_bisdate.HasValue) ? DateTime.Now.ToShortDateString() : m_bisdate.Value.ToShortDateString());
+            ls_WerteDATENDefault.Add((!m_bisdate.HasValue) ? DateTime.Now.ToShortDateString() : m_bisdate.Value.ToShortDateString());
+            ls_SpaltenDATEN.Add("HAUPTRFN");
+            ls_WerteDATEN.Add(m_hauptrfn);
+            ls_WerteDATENDefault.Add((m_hauptrfn == null) ? string.Empty : m_hauptrfn);
+            ls_SpaltenDATEN.Add("FAELLIG");
+            ls_WerteDATEN.Add((!m_faellig.HasValue) ? DateTime.Now.ToShortDateString() : m_faellig.Value.ToShortDateString());
+            ls_WerteDATENDefault.Add((!m_faellig.HasValue) ? DateTime.Now.ToShortDateString() : m_faellig.Value.ToShortDateString());
+            ls_SpaltenDATEN.Add("ZAHLART");
+            ls_WerteDATEN.Add(m_zahlart);
+            ls_WerteDATENDefault.Add((m_zahlart == null) ? string.Empty : m_zahlart);
+            ls_SpaltenDATEN.Add("ADRESSE_ID");
+            ls_WerteDATEN.Add(lon_Adress_IV_ID);
+            ls_WerteDATENDefault.Add(lon_Adress_IV_ID);
+            ls_SpaltenDATEN.Add("VERTRAGSPARTNER_ID");
+            ls_WerteDATEN.Add(lon_Adress_BY_ID);
+            ls_WerteDATENDefault.Add(lon_Adress_BY_ID);
+            if (Comand.getIDbyID("RECH_JJJJ_DATEN", ls_KeySpaltenDATEN.ToArray(), (long)ls_WerteDATEN.ToArray()[0], ls_WerteDATEN.ToArray(), "RECH_ID", ls_KeySpaltenDATEN.ToArray()) < 0)
             {
-                lon_ID_Rech = Comand.InsertDataGetNewId("RECH_JJJJ_DATEN", list5, list7, list6, "RECH_ID", list8.ToArray());
+                lon_ID_Rech = Comand.InsertDataGetNewId("RECH_JJJJ_DATEN", ls_SpaltenDATEN, ls_WerteDATENDefault, ls_WerteDATEN, "RECH_ID", ls_KeySpaltenDATEN.ToArray());
             }
             else
             {
-                Comand.UpdateData("RECH_JJJJ_DATEN", list5.ToArray(), list7.ToArray(), list6.ToArray(), "RECH_ID", lon_ID_Rech, "RECH_ID", list8.ToArray());
-                lon_ID_Rech = (long)list6.ToArray()[0];
+                Comand.UpdateData("RECH_JJJJ_DATEN", ls_SpaltenDATEN.ToArray(), ls_WerteDATENDefault.ToArray(), ls_WerteDATEN.ToArray(), "RECH_ID", lon_ID_Rech, "RECH_ID", ls_KeySpaltenDATEN.ToArray());
+                lon_ID_Rech = (long)ls_WerteDATEN.ToArray()[0];
             }
-            bool flag = false;
-            List<string> list9 = new List<string>();
-            List<object> list10 = new List<object>();
-            List<object> list11 = new List<object>();
-            List<string> list12 = new List<string>();
+            bool bo_StammfeldGesetzt = false;
+            List<string> ls_SpaltenSTAM = new List<string>();
+            List<object> ls_WerteSTAM = new List<object>();
+            List<object> ls_WerteSTAMDefault = new List<object>();
+            List<string> ls_KeySpaltenSTAM = new List<string>();
             // Cost centre, field 2 and field 5 are written to master data only when the matching
             // setting is on. setWerttoDB returns the id of the stored name.
             if ((bool)GL_Config.getVCWert(enum_GLConfig.bSchreibeStammfeldKST_VST, 0L))
             {
-                flag = true;
-                list9.Add("KST_ID");
-                list10.Add(Stammdaten.setWerttoDB("STAM_KST", "VC_NAME", m_KST));
-                list11.Add(0L);
+                bo_StammfeldGesetzt = true;
+                ls_SpaltenSTAM.Add("KST_ID");
+                ls_WerteSTAM.Add(Stammdaten.setWerttoDB("STAM_KST", "VC_NAME", m_KST));
+                ls_WerteSTAMDefault.Add(0L);
             }
             if ((bool)GL_Config.getVCWert(enum_GLConfig.bSchreibeStammfeld2_VST, 0L))
             {
-                flag = true;
-                list9.Add("STAM_FELD2_ID");
-                list10.Add(Stammdaten.setWerttoDB("STAM_FELD2", "VC_NAME", m_feld2));
-                list11.Add(0L);
+                bo_StammfeldGesetzt = true;
+                ls_SpaltenSTAM.Add("STAM_FELD2_ID");
+                ls_WerteSTAM.Add(Stammdaten.setWerttoDB("STAM_FELD2", "VC_NAME", m_feld2));
+                ls_WerteSTAMDefault.Add(0L);
             }
             if ((bool)GL_Config.getVCWert(enum_GLConfig.bSchreibeStammfeld5_VST, 0L))
             {
-                flag = true;
-                list9.Add("STAM_FELD5_ID");
-                list10.Add(Stammdaten.setWerttoDB("STAM_FELD5", "VC_NAME", m_feld5));
-                list11.Add(0L);
+                bo_StammfeldGesetzt = true;
+                ls_SpaltenSTAM.Add("STAM_FELD5_ID");
+                ls_WerteSTAM.Add(Stammdaten.setWerttoDB("STAM_FELD5", "VC_NAME", m_feld5));
+                ls_WerteSTAMDefault.Add(0L);
             }
             // The master data row is matched on its STAM_JJJJ_ID. Its id is then placed into the
             // identifier lists kept by get_ID_Rech, and the identifier row is updated with it.
-            if (flag)
+            if (bo_StammfeldGesetzt)
             {
-                List<string> list13 = strTempSpalten_letzteRechKennung;
-                List<object> list14 = objTempWerte_letzteRechKennung;
-                List<object> list15 = objTempType_letzteRechKennung;
-                list9.Add("STAM_JJJJ_ID");
-                list10.Add(Stammdaten.setzeSTAM_JJJJ_KENNUNG(lon_ID_RFN, m_fkto, lon_ID_BKTO, null, sm_RechJahr, sm_RechMonat));
-                list11.Add(0L);
-                list12.Add("STAM_JJJJ_ID");
-                long num20 = -1L;
-                num20 = Comand.getIDbyString("STAM_JJJJ_DATEN", list9.ToArray(), list10.ToArray(), "STAM_JJJJ_ID", list12.ToArray());
-                if (num20 == -1)
+                List<string> ls_TempSpalten = strTempSpalten_letzteRechKennung;
+                List<object> ls_TempWerte = objTempWerte_letzteRechKennung;
+                List<object> ls_TempWerteDefault = objTempType_letzteRechKennung;
+                ls_SpaltenSTAM.Add("STAM_JJJJ_ID");
+                ls_WerteSTAM.Add(Stammdaten.setzeSTAM_JJJJ_KENNUNG(lon_ID_RFN, m_fkto, lon_ID_BKTO, null, sm_RechJahr, sm_RechMonat));
+                ls_WerteSTAMDefault.Add(0L);
+                ls_KeySpaltenSTAM.Add("STAM_JJJJ_ID");
+                long lon_ID_STAM_JJJJ = -1L;
+                lon_ID_STAM_JJJJ = Comand.getIDbyString("STAM_JJJJ_DATEN", ls_SpaltenSTAM.ToArray(), ls_WerteSTAM.ToArray(), "STAM_JJJJ_ID", ls_KeySpaltenSTAM.ToArray());
+                if (lon_ID_STAM_JJJJ == -1)
                 {
-                    list14[list13.IndexOf("STAM_JJJJ_ID")] = Comand.InsertDataGetNewId("STAM_JJJJ_DATEN", list9.ToArray(), list11.ToArray(), list10.ToArray(), "STAM_JJJJ_ID", list12.ToArray());
+                    ls_TempWerte[ls_TempSpalten.IndexOf("STAM_JJJJ_ID")] = Comand.InsertDataGetNewId("STAM_JJJJ_DATEN", ls_SpaltenSTAM.ToArray(), ls_WerteSTAMDefault.ToArray(), ls_WerteSTAM.ToArray(), "STAM_JJJJ_ID", ls_KeySpaltenSTAM.ToArray());
                 }
                 else
                 {
-                    Comand.UpdateData("STAM_JJJJ_DATEN", list9.ToArray(), list11.ToArray(), list10.ToArray(), "STAM_JJJJ_ID", num20, "STAM_JJJJ_ID", list12.ToArray());
-                    list14[list13.IndexOf("STAM_JJJJ_ID")] = num20;
+                    Comand.UpdateData("STAM_JJJJ_DATEN", ls_SpaltenSTAM.ToArray(), ls_WerteSTAMDefault.ToArray(), ls_WerteSTAM.ToArray(), "STAM_JJJJ_ID", lon_ID_STAM_JJJJ, "STAM_JJJJ_ID", ls_KeySpaltenSTAM.ToArray());
+                    ls_TempWerte[ls_TempSpalten.IndexOf("STAM_JJJJ_ID")] = lon_ID_STAM_JJJJ;
                 }
-                Comand.UpdateData("RECH_JJJJ_KENNUNG", list13.ToArray(), list15.ToArray(), list14.ToArray(), "ID_RECH", lon_ID_Rech, "ID_RECH", strTempKeySpalten_letzteRechKennung.ToArray());
+                Comand.UpdateData("RECH_JJJJ_KENNUNG", ls_TempSpalten.ToArray(), ls_TempWerteDefault.ToArray(), ls_TempWerte.ToArray(), "ID_RECH", lon_ID_Rech, "ID_RECH", strTempKeySpalten_letzteRechKennung.ToArray());
             }
             be_erstre = false;
             be_schlussre = false;
@@ -2899,7 +2899,7 @@ namespace Brivevik.TELIS.Konverter
         /// </summary>
         private void schreibeDenBelegsatz(ref StreamWriter sw_FileforBelgsatz)
         {
-            string text = e_fg_nr;
+            string str_ArtikelNr = e_fg_nr;
             // The account heading goes into the account file only once per newly opened file.
             if (m_fkto != null && !m_fkto.Equals(string.Empty) && m_fktoSchreiben == m_fkto && bErstefktoSchreiben)
             {
@@ -2928,7 +2928,7 @@ namespace Brivevik.TELIS.Konverter
             {
                 sw_FileforBelgsatz.WriteLine("                           " + sGruppe);
             }
-            sw_FileforBelgsatz.Write(VariablerSubString(text + "             ", 0, 13) + " ");
+            sw_FileforBelgsatz.Write(VariablerSubString(str_ArtikelNr + "             ", 0, 13) + " ");
             if (e_menge == 0)
             {
                 sw_FileforBelgsatz.Write("         ");
@@ -2938,16 +2938,16 @@ namespace Brivevik.TELIS.Konverter
                 sw_FileforBelgsatz.Write(leftSubString("          " + e_menge + " ", 9));
             }
             sw_FileforBelgsatz.Write(VariablerSubString(e_meinheit + "    ", 0, 4));
-            string text2 = e_text;
+            string str_Resttext = e_text;
             // Texts longer than 60 characters are broken at the last space within the first 60.
             // The rest follows on indented lines. A long text without any space cannot be broken
             // this way.
             if (e_text.Length > 60)
             {
-                string value = text2.Substring(0, 60);
-                int num = value.LastIndexOf(" ");
-                sw_FileforBelgsatz.Write(text2.Substring(0, num));
-                text2 = text2.Substring(num + 1);
+                string str_Zeilenteil = str_Resttext.Substring(0, 60);
+                int i_Trennstelle = str_Zeilenteil.LastIndexOf(" ");
+                sw_FileforBelgsatz.Write(str_Resttext.Substring(0, i_Trennstelle));
+                str_Resttext = str_Resttext.Substring(i_Trennstelle + 1);
             }
             else
             {
@@ -2965,22 +2965,22 @@ namespace Brivevik.TELIS.Konverter
             }
             if (e_text.Length > 60)
             {
-                while (text2.Length > 60)
+                while (str_Resttext.Length > 60)
                 {
-                    string value3 = text2.Substring(0, 60);
-                    int num3 = value3.LastIndexOf(" ");
-                    sw_FileforBelgsatz.WriteLine("            " + text2.Substring(0, num3));
-                    text2 = text2.Substring(num3 + 1);
+                    string str_Zeilenteil = str_Resttext.Substring(0, 60);
+                    int i_Trennstelle = str_Zeilenteil.LastIndexOf(" ");
+                    sw_FileforBelgsatz.WriteLine("            " + str_Resttext.Substring(0, i_Trennstelle));
+                    str_Resttext = str_Resttext.Substring(i_Trennstelle + 1);
                 }
-                sw_FileforBelgsatz.WriteLine("            " + text2);
+                sw_FileforBelgsatz.WriteLine("            " + str_Resttext);
             }
             if (e_verbindung != 0)
             {
                 sw_FileforBelgsatz.WriteLine("            " + VariablerSubString(e_verbindung.ToString(), 0, 10) + " Gespräche");
             }
-            foreach (string item in ls_ZusatzText)
+            foreach (string str_ZusatzText in ls_ZusatzText)
             {
-                sw_FileforBelgsatz.WriteLine("                           " + item);
+                sw_FileforBelgsatz.WriteLine("                           " + str_ZusatzText);
             }
             if (e_vondate.HasValue)
             {
@@ -3149,8 +3149,8 @@ namespace Brivevik.TELIS.Konverter
         /// </summary>
         private void H_CUX(List<string> sEdiZeile)
         {
-            List<string> list = explode(cES, sEdiZeile[1], cRI);
-            m_waehrung = list[1];
+            List<string> ls_Elemente = explode(cES, sEdiZeile[1], cRI);
+            m_waehrung = ls_Elemente[1];
         }
 
         /// <summary>
@@ -3161,11 +3161,11 @@ namespace Brivevik.TELIS.Konverter
         {
             if (sEdiZeile[1].Equals("9") && sEdiZeile[2].Equals("VAT"))
             {
-                List<string> list = explode(cES, sEdiZeile[5], bAllFelder: true, cRI);
-                deUmsatzsteuersatzH = StringToDecimal(list[3]);
+                List<string> ls_Elemente = explode(cES, sEdiZeile[5], bAllFelder: true, cRI);
+                deUmsatzsteuersatzH = StringToDecimal(ls_Elemente[3]);
                 // S_TAX reads the same fourth part with decimal.Parse, which depends on the
                 // current culture, while here StringToDecimal is used.
-                deUmsatzsteuersatzD = StringToDecimal(list[3]);
+                deUmsatzsteuersatzD = StringToDecimal(ls_Elemente[3]);
             }
         }
 
@@ -3174,20 +3174,20 @@ namespace Brivevik.TELIS.Konverter
         /// </summary>
         private void H_COM(List<string> sEdiZeile)
         {
-            List<string> list = explode(cES, sEdiZeile[1], cRI);
-            switch (list[1])
+            List<string> ls_Elemente = explode(cES, sEdiZeile[1], cRI);
+            switch (ls_Elemente[1])
             {
                 case "TE":
-                    sTelefon = list[0];
+                    sTelefon = ls_Elemente[0];
                     break;
                 case "FX":
-                    sFax = list[0];
+                    sFax = ls_Elemente[0];
                     break;
                 case "EM":
-                    sMail = list[0];
+                    sMail = ls_Elemente[0];
                     break;
                 case "AH":
-                    sInternet = list[0];
+                    sInternet = ls_Elemente[0];
                     break;
             }
         }
@@ -3214,8 +3214,8 @@ namespace Brivevik.TELIS.Konverter
             List<string> fields = new List<string>();
             List<object> values = new List<object>();
             Adresse adresse = new Adresse();
-            List<string> list = new List<string>();
-            list.AddRange(sEdiZeile);
+            List<string> ls_AdressZeile = new List<string>();
+            ls_AdressZeile.AddRange(sEdiZeile);
             if (sEdiZeile.Count > 4)
             {
                 adresse.str_Name = sEdiZeile[4];
@@ -3247,30 +3247,30 @@ namespace Brivevik.TELIS.Konverter
             switch (sEdiZeile[1])
             {
                 case "SE":
-                    ls_Adress_SE = list;
+                    ls_Adress_SE = ls_AdressZeile;
                     Ad_SE = adresse;
                     lon_Adress_SE_ID = Comand.UpdateDataGetId("DATEN_ADRESSE", fields, values, "ID_ADRESE");
                     break;
                 // II is stored in the sender slot, the same as SE.
                 case "II":
-                    ls_Adress_SE = list;
+                    ls_Adress_SE = ls_AdressZeile;
                     Ad_SE = adresse;
                     lon_Adress_SE_ID = Comand.UpdateDataGetId("DATEN_ADRESSE", fields, values, "ID_ADRESE");
                     break;
                 case "BY":
-                    ls_Adress_BY = list;
+                    ls_Adress_BY = ls_AdressZeile;
                     Ad_BY = adresse;
                     lon_Adress_BY_ID = Comand.UpdateDataGetId("DATEN_ADRESSE", fields, values, "ID_ADRESE");
                     break;
                 case "IV":
-                    ls_Adress_IV = list;
+                    ls_Adress_IV = ls_AdressZeile;
                     Ad_IV = adresse;
                     lon_Adress_IV_ID = Comand.UpdateDataGetId("DATEN_ADRESSE", fields, values, "ID_ADRESE");
                     // The invoicee's customer number comes from NAD field 2.
                     m_kundennr = sEdiZeile[2];
                     break;
                 case "PK":
-                    ls_Adress_PK = list;
+                    ls_Adress_PK = ls_AdressZeile;
                     Ad_PK = adresse;
                     lon_Adress_PK_ID = Comand.UpdateDataGetId("DATEN_ADRESSE", fields, values, "ID_ADRESE");
                     break;
@@ -3289,57 +3289,57 @@ namespace Brivevik.TELIS.Konverter
         /// </summary>
         private void H_RFF(List<string> sEdiZeile)
         {
-            List<string> list = explode(cES, sEdiZeile[1], cRI);
-            switch (list[0])
+            List<string> ls_Elemente = explode(cES, sEdiZeile[1], cRI);
+            switch (ls_Elemente[0])
             {
                 // ADE sets the customer account and the default telecom account "<account> B".
                 case "ADE":
-                    m_bkto = list[1];
+                    m_bkto = ls_Elemente[1];
                     m_fkto = m_bkto + " B";
                     break;
                 case "FC":
-                    m_HrffFC = list[1];
+                    m_HrffFC = ls_Elemente[1];
                     break;
                 case "VA":
-                    m_HrffVA = list[1];
+                    m_HrffVA = ls_Elemente[1];
                     break;
                 case "AHO":
-                    m_HrffAHO = list[1];
+                    m_HrffAHO = ls_Elemente[1];
                     break;
                 case "ALV":
-                    m_HrffALV = list[1];
+                    m_HrffALV = ls_Elemente[1];
                     break;
                 case "XA":
-                    m_HrffXA = list[1];
+                    m_HrffXA = ls_Elemente[1];
                     break;
                 case "AHL":
-                    m_HrffAHL = list[1];
+                    m_HrffAHL = ls_Elemente[1];
                     break;
                 case "ACF":
-                    m_HrffACF = list[1];
+                    m_HrffACF = ls_Elemente[1];
                     break;
                 case "AHM":
-                    m_HrffAHM = list[1];
+                    m_HrffAHM = ls_Elemente[1];
                     break;
                 case "IT":
-                    m_kundennr = list[1];
-                    m_bkto = list[1];
+                    m_kundennr = ls_Elemente[1];
+                    m_bkto = ls_Elemente[1];
                     break;
                 case "IV":
-                    m_renu = list[1];
-                    rff_RENU = list[1];
+                    m_renu = ls_Elemente[1];
+                    rff_RENU = ls_Elemente[1];
                     break;
                 case "CN":
-                    m_hauptrfn = list[1];
+                    m_hauptrfn = ls_Elemente[1];
                     break;
                 case "RB":
-                    m_HrffRB = list[1];
+                    m_HrffRB = ls_Elemente[1];
                     break;
                 case "CR":
-                    m_HrffCR = list[1];
+                    m_HrffCR = ls_Elemente[1];
                     break;
                 case "PT":
-                    m_HrffPT = list[1];
+                    m_HrffPT = ls_Elemente[1];
                     break;
             }
         }
@@ -3354,19 +3354,19 @@ namespace Brivevik.TELIS.Konverter
             {
                 case "INV":
                     {
-                        List<string> list8 = explode(cES, sEdiZeile[3], cRI);
-                        foreach (string item in list8)
+                        List<string> ls_Elemente = explode(cES, sEdiZeile[3], cRI);
+                        foreach (string str_Element in ls_Elemente)
                         {
-                            string text5 = item.Replace(cRI, string.Empty);
-                            while (text5.Length > 110)
+                            string str_Resttext = str_Element.Replace(cRI, string.Empty);
+                            while (str_Resttext.Length > 110)
                             {
-                                string value3 = text5.Substring(0, 110);
-                                int num = value3.LastIndexOf(" ");
-                                sH_FTX += text5.Substring(0, num);
+                                string str_Zeilenteil = str_Resttext.Substring(0, 110);
+                                int i_Trennstelle = str_Zeilenteil.LastIndexOf(" ");
+                                sH_FTX += str_Resttext.Substring(0, i_Trennstelle);
                                 sH_FTX += Environment.NewLine;
-                                text5 = text5.Substring(num + 1);
+                                str_Resttext = str_Resttext.Substring(i_Trennstelle + 1);
                             }
-                            sH_FTX += text5;
+                            sH_FTX += str_Resttext;
                             sH_FTX += Environment.NewLine;
                         }
                         sH_FTX += Environment.NewLine;
@@ -3383,9 +3383,9 @@ namespace Brivevik.TELIS.Konverter
         /// </summary>
         private void H_PAI(List<string> sEdiZeile)
         {
-            List<string> list = explode(cES, sEdiZeile[1], bAllFelder: true, cRI);
-            m_zahlart = list[2];
-            switch (list[2])
+            List<string> ls_Elemente = explode(cES, sEdiZeile[1], bAllFelder: true, cRI);
+            m_zahlart = ls_Elemente[2];
+            switch (ls_Elemente[2])
             {
                 case "1":
                     if (sVersion.Equals("95A"))
@@ -3420,14 +3420,14 @@ namespace Brivevik.TELIS.Konverter
         /// </summary>
         private void H_DTM(List<string> sEdiZeile)
         {
-            List<string> list = explode(cES, sEdiZeile[1], cRI);
-            DateTime value;
-            if (list[2].Equals("102"))
+            List<string> ls_Elemente = explode(cES, sEdiZeile[1], cRI);
+            DateTime dt_Datum;
+            if (ls_Elemente[2].Equals("102"))
             {
                 int year = 2000;
                 try
                 {
-                    year = int.Parse(list[1].Substring(0, 4));
+                    year = int.Parse(ls_Elemente[1].Substring(0, 4));
                 }
                 catch
                 {
@@ -3436,7 +3436,7 @@ namespace Brivevik.TELIS.Konverter
                 int month = 1;
                 try
                 {
-                    month = int.Parse(list[1].Substring(4, 2));
+                    month = int.Parse(ls_Elemente[1].Substring(4, 2));
                 }
                 catch
                 {
@@ -3445,77 +3445,77 @@ namespace Brivevik.TELIS.Konverter
                 int day = 1;
                 try
                 {
-                    day = int.Parse(list[1].Substring(6, 2));
+                    day = int.Parse(ls_Elemente[1].Substring(6, 2));
                 }
                 catch
                 {
                     day = 1;
                 }
-                value = new DateTime(year, month, day);
+                dt_Datum = new DateTime(year, month, day);
             }
             else
             {
-                value = new DateTime(1900, 1, 1);
+                dt_Datum = new DateTime(1900, 1, 1);
                 sError += "Unbekanntes DatumFormat.";
             }
-            switch (list[0])
+            switch (ls_Elemente[0])
             {
                 case "3":
-                    m_datum = value;
-                    sM_Datum = "Rechnungsdatum:          " + value.ToShortDateString();
+                    m_datum = dt_Datum;
+                    sM_Datum = "Rechnungsdatum:          " + dt_Datum.ToShortDateString();
                     // The bRzD_VST setting decides whether the invoice date or the period start
                     // sets the billing year and month. A period end sets them only when neither
                     // did.
                     if ((bool)GL_Config.getVCWert(enum_GLConfig.bRzD_VST, 0L))
                     {
-                        sm_RechJahr = list[1].Substring(0, 4);
-                        sm_RechMonat = list[1].Substring(4, 2);
+                        sm_RechJahr = ls_Elemente[1].Substring(0, 4);
+                        sm_RechMonat = ls_Elemente[1].Substring(4, 2);
                     }
                     break;
                 case "167":
                 case "51":
-                    m_vondate = value;
+                    m_vondate = dt_Datum;
                     if (!(bool)GL_Config.getVCWert(enum_GLConfig.bRzD_VST, 0L))
                     {
-                        sm_RechJahr = list[1].Substring(0, 4);
-                        sm_RechMonat = list[1].Substring(4, 2);
+                        sm_RechJahr = ls_Elemente[1].Substring(0, 4);
+                        sm_RechMonat = ls_Elemente[1].Substring(4, 2);
                     }
-                    sM_VonDate = "Abrechnungszeitraum vom: " + value.ToShortDateString();
+                    sM_VonDate = "Abrechnungszeitraum vom: " + dt_Datum.ToShortDateString();
                     break;
                 case "168":
                 case "52":
-                    m_bisdate = value;
-                    sM_BisDate = "                    bis: " + value.ToShortDateString();
+                    m_bisdate = dt_Datum;
+                    sM_BisDate = "                    bis: " + dt_Datum.ToShortDateString();
                     if (sm_RechJahr == null)
                     {
-                        sm_RechJahr = list[1].Substring(0, 4);
-                        sm_RechMonat = list[1].Substring(4, 2);
+                        sm_RechJahr = ls_Elemente[1].Substring(0, 4);
+                        sm_RechMonat = ls_Elemente[1].Substring(4, 2);
                     }
                     break;
                 case "194":
-                    m_datum = value;
+                    m_datum = dt_Datum;
                     bm_erstre = true;
-                    sM_Datum = "Rechnungsdatum:          " + value.ToShortDateString() + "      Erstrechnung!";
+                    sM_Datum = "Rechnungsdatum:          " + dt_Datum.ToShortDateString() + "      Erstrechnung!";
                     break;
                 case "206":
-                    m_datum = value;
+                    m_datum = dt_Datum;
                     bm_schlussre = true;
-                    sM_Datum = "Rechnungsdatum:          " + value.ToShortDateString();
+                    sM_Datum = "Rechnungsdatum:          " + dt_Datum.ToShortDateString();
                     break;
                 case "13":
-                    m_zdatum = value;
-                    sM_zDatum = value.ToShortDateString() + " " + sM_zDatum;
+                    m_zdatum = dt_Datum;
+                    sM_zDatum = dt_Datum.ToShortDateString() + " " + sM_zDatum;
                     break;
                 case "263":
-                    m_vondate = value;
+                    m_vondate = dt_Datum;
                     if (!(bool)GL_Config.getVCWert(enum_GLConfig.bRzD_VST, 0L))
                     {
-                        sm_RechJahr = list[1].Substring(0, 4);
-                        sm_RechMonat = list[1].Substring(4, 2);
+                        sm_RechJahr = ls_Elemente[1].Substring(0, 4);
+                        sm_RechMonat = ls_Elemente[1].Substring(4, 2);
                     }
                     // Qualifier 263 prints only the first six characters, year and month, as the
                     // period.
-                    sM_VonDate = "Abrechnungszeitraum:     " + list[1].Substring(0, 6);
+                    sM_VonDate = "Abrechnungszeitraum:     " + ls_Elemente[1].Substring(0, 6);
                     break;
             }
         }
@@ -3640,45 +3640,45 @@ namespace Brivevik.TELIS.Konverter
         {
             // Each message is its own invoice: its items must not attach to the previous one.
             lon_ID_Rech = 0;
-            string text = sEdiZeile[1].Substring(0, 4);
-            switch (text)
+            string str_Kennung = sEdiZeile[1].Substring(0, 4);
+            switch (str_Kennung)
             {
                 default:
-                    sError = sError + " Fehler! Unbekannte Kennung " + text + " im UNH-Segment (Message Header)." + Environment.NewLine;
+                    sError = sError + " Fehler! Unbekannte Kennung " + str_Kennung + " im UNH-Segment (Message Header)." + Environment.NewLine;
                     break;
                 case "VELI":
                     break;
             }
-            List<string> list = explode(cES, sEdiZeile[2], bAllFelder: true, cRI);
-            if (!list[0].Equals("INVOIC"))
+            List<string> ls_Elemente = explode(cES, sEdiZeile[2], bAllFelder: true, cRI);
+            if (!ls_Elemente[0].Equals("INVOIC"))
             {
                 bStoppen = true;
                 sError = sError + " Fehler! Unbekanntes Invoic " + sEdiZeile[2] + " im UNH-Segment (Message Header)." + Environment.NewLine;
             }
-            if (!list[1].Equals("D"))
+            if (!ls_Elemente[1].Equals("D"))
             {
                 bStoppen = true;
                 sError = sError + " Fehler! Unbekanntes Invoic " + sEdiZeile[2] + " im UNH-Segment (Message Header)." + Environment.NewLine;
             }
-            if (list[2].Equals("99B"))
+            if (ls_Elemente[2].Equals("99B"))
             {
-                sVersion = list[2];
+                sVersion = ls_Elemente[2];
             }
             else
             {
                 bStoppen = true;
                 sError = sError + " Fehler! Unbekanntes Invoic " + sEdiZeile[2] + " im UNH-Segment (Message Header)." + Environment.NewLine;
-                sVersion = list[2];
+                sVersion = ls_Elemente[2];
             }
             if (sEdiZeile.Count > 4)
             {
                 if (!sEdiZeile[4].Equals(string.Empty))
                 {
-                    List<string> list4 = explode(cES, sEdiZeile[4], bAllFelder: true, cRI);
-                    SequenceOfTransfers = list4[0];
-                    if (list4.Count >= 2)
+                    List<string> ls_ElementeTransfer = explode(cES, sEdiZeile[4], bAllFelder: true, cRI);
+                    SequenceOfTransfers = ls_ElementeTransfer[0];
+                    if (ls_ElementeTransfer.Count >= 2)
                     {
-                        FirstAndLastTransfer = list4[1];
+                        FirstAndLastTransfer = ls_ElementeTransfer[1];
                     }
                 }
                 // The transfer sequence number is stored against the file together with the
@@ -3696,11 +3696,11 @@ namespace Brivevik.TELIS.Konverter
                 sUNH = "TELIS                                                                                               " + DateTime.Now.ToShortDateString() + Environment.NewLine;
                 if (sDatei_Orginal.Length < 60)
                 {
-                    sUNH = sUNH + text + " Detailrechnung Format " + sEdiZeile[2] + " in Datei " + sDatei_Orginal + Environment.NewLine;
+                    sUNH = sUNH + str_Kennung + " Detailrechnung Format " + sEdiZeile[2] + " in Datei " + sDatei_Orginal + Environment.NewLine;
                 }
                 else
                 {
-                    sUNH = sUNH + text + " Detailrechnung Format " + sEdiZeile[2] + " in Datei " + Environment.NewLine;
+                    sUNH = sUNH + str_Kennung + " Detailrechnung Format " + sEdiZeile[2] + " in Datei " + Environment.NewLine;
                     sUNH = sUNH + sDatei_Orginal + Environment.NewLine;
                 }
                 sUNH = sUNH + "--------------------------------------------------------------------------------------------------------------" + Environment.NewLine;
