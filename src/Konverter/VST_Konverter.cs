@@ -967,7 +967,7 @@ namespace Brivevik.TELIS.Konverter
             List<string> ls_KeySpaltenRFN = new List<string>();
             ls_SpaltenRFN.Add("CH_RFN");
             ls_WerteRFN.Add(h_rfn);
-            ls_WerteRFNDefault.Add((h_rfn == null) ? ((object)"") : ((object)h_rfn));
+            ls_WerteRFNDefault.Add((h_rfn == null) ? "" : h_rfn);
             ls_KeySpaltenRFN.Add("CH_RFN");
             ls_SpaltenRFN.Add("SERVICEPROVIDER_ID");
             ls_WerteRFN.Add(lon_Adress_SE_ID);
@@ -990,7 +990,7 @@ namespace Brivevik.TELIS.Konverter
                 List<string> ls_KeySpaltenBKTO = new List<string>();
                 ls_SpaltenBKTO.Add("VC_NAME");
                 ls_WerteBKTO.Add(m_bkto);
-                ls_WerteBKTODefault.Add((m_bkto == null) ? ((object)"") : ((object)m_bkto));
+                ls_WerteBKTODefault.Add((m_bkto == null) ? "" : m_bkto);
                 ls_KeySpaltenBKTO.Add("VC_NAME");
                 lon_ID_BKTO = Comand.UpdateDataGetId("STAM_BKTO", ls_SpaltenBKTO, ls_WerteBKTODefault, ls_WerteBKTO, "ID_BKTO", ls_KeySpaltenBKTO.ToArray());
             }
@@ -1004,7 +1004,7 @@ namespace Brivevik.TELIS.Konverter
             List<string> ls_KeySpalten = new List<string>();
             ls_Spalten.Add("CH_TYP_RB");
             ls_Werte.Add(str_RechnungBeleg);
-            ls_WerteDefault.Add((str_RechnungBeleg == null) ? ((object)"") : ((object)str_RechnungBeleg));
+            ls_WerteDefault.Add((str_RechnungBeleg == null) ? "" : str_RechnungBeleg);
             ls_KeySpalten.Add("CH_TYP_RB");
             ls_Spalten.Add("RFN_ID");
             ls_Werte.Add(lon_ID_RFN);
@@ -1036,7 +1036,7 @@ namespace Brivevik.TELIS.Konverter
             ls_KeySpalten.Add("BKTO_ID");
             ls_Spalten.Add("RENU");
             ls_Werte.Add(m_renu);
-            ls_WerteDefault.Add((m_renu == null) ? ((object)"") : ((object)m_renu));
+            ls_WerteDefault.Add((m_renu == null) ? "" : m_renu);
             ls_KeySpalten.Add("RENU");
             // An invoice without a date cannot be stored. The error is logged and thrown, which
             // aborts the message.
@@ -1044,7 +1044,7 @@ namespace Brivevik.TELIS.Konverter
             {
                 ls_Spalten.Add("DA_RECHDATUM");
                 ls_Werte.Add(m_datum.Value.ToShortDateString());
-                ls_WerteDefault.Add((m_datum.Value.ToShortDateString() == null) ? ((object)"") : ((object)m_datum.Value.ToShortDateString()));
+                ls_WerteDefault.Add((m_datum.Value.ToShortDateString() == null) ? "" : m_datum.Value.ToShortDateString());
             }
             else
             {
@@ -1054,10 +1054,10 @@ namespace Brivevik.TELIS.Konverter
             }
             ls_Spalten.Add("CH_RECHJAHR");
             ls_Werte.Add(sm_RechJahr);
-            ls_WerteDefault.Add((sm_RechJahr == null) ? ((object)"") : ((object)sm_RechJahr));
+            ls_WerteDefault.Add((sm_RechJahr == null) ? "" : sm_RechJahr);
             ls_Spalten.Add("CH_RECHMONAT");
             ls_Werte.Add(sm_RechMonat);
-            ls_WerteDefault.Add((sm_RechMonat == null) ? ((object)"") : ((object)sm_RechMonat));
+            ls_WerteDefault.Add((sm_RechMonat == null) ? "" : sm_RechMonat);
             // STAM_JJJJ_ID is written as null here. B_SPEICHERN fills it in later through the
             // lists kept below.
             ls_Spalten.Add("STAM_JJJJ_ID");
