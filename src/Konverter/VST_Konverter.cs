@@ -861,12 +861,12 @@ namespace Brivevik.TELIS.Konverter
                     // Only runs when rows were collected in the DataSet instead of written
                     // directly, which Initaliesiere arranges for the SQL Server mode. The query
                     // returns 1 when the target table has an identity column.
-                    long updateDataTableGetNewId = Comand.UpdateDataTableGetNewId("select cast(ic.is_identity as bigint) from sys.tables t left join sys.identity_columns ic on t.object_id = ic.object_id where t.name = '" + table.TableName.Replace("'", "''") + "'");
+                    long lonIdentity = Comand.UpdateDataTableGetNewId("select cast(ic.is_identity as bigint) from sys.tables t left join sys.identity_columns ic on t.object_id = ic.object_id where t.name = '" + table.TableName.Replace("'", "''") + "'");
                     oLogDatei.Log("Beginne Import von " + table.TableName + " mit " + table.Rows.Count + " Zeilen " + ((!Comand.dic_IDs.ContainsKey(table.TableName)) ? "ohne " : "mit ") + "Primärschlüssel");
                     // Identity insert is switched on only when the table has an identity column
                     // and ids were handed out for it in dic_IDs. Otherwise the ids kept in the
                     // DataSet could not be written.
-                    if (Comand.dic_IDs.ContainsKey(table.TableName) && updateDataTableGetNewId == 1)
+                    if (Comand.dic_IDs.ContainsKey(table.TableName) && lonIdentity == 1)
                     {
                         Comand.UpdateDataTable("SET IDENTITY_INSERT " + table.TableName + " ON");
                     }
@@ -902,7 +902,7 @@ namespace Brivevik.TELIS.Konverter
                     }
                     // After the copy the identity seed is moved to the last id kept in dic_IDs, so
                     // later server-side inserts do not collide with the copied ids.
-                    if (Comand.dic_IDs.ContainsKey(table.TableName) && updateDataTableGetNewId == 1)
+                    if (Comand.dic_IDs.ContainsKey(table.TableName) && lonIdentity == 1)
                     {
                         Comand.UpdateDataTable("SET IDENTITY_INSERT " + table.TableName + " OFF");
                         Comand.UpdateDataTable("DBCC CHECKIDENT (" + table.TableName + ", reseed, " + Comand.dic_IDs[table.TableName] + ")");
