@@ -453,9 +453,8 @@ namespace Brivevik.TELIS.Konverter
         private bool _bSichtbar = false;
 
         /// <summary>
-        /// Processes one file immediately inside the constructor. Initaliesiere is not called; the
-        /// command is created and its connection opened before doWork runs. Stammdaten is only
-        /// created after processing is finished.
+        /// Processes one file immediately inside the constructor, after Initaliesiere has created
+        /// the command and opened its connection.
         /// </summary>
         public BTC_Konverter(string _sDatei, string strPfad_EDIS, string strPfad_LOGS, DbConnection Con, bool bSichtbar
             , bool bo_Nutze_MS_DB)
@@ -465,11 +464,7 @@ namespace Brivevik.TELIS.Konverter
             this.strPfad_LOGS = strPfad_LOGS;
             _bSichtbar = bSichtbar;
             str_DateiEndungKonvertiert = "K";
-            Comand = new cmd_BASIS(Con, bo_Nutze_MS_DB);
-            if (Comand.Connection.State != System.Data.ConnectionState.Open)
-            {
-                Comand.Connection.Open();
-            }
+            Initaliesiere(".", strPfad_EDIS, strPfad_LOGS, Con, bo_Nutze_MS_DB);
             this.doWork(_sDatei);
             Stammdaten = new Vorbelegung(Comand, bo_Nutze_MS_DB);
         }

@@ -336,11 +336,7 @@ namespace Brivevik.TELIS.Konverter
             this._bSichtbar = bSichtbar;
             this.str_DateiEndungKonvertiert = "K";
             // This constructor converts the given file immediately, before Stammdaten is created.
-            Comand = new cmd_BASIS(Con, bo_Nutze_MS_DB);
-            if (Comand.Connection.State != System.Data.ConnectionState.Open)
-            {
-                Comand.Connection.Open();
-            }
+            Initaliesiere(".", strPfad_EDIS, strPfad_LOGS, Con, bo_Nutze_MS_DB);
             doWork(_sDatei);
             Stammdaten = new Vorbelegung(this.Comand, bo_Nutze_MS_DB);
         }
