@@ -1773,6 +1773,7 @@ namespace Brivevik.TELIS.Konverter
 							str = str.Substring(g);
 						}
 
+						sH_FTX += str;
 						sH_FTX += System.Environment.NewLine;
 					}
 					sH_FTX += System.Environment.NewLine;

@@ -1568,6 +1568,7 @@ namespace Brivevik.TELIS.Konverter
                             sH_FTX += System.Environment.NewLine;
                             temp = temp.Substring(imax);
                         }
+                        sH_FTX += temp;
                         sH_FTX += System.Environment.NewLine;
                     }
                     sH_FTX += System.Environment.NewLine;

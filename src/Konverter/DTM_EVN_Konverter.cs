@@ -1826,6 +1826,7 @@ namespace Brivevik.TELIS.Konverter
                                 // line starts with a space.
                                 m = m.Substring(i);
                             }
+                            sH_FTX += m;
                             sH_FTX += Environment.NewLine;
                         }
                         sH_FTX += Environment.NewLine;
