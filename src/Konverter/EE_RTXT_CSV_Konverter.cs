@@ -17,7 +17,7 @@ namespace Brivevik.TELIS.Konverter
     
     
     /// <summary>
-    /// Converter for a semicolon-separated invoice export. Lines starting with B_ER write an
+    /// Converter for a #-separated invoice export. Lines starting with B_ER write an
     /// invoice header, D_UST sets the tax rate and D_ER writes one item plus running per-document
     /// sums. The fields below carry state from one line to the next, so the order of lines in the
     /// file matters.
