@@ -1661,7 +1661,7 @@ namespace Brivevik.TELIS.Konverter
 
         public string MakeDEMOMemotexte(string strZeichen)
         {
-            string strNeuerText = string.Empty;
+            string strNeuerText = strZeichen;
 
             string strRegEx = @"\d+";
 
@@ -1676,7 +1676,7 @@ namespace Brivevik.TELIS.Konverter
                 {
                     string g = oMatch.Value;
                     oMatch = oMatch.NextMatch();
-                    strNeuerText = strZeichen.Replace(g, WürfelZahlen(g));
+                    strNeuerText = strNeuerText.Replace(g, WürfelZahlen(g));
                 }
             }
             else
