@@ -1227,15 +1227,15 @@ namespace Brivevik.TELIS.Konverter
                     oRowWertenDat.Add(m_zahlart);
                     objWerteDat.Add((m_zahlart == null) ? "" : m_zahlart);
                 }
-                // Address IDs are only written when they are negative. With a positive or zero ID
-                // the column is left out.
-                if (lon_Adress_IV_ID < 0)
+                // Address IDs are only written when NAD gave one. With a zero ID the column is
+                // left out.
+                if (lon_Adress_IV_ID > 0)
                 {
                     strDatDaten.Add("ADRESSE_ID");
                     oRowWertenDat.Add(lon_Adress_IV_ID);
                     objWerteDat.Add(lon_Adress_IV_ID);
                 }
-                if (lon_Adress_BY_ID < 0)
+                if (lon_Adress_BY_ID > 0)
                 {
                     strDatDaten.Add("VERTRAGSPARTNER_ID");
                     oRowWertenDat.Add(lon_Adress_BY_ID);
@@ -2969,13 +2969,13 @@ namespace Brivevik.TELIS.Konverter
                     objWerteDat.Add((m_zahlart == null) ? String.Empty : m_zahlart);
                 }
 
-                if (lon_Adress_IV_ID < 0)
+                if (lon_Adress_IV_ID > 0)
                 {
                     strDatDaten.Add("ADRESSE_ID");
                     oRowWertenDat.Add(lon_Adress_IV_ID);
                     objWerteDat.Add(lon_Adress_IV_ID);
                 }
-                if (lon_Adress_BY_ID < 0)
+                if (lon_Adress_BY_ID > 0)
                 {
                     strDatDaten.Add("VERTRAGSPARTNER_ID");
                     oRowWertenDat.Add(lon_Adress_BY_ID);

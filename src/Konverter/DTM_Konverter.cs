@@ -1785,16 +1785,15 @@ namespace Brivevik.TELIS.Konverter
                     typ_Wert.Add((m_zahlart ?? ""));
                 }
 
-                // The address IDs are written only when negative. Positive IDs from the lookups
-                // are not stored on the invoice here.
-                if (lon_Adress_IV_ID < 0)
+                // The address IDs are written only when the lookups gave one.
+                if (lon_Adress_IV_ID > 0)
                 {
                     cols.Add("ADRESSE_ID");
                     inp_Wert.Add(lon_Adress_IV_ID);
                     typ_Wert.Add(lon_Adress_IV_ID);
                 }
 
-                if (lon_Adress_BY_ID < 0)
+                if (lon_Adress_BY_ID > 0)
                 {
                     cols.Add("VERTRAGSPARTNER_ID");
                     inp_Wert.Add(lon_Adress_BY_ID);

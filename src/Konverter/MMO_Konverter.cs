@@ -1412,16 +1412,16 @@ namespace Brivevik.TELIS.Konverter
                     objType2.Add(m_zahlart ?? "");
                     
 
-                    // Address IDs are written only when they are negative. A zero ID, which means
-                    // no NAD was seen, or a positive ID leaves the column unset.
-                    if (lon_Adress_IV_ID < 0)
+                    // Address IDs are written only when NAD gave one. A zero ID, which means
+                    // no NAD was seen, leaves the column unset.
+                    if (lon_Adress_IV_ID > 0)
                     {
                         strSpalten2.Add("ADRESSE_ID");
                         objWerte2.Add(lon_Adress_IV_ID);
                         objType2.Add(lon_Adress_IV_ID);
                     }
 
-                    if (lon_Adress_BY_ID < 0)
+                    if (lon_Adress_BY_ID > 0)
                     {
                         strSpalten2.Add("VERTRAGSPARTNER_ID");
                         objWerte2.Add(lon_Adress_BY_ID);

@@ -1369,14 +1369,14 @@ where t.name = '" + tbl.TableName.Replace("'", "''") + @"'");
                     Type3.Add(m_zahlart != null ? m_zahlart : "");
 
 
-                    // Address IDs are linked only when negative, so a zero ID (reset by S_UNT) is
+                    // Address IDs are linked only when positive, so a zero ID (reset by S_UNT) is
                     // never written.
-                    if (lon_Adress_IV_ID < 0)
+                    if (lon_Adress_IV_ID > 0)
                     {
                         Spalten3.Add("ADRESSE_ID"); Werte3.Add(lon_Adress_IV_ID);
                         Type3.Add(lon_Adress_IV_ID);
                     }
-                    if (lon_Adress_BY_ID < 0)
+                    if (lon_Adress_BY_ID > 0)
                     {
                         Spalten3.Add("VERTRAGSPARTNER_ID"); Werte3.Add(lon_Adress_BY_ID);
                         Type3.Add(lon_Adress_BY_ID);
@@ -2684,12 +2684,12 @@ where t.name = '" + tbl.TableName.Replace("'", "''") + @"'");
                 Werte3.Add(m_zahlart);
                 Type3.Add(m_zahlart != null ? m_zahlart : string.Empty);
             }
-            if (lon_Adress_IV_ID < 0)
+            if (lon_Adress_IV_ID > 0)
             {
                 Spalten3.Add("ADRESSE_ID"); Werte3.Add(lon_Adress_IV_ID);
                 Type3.Add(lon_Adress_IV_ID);
             }
-            if (lon_Adress_BY_ID < 0)
+            if (lon_Adress_BY_ID > 0)
             {
                 Spalten3.Add("VERTRAGSPARTNER_ID"); Werte3.Add(lon_Adress_BY_ID);
                 Type3.Add(lon_Adress_BY_ID);

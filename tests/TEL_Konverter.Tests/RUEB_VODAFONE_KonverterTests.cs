@@ -78,7 +78,11 @@ namespace TEL_Konverter.Tests
 
                 // Jede Rechnung hat genau ihre eine Position (vorher landete die zweite unter der ersten).
                 for (int i = 1; i <= 2; i++)
+                {
                     Assert.Equal(1, Anzahl("SELECT p.ID_EPOS FROM EPOS p JOIN RECH_JJJJ_KENNUNG k ON k.ID_RECH = p.RECH_ID WHERE k.RENU = @p0", "R" + t + i));
+                    // Die Rechnungsdaten verweisen auf die Adresse aus NAD+IV.
+                    Assert.Equal(1, Anzahl("SELECT d.RECH_ID FROM RECH_JJJJ_DATEN d JOIN RECH_JJJJ_KENNUNG k ON k.ID_RECH = d.RECH_ID JOIN DATEN_ADRESSE a ON a.ID_ADRESE = d.ADRESSE_ID WHERE k.RENU = @p0 AND a.VC_NAME = @p1", "R" + t + i, "Kunde " + t + i));
+                }
             }
         }
 
