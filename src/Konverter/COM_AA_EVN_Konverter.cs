@@ -171,6 +171,7 @@ namespace Brivevik.TELIS.Konverter
             catch (Exception exc)
             {
                 Console.WriteLine(exc);
+                return;
             }
             
             // Start reads the file, and doCSVDatei then runs EDIZeile for each row. Both need the
@@ -278,10 +279,9 @@ namespace Brivevik.TELIS.Konverter
             {
                 if (sEdiZeile[0].Length > 0)
                 {
-                    // Column 1 is read into both m_fkto and e_rufnummer, while column 0 is only
-                    // checked for being non-empty, so a row whose first field is empty is skipped
-                    // without being saved.
-                    m_fkto = trimQuoteMark(sEdiZeile[1]);
+                    // Column 0 is the account and column 1 the phone number. A row whose first
+                    // field is empty is skipped without being saved.
+                    m_fkto = trimQuoteMark(sEdiZeile[0]);
                     e_rufnummer = trimQuoteMark(sEdiZeile[1]);                    
                     // The date field is read by fixed positions, so it must be at least ten
                     // characters after the quotes are removed, or Substring throws. For example,
@@ -358,7 +358,7 @@ namespace Brivevik.TELIS.Konverter
             List<object> Werte_Carrier = new List<object>();
             Felder_Carrier.Add("CH_CARRIER");
             Werte_Carrier.Add(this.m_carrier);
-            lon_ID_Carrier = Comand.InsertDataGetNewId("EVN_CARRIER", Felder_Carrier, Werte_Carrier, "ID_EVN_CARRIER");
+            lon_ID_Carrier = Comand.UpdateDataGetId("EVN_CARRIER", Felder_Carrier, Werte_Carrier, "ID_EVN_CARRIER");
 
             List<string> Felder_Material = new List<string>();
             List<object> Werte_Material = new List<object>();
@@ -366,7 +366,7 @@ namespace Brivevik.TELIS.Konverter
             Werte_Material.Add(this.e_Materialnummer);
             Felder_Material.Add("VC_MATTEXT");
             Werte_Material.Add(this.e_Materialtext);
-            lon_ID_Material = Comand.InsertDataGetNewId("EVN_MATERIAL", Felder_Material, Werte_Material, "ID_EVN_MATERIAL");
+            lon_ID_Material = Comand.UpdateDataGetId("EVN_MATERIAL", Felder_Material, Werte_Material, "ID_EVN_MATERIAL");
 
             List<string> Felder_Adresse = new List<string>();
             List<object> Werte_Adresse = new List<object>();

@@ -19,19 +19,22 @@ namespace TEL_Konverter.Tests
             {
                 string t = Testumgebung.Eindeutig();
                 u.Datei("AAL_" + t + ".CSV",
-                    "1;A" + t + ";15.11.2026;10:15:00;01711234567;Mobilfunk;Verbindung Mobil;1001;0,12\r\n" +
-                    "1;A" + t + ";16.11.2026;11:20:30;0301234567;Deutschland;Verbindung Festnetz;1002;0,05\r\n" +
-                    "2;A" + t + ";17.11.2026;09:00:00;004412345678;Gutschrift;Gutschrift Ausland;1003;-1,25\r\n");
+                    "A" + t + ";04311234567;15.11.2026;10:15:00;01711234567;Mobilfunk;Verbindung Mobil;1001;0,12\r\n" +
+                    "A" + t + ";04311234567;16.11.2026;11:20:30;0301234567;Deutschland;Verbindung Festnetz;1002;0,05\r\n" +
+                    "A" + t + ";04311234567;17.11.2026;09:00:00;004412345678;Gutschrift;Gutschrift Ausland;1003;-1,25\r\n");
                 u.Verarbeite("AAL");
 
                 Assert.True(File.Exists(Path.Combine(u.ELFE, "AAL_" + t + ".ZSV")), string.Join("|", Directory.GetFiles(u.ELFE)));
                 Assert.Empty(u.Meldungen);
                 Assert.Contains("erfolgreich Eingelesen", u.LogText());
-                var dt = Testumgebung.Abfrage("SELECT BETRAG, DA_DATUM, CH_RECHJAHR, CH_RECHMONAT, CH_ZIELORT FROM EVN WHERE FKTO = @p0 ORDER BY DA_DATUM", "A" + t);
+                var dt = Testumgebung.Abfrage("SELECT BETRAG, DA_DATUM, CH_RECHJAHR, CH_RECHMONAT, CH_ZIELORT, RUFNUMMER FROM EVN WHERE FKTO = @p0 ORDER BY DA_DATUM", "A" + t);
                 Assert.Equal(3, dt.Rows.Count);
                 Assert.Equal(-1.25m, (decimal)dt.Rows[2]["BETRAG"]);
                 Assert.Equal(new DateTime(2026, 11, 15), (DateTime)dt.Rows[0]["DA_DATUM"]);
                 Assert.Equal("11", dt.Rows[0]["CH_RECHMONAT"]);
+                Assert.Equal("04311234567", dt.Rows[0]["RUFNUMMER"]);
+                // Der Carrier wird einmal angelegt und danach gefunden.
+                Assert.Equal(1, Anzahl("SELECT COUNT(DISTINCT EVN_CARRIER_ID) FROM EVN WHERE FKTO = @p0", "A" + t));
                 Assert.Equal(3, Anzahl("SELECT COUNT(*) FROM EVN_JJJJ_EDI_DATEI L JOIN EVN E ON E.ID_EVN = L.EVN_ID JOIN RECH_JJJJ_EDI_DATEI D ON D.ID_RECH_EDI = L.RECH_EDI_ID WHERE E.FKTO = @p0 AND D.VC_DATEI LIKE @p1", "A" + t, "%AAL_" + t + "%"));
             }
         }
@@ -125,9 +128,9 @@ namespace TEL_Konverter.Tests
                 // Eine Zeile nur mit Kommas (1 Feld), eine mit 4 Feldern, deren letztes Kommas trennt:
                 // der Preis "0,12" zerfällt dabei in zwei Felder. Dazu eine unbekannte Zeile.
                 u.Datei("AAL_" + t + ".CSV",
-                    "1,B" + t + ",18.11.2026,12:00:00,01719999999,Mobilfunk,Verbindung Mobil,1004,0,12\r\n" +
+                    "B" + t + ",04311234567,18.11.2026,12:00:00,01719999999,Mobilfunk,Verbindung Mobil,1004,0,12\r\n" +
                     "Kopf;Zeile\r\n" +
-                    "2;B" + t + ";19.11.2026;13:00:00,0301111111,Deutschland,Verbindung Festnetz,1005,1,50\r\n");
+                    "B" + t + ";04311234567;19.11.2026;13:00:00,0301111111,Deutschland,Verbindung Festnetz,1005,1,50\r\n");
                 u.Verarbeite("AAL");
 
                 Assert.True(File.Exists(Path.Combine(u.ELFE, "AAL_" + t + ".ZSV")));
@@ -146,7 +149,7 @@ namespace TEL_Konverter.Tests
             using (var u = new Testumgebung())
             {
                 string t = Testumgebung.Eindeutig();
-                string aal = "1;H" + t + ";15.11.2026;10:15:00;01711234567;Mobilfunk;Verbindung Mobil;1001;0,12\r\n";
+                string aal = "H" + t + ";04311234567;15.11.2026;10:15:00;01711234567;Mobilfunk;Verbindung Mobil;1001;0,12\r\n";
                 string kil = "2611;H" + t + ";100;Deutschland;1,23\r\n";
                 for (int i = 0; i < 2; i++)
                 {
