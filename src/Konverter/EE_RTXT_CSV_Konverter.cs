@@ -364,6 +364,7 @@ namespace Brivevik.TELIS.Konverter
             catch (Exception ex)
             {
                 System.Console.WriteLine(ex);
+                return;
             }
             Start(_sDatei);
             doCSVDatei();

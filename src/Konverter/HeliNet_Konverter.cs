@@ -258,6 +258,7 @@ namespace Brivevik.TELIS.Konverter
             catch (Exception Exp)
             {
                 Console.WriteLine(Exp);
+                return;
             }
 
             Start(_sDatei);

@@ -215,6 +215,7 @@ namespace Brivevik.TELIS.Konverter
             catch (Exception exp)
             {
                 Console.WriteLine(exp);
+                return;
             }
             #endregion
             Start(_sDatei);

@@ -180,6 +180,7 @@ namespace Brivevik.TELIS.Konverter {
                 }
             } catch (Exception e) {
                 Console.WriteLine(e);
+                return;
             }
 
             Start(_sDatei);

@@ -165,6 +165,7 @@ namespace Brivevik.TELIS.Konverter {
                 }
             } catch (Exception e) {
                 Console.WriteLine(e);
+                return;
             }
 
             Start(_sDatei);

@@ -437,6 +437,7 @@ namespace Brivevik.TELIS.Konverter
             catch (Exception e)
             {
                 System.Console.WriteLine(e);
+                return;
             }
             // The file must be started before the lines are read, and the connection is closed
             // only after the conversion has been marked as finished.
