@@ -1055,9 +1055,8 @@ namespace Brivevik.TELIS.Konverter
                 }
 
                 // Collective invoices (RFN 383) are skipped completely when configured with
-                // Nicht_Einlesen. The early return also skips the resets at the end of this
-                // method.
-                if (m_rfn.Equals("383")) { if ((enum_Konverter_Sammelrechnung)GL_Config.getVCWert(enum_GLConfig.iSRA_ARC) == enum_Konverter_Sammelrechnung.Nicht_Einlesen) { return; } }
+                // Nicht_Einlesen. The early return does the resets at the end of this method first.
+                if (m_rfn.Equals("383")) { if ((enum_Konverter_Sammelrechnung)GL_Config.getVCWert(enum_GLConfig.iSRA_ARC) == enum_Konverter_Sammelrechnung.Nicht_Einlesen) { be_erstre = false; be_schlussre = false; be_aenderung = false; leereSpeicher(); return; } }
 
                 // With Nur_Einlesen, a collective invoice is stored with all invoice totals set to
                 // zero, so it does not count twice in evaluations.

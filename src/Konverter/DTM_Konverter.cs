@@ -1518,6 +1518,10 @@ namespace Brivevik.TELIS.Konverter
                 // completely, while "Nur_Einlesen" stores it with all totals set to zero.
                 if (m_rfn.Equals(@"383") && (enum_Konverter_Sammelrechnung)GL_Config.getVCWert(enum_GLConfig.iSRA_DTM, 0) == enum_Konverter_Sammelrechnung.Nicht_Einlesen)
                 {
+                    be_erstre = false;
+                    be_schlussre = false;
+                    be_aenderung = false;
+                    leereSpeicher();
                     return;
                 }
 

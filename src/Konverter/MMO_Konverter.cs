@@ -1045,12 +1045,15 @@ namespace Brivevik.TELIS.Konverter
                 }
 
                 // With the summary-overview type and the "not read" setting, the method returns
-                // before the state flags are reset and before leereSpeicher runs. The old totals
-                // stay set until vorVerarbeitung or the next R_SPEICHERN clears them.
+                // after the state flags are reset and leereSpeicher has run.
                 if (this.m_rfn.Equals("383")       //Sammelrechnungsübersicht                                                      
                     && (enum_Konverter_Sammelrechnung)GL_Config.getVCWert(enum_GLConfig.iSRA_MMO, 0) 
                     == enum_Konverter_Sammelrechnung.Nicht_Einlesen)
                 {
+                    be_erstre = false;
+                    be_schlussre = false;
+                    be_aenderung = false;
+                    leereSpeicher();
                     return;
                 }
                 // With the "read only" setting, the summary overview is stored with all header

@@ -1034,6 +1034,10 @@ where t.name = '" + tbl.TableName.Replace("'", "''") + @"'");
                 // read at all, or read like a single invoice with its running totals zeroed first.
                 if (this.m_rfn.Equals("383") && (enum_Konverter_Sammelrechnung)GL_Config.getVCWert(enum_GLConfig.iSRA_MDV, 0) == enum_Konverter_Sammelrechnung.Nicht_Einlesen)
                 {
+                    be_erstre = false;
+                    be_schlussre = false;
+                    be_aenderung = false;
+                    leereSpeicher();
                     return;
 
                 }

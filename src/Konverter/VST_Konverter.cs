@@ -1117,6 +1117,10 @@ namespace Brivevik.TELIS.Konverter
                 // price so the amount stays visible without being counted.
                 if (m_rfn.Equals("383") && (enum_Konverter_Sammelrechnung)GL_Config.getVCWert(enum_GLConfig.iSRA_VST, 0L) == enum_Konverter_Sammelrechnung.Nicht_Einlesen)
                 {
+                    be_erstre = false;
+                    be_schlussre = false;
+                    be_aenderung = false;
+                    leereSpeicher();
                     return;
                 }
                 if (m_rfn.Equals("383") && (enum_Konverter_Sammelrechnung)GL_Config.getVCWert(enum_GLConfig.iSRA_VST, 0L) == enum_Konverter_Sammelrechnung.Nur_Einlesen)
