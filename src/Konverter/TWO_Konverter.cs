@@ -240,7 +240,7 @@ namespace Brivevik.TELIS.Konverter
         #region Konstruktoren
 
         /// <summary>
-        /// doWork runs the whole conversion inside this constructor, before Initaliesiere assigns
+        /// doWork runs the whole conversion inside this constructor, after Initaliesiere assigns
         /// the paths and the command object.
         /// </summary>
         public TWO_Konverter(string _sDatei, bool bo_Nutze_MS_DB, TEL_Konverter.DB.KonvertierungsWeg konvertierungsWeg) :
@@ -261,8 +261,7 @@ namespace Brivevik.TELIS.Konverter
         }
 
         /// <summary>
-        /// The conversion runs inside the constructor. Stammdaten is assigned only after doWork has
-        /// returned.
+        /// The conversion runs inside the constructor, after Initaliesiere.
         /// </summary>
         public TWO_Konverter(string _sDatei, string strPfad_EDIS, string strPfad_LOGS, DbConnection Con, bool bSichtbar,
             bool bo_Nutze_MS_DB, TEL_Konverter.DB.KonvertierungsWeg konvertierungsWeg)
@@ -274,6 +273,7 @@ namespace Brivevik.TELIS.Konverter
             this.bo_Nutze_MS_DB = bo_Nutze_MS_DB;
             _bSichtbar = bSichtbar;
             str_DateiEndungKonvertiert = "K";
+            Initaliesiere(".", strPfad_EDIS, strPfad_LOGS, Con);
             doWork(_sDatei);
             Stammdaten = new Vorbelegung(Comand, bo_Nutze_MS_DB);
         }

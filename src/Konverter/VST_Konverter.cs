@@ -435,7 +435,7 @@ namespace Brivevik.TELIS.Konverter
         public List<string> strTempKeySpalten_letzteRechKennung = new List<string>();
 
         /// <summary>
-        /// This constructor processes the file at once, before Initaliesiere is called.
+        /// This constructor processes the file at once, after Initaliesiere.
         /// </summary>
         public VST_Konverter(string _sDatei, bool bo_Nutze_MS_DB, KonvertierungsWeg konvertierungsWeg)
             : base(new GL_Connection(bo_Nutze_MS_DB).Connection, "VST", bo_Nutze_MS_DB, konvertierungsWeg)

@@ -124,7 +124,7 @@ namespace Brivevik.TELIS.Konverter
         public bool bo_Nutze_MS_DB { get; set; }
         #region Konstruktoren
         /// <summary>
-        /// Converts the given file inside the constructor, before Initaliesiere runs with "."
+        /// Converts the given file inside the constructor, after Initaliesiere runs with "."
         /// paths.
         /// </summary>
         public vodafone_CSV_EVN_Konverter(string _sDatei, bool bo_Nutze_MS_DB) 

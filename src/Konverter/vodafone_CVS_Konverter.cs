@@ -113,8 +113,8 @@ namespace Brivevik.TELIS.Konverter
         #endregion   
 
         /// <summary>
-        /// This constructor starts converting in doWork before Initaliesiere has created Comand, so
-        /// it relies on the base class having already set up everything doWork uses.
+        /// This constructor converts the given file in doWork, after Initaliesiere has created
+        /// Comand.
         /// </summary>
         public vodafone_CVS_Konverter(string _sDatei, bool bo_Nutze_MS_DB)
            : base(new GL_Connection(bo_Nutze_MS_DB).Connection, "VCSV", bo_Nutze_MS_DB, new KonvertierungsWeg())
