@@ -569,9 +569,9 @@ namespace Brivevik.TELIS.Konverter
             }
             
 
-            e_menge = Int64.Parse(sEdiZeile[5]);
+            e_menge = sEdiZeile[5].Equals(string.Empty) ? 0 : Int64.Parse(sEdiZeile[5]);
             cDN = ".";
-            if (sEdiZeile[5].Equals(string.Empty))
+            if (sEdiZeile[6].Equals(string.Empty))
             {
                 e_epreis = StringToDecimal(sEdiZeile[6]);
             }
@@ -581,7 +581,7 @@ namespace Brivevik.TELIS.Konverter
                 // decimal separator, e.g. "12.50" becomes 12,50.
                 e_epreis = Decimal.Parse(sEdiZeile[6].Replace('.', ','));
             }
-            if (sEdiZeile[6].Equals(string.Empty))
+            if (sEdiZeile[7].Equals(string.Empty))
             {
                  e_gpreis = StringToDecimal(sEdiZeile[7]);
             }
@@ -609,7 +609,7 @@ namespace Brivevik.TELIS.Konverter
             }
 
             // Texts under 35 characters are stored whole; longer texts keep their first 35
-            // characters in TEXT.
+            // characters in TEXT and the rest, wrapped at a space, as extra text lines.
             if (sEdiZeile[12].Length<35)
             {
                 e_text = sEdiZeile[12];
@@ -618,16 +618,18 @@ namespace Brivevik.TELIS.Konverter
 
             else
             {
-                string NochZuvielDesText = sEdiZeile[12].Substring(0, 35);
+                string NochZuvielDesText = sEdiZeile[12].Substring(35);
                 e_text= sEdiZeile[12].Substring(0, 35);                
                 string ZuvielDesText = sEdiZeile[12].Substring(35);
-                while (NochZuvielDesText.Length < 35)
+                while (NochZuvielDesText.Length > 35)
                 {
                     ZuvielDesText = NochZuvielDesText.Substring(0, 34);
                     int lastIndexOf = ZuvielDesText.LastIndexOf(" ");
+                    if (lastIndexOf < 0) lastIndexOf = 34;
                     ls_ZusatzText.Add(NochZuvielDesText.Substring(0, lastIndexOf));
-                    NochZuvielDesText = NochZuvielDesText.Substring((lastIndexOf + 1));
+                    NochZuvielDesText = NochZuvielDesText.Substring(lastIndexOf).TrimStart(' ');
                 }
+                ls_ZusatzText.Add(NochZuvielDesText);
             }
             // The period field holds both dates, e.g. "01.10.2018 - 31.10.2018". The start is the
             // first 10 characters and the end is everything after " - ".

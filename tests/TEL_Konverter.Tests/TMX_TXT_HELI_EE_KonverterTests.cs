@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace TEL_Konverter.Tests
@@ -51,6 +52,27 @@ namespace TEL_Konverter.Tests
                 Assert.Equal(new[] { 25m, 11m, -5m, 31m, 5.89m, 0m }, new[] { (decimal)g[0], (decimal)g[1], (decimal)g[2], (decimal)g[3], (decimal)g[4], (decimal)g[5] });
                 Assert.Equal(40m, (decimal)Zeile("SELECT G.EIN FROM RECH_JJJJ_GEBUEHREN G JOIN RECH_JJJJ_KENNUNG K ON K.ID_RECH = G.RECH_ID WHERE K.RENU = @p0", "RE-" + z + "-2")[0]);
                 Assert.Equal(new DateTime(2025, 10, 1), Zeile("SELECT D.VONDATE FROM RECH_JJJJ_DATEN D JOIN RECH_JJJJ_KENNUNG K ON K.ID_RECH = D.RECH_ID WHERE K.RENU = @p0", "RE-" + z + "-2")[0]);
+            }
+        }
+
+        [Fact]
+        public void TMX_LeereMengeUndEinzelpreis_LangerText()
+        {
+            using (var u = new Testumgebung())
+            {
+                string z = Testumgebung.Eindeutig();
+                string text = "Anschluss Premium mit Flatrate und Zusatzoptionen fuer das Buero in der Zentrale";
+                u.Datei("TMX_" + z + ".TSV", TMX_Kopf + TMX_Zeile(z, "A", "-1", "Rechnung", "", "", "12.00", "4711-1").Replace("Position 4711-1", text));
+                u.Verarbeite("TMX");
+
+                Fertig(u, "TMX_" + z + ".KSV");
+                DataRow p = Zeile("SELECT ID_EPOS, MENGE, EPREIS, GPREIS, TEXT FROM EPOS WHERE KUNDENNR = @p0", "A" + z);
+                Assert.Equal(new[] { 0m, 0m, 12m }, new[] { Convert.ToDecimal(p[1]), (decimal)p[2], (decimal)p[3] });
+                // Die ersten 35 Zeichen im TEXT, der Rest an Leerzeichen umbrochen als Zusatztexte.
+                Assert.Equal(text.Substring(0, 35), p[4]);
+                var zusatz = Testumgebung.Abfrage("SELECT VC_TEXT FROM EPOS_TEXT WHERE EPOS_ID = @p0 ORDER BY IN_POSITION", p[0]).Rows.Cast<DataRow>().Select(r => (string)r[0]).ToArray();
+                Assert.Equal(text.Substring(35), string.Join(" ", zusatz));
+                Assert.True(zusatz.Length > 1 && zusatz.All(t => t.Length <= 35));
             }
         }
 
