@@ -1546,13 +1546,13 @@ namespace Brivevik.TELIS.Konverter
                 objTempWerte.Add(e_menge);
                 objTempType.Add(e_menge);
 
-                // The first extra text becomes the EPOS TEXT column. In DataSet mode,
-                // ls_ZusatzText[0] is read even when the list is empty.
+                // The first extra text becomes the EPOS TEXT column. In DataSet mode the column
+                // is always there, empty when the item has no extra text.
                 if (ls_ZusatzText.Count > 0 && !ls_ZusatzText[0].Equals(String.Empty) || Comand.bo_SchreibeZuDB == false)
                 {
                     strTempSpalten.Add("TEXT");
-                    objTempWerte.Add(ls_ZusatzText[0]);
-                    objTempType.Add((ls_ZusatzText[0] == null) ? String.Empty : ls_ZusatzText[0]);
+                    objTempWerte.Add(ls_ZusatzText.Count > 0 ? ls_ZusatzText[0] : String.Empty);
+                    objTempType.Add((ls_ZusatzText.Count == 0 || ls_ZusatzText[0] == null) ? String.Empty : ls_ZusatzText[0]);
                 }
 
                 strTempSpalten.Add("EPREIS");
@@ -2129,8 +2129,7 @@ namespace Brivevik.TELIS.Konverter
                     break;       // Posten
 
                 case "107":  // Gesamtmenge
-                    // Unknown units are stored as they come. QTY 107 expects a third component,
-                    // and the CO check below reads it for every QTY.
+                    // Unknown units are stored as they come. QTY 107 expects a third component.
                     switch (sQTY[2])
                     {
                         case "SEC":
@@ -2288,7 +2287,7 @@ namespace Brivevik.TELIS.Konverter
                     break;
             }
 
-            if (sQTY[2].Equals("CO"))
+            if (sQTY.Count > 2 && sQTY[2].Equals("CO"))
             {
                 try { e_verbindung = long.Parse(sQTY[1]); }
                 catch { e_verbindung = -1; }

@@ -1623,8 +1623,8 @@ namespace Brivevik.TELIS.Konverter
                 if (!(ls_ZusatzText.Count <= 0 || ls_ZusatzText[0].Equals(string.Empty)) || !Comand.bo_SchreibeZuDB)
                 {
                     c.Add("TEXT");
-                    j.Add(ls_ZusatzText[0]);
-                    w.Add(ls_ZusatzText[0] ?? string.Empty);
+                    j.Add(ls_ZusatzText.Count > 0 ? ls_ZusatzText[0] : string.Empty);
+                    w.Add((ls_ZusatzText.Count > 0 ? ls_ZusatzText[0] : null) ?? string.Empty);
                 }
                 c.Add("EPREIS");
                 j.Add(this.e_epreis);
@@ -2458,7 +2458,7 @@ namespace Brivevik.TELIS.Konverter
             }
             // The third component is read for every qualifier, so a QTY with fewer than three
             // components throws here.
-            if (ei[2].Equals("CO"))
+            if (ei.Count > 2 && ei[2].Equals("CO"))
             {
                 try { this.e_verbindung = long.Parse(ei[1]); }
                 catch { this.e_verbindung = 0; }

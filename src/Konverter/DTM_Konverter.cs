@@ -3151,9 +3151,8 @@ namespace Brivevik.TELIS.Konverter
                 default:
                     break;
             }
-            // Reads les[2] for every qualifier, so a QTY with fewer than three components throws
-            // here.
-            if (les[2].Equals("CO"))
+            // A QTY without a unit component counts as a quantity.
+            if (les.Count > 2 && les[2].Equals("CO"))
             {
                 try
                 {

@@ -50,7 +50,8 @@ namespace TEL_Konverter.Tests
             string e = Testumgebung.Eindeutig();
             using (var u = new Testumgebung())
             {
-                u.Datei("D" + e + ".R01", DTK_Datei(DTK_Rechnung(1, "A" + e, "380", "12.50"), DTK_Rechnung(2, "B" + e, "380", "12.50")));
+                // Die zweite Position hat dazu eine Menge ohne Einheit (QTY+47).
+                u.Datei("D" + e + ".R01", DTK_Datei(DTK_Rechnung(1, "A" + e, "380", "12.50"), DTK_Rechnung(2, "B" + e, "380", "12.50").Replace("QTY+107:1:PCE'", "QTY+107:1:PCE'QTY+47:1'")));
                 u.Verarbeite("DTK");
 
                 Assert.Empty(u.Meldungen);
