@@ -825,6 +825,8 @@ namespace Brivevik.TELIS.Konverter
             catch (IOException ex)
             {
                 oLogDatei.Log("FEHLER! " + ex.Message);
+                // Without the .ERR copy the later steps read the original.
+                strDateiNeu = sDatei;
             }
 
             return strDateiNeu;
@@ -1410,7 +1412,7 @@ namespace Brivevik.TELIS.Konverter
                 strNichtErlaubteZeichenInPfad += Path.GetInvalidPathChars()[i].ToString();
             }
 
-            return System.Text.RegularExpressions.Regex.Replace(Input, strNichtErlaubteZeichenInPfad, string.Empty);
+            return System.Text.RegularExpressions.Regex.Replace(Input, "[" + System.Text.RegularExpressions.Regex.Escape(strNichtErlaubteZeichenInPfad) + "]", string.Empty);
         }
 
         /// <summary>
