@@ -3062,30 +3062,44 @@ namespace Brivevik.TELIS.Konverter
             if (!(sEdiZeile.Count < 4))
             {
                 a_Adress.str_Name = sEdiZeile[3];
+                ls_Adress.Add("VC_NAME");
+                lsw_AdressDefault.Add(a_Adress.str_Name);
             }
             if (!(sEdiZeile.Count < 5))
             {
                 a_Adress.str_Name2 = sEdiZeile[4];
+                ls_Adress.Add("VC_NAME2");
+                lsw_AdressDefault.Add(a_Adress.str_Name2);
             }
             if (!(sEdiZeile.Count < 6))
             {
                 a_Adress.str_Strasse = sEdiZeile[5];
+                ls_Adress.Add("VC_STRASSE");
+                lsw_AdressDefault.Add(a_Adress.str_Strasse);
             }
             if (!(sEdiZeile.Count < 7))
             {
                 a_Adress.str_Ort = sEdiZeile[6];
+                ls_Adress.Add("VC_ORT");
+                lsw_AdressDefault.Add(a_Adress.str_Ort);
             }
             if (!(sEdiZeile.Count < 8))
             {
                 a_Adress.str_Postfach = sEdiZeile[7];
+                ls_Adress.Add("VC_POSTFACH");
+                lsw_AdressDefault.Add(a_Adress.str_Postfach);
             }
             if (!(sEdiZeile.Count < 9))
             {
                 a_Adress.str_Plz = sEdiZeile[8];
+                ls_Adress.Add("VC_PLZ");
+                lsw_AdressDefault.Add(a_Adress.str_Plz);
             }
             if (!(sEdiZeile.Count < 10))
             {
                 a_Adress.str_Land = sEdiZeile[9];
+                ls_Adress.Add("CH_LAND");
+                lsw_AdressDefault.Add(a_Adress.str_Land);
             }
 
             switch (sEdiZeile[1])

@@ -3223,6 +3223,8 @@ namespace Brivevik.TELIS.Konverter
             if (sEdiZeile.Count > 4)
             {
                 adresse.str_Name = sEdiZeile[4];
+                fields.Add("VC_NAME");
+                values.Add(adresse.str_Name);
             }
             if (sEdiZeile.Count > 5 && !sEdiZeile[5].Equals(string.Empty))
             {
@@ -3230,23 +3232,33 @@ namespace Brivevik.TELIS.Konverter
                 if (sEdiZeile[5].ToUpper().StartsWith("POSTFACH"))
                 {
                     adresse.str_Postfach = sEdiZeile[5].Substring(8);
+                    fields.Add("VC_POSTFACH");
+                    values.Add(adresse.str_Postfach);
                 }
                 else
                 {
                     adresse.str_Strasse = sEdiZeile[5];
+                    fields.Add("VC_STRASSE");
+                    values.Add(adresse.str_Strasse);
                 }
             }
             if (sEdiZeile.Count > 6 && !sEdiZeile[6].Equals(string.Empty))
             {
                 adresse.str_Ort = sEdiZeile[6];
+                fields.Add("VC_ORT");
+                values.Add(adresse.str_Ort);
             }
             if (sEdiZeile.Count > 8 && !sEdiZeile[8].Equals(string.Empty))
             {
                 adresse.str_Plz = sEdiZeile[8];
+                fields.Add("VC_PLZ");
+                values.Add(adresse.str_Plz);
             }
             if (sEdiZeile.Count > 9 && !sEdiZeile[9].Equals(string.Empty))
             {
                 adresse.str_Land = sEdiZeile[9];
+                fields.Add("CH_LAND");
+                values.Add(adresse.str_Land);
             }
             switch (sEdiZeile[1])
             {

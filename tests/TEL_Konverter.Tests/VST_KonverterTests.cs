@@ -44,6 +44,7 @@ namespace TEL_Konverter.Tests
                 Assert.Equal(-5.95m, dt.Rows[1]["BRUTTO"]);
                 // Die Rechnungsdaten verweisen auf die Adressen aus NAD+IV und NAD+BY.
                 Assert.Equal(2, Testumgebung.Abfrage("SELECT d.ADRESSE_ID FROM RECH_JJJJ_DATEN d JOIN RECH_JJJJ_KENNUNG k ON k.ID_RECH = d.RECH_ID WHERE k.RENU STARTING WITH @p0 AND k.CH_TYP_RB = 'R' AND d.ADRESSE_ID > 0", "R-" + kto).Rows.Count);
+                Assert.Equal(new object[] { "Muster GmbH", "Beispiel AG" }, Testumgebung.Abfrage("SELECT a.VC_NAME FROM RECH_JJJJ_DATEN d JOIN RECH_JJJJ_KENNUNG k ON k.ID_RECH = d.RECH_ID JOIN DATEN_ADRESSE a ON a.ID_ADRESE = d.ADRESSE_ID WHERE k.RENU STARTING WITH @p0 AND k.CH_TYP_RB = 'R' ORDER BY k.RENU", "R-" + kto).Rows.Cast<System.Data.DataRow>().Select(z => z[0]));
                 // Die Position der zweiten Nachricht gehört zur zweiten Rechnung.
                 var epos = Testumgebung.Abfrage("SELECT k.RENU FROM EPOS e JOIN RECH_JJJJ_KENNUNG k ON k.ID_RECH = e.RECH_ID WHERE e.FKTO = @p0", "FK2" + kto);
                 Assert.Equal("R-" + kto + "-2", Assert.Single(epos.Rows.Cast<System.Data.DataRow>())[0]);
