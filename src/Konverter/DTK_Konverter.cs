@@ -1030,8 +1030,8 @@ namespace Brivevik.TELIS.Konverter
             w.Add(0L);
             try
             {
-                // On a database error the exception is only logged and lon_ID_Rech keeps its
-                // previous value, so the following rows attach to the earlier invoice id.
+                // On a database error the exception is logged and lon_ID_Rech becomes -1, so the
+                // following rows do not attach to the earlier invoice id.
                 lon_ID_Rech = Comand.UpdateDataGetId("RECH_JJJJ_KENNUNG", c, w, j, "ID_RECH", ic.ToArray());
 
                 // These are the same list instances, not copies. B_SPEICHERN later writes into
@@ -1044,6 +1044,7 @@ namespace Brivevik.TELIS.Konverter
             catch (Exception ex)
             {
                 oLogDatei.Log("DB Fehler!" + ex.Message.ToString(), enum_State_LOG.Normal);
+                lon_ID_Rech = -1;
             }
             this.SetzeINFOTabellen(sm_RechJahr, sm_RechMonat, Comand);
             // Links the invoice to the source file record once. The getIDbyString check keeps a

@@ -841,8 +841,8 @@ namespace Brivevik.TELIS.Konverter
             #endregion Setzen ID_RECH
 
             // The column lists are kept after a successful upsert, so B_SPEICHERN can write
-            // STAM_JJJJ_ID into the same key row later. On a database error only a log line is
-            // written, and lon_ID_Rech keeps its previous value.
+            // STAM_JJJJ_ID into the same key row later. On a database error a log line is
+            // written, and lon_ID_Rech becomes -1 instead of keeping the earlier invoice's id.
             try
             {
                 lon_ID_Rech = Comand.UpdateDataGetId("RECH_JJJJ_KENNUNG", ls_Spalten, ls_WerteDefault, ls_Werte, "ID_RECH", ls_KeySpalten.ToArray());
@@ -856,6 +856,7 @@ namespace Brivevik.TELIS.Konverter
             catch (Exception ex)
             {
                 oLogDatei.Log("DB Fehler!" + ex.Message.ToString(), enum_State_LOG.Normal);
+                lon_ID_Rech = -1;
             }
 
             SetzeINFOTabellen(sm_RechJahr, sm_RechMonat, Comand);
