@@ -1153,11 +1153,10 @@ namespace Brivevik.TELIS.Konverter
 			bSpeichern = true;
 			List<string> ls_Parts = explode(cES, sEdiZeile[1], cRI);
 			decimal dec_Interims;
-			// The decimal point is swapped for a comma before Convert.ToDecimal, which uses the
-			// current culture. "1.25" therefore becomes 1.25 only under a comma-decimal culture
-			// such as de-DE; under an invariant or English culture it is read as 125.
+			// The decimal point is swapped for a comma and read with the German culture, so
+			// "1.25" becomes 1.25 on any machine.
 			string parse = ls_Parts[1].Replace(".", ",");
-			dec_Interims = System.Convert.ToDecimal(parse);
+			dec_Interims = System.Convert.ToDecimal(parse, System.Globalization.CultureInfo.GetCultureInfo("de-DE"));
 
 			switch (ls_Parts[0])
 			{

@@ -966,11 +966,10 @@ namespace Brivevik.TELIS.Konverter
         {
             List<string> t1 = explode(cES, sEdiZeile[1], cRI);
             decimal t2;
-            // The point is replaced by a comma before Convert.ToDecimal, which uses the current
-            // culture. This parses as intended only when the comma is the decimal separator, as in
-            // a German locale; 12.34 becomes 12,34.
+            // The point is replaced by a comma and read with the German culture; 12.34 becomes
+            // 12,34.
             string t3 = t1[1].Replace(".", ",");
-            t2 = Convert.ToDecimal(t3);
+            t2 = Convert.ToDecimal(t3, System.Globalization.CultureInfo.GetCultureInfo("de-DE"));
             switch (t1[0])
             {
                 // 38 sets the amount and 160 adds to it, so the order of the MOA segments within a

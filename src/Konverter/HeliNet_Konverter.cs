@@ -385,10 +385,10 @@ namespace Brivevik.TELIS.Konverter
             }
             else
             {
-                // A value without a dot is parsed with the current culture as it stands.
+                // A value without a dot is parsed as it stands, with the German culture.
                 if (sEdiZeile[7].IndexOf('.') < 0)
                 {
-                    e_epreis = Decimal.Parse(sEdiZeile[7].Replace('.', ','));
+                    e_epreis = Decimal.Parse(sEdiZeile[7].Replace('.', ','), System.Globalization.CultureInfo.GetCultureInfo("de-DE"));
                 }
                 else
                 {
@@ -396,7 +396,7 @@ namespace Brivevik.TELIS.Konverter
                     // thousands separator, e.g. "1.234,50" and "1.234.50" become "1234,50"; a
                     // single dot alone is the decimal point.
                     String str = sEdiZeile[7].IndexOf(',') >= 0 || sEdiZeile[7].IndexOf('.') != sEdiZeile[7].LastIndexOf('.') ? sEdiZeile[7].Remove(sEdiZeile[7].IndexOf('.'), 1) : sEdiZeile[7];
-                    e_epreis = Decimal.Parse(str.Replace('.', ','));
+                    e_epreis = Decimal.Parse(str.Replace('.', ','), System.Globalization.CultureInfo.GetCultureInfo("de-DE"));
                 }
             }
 
@@ -412,14 +412,14 @@ namespace Brivevik.TELIS.Konverter
 
                 if (sEdiZeile[8].IndexOf('.') < 0)
                 {
-                    e_gpreis = Decimal.Parse(sEdiZeile[8].Replace('.', ','));
+                    e_gpreis = Decimal.Parse(sEdiZeile[8].Replace('.', ','), System.Globalization.CultureInfo.GetCultureInfo("de-DE"));
                 }
                 else
                 {
                     // Same rule as the unit price: with a decimal comma or more than one dot the
                     // first dot is removed, and a remaining dot becomes a decimal comma.
                     String str = sEdiZeile[8].IndexOf(',') >= 0 || sEdiZeile[8].IndexOf('.') != sEdiZeile[8].LastIndexOf('.') ? sEdiZeile[8].Remove(sEdiZeile[8].IndexOf('.'), 1) : sEdiZeile[8];
-                    e_gpreis = Decimal.Parse(str.Replace('.', ','));
+                    e_gpreis = Decimal.Parse(str.Replace('.', ','), System.Globalization.CultureInfo.GetCultureInfo("de-DE"));
                 }
             }
 

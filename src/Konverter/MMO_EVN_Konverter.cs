@@ -1156,7 +1156,7 @@ namespace Brivevik.TELIS.Konverter
             //http://tools.ietf.org/rfc/bcp/bcp47.txt
             string sAmount = sv[1].Replace(".", ",");
 
-            amount = System.Convert.ToDecimal(sAmount);
+            amount = System.Convert.ToDecimal(sAmount, System.Globalization.CultureInfo.GetCultureInfo("de-DE"));
 
             switch (sv[0])
             {
@@ -1444,7 +1444,7 @@ namespace Brivevik.TELIS.Konverter
                             e_meinheit = "Sek.";
                             // Seconds are added to any duration already held, in minutes. Example:
                             // 90 seconds add 1.50.
-                            e_Dauer = e_Dauer + decimal.Round(decimal.Parse(sv[1].Replace(".", ",")) / 60, 2, MidpointRounding.AwayFromZero);
+                            e_Dauer = e_Dauer + decimal.Round(decimal.Parse(sv[1].Replace(".", ","), System.Globalization.CultureInfo.GetCultureInfo("de-DE")) / 60, 2, MidpointRounding.AwayFromZero);
                             break;
                         case "KBS":
                             e_meinheit = "Kbps";
@@ -1463,7 +1463,7 @@ namespace Brivevik.TELIS.Konverter
                             break;
                         case "KB":
                             e_meinheit = "KByte";
-                            e_Dauer = decimal.Round(decimal.Parse(sv[1].Replace(".", ",")), 2, MidpointRounding.AwayFromZero);
+                            e_Dauer = decimal.Round(decimal.Parse(sv[1].Replace(".", ","), System.Globalization.CultureInfo.GetCultureInfo("de-DE")), 2, MidpointRounding.AwayFromZero);
                             break;
                         case "SMS":
                             e_meinheit = "SMS";
@@ -1471,11 +1471,11 @@ namespace Brivevik.TELIS.Konverter
                             break;
                         case "MB":
                             e_meinheit = "MByte";
-                            e_Dauer = decimal.Round(decimal.Parse(sv[1].Replace(".", ",")), 2, MidpointRounding.AwayFromZero);
+                            e_Dauer = decimal.Round(decimal.Parse(sv[1].Replace(".", ","), System.Globalization.CultureInfo.GetCultureInfo("de-DE")), 2, MidpointRounding.AwayFromZero);
                             break;
                         case "TAK":
                             e_meinheit = "Takte";
-                            e_Dauer = decimal.Round(decimal.Parse(sv[1].Replace(".", ",")), 2, MidpointRounding.AwayFromZero);
+                            e_Dauer = decimal.Round(decimal.Parse(sv[1].Replace(".", ","), System.Globalization.CultureInfo.GetCultureInfo("de-DE")), 2, MidpointRounding.AwayFromZero);
                             break;
                         case "ZSK":
                             e_meinheit = "s";
@@ -1483,7 +1483,7 @@ namespace Brivevik.TELIS.Konverter
                             break;
                         case "MBS":
                             e_meinheit = "Mbps";
-                            e_Dauer = decimal.Round(decimal.Parse(sv[1].Replace(".", ",")), 2, MidpointRounding.AwayFromZero);
+                            e_Dauer = decimal.Round(decimal.Parse(sv[1].Replace(".", ","), System.Globalization.CultureInfo.GetCultureInfo("de-DE")), 2, MidpointRounding.AwayFromZero);
                             break;
                         case "EUR":
                             e_meinheit = "euro";
@@ -1491,12 +1491,12 @@ namespace Brivevik.TELIS.Konverter
                             break;
                         case "MIN":
                             e_meinheit = "MIN";
-                            e_Dauer = e_Dauer + decimal.Round(decimal.Parse(sv[1].Replace(".", ",")), 2, MidpointRounding.AwayFromZero);
+                            e_Dauer = e_Dauer + decimal.Round(decimal.Parse(sv[1].Replace(".", ","), System.Globalization.CultureInfo.GetCultureInfo("de-DE")), 2, MidpointRounding.AwayFromZero);
                             break;
                         case "HOU":
                             e_meinheit = "STD";
                             // Hours are turned into minutes and added. Example: "1.5" adds 90.00.
-                            e_Dauer = e_Dauer + decimal.Round(decimal.Parse(sv[1].Replace(".", ",")) * 60, 2, MidpointRounding.AwayFromZero);
+                            e_Dauer = e_Dauer + decimal.Round(decimal.Parse(sv[1].Replace(".", ","), System.Globalization.CultureInfo.GetCultureInfo("de-DE")) * 60, 2, MidpointRounding.AwayFromZero);
                             break;
                         case "XXX":
                             e_meinheit = "cent";
@@ -1510,7 +1510,7 @@ namespace Brivevik.TELIS.Konverter
                             e_meinheit = "GByte";
                             // Gigabytes are stored in the duration field as megabytes, factor
                             // 1000. Example: "2.5" gives 2500.00.
-                            e_Dauer = decimal.Round(decimal.Parse(sv[1].Replace(".", ",")) * 1000, 2, MidpointRounding.AwayFromZero);
+                            e_Dauer = decimal.Round(decimal.Parse(sv[1].Replace(".", ","), System.Globalization.CultureInfo.GetCultureInfo("de-DE")) * 1000, 2, MidpointRounding.AwayFromZero);
                             break;
                         case "MTR":
                             e_meinheit = "m";
@@ -1531,7 +1531,7 @@ namespace Brivevik.TELIS.Konverter
                             break;
                         case "BPS":
                             e_meinheit = "bps";
-                            e_Dauer = decimal.Round(decimal.Parse(sv[1].Replace(".", ",")), 2, MidpointRounding.AwayFromZero);
+                            e_Dauer = decimal.Round(decimal.Parse(sv[1].Replace(".", ","), System.Globalization.CultureInfo.GetCultureInfo("de-DE")), 2, MidpointRounding.AwayFromZero);
                             break;
                         case "SER":
                             e_meinheit = "servi";

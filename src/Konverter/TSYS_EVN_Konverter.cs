@@ -504,9 +504,8 @@ namespace Brivevik.TELIS.Konverter
             }
             else
             {
-                // The total's '.' is turned into ',' before decimal.Parse, so the result depends
-                // on the current culture's decimal separator.
-                e_gpreis = decimal.Parse(sEdiZeile[12].Replace('.', ','));
+                // The total's '.' is turned into ',' and read with the German culture.
+                e_gpreis = decimal.Parse(sEdiZeile[12].Replace('.', ','), System.Globalization.CultureInfo.GetCultureInfo("de-DE"));
             }
             m_waehrung = sEdiZeile[13];
             // The carrier text distinguishes which format a row came from.
@@ -612,7 +611,7 @@ namespace Brivevik.TELIS.Konverter
             }
             else
             {
-                e_gpreis = decimal.Parse(sEdiZeile[11].Replace('.', ','));
+                e_gpreis = decimal.Parse(sEdiZeile[11].Replace('.', ','), System.Globalization.CultureInfo.GetCultureInfo("de-DE"));
             }
             m_waehrung = sEdiZeile[12];
             m_carrier = "TSYS200608";

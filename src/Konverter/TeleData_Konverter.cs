@@ -396,9 +396,9 @@ namespace Brivevik.TELIS.Konverter {
                 e_gpreis = null;
             }
             else {
-                // The dot is turned into a comma before parsing, so "1.25" reads as 1.25 only
-                // under a culture that uses a comma as decimal separator, such as German.
-                e_gpreis = decimal.Parse(sEdiZeile[8].Replace('.', ','));
+                // The dot is turned into a comma and read with the German culture, so "1.25"
+                // reads as 1.25.
+                e_gpreis = decimal.Parse(sEdiZeile[8].Replace('.', ','), System.Globalization.CultureInfo.GetCultureInfo("de-DE"));
             }
 
             // Currency and carrier are fixed for every line of this format.

@@ -579,7 +579,7 @@ namespace Brivevik.TELIS.Konverter
             {
                 // Dots are swapped for commas before parsing, so the price is read with a comma as
                 // decimal separator, e.g. "12.50" becomes 12,50.
-                e_epreis = Decimal.Parse(sEdiZeile[6].Replace('.', ','));
+                e_epreis = Decimal.Parse(sEdiZeile[6].Replace('.', ','), System.Globalization.CultureInfo.GetCultureInfo("de-DE"));
             }
             if (sEdiZeile[7].Equals(string.Empty))
             {
@@ -587,7 +587,7 @@ namespace Brivevik.TELIS.Konverter
             }
             else
             {
-                 e_gpreis = Decimal.Parse(sEdiZeile[7].Replace('.', ','));
+                 e_gpreis = Decimal.Parse(sEdiZeile[7].Replace('.', ','), System.Globalization.CultureInfo.GetCultureInfo("de-DE"));
             }
            
             // The VAT rate is a percentage, e.g. 19 for 19 %. It is parsed with the current
