@@ -409,10 +409,8 @@ namespace Brivevik.TELIS.Konverter
 
             string strDateiname;
             strDateiname = sDatei_Orginal.Substring(sDatei_Orginal.LastIndexOf("\\") + 1, sDatei_Orginal.Length - sDatei_Orginal.LastIndexOf("\\") - 1);
-            // The stored reference is always the first 35 characters of the file name without its
-            // directory; a file name shorter than 35 characters makes Substring throw, so the
-            // whole line is lost.
-            m_renu = strDateiname.Substring(0, 35);
+            // The stored reference is the file name without its directory, cut to 35 characters.
+            m_renu = strDateiname.Substring(0, Math.Min(35, strDateiname.Length));
             // Field 3 is the invoice date; year and two-digit month derived from it decide which
             // billing month the call lands in, e.g. a date in March 2021 gives "2021" and "03". An
             // unparsable date throws here, unlike the guarded fields below.
@@ -624,8 +622,8 @@ namespace Brivevik.TELIS.Konverter
             decimal deNSTA_JJJJ_Daten_GESAMT = 0.00m;
             lsFelder = new List<string>();
             lsObjekte = new List<object>();
-            // All amounts are written as zero here; only the IDs and the currency come from the
-            // current state.
+            // All amounts are written as zero here; only the number record id and the currency
+            // come from the current state.
             lsFelder.Add("NSTA_ID");
             lsObjekte.Add(lon_ID_NSTA);
             lsFelder.Add("MKST");
@@ -657,7 +655,7 @@ namespace Brivevik.TELIS.Konverter
             lsFelder.Add("UST_RABATT");
             lsObjekte.Add(deNSTA_JJJJ_Daten_UST_RABATT);
             lsFelder.Add("UST_GUTSCHRIFT");
-            lsObjekte.Add(lon_ID_NSTA);
+            lsObjekte.Add(0.00m);
             lsFelder.Add("UST");
             lsObjekte.Add(deNSTA_JJJJ_Daten_UST);
             lsFelder.Add("BRUTTO");
@@ -665,7 +663,7 @@ namespace Brivevik.TELIS.Konverter
             lsFelder.Add("MPAY");
             lsObjekte.Add(deNSTA_JJJJ_Daten_MPAY);
             lsFelder.Add("UEBERTRAG");
-            lsObjekte.Add(lon_ID_NSTA);
+            lsObjekte.Add(0.00m);
             lsFelder.Add("GESAMT");
             lsObjekte.Add(deNSTA_JJJJ_Daten_GESAMT);
             lsFelder.Add("WAEHRUNG");

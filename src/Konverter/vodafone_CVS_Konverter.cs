@@ -325,9 +325,8 @@ namespace Brivevik.TELIS.Konverter
             // The file name is everything after the last backslash; with no backslash LastIndexOf
             // gives -1 and the whole path is kept.
             string strDa = sDatei_Orginal.Substring(sDatei_Orginal.LastIndexOf("\\") + 1, sDatei_Orginal.Length - sDatei_Orginal.LastIndexOf("\\") - 1);
-            // The invoice number is the first 35 characters of the file name, so a shorter name
-            // makes Substring throw and stops the line.
-            m_renu = strDa.Substring(0, 35);
+            // The invoice number is the file name, cut to 35 characters.
+            m_renu = strDa.Substring(0, Math.Min(35, strDa.Length));
             // Year and month both come from column 3, the invoice date; Convert.ToDateTime uses
             // the current culture, so the date format must match the machine's settings.
             sm_RechJahr = Convert.ToDateTime(sEdiZeile[3]).Year.ToString();
@@ -343,9 +342,10 @@ namespace Brivevik.TELIS.Konverter
             e_zielrufnummer = sEdiZeile[9];
             // Quantity must be a plain integer; a decimal or empty value makes long.Parse throw.
             e_menge = long.Parse(sEdiZeile[13]);
-            deUmsatzsteuersatzD = Convert.ToDecimal(sEdiZeile[15]);
-            e_epreis = Convert.ToDecimal(sEdiZeile[16]);
-            e_gpreis = Convert.ToDecimal(sEdiZeile[18]);
+            // Rate and prices are written with a decimal point, as the EVN converter reads them.
+            deUmsatzsteuersatzD = Convert.ToDecimal(sEdiZeile[15], System.Globalization.CultureInfo.InvariantCulture);
+            e_epreis = Convert.ToDecimal(sEdiZeile[16], System.Globalization.CultureInfo.InvariantCulture);
+            e_gpreis = Convert.ToDecimal(sEdiZeile[18], System.Globalization.CultureInfo.InvariantCulture);
             m_datum = Convert.ToDateTime(sEdiZeile[3]);
 
             // With no period start in column 19, the period defaults to the whole invoice month,
@@ -481,8 +481,8 @@ namespace Brivevik.TELIS.Konverter
         }
 
         /// <summary>
-        /// Stores one number record, registers it in NSTA_JJJJ_Daten and adds a fee row with every
-        /// amount zero in the line's currency.
+        /// Stores one number record, registers it in NSTA_JJJJ_Daten and adds a fee row with the
+        /// line's total as variable amount, its VAT at the line rate, in the line's currency.
         /// </summary>
         private void NSTA_SPEICHERN()
         {
@@ -498,29 +498,29 @@ namespace Brivevik.TELIS.Konverter
             #endregion
             #region NSTA Gebühren
 
-            // All amounts stay zero here; prices parsed from the line are not written to the fee
-            // row.
+            // The line's total counts as variable amount. Example: 2.50 at 19 gives VAT 0.475 and
+            // gross 2.975.
             decimal vD_MPay = 0.00M;
 
-            decimal vD_USTPFL = 0.00M;
+            decimal vD_USTPFL = deUmsatzsteuersatzD != 0 ? e_gpreis : 0.00M;
             decimal vD_FIX = 0.00M;
-            decimal vD_VAR = 0.00M;
+            decimal vD_VAR = e_gpreis;
             decimal vD_EIN = 0.00M;
             decimal vD_FREMD = 0.00M;
             decimal vD_RABATT = 0.00M;
             decimal vD_GUTSCHRIFT = 0.00M;
 
             decimal vD_USTFIX = 0.00M;
-            decimal vD_USTVAR = 0.00M;
+            decimal vD_USTVAR = e_gpreis * deUmsatzsteuersatzD / 100;
             decimal vD_USTEIN = 0.00M;
             decimal vD_USTFREMD = 0.00M;
             decimal vD_USTRABATT = 0.00M;
             decimal vD_USTGUTSCHRIFT = 0.00M;
 
-            decimal vD_NETTO = 0.00M;
-            decimal vD_UST = 0.00M;
-            decimal vD_BRUTTO = 0.00M;
-            decimal vD_GESAMT = 0.00M;
+            decimal vD_NETTO = e_gpreis;
+            decimal vD_UST = vD_USTVAR;
+            decimal vD_BRUTTO = vD_NETTO + vD_UST;
+            decimal vD_GESAMT = vD_BRUTTO;
 
             List<string> lsWhere1 = new List<string>();
             List<object> lobDatenB1 = new List<object>();
@@ -570,8 +570,7 @@ namespace Brivevik.TELIS.Konverter
             lsWhere1.Add("MPAY");
             lobDatenB1.Add(vD_MPay);
             lsWhere1.Add("UEBERTRAG");
-            // UEBERTRAG receives the number record id, not an amount.
-            lobDatenB1.Add(lon_ID_NSTA);
+            lobDatenB1.Add(0.00M);
             lsWhere1.Add("GESAMT");
             lobDatenB1.Add(vD_GESAMT);
 

@@ -37,6 +37,9 @@ namespace TEL_Konverter.Tests
                 long id = (long)t.Rows[0][0];
                 // Eine Gebührenzeile je Datenzeile, eine Datenzeile je Nummer.
                 Assert.Equal(2, TMX_TXT_HELI_EE_KonverterTests.Anzahl("SELECT COUNT(*) FROM NSTA_JJJJ_GEBUEHREN WHERE NSTA_ID = @p0", id));
+                // Die Gebührenzeilen tragen Betrag (variabel) und Umsatzsteuer der Zeile, der Betrag mit Dezimalpunkt.
+                Assert.Equal(new object[] { 5m, 0.95m, 5.95m, 0m }, TMX_TXT_HELI_EE_KonverterTests.Zeile("SELECT SUM(VAR), SUM(UST), SUM(BRUTTO), SUM(UEBERTRAG) FROM NSTA_JJJJ_GEBUEHREN WHERE NSTA_ID = @p0", id).ItemArray);
+                Assert.Equal(2.975m, TMX_TXT_HELI_EE_KonverterTests.Zeile("SELECT G.GESAMT FROM NSTA_JJJJ_GEBUEHREN G JOIN NSTA_JJJJ_KENNUNG N ON N.ID_NSTA = G.NSTA_ID WHERE N.FKTO = @p0", "0172" + z)[0]);
                 Assert.Equal(1, TMX_TXT_HELI_EE_KonverterTests.Anzahl("SELECT COUNT(*) FROM NSTA_JJJJ_DATEN WHERE NSTA_ID = @p0", id));
                 Assert.Equal(1, TMX_TXT_HELI_EE_KonverterTests.Anzahl("SELECT COUNT(*) FROM NST_AUSW_VIEW_INFO WHERE CH_RECHJAHR = '2025' AND CH_RECHMONAT = '03'"));
                 // Die Nummer ist mit der eingelesenen Datei verknüpft.
@@ -49,13 +52,14 @@ namespace TEL_Konverter.Tests
         {
             using (var u = new Testumgebung())
             {
+                // Kurzer Dateiname (unter 35 Zeichen).
                 string z = Testumgebung.Eindeutig();
-                u.Datei("VODAFONE_CSV_Rechnung_2025_03_" + z + ".CSV", Inhalt(z));
+                u.Datei("VF_" + z + ".CSV", Inhalt(z));
                 u.Verarbeite("VCSV");
-                u.Datei("VODAFONE_CSV_Rechnung_2025_03_" + z + ".CSV", Inhalt(z));
+                u.Datei("VF_" + z + ".CSV", Inhalt(z));
                 u.Verarbeite("VCSV");
 
-                Assert.True(File.Exists(Path.Combine(u.ELFE, "VODAFONE_CSV_Rechnung_2025_03_" + z + ".KSVDbV")));
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "VF_" + z + ".KSVDbV")));
                 Assert.Equal(3, TMX_TXT_HELI_EE_KonverterTests.Anzahl("SELECT COUNT(*) FROM NSTA_JJJJ_GEBUEHREN G JOIN NSTA_JJJJ_KENNUNG N ON N.ID_NSTA = G.NSTA_ID WHERE N.FKTO IN (@p0, @p1)", "0171" + z, "0172" + z));
             }
         }
@@ -86,8 +90,9 @@ namespace TEL_Konverter.Tests
             using (var u = new Testumgebung())
             {
                 string z = Testumgebung.Eindeutig();
+                // Kurzer Dateiname (unter 35 Zeichen).
                 string inhalt = Kopf + Zeile("0173" + z, "BK-" + z, "Inland", "030123456", "Deutschland", "Berlin", "drei", "x");
-                u.Datei("VODAFONE_CSV_Rechnung_2025_03_" + z + ".CSV", inhalt);
+                u.Datei("VF_" + z + ".CSV", inhalt);
                 u.Verarbeite("VCSV_EVN");
                 // Unlesbare Menge wird -1, unlesbarer Betrag 0, beides im Log.
                 DataRow r = TMX_TXT_HELI_EE_KonverterTests.Zeile("SELECT ANZAHL, BETRAG FROM EVN WHERE FKTO = @p0", "0173" + z);
@@ -95,9 +100,9 @@ namespace TEL_Konverter.Tests
                 Assert.Contains("Menge:[drei]-> -1", u.LogText());
                 Assert.Contains("GPreis:[x]-> 0", u.LogText());
 
-                u.Datei("VODAFONE_CSV_Rechnung_2025_03_" + z + ".CSV", inhalt);
+                u.Datei("VF_" + z + ".CSV", inhalt);
                 u.Verarbeite("VCSV_EVN");
-                Assert.True(File.Exists(Path.Combine(u.ELFE, "VODAFONE_CSV_Rechnung_2025_03_" + z + ".KSVDbV")));
+                Assert.True(File.Exists(Path.Combine(u.ELFE, "VF_" + z + ".KSVDbV")));
                 Assert.Equal(1, TMX_TXT_HELI_EE_KonverterTests.Anzahl("SELECT COUNT(*) FROM EVN WHERE FKTO = @p0", "0173" + z));
             }
         }
