@@ -99,8 +99,7 @@ namespace Brivevik.TELIS.Konverter
             this.strPfad_LOGS = strPfad_LOGS;
 
             _bSichtbar = bSichtbar;
-            // Comand is not set yet in this constructor, because doWork only creates it after this
-            // line. So the log object is given the field's current value.
+            // Comand is not set yet here; doWork builds the log object again once it has opened Comand.
             oDB_LOG = new DB_LOG_BASIS(Comand, bo_Nutze_MS_DB);
 
             this.doWork(_sDatei, Con);
@@ -173,6 +172,7 @@ namespace Brivevik.TELIS.Konverter
                 Console.WriteLine(exc);
                 return;
             }
+            oDB_LOG = new DB_LOG_BASIS(Comand, bo_Nutze_MS_DB);
             
             // Start reads the file, and doCSVDatei then runs EDIZeile for each row. Both need the
             // Comand that was opened just above.
@@ -245,7 +245,7 @@ namespace Brivevik.TELIS.Konverter
 
             // Only three row shapes are handled. Nine fields are used as they are. A single field
             // is split on commas. Four fields keep their first three entries and split the fourth.
-            // Any other count shows a message box and the row is skipped.
+            // Any other row is written to the log and skipped.
             if (sEdiZeile.Count == 9)
             {
                 Einlesen(sEdiZeile);
@@ -266,10 +266,7 @@ namespace Brivevik.TELIS.Konverter
             }
             else
             {
-                // This branch shows a modal box for each row it hits, which stops batch runs until
-                // someone clicks it. ToString on the list shows only its type name, not the row
-                // content.
-                MessageBox.Show("Test", sEdiZeile.ToString());
+                oLogDatei.Log("Zeile " + lonEdiZeile + " nicht eingelesen: " + string.Join(";", sEdiZeile));
             }
         }
 

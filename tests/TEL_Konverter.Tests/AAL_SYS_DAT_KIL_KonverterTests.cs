@@ -134,7 +134,9 @@ namespace TEL_Konverter.Tests
                 u.Verarbeite("AAL");
 
                 Assert.True(File.Exists(Path.Combine(u.ELFE, "AAL_" + t + ".ZSV")));
-                Assert.Single(u.Meldungen, m => m.EndsWith(": Test"));
+                // Die unbekannte Zeile steht ohne Meldung im Log.
+                Assert.Empty(u.Meldungen);
+                Assert.Contains("nicht eingelesen: Kopf;Zeile", u.LogText());
                 var dt = Testumgebung.Abfrage("SELECT BETRAG, ZIELNUMMER FROM EVN WHERE FKTO = @p0 ORDER BY DA_DATUM", "B" + t);
                 Assert.Equal(2, dt.Rows.Count);
                 Assert.Equal(0.12m, (decimal)dt.Rows[0]["BETRAG"]);
@@ -161,8 +163,9 @@ namespace TEL_Konverter.Tests
                 Assert.True(File.Exists(Path.Combine(u.ELFE, "AAL_" + t + ".ZSVDbV")), string.Join("|", Directory.GetFiles(u.ELFE)));
                 Assert.True(File.Exists(Path.Combine(u.ELFE, "KIL_" + t + ".K01DbV")));
                 Assert.Contains("Datei bereits Vorhanden!", u.LogText());
-                // Die Fehlermarke "Keine Datei geladen." ist für COM_AA eine unbekannte Zeile: ihre Meldung.
-                Assert.Single(u.Meldungen, m => m.EndsWith(": Test"));
+                // Die Fehlermarke "Keine Datei geladen." ist für COM_AA eine unbekannte Zeile: sie steht im Log.
+                Assert.Empty(u.Meldungen);
+                Assert.Contains("nicht eingelesen: ERROR;Keine Datei geladen.", u.LogText());
                 Assert.Equal(1, Anzahl("SELECT COUNT(*) FROM EVN WHERE FKTO = @p0", "H" + t));
                 Assert.Equal(1, Anzahl("SELECT COUNT(*) FROM EPOS WHERE RUFNUMMER = @p0", "H" + t));
             }
