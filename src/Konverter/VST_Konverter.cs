@@ -945,7 +945,7 @@ namespace Brivevik.TELIS.Konverter
                 List<string> ls_Elemente = explode(cES, sEdiZeile[5], bAllFelder: true, cRI);
                 if (sEdiZeile[2].Equals("VAT"))
                 {
-                    deUmsatzsteuersatzH = decimal.Parse(ls_Elemente[3]);
+                    deUmsatzsteuersatzH = StringToDecimal(ls_Elemente[3]);
                 }
                 if (sEdiZeile[2].Equals("VTP"))
                 {
@@ -2520,6 +2520,7 @@ namespace Brivevik.TELIS.Konverter
                         break;
                     default:
                         M_Rech_EIN += e_gpreis;
+                        M_B_EIN = e_gpreis;
                         m_EIN = Math.Round(e_gpreis, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
                         if (deUmsatzsteuersatzH != 0.00m)
                         {
@@ -2558,6 +2559,7 @@ namespace Brivevik.TELIS.Konverter
                         break;
                     default:
                         M_Rech_EIN += e_gpreis;
+                        M_B_EIN = e_gpreis;
                         m_EIN = Math.Round(e_gpreis, (int)GL_Config.getVCWert(enum_GLConfig.iDecimalPlaces, 0L));
                         if (deUmsatzsteuersatzH != 0.00m)
                         {
@@ -2571,7 +2573,8 @@ namespace Brivevik.TELIS.Konverter
             M_B_NETTO = e_gpreis;
             m_NETTO = e_gpreis;
             // Taxable base and tax for this line are set only when the line rate is non-zero.
-            // Otherwise M_B_UST keeps the value from the previous line.
+            // Otherwise the line's tax is 0.
+            M_B_UST = 0.00m;
             if (deUmsatzsteuersatzD != 0.00m)
             {
                 M_B_USTPFL = e_gpreis;
@@ -2944,12 +2947,16 @@ namespace Brivevik.TELIS.Konverter
             sw_FileforBelgsatz.Write(VariablerSubString(e_meinheit + "    ", 0, 4));
             string str_Resttext = e_text;
             // Texts longer than 60 characters are broken at the last space within the first 60.
-            // The rest follows on indented lines. A long text without any space cannot be broken
-            // this way.
+            // The rest follows on indented lines. A part without any space is cut at 60 characters.
             if (e_text.Length > 60)
             {
                 string str_Zeilenteil = str_Resttext.Substring(0, 60);
                 int i_Trennstelle = str_Zeilenteil.LastIndexOf(" ");
+                if (i_Trennstelle < 0)
+                {
+                    str_Resttext = str_Resttext.Insert(60, " ");
+                    i_Trennstelle = 60;
+                }
                 sw_FileforBelgsatz.Write(str_Resttext.Substring(0, i_Trennstelle));
                 str_Resttext = str_Resttext.Substring(i_Trennstelle + 1);
             }
@@ -2973,6 +2980,11 @@ namespace Brivevik.TELIS.Konverter
                 {
                     string str_Zeilenteil = str_Resttext.Substring(0, 60);
                     int i_Trennstelle = str_Zeilenteil.LastIndexOf(" ");
+                    if (i_Trennstelle < 0)
+                    {
+                        str_Resttext = str_Resttext.Insert(60, " ");
+                        i_Trennstelle = 60;
+                    }
                     sw_FileforBelgsatz.WriteLine("            " + str_Resttext.Substring(0, i_Trennstelle));
                     str_Resttext = str_Resttext.Substring(i_Trennstelle + 1);
                 }
@@ -3167,8 +3179,6 @@ namespace Brivevik.TELIS.Konverter
             {
                 List<string> ls_Elemente = explode(cES, sEdiZeile[5], bAllFelder: true, cRI);
                 deUmsatzsteuersatzH = StringToDecimal(ls_Elemente[3]);
-                // S_TAX reads the same fourth part with decimal.Parse, which depends on the
-                // current culture, while here StringToDecimal is used.
                 deUmsatzsteuersatzD = StringToDecimal(ls_Elemente[3]);
             }
         }
@@ -3361,8 +3371,8 @@ namespace Brivevik.TELIS.Konverter
         }
 
         /// <summary>
-        /// Free text of type INV is wrapped at the last space before 110 characters and kept for
-        /// the footer of every text file.
+        /// Free text of type INV is wrapped at the last space before 110 characters, or cut at 110
+        /// characters where there is no space, and kept for the footer of every text file.
         /// </summary>
         private void H_FTX(List<string> sEdiZeile)
         {
@@ -3378,6 +3388,11 @@ namespace Brivevik.TELIS.Konverter
                             {
                                 string str_Zeilenteil = str_Resttext.Substring(0, 110);
                                 int i_Trennstelle = str_Zeilenteil.LastIndexOf(" ");
+                                if (i_Trennstelle < 0)
+                                {
+                                    str_Resttext = str_Resttext.Insert(110, " ");
+                                    i_Trennstelle = 110;
+                                }
                                 sH_FTX += str_Resttext.Substring(0, i_Trennstelle);
                                 sH_FTX += Environment.NewLine;
                                 str_Resttext = str_Resttext.Substring(i_Trennstelle + 1);

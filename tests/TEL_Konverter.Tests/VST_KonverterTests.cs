@@ -31,7 +31,9 @@ namespace TEL_Konverter.Tests
             using (var u = new Testumgebung())
             {
                 string kto = "V" + Testumgebung.Eindeutig();
-                u.Datei(kto + ".VST", Rechnungen(kto));
+                // Ein Positionstext über 60 Zeichen ohne Leerzeichen; Steuersatz im Fuß mit Dezimalpunkt.
+                string lang = "Grundgebuehr" + new string('X', 58);
+                u.Datei(kto + ".VST", Rechnungen(kto).Replace("IMD+F++:::Grundgebuehr'", "IMD+F++:::" + lang + "'").Replace("MOA+124:1.90'", "MOA+124:1.90'TAX+3+VAT+++:::19.00'"));
                 u.Verarbeite("VST");
 
                 Assert.True(File.Exists(Path.Combine(u.ELFE, kto + ".KST")));
@@ -50,6 +52,10 @@ namespace TEL_Konverter.Tests
                 Assert.Equal("R-" + kto + "-2", Assert.Single(epos.Rows.Cast<System.Data.DataRow>())[0]);
                 foreach (string s in new[] { "Deckblatt_", "ALLES_", "BELEG_" })
                     Assert.Equal(2, Directory.GetFiles(u.DETAIL, s + kto + "_*").Length);
+                string text = string.Concat(Directory.GetFiles(u.DETAIL).Select(File.ReadAllText));
+                Assert.Contains(lang.Substring(0, 60), text);
+                Assert.Contains("            " + lang.Substring(60), text);
+                Assert.DoesNotContain("1.900,00", text);
             }
         }
 
