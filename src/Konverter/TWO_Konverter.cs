@@ -1918,10 +1918,12 @@ namespace Brivevik.TELIS.Konverter
         /// <summary>
         /// The level is taken from the last LIN element, and Parse throws if it is not numeric.
         /// Level 1 starts a voucher with sub-account bkto+"B". Level 2 adds an empty text line, and
-        /// stores only for 95A. Level 3 always stores.
+        /// stores only for 95A. Level 3 always stores. The charge group of the previous item's MOA
+        /// is cleared, as that item has been stored by now.
         /// </summary>
         private void D_LIN(List<string> sEdiZeile)
         {
+            ie_ggruppe = null;
             string a = sEdiZeile[1];
             iStufe = Int32.Parse(sEdiZeile[sEdiZeile.Count - 1]);
             switch (iStufe)
@@ -2057,6 +2059,7 @@ namespace Brivevik.TELIS.Konverter
                 {
                     M_Rech_ALIB += e_gpreis;
                     M_B_ALIB = e_gpreis;
+                    m_ALIB = e_gpreis;
                 }
                 else if (ie_ggruppe.Equals(132))
                 {
@@ -2117,6 +2120,7 @@ namespace Brivevik.TELIS.Konverter
                 }
                 M_B_NETTO = e_gpreis;
                 m_NETTO = e_gpreis;
+                M_B_UST = 0;
                 if (deUmsatzsteuersatzD != 0)
                 {
                     M_B_USTPFL = e_gpreis;
@@ -2652,7 +2656,7 @@ namespace Brivevik.TELIS.Konverter
         /// <summary>
         /// Prints one item block: account lines, a fixed-width item line, the wrapped description,
         /// the call count, the extra texts, the period and the reference. Texts longer than 60
-        /// characters wrap at the last space within the first 60.
+        /// characters wrap at the last space within the first 60, or are cut at 60 without one.
         /// </summary>
         private void schreibeDenBelegsatz(ref StreamWriter sw_FileforBelgsatz)
         {
@@ -2706,6 +2710,11 @@ namespace Brivevik.TELIS.Konverter
             {
                 strTeil = strLangerText.Substring(0, 60);
                 iTrenner = strTeil.LastIndexOf(" ");
+                if (iTrenner < 0)
+                {
+                    strLangerText = strLangerText.Insert(60, " ");
+                    iTrenner = 60;
+                }
                 sw_FileforBelgsatz.Write(strLangerText.Substring(0, iTrenner));
                 strLangerText = strLangerText.Substring(iTrenner + 1);
             }
@@ -2749,6 +2758,11 @@ namespace Brivevik.TELIS.Konverter
                 {
                     strTeil = strLangerText.Substring(0, 60);
                     iTrenner = strTeil.LastIndexOf(" ");
+                    if (iTrenner < 0)
+                    {
+                        strLangerText = strLangerText.Insert(60, " ");
+                        iTrenner = 60;
+                    }
                     sw_FileforBelgsatz.WriteLine("            " + strLangerText.Substring(0, iTrenner));
                     strLangerText = strLangerText.Substring(iTrenner + 1);
                 }
@@ -2767,6 +2781,11 @@ namespace Brivevik.TELIS.Konverter
                     {
                         strTeil = strLangerText.Substring(0, 60);
                         iTrenner = strTeil.LastIndexOf(" ");
+                        if (iTrenner < 0)
+                        {
+                            strLangerText = strLangerText.Insert(60, " ");
+                            iTrenner = 60;
+                        }
                         sw_FileforBelgsatz.WriteLine("            " + strLangerText.Substring(0, iTrenner));
                         strLangerText = strLangerText.Substring(iTrenner + 1);
                     }
@@ -3259,7 +3278,8 @@ namespace Brivevik.TELIS.Konverter
         #endregion
         #region METHOD H_FTX
         /// <summary>
-        /// INV and SUR free texts are wrapped at the last space within 110 characters. Each
+        /// INV and SUR free texts are wrapped at the last space within 110 characters, or cut at
+        /// 110 characters where there is no space. Each
         /// component ends with a line break, and one more follows after the segment.
         /// </summary>
         private void H_FTX(List<string> sEdiZeile)
@@ -3276,6 +3296,11 @@ namespace Brivevik.TELIS.Konverter
                         {
                             string tempD = d.Substring(0, 110);
                             int trennzeichen = tempD.LastIndexOf(' ');
+                            if (trennzeichen < 0)
+                            {
+                                d = d.Insert(110, " ");
+                                trennzeichen = 110;
+                            }
                             sH_FTX += d.Substring(0, trennzeichen);
                             sH_FTX += Environment.NewLine;
                             d = d.Substring(trennzeichen + 1);
@@ -3298,6 +3323,11 @@ namespace Brivevik.TELIS.Konverter
                         {
                             string tempD = d.Substring(0, 110);
                             int trennzeichen = tempD.LastIndexOf(' ');
+                            if (trennzeichen < 0)
+                            {
+                                d = d.Insert(110, " ");
+                                trennzeichen = 110;
+                            }
                             sH_FTX_SUR += d.Substring(0, trennzeichen);
                             sH_FTX_SUR += Environment.NewLine;
                             d = d.Substring(trennzeichen + 1);

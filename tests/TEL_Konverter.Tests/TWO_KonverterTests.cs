@@ -24,7 +24,9 @@ namespace TEL_Konverter.Tests
             using (var u = new Testumgebung())
             {
                 string kto = "T" + Testumgebung.Eindeutig();
-                u.Datei(kto + ".TWO", Rechnungen(kto));
+                // Freitext über 110 und Positionstext über 60 Zeichen ohne Leerzeichen.
+                string ftx = "Hinweis" + new string('Y', 113), lang = "Grundgebuehr" + new string('X', 58);
+                u.Datei(kto + ".TWO", Rechnungen(kto).Replace("'CUX+", "'FTX+INV+++" + ftx + "'CUX+").Replace("Grundgebuehr Tarif S", lang));
                 u.Verarbeite("TWO");
 
                 Assert.True(File.Exists(Path.Combine(u.ELFE, kto + ".KWO")));
@@ -43,6 +45,10 @@ namespace TEL_Konverter.Tests
                 Assert.Equal("R-" + kto + "-2", Assert.Single(epos.Rows.Cast<System.Data.DataRow>())[0]);
                 foreach (string s in new[] { "DECKBLATT_", "ALLES_", "BELEG_" })
                     Assert.Equal(2, Directory.GetFiles(u.DETAIL, s + kto + "_*").Length);
+                string text = string.Concat(Directory.GetFiles(u.DETAIL).Select(File.ReadAllText));
+                Assert.Contains(ftx.Substring(0, 110) + System.Environment.NewLine + ftx.Substring(110), text);
+                Assert.Contains(lang.Substring(0, 60), text);
+                Assert.Contains("            " + lang.Substring(60), text);
             }
         }
 
