@@ -2113,7 +2113,7 @@ namespace Brivevik.TELIS.Konverter
         /// <summary>
         /// QTY 107 and QTY 109 set the unit of measure. CO quantities count connections
         /// (e_verbindung), while all other quantities set e_menge. A value that cannot be read
-        /// becomes -1. QTY 109 needs an integer amount, because long.Parse here has no fallback.
+        /// becomes -1.
         /// </summary>
         private void D_QTY(List<String> sEdiZeile)
         {
@@ -2282,7 +2282,8 @@ namespace Brivevik.TELIS.Konverter
                     // The raw unit code is stored in the database, and se_meinheit holds only the
                     // text shown in the report.
                     e_meinheit = sQTY[2];
-                    e_menge = long.Parse(sQTY[1]);
+                    try { e_menge = long.Parse(sQTY[1]); }
+                    catch { e_menge = -1; }
 
                     break;
             }
@@ -2727,7 +2728,8 @@ namespace Brivevik.TELIS.Konverter
                 de_BG_NETTO = e_gpreis;
 
                 // Tax and taxable amount for the Beleg are counted only when the line has a
-                // non-zero rate. M_B_UST keeps its previous value when the rate is zero.
+                // non-zero rate. M_B_UST is 0 when the rate is zero.
+                M_B_UST = 0;
                 if (deUmsatzsteuersatzD != 0)
                 {
                     M_B_USTPFL = e_gpreis;

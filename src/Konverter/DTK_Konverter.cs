@@ -2910,8 +2910,9 @@ namespace Brivevik.TELIS.Konverter
                     }
                     M_B_NETTO = e_gpreis;
                     d_NETTO = e_gpreis;
-                    // Tax base and tax are set only when the item rate is not zero. M_B_UST keeps
-                    // its value from the previous item when the rate is zero.
+                    // Tax base and tax are set only when the item rate is not zero. M_B_UST is 0
+                    // when the rate is zero.
+                    M_B_UST = decimal.Zero;
                     if (deUmsatzsteuersatzD != decimal.Zero)
                     {
                         M_B_USTPFL = e_gpreis;
@@ -4004,12 +4005,12 @@ namespace Brivevik.TELIS.Konverter
                     Ad_BY = d;
                     lon_Adress_BY_ID = Comand.UpdateDataGetId("DATEN_ADRESSE", strKeys, wertIst, jetWert, "ID_ADRESE", sZe.ToArray());
                     // With exactly four elements the contract partner number is the last
-                    // component; otherwise it is element 6.
+                    // component; with seven or more it is element 6.
                     if (sEdiZeile.Count.Equals(4))
                     {
                         m_feld7 = ei[ei.Count - 1];
                     }
-                    else
+                    else if (!(sEdiZeile.Count < 7))
                     {
                         m_feld7 = sEdiZeile[6];
                     }
@@ -4024,7 +4025,7 @@ namespace Brivevik.TELIS.Konverter
                     {
                         m_feld9 = ei[ei.Count - 1];
                     }
-                    else
+                    else if (!(sEdiZeile.Count < 7))
                     {
                         m_feld9 = sEdiZeile[6];
                     }

@@ -2503,6 +2503,7 @@ where t.name = '" + tbl.TableName.Replace("'", "''") + @"'");
 
             M_B_NETTO = e_gpreis;
             decimal dNETTO = e_gpreis, dUSTPFL = 0.00M, dUST = 0.00M;
+            M_B_UST = 0.00M;
             if (deUmsatzsteuersatzD != 0)
             {
                 M_B_USTPFL = e_gpreis;

@@ -50,8 +50,9 @@ namespace TEL_Konverter.Tests
             string e = Testumgebung.Eindeutig();
             using (var u = new Testumgebung())
             {
-                // Die zweite Position hat dazu eine Menge ohne Einheit (QTY+47).
-                u.Datei("D" + e + ".R01", DTK_Datei(DTK_Rechnung(1, "A" + e, "380", "12.50"), DTK_Rechnung(2, "B" + e, "380", "12.50").Replace("QTY+107:1:PCE'", "QTY+107:1:PCE'QTY+47:1'")));
+                // Die zweite Position hat dazu eine Menge ohne Einheit (QTY+47), die zweite Rechnung kurze NAD+IV und NAD+BY.
+                u.Datei("D" + e + ".R01", DTK_Datei(DTK_Rechnung(1, "A" + e, "380", "12.50"), DTK_Rechnung(2, "B" + e, "380", "12.50").Replace("QTY+107:1:PCE'", "QTY+107:1:PCE'QTY+47:1'")
+                    .Replace("NAD+IV+4711000001+Muster AG+Hauptstr+5+Koeln+50667+DE'NAD+BY+Muster AG+Hauptstr+5+Koeln+50667+DE'", "NAD+IV+4711000001+Muster AG+Hauptstr 5'NAD+BY+Muster AG+Hauptstr+5+Koeln'")));
                 u.Verarbeite("DTK");
 
                 Assert.Empty(u.Meldungen);
