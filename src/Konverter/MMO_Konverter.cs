@@ -2948,17 +2948,18 @@ namespace Brivevik.TELIS.Konverter
                         tmpAdresse.str_Name2 = _listLocalAdress[2];
                         cType.Add(tmpAdresse.str_Name + ' ' + tmpAdresse.str_Name2);
                         // For IV, the second-to-last part is "Strasse Nr" and the last part is
-                        // "Land PLZ Ort". Each is split at the first space, and a part without a
-                        // space makes Substring throw.
+                        // "Land PLZ Ort". The street is split at the first space, the last part at
+                        // its first and second space, and a part without these spaces makes
+                        // Substring throw. PLZ and Ort keep their leading space.
                         string tmpStr = _listLocalAdress[iAnzahl - 1];
                         tmpAdresse.str_Strasse = tmpStr.Substring(0, tmpStr.IndexOf(" "));
                         tmpAdresse.str_HausNr = tmpStr.Substring(tmpStr.IndexOf(" "));
                         cType.Add(tmpAdresse.str_Strasse + ' ' + tmpAdresse.str_HausNr);
                         string tmpStrH = _listLocalAdress[iAnzahl];
                         tmpAdresse.str_Land = tmpStrH.Substring(0, tmpStrH.IndexOf(" "));
-                        tmpAdresse.str_Plz = tmpStrH.Substring(tmpStrH.IndexOf(" "), tmpStrH.IndexOf(" ", 2));
+                        tmpAdresse.str_Plz = tmpStrH.Substring(tmpStrH.IndexOf(" "), tmpStrH.IndexOf(" ", tmpStrH.IndexOf(" ") + 1) - tmpStrH.IndexOf(" "));
                         cType.Add(tmpAdresse.str_Plz);
-                        tmpAdresse.str_Ort = tmpStrH.Substring(tmpStrH.IndexOf(" ", 2));
+                        tmpAdresse.str_Ort = tmpStrH.Substring(tmpStrH.IndexOf(" ", tmpStrH.IndexOf(" ") + 1));
                         cType.Add(tmpAdresse.str_Ort);
                         cType.Add(tmpAdresse.str_Land);
                     }

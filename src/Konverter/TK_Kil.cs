@@ -96,7 +96,7 @@ namespace Brivevik.TELIS.Konverter
         public TK_Kil(
           string _sDatei,
           bool bo_Nutze_MS_DB
-        ) : base(new GL_Connection(bo_Nutze_MS_DB).Connection, "DTM", bo_Nutze_MS_DB, new KonvertierungsWeg())
+        ) : base(new GL_Connection(bo_Nutze_MS_DB).Connection, "KIL", bo_Nutze_MS_DB, new KonvertierungsWeg())
         {
             this.bo_Nutze_MS_DB = bo_Nutze_MS_DB;
             str_DateiEndungKonvertiert = "K";

@@ -529,7 +529,7 @@ namespace Brivevik.TELIS.Konverter
             e_Startdatum = sEdiZeile[9];
             // For the unit "MIN", field 11 is read as HHH:MM:SS at fixed positions. "001:02:30"
             // gives 60 + 2 + 30/60 = 62.50 minutes. Other units take the quantity from field 12
-            // instead, and the duration keeps its previous value.
+            // instead, and the duration stays 0.
             cDN = ".";
             if (sEdiZeile[13].Equals("MIN"))
             {

@@ -204,7 +204,7 @@ namespace Brivevik.TELIS.DB.DP.pFB
                 {
                     cmdTemp.CommandText = strQRY;
                     object objTemp = cmdTemp.ExecuteScalar();
-                    lonErgebnis = objTemp != DBNull.Value ? (long)objTemp : 0;
+                    lonErgebnis = objTemp != DBNull.Value ? Convert.ToInt64(objTemp) : 0;
                 }
                 catch (Exception x)
                 {
