@@ -31,7 +31,8 @@ namespace TEL_Konverter.Tests
         {
             using (var u = new Testumgebung())
             {
-                string z = Testumgebung.Eindeutig();
+                // Das Konto endet nicht auf "B" (das der Konverter als "R" speichert).
+                string z = Testumgebung.Eindeutig() + "0";
                 u.Datei("TMX_" + z + ".TSV", TMX_Kopf
                     + TMX_Zeile(z, "A", "-1", "Rechnung", "1", "25.00", "25.00", "4711-1")
                     + TMX_Zeile(z, "A", "-1", "Rechnung", "2", "5.50", "11.00", "4712-2")
