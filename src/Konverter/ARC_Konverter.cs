@@ -3237,8 +3237,8 @@ namespace Brivevik.TELIS.Konverter
                 {
                     sMain = str_sEB_FG.Substring(0, 60);
                     iBlank = sMain.LastIndexOf(" ");
-                    // A long text without a blank in its first 60 characters gives iBlank = -1,
-                    // and Substring throws.
+                    // A long text without a blank in its first 60 characters is cut there.
+                    if (iBlank < 0) { str_sEB_FG = str_sEB_FG.Insert(60, " "); iBlank = 60; }
                     sw_FileforBelgsatz.Write((str_sEB_FG.Substring(0, iBlank)));
                     str_sEB_FG = str_sEB_FG.Substring(iBlank + 1);
                 }
@@ -3276,6 +3276,7 @@ namespace Brivevik.TELIS.Konverter
                     {
                         sMain = str_sEB_FG.Substring(0, 60);
                         iBlank = sMain.LastIndexOf(" ");
+                        if (iBlank < 0) { str_sEB_FG = str_sEB_FG.Insert(60, " "); iBlank = 60; }
                         sw_FileforBelgsatz.WriteLine("            " + (str_sEB_FG.Substring(0, iBlank)));
                         str_sEB_FG = str_sEB_FG.Substring(iBlank + 1);
                     }
@@ -3297,6 +3298,7 @@ namespace Brivevik.TELIS.Konverter
                         {
                             sMain = str_sEB_FG.Substring(0, 60);
                             iBlank = sMain.LastIndexOf(" ");
+                            if (iBlank < 0) { str_sEB_FG = str_sEB_FG.Insert(60, " "); iBlank = 60; }
                             sw_FileforBelgsatz.WriteLine("            " + (str_sEB_FG.Substring(0, iBlank)));
                             str_sEB_FG = str_sEB_FG.Substring(iBlank + 1);
                         }
@@ -3808,6 +3810,7 @@ namespace Brivevik.TELIS.Konverter
                         {
                             String sMain = elem.Substring(0, 110);
                             int iBlank = sMain.LastIndexOf(" ");
+                            if (iBlank < 0) { elem = elem.Insert(110, " "); iBlank = 110; }
                             sH_FTX = sH_FTX + (elem.Substring(0, iBlank));
                             sH_FTX = sH_FTX + Environment.NewLine;
                             elem = elem.Substring((iBlank + 1));
@@ -3831,6 +3834,7 @@ namespace Brivevik.TELIS.Konverter
                         {
                             String sMain = elem.Substring(0, 110);
                             int iBlank = sMain.LastIndexOf(" ");
+                            if (iBlank < 0) { elem = elem.Insert(110, " "); iBlank = 110; }
                             sH_FTX_SUR = sH_FTX_SUR + (elem.Substring(0, iBlank));
                             sH_FTX_SUR = sH_FTX_SUR + Environment.NewLine;
                             elem = elem.Substring((iBlank + 1));

@@ -3342,12 +3342,13 @@ namespace Brivevik.TELIS.Konverter
             if (ls_ZusatzText.Count > 0)
             {
                 um = ls_ZusatzText[0];
-                // Wrapping at 60 characters needs a space within the first 60. If there is none,
-                // LastIndexOf returns −1 and Substring throws.
+                // Wrapping at 60 characters breaks at a space within the first 60. If there is none,
+                // the text is cut at 60.
                 if (ls_ZusatzText.Count > 0 && ls_ZusatzText[0].Length > 60)
                 {
                     str2 = um.Substring(0, 60);
                     l = str2.LastIndexOf(" ");
+                    if (l < 0) { um = um.Insert(60, " "); l = 60; }
                     sw_FileforBelgsatz.Write(um.Substring(0, l));
                     um = um.Substring(l + 1);
                 }
@@ -3404,6 +3405,7 @@ namespace Brivevik.TELIS.Konverter
                     {
                         str2 = um.Substring(0, 60);
                         l = str2.LastIndexOf(" ");
+                        if (l < 0) { um = um.Insert(60, " "); l = 60; }
                         sw_FileforBelgsatz.WriteLine("            " + um.Substring(0, l));
                         um = um.Substring(l + 1);
                     }
@@ -3425,6 +3427,7 @@ namespace Brivevik.TELIS.Konverter
                     {
                         str2 = um.Substring(0, 60);
                         l = str2.LastIndexOf(" ");
+                        if (l < 0) { um = um.Insert(60, " "); l = 60; }
                         sw_FileforBelgsatz.WriteLine("            " + um.Substring(0, l));
                         um = um.Substring(l + 1);
                     }
@@ -4032,9 +4035,10 @@ namespace Brivevik.TELIS.Konverter
                             while (s.Length > 110)
                             {
                                 string s2 = s.Substring(0, 110);
-                                // A word over 110 characters has no space to wrap at, and
-                                // Substring then throws.
+                                // A word over 110 characters has no space to wrap at, and is
+                                // cut at 110.
                                 int idx = s2.LastIndexOf(" ");
+                                if (idx < 0) { s = s.Insert(110, " "); idx = 110; }
                                 sH_FTX += s.Substring(0, idx);
                                 sH_FTX += Environment.NewLine;
                                 s = s.Substring(idx + 1);
@@ -4059,6 +4063,7 @@ namespace Brivevik.TELIS.Konverter
                             {
                                 string s2 = s.Substring(0, 110);
                                 int idx = s2.LastIndexOf(" ");
+                                if (idx < 0) { s = s.Insert(110, " "); idx = 110; }
                                 sH_FTX_SUR += s.Substring(0, idx);
                                 sH_FTX_SUR += Environment.NewLine;
                                 s = s.Substring(idx + 1);

@@ -3488,6 +3488,7 @@ namespace Brivevik.TELIS.Konverter
                             {
                                 string strk = strs.Substring(0, 60);
                                 int iPosLSP = strk.LastIndexOf(" ");
+                                if (iPosLSP < 0) { strs = strs.Insert(60, " "); iPosLSP = 60; }
                                 sw_FileforBelgsatz.WriteLine("    " + strs.Substring(0, iPosLSP));
                                 strs = strs.Substring(iPosLSP + 1);
                             }
@@ -4134,6 +4135,7 @@ namespace Brivevik.TELIS.Konverter
                         {
                             string strHelp = help.Substring(0, 110);
                             int strLeft = strHelp.LastIndexOf(" ");
+                            if (strLeft < 0) { help = help.Insert(110, " "); strLeft = 110; }
                             sH_FTX = sH_FTX + help.Substring(0, strLeft);
                             sH_FTX = sH_FTX + Environment.NewLine;
                             help = help.Substring(strLeft + 1);
@@ -4158,6 +4160,7 @@ namespace Brivevik.TELIS.Konverter
                     {
                         string strHelp = help.Substring(0, 110);
                         int strLeft = strHelp.LastIndexOf(" ");
+                        if (strLeft < 0) { help = help.Insert(110, " "); strLeft = 110; }
                         sH_FTX_SUR = sH_FTX_SUR + help.Substring(0, strLeft);
                         sH_FTX_SUR = sH_FTX_SUR + Environment.NewLine;
                         help = help.Substring(strLeft + 1);

@@ -1500,8 +1500,7 @@ namespace Brivevik.TELIS.Konverter
 
         /// <summary>
         /// Breaks the text at the last space inside each block of int_Blockgroesse characters, and
-        /// that space is dropped. Each block must contain a space, otherwise Substring receives -1
-        /// and throws.
+        /// that space is dropped. A block without a space is cut at int_Blockgroesse characters.
         /// </summary>
         public List<string> ZeichenkettenBlockbildung(string str_Zeichenkette, int int_Blockgroesse)
         {
@@ -1514,6 +1513,7 @@ namespace Brivevik.TELIS.Konverter
                 string strABLZ = strNeu.Substring(0, int_Blockgroesse);
 
                 int int_LastIndexOf = strABLZ.LastIndexOf(" ");
+                if (int_LastIndexOf < 0) { strNeu = strNeu.Insert(int_Blockgroesse, " "); int_LastIndexOf = int_Blockgroesse; }
                 strList.Add(strNeu.Substring(0, int_LastIndexOf));
                 strNeu = strNeu.Substring(int_LastIndexOf + 1);
             }

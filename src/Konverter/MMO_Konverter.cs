@@ -2585,12 +2585,13 @@ namespace Brivevik.TELIS.Konverter
                 // Texts over 60 characters wrap at the last space within the first 60 characters.
                 // Example: a 75-character text with a space at position 55 prints 55 characters on
                 // the item line, and the rest goes on an indented next line. A 60-character part
-                // with no space makes LastIndexOf return -1, and Substring then throws.
+                // with no space is cut at 60 characters.
                 if (e_text.Length > 60)
                 {
                     // Umbruch an letzten freien Zwischenraum
                     s = sText.Substring(0, 60);
                     i = s.LastIndexOf(" ");
+                    if (i < 0) { sText = sText.Insert(60, " "); i = 60; }
                     sw_FileforBelgsatz.Write(sText.Substring(0, i));
                     sText = sText.Substring(i + 1);
                 }
@@ -2630,6 +2631,7 @@ namespace Brivevik.TELIS.Konverter
                     {
                         s = sText.Substring(0, 60);
                         i = s.LastIndexOf(" ");
+                        if (i < 0) { sText = sText.Insert(60, " "); i = 60; }
                         sw_FileforBelgsatz.WriteLine("            " + sText.Substring(0, i));
                         sText = sText.Substring(i + 1);
                     }

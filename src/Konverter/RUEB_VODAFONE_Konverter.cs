@@ -2936,6 +2936,7 @@ where t.name = '" + tbl.TableName.Replace("'", "''") + @"'");
                 {
                     strRest = strTMP.Substring(0, 60);
                     iLeerzeiching = strRest.LastIndexOf(" ");
+                    if (iLeerzeiching < 0) { strTMP = strTMP.Insert(60, " "); iLeerzeiching = 60; }
                     sw_FileforBelgsatz.Write(strTMP.Substring(0, iLeerzeiching));
                     strTMP = strTMP.Substring(iLeerzeiching + 1);
                 }
@@ -2967,6 +2968,7 @@ where t.name = '" + tbl.TableName.Replace("'", "''") + @"'");
                         strRest = strTMP.Substring(0, 60);
 
                         iLeerzeiching = strRest.LastIndexOf(" ");
+                        if (iLeerzeiching < 0) { strTMP = strTMP.Insert(60, " "); iLeerzeiching = 60; }
                         sw_FileforBelgsatz.WriteLine("            " + strTMP.Substring(0, iLeerzeiching));
                         strTMP = strTMP.Substring(iLeerzeiching + 1);
                     }
@@ -2983,6 +2985,7 @@ where t.name = '" + tbl.TableName.Replace("'", "''") + @"'");
                             strRest = strTMP.Substring(0, 70);
 
                             iLeerzeiching = strRest.LastIndexOf(" ");
+                            if (iLeerzeiching < 0) { strTMP = strTMP.Insert(70, " "); iLeerzeiching = 70; }
                             sw_FileforBelgsatz.WriteLine("                           " + strTMP.Substring(0, iLeerzeiching));
                             strTMP = strTMP.Substring(iLeerzeiching + 1);
                         }
@@ -3425,6 +3428,7 @@ where t.name = '" + tbl.TableName.Replace("'", "''") + @"'");
             {
 	        strRest = strTMP.Substring(0, 110);
 	        int iLeerzeichen = strRest.LastIndexOf(" ");
+	        if (iLeerzeichen < 0) { strTMP = strTMP.Insert(110, " "); iLeerzeichen = 110; }
 	        strTemp += strTMP.Substring(0, iLeerzeichen);
 	        strTemp += Environment.NewLine;
 	        strTMP = strTMP.Substring(iLeerzeichen + 1);

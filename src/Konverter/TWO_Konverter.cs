@@ -2710,11 +2710,7 @@ namespace Brivevik.TELIS.Konverter
             {
                 strTeil = strLangerText.Substring(0, 60);
                 iTrenner = strTeil.LastIndexOf(" ");
-                if (iTrenner < 0)
-                {
-                    strLangerText = strLangerText.Insert(60, " ");
-                    iTrenner = 60;
-                }
+                if (iTrenner < 0) { strLangerText = strLangerText.Insert(60, " "); iTrenner = 60; }
                 sw_FileforBelgsatz.Write(strLangerText.Substring(0, iTrenner));
                 strLangerText = strLangerText.Substring(iTrenner + 1);
             }
@@ -2758,11 +2754,7 @@ namespace Brivevik.TELIS.Konverter
                 {
                     strTeil = strLangerText.Substring(0, 60);
                     iTrenner = strTeil.LastIndexOf(" ");
-                    if (iTrenner < 0)
-                    {
-                        strLangerText = strLangerText.Insert(60, " ");
-                        iTrenner = 60;
-                    }
+                    if (iTrenner < 0) { strLangerText = strLangerText.Insert(60, " "); iTrenner = 60; }
                     sw_FileforBelgsatz.WriteLine("            " + strLangerText.Substring(0, iTrenner));
                     strLangerText = strLangerText.Substring(iTrenner + 1);
                 }
@@ -2781,11 +2773,7 @@ namespace Brivevik.TELIS.Konverter
                     {
                         strTeil = strLangerText.Substring(0, 60);
                         iTrenner = strTeil.LastIndexOf(" ");
-                        if (iTrenner < 0)
-                        {
-                            strLangerText = strLangerText.Insert(60, " ");
-                            iTrenner = 60;
-                        }
+                        if (iTrenner < 0) { strLangerText = strLangerText.Insert(60, " "); iTrenner = 60; }
                         sw_FileforBelgsatz.WriteLine("            " + strLangerText.Substring(0, iTrenner));
                         strLangerText = strLangerText.Substring(iTrenner + 1);
                     }
@@ -3296,11 +3284,7 @@ namespace Brivevik.TELIS.Konverter
                         {
                             string tempD = d.Substring(0, 110);
                             int trennzeichen = tempD.LastIndexOf(' ');
-                            if (trennzeichen < 0)
-                            {
-                                d = d.Insert(110, " ");
-                                trennzeichen = 110;
-                            }
+                            if (trennzeichen < 0) { d = d.Insert(110, " "); trennzeichen = 110; }
                             sH_FTX += d.Substring(0, trennzeichen);
                             sH_FTX += Environment.NewLine;
                             d = d.Substring(trennzeichen + 1);
@@ -3323,11 +3307,7 @@ namespace Brivevik.TELIS.Konverter
                         {
                             string tempD = d.Substring(0, 110);
                             int trennzeichen = tempD.LastIndexOf(' ');
-                            if (trennzeichen < 0)
-                            {
-                                d = d.Insert(110, " ");
-                                trennzeichen = 110;
-                            }
+                            if (trennzeichen < 0) { d = d.Insert(110, " "); trennzeichen = 110; }
                             sH_FTX_SUR += d.Substring(0, trennzeichen);
                             sH_FTX_SUR += Environment.NewLine;
                             d = d.Substring(trennzeichen + 1);

@@ -2952,11 +2952,7 @@ namespace Brivevik.TELIS.Konverter
             {
                 string str_Zeilenteil = str_Resttext.Substring(0, 60);
                 int i_Trennstelle = str_Zeilenteil.LastIndexOf(" ");
-                if (i_Trennstelle < 0)
-                {
-                    str_Resttext = str_Resttext.Insert(60, " ");
-                    i_Trennstelle = 60;
-                }
+                if (i_Trennstelle < 0) { str_Resttext = str_Resttext.Insert(60, " "); i_Trennstelle = 60; }
                 sw_FileforBelgsatz.Write(str_Resttext.Substring(0, i_Trennstelle));
                 str_Resttext = str_Resttext.Substring(i_Trennstelle + 1);
             }
@@ -2980,11 +2976,7 @@ namespace Brivevik.TELIS.Konverter
                 {
                     string str_Zeilenteil = str_Resttext.Substring(0, 60);
                     int i_Trennstelle = str_Zeilenteil.LastIndexOf(" ");
-                    if (i_Trennstelle < 0)
-                    {
-                        str_Resttext = str_Resttext.Insert(60, " ");
-                        i_Trennstelle = 60;
-                    }
+                    if (i_Trennstelle < 0) { str_Resttext = str_Resttext.Insert(60, " "); i_Trennstelle = 60; }
                     sw_FileforBelgsatz.WriteLine("            " + str_Resttext.Substring(0, i_Trennstelle));
                     str_Resttext = str_Resttext.Substring(i_Trennstelle + 1);
                 }
@@ -3388,11 +3380,7 @@ namespace Brivevik.TELIS.Konverter
                             {
                                 string str_Zeilenteil = str_Resttext.Substring(0, 110);
                                 int i_Trennstelle = str_Zeilenteil.LastIndexOf(" ");
-                                if (i_Trennstelle < 0)
-                                {
-                                    str_Resttext = str_Resttext.Insert(110, " ");
-                                    i_Trennstelle = 110;
-                                }
+                                if (i_Trennstelle < 0) { str_Resttext = str_Resttext.Insert(110, " "); i_Trennstelle = 110; }
                                 sH_FTX += str_Resttext.Substring(0, i_Trennstelle);
                                 sH_FTX += Environment.NewLine;
                                 str_Resttext = str_Resttext.Substring(i_Trennstelle + 1);

@@ -50,8 +50,10 @@ namespace TEL_Konverter.Tests
             string e = Testumgebung.Eindeutig();
             using (var u = new Testumgebung())
             {
-                // Die zweite Position hat dazu eine Menge ohne Einheit (QTY+47), die zweite Rechnung kurze NAD+IV und NAD+BY.
-                u.Datei("D" + e + ".R01", DTK_Datei(DTK_Rechnung(1, "A" + e, "380", "12.50"), DTK_Rechnung(2, "B" + e, "380", "12.50").Replace("QTY+107:1:PCE'", "QTY+107:1:PCE'QTY+47:1'")
+                // Die zweite Position hat dazu eine Menge ohne Einheit (QTY+47), die zweite Rechnung kurze NAD+IV und NAD+BY,
+                // die erste einen Freitext über 110 Zeichen ohne Leerzeichen.
+                string ftx = "Hinweis" + new string('Y', 113);
+                u.Datei("D" + e + ".R01", DTK_Datei(DTK_Rechnung(1, "A" + e, "380", "12.50").Replace("'CUX+", "'FTX+INV+++" + ftx + "'CUX+"), DTK_Rechnung(2, "B" + e, "380", "12.50").Replace("QTY+107:1:PCE'", "QTY+107:1:PCE'QTY+47:1'")
                     .Replace("NAD+IV+4711000001+Muster AG+Hauptstr+5+Koeln+50667+DE'NAD+BY+Muster AG+Hauptstr+5+Koeln+50667+DE'", "NAD+IV+4711000001+Muster AG+Hauptstr 5'NAD+BY+Muster AG+Hauptstr+5+Koeln'")));
                 u.Verarbeite("DTK");
 
@@ -263,8 +265,10 @@ namespace TEL_Konverter.Tests
             string e = Testumgebung.Eindeutig();
             using (var u = new Testumgebung())
             {
-                // Die zweite Nachricht hat eine Common Access Reference (Element 3) und kein Element 4.
-                u.Datei("B" + e + ".BTC", BTC_Datei(BTC_Rechnung(1, "A" + e, "380", "10.00"), BTC_Rechnung(2, "B" + e, "380", "20.00").Replace("95A:UN'", "95A:UN+CAR123'")));
+                // Die zweite Nachricht hat eine Common Access Reference (Element 3) und kein Element 4, die erste einen
+                // Freitext über 110 Zeichen ohne Leerzeichen.
+                string ftx = "Hinweis" + new string('Y', 113);
+                u.Datei("B" + e + ".BTC", BTC_Datei(BTC_Rechnung(1, "A" + e, "380", "10.00").Replace("'CUX+", "'FTX+INV+++" + ftx + "'CUX+"), BTC_Rechnung(2, "B" + e, "380", "20.00").Replace("95A:UN'", "95A:UN+CAR123'")));
                 u.Verarbeite("BTC");
 
                 Assert.Empty(u.Meldungen);
@@ -282,6 +286,7 @@ namespace TEL_Konverter.Tests
                 Assert.Equal(new[] { 10.00m, 5.00m, 20.00m, 5.00m }, Positionen(e).Rows.Cast<DataRow>().Select(z => (decimal)z["GPREIS"]));
                 Assert.Equal(2, Directory.GetFiles(u.DETAIL, "ALLES_BK*" + e + "_30.11.2025.txt").Length);
                 Assert.Equal(2, Directory.GetFiles(u.DETAIL, "DECKBLATT_BK*" + e + "_30.11.2025.txt").Length);
+                Assert.Contains(ftx.Substring(0, 110) + Environment.NewLine + ftx.Substring(110), string.Concat(Directory.GetFiles(u.DETAIL).Select(File.ReadAllText)));
             }
         }
 
