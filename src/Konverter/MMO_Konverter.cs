@@ -2958,10 +2958,11 @@ namespace Brivevik.TELIS.Konverter
                         tmpAdresse.str_HausNr = tmpStr.Substring(tmpStr.IndexOf(" "));
                         cType.Add(tmpAdresse.str_Strasse + ' ' + tmpAdresse.str_HausNr);
                         string tmpStrH = _listLocalAdress[iAnzahl];
-                        tmpAdresse.str_Land = tmpStrH.Substring(0, tmpStrH.IndexOf(" "));
-                        tmpAdresse.str_Plz = tmpStrH.Substring(tmpStrH.IndexOf(" "), tmpStrH.IndexOf(" ", tmpStrH.IndexOf(" ") + 1) - tmpStrH.IndexOf(" "));
+                        int iLeer = tmpStrH.IndexOf(" "), iLeer2 = tmpStrH.IndexOf(" ", iLeer + 1);
+                        tmpAdresse.str_Land = tmpStrH.Substring(0, iLeer);
+                        tmpAdresse.str_Plz = tmpStrH.Substring(iLeer, iLeer2 - iLeer);
                         cType.Add(tmpAdresse.str_Plz);
-                        tmpAdresse.str_Ort = tmpStrH.Substring(tmpStrH.IndexOf(" ", tmpStrH.IndexOf(" ") + 1));
+                        tmpAdresse.str_Ort = tmpStrH.Substring(iLeer2);
                         cType.Add(tmpAdresse.str_Ort);
                         cType.Add(tmpAdresse.str_Land);
                     }
